@@ -1,0 +1,36 @@
+using System;
+
+[Serializable]
+public class PlayerSkill_IceArmor : PlayerSkillBase
+{
+    public override void Initialize(GameItem gameItem)
+    {
+        base.Initialize(gameItem);
+
+        isPassive = true;
+        isActivated = true;
+
+        MonoBehaviourSingleton<PortraitEffectsIcons>.Instance.SetIcon(PortraitIconType.Shield_Ice, true);
+    }
+
+    public override void CopyStats(PlayerSkillBase preset)
+    {
+        base.CopyStats(preset);
+    }
+
+    public override bool CanUseSkill()
+    {
+        if (IsSkillBlocked())
+            return false;
+
+        return true;
+    }
+
+    public override void UseSkill()
+    {
+    }
+
+    public override void OnClickSelect()
+    {
+    }
+}

@@ -1,0 +1,76 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class PoisonBlastBoss : BossLogicBase
+{
+    public int damage = 10;
+    public int range = 3;
+    int result = 0;
+
+    public override void Initialize(EnemyBeh enemyBeh, BossBeh bossBeh)
+    { 
+        base.Initialize(enemyBeh, bossBeh);
+    }
+
+    public override void CopyStats(BossLogicBase preset)
+    {
+        base.CopyStats(preset);
+        this.damage = (preset as PoisonBlastBoss).damage;
+        this.range = (preset as PoisonBlastBoss).range;
+    }
+
+    public override void OnEnterLogic()
+    { 
+        MonoBehaviourSingleton<ParticleManager>.Instance.PlayBlast(DamageType.Poison, enemyBeh.transform.position, MonoBehaviourSingleton<PlayerLogic>.Instance.playerCell.transform.position);
+        result = 0;
+        int partDmg = GetDamage() / 3;
+        gameLogic.InvokeAfterTime(0.5f, () =>
+        {
+            MonoBehaviourSingleton<PlayerLogic>.Instance.Hurt(0, 0, (Mathf.Max(1, partDmg)));
+        });
+        gameLogic.InvokeAfterTime(1f, () =>
+        {
+            MonoBehaviourSingleton<PlayerLogic>.Instance.Hurt(0, 0, (Mathf.Max(1, partDmg)));
+        });
+        gameLogic.InvokeAfterTime(1.5f, () =>
+        {
+            MonoBehaviourSingleton<PlayerLogic>.Instance.Hurt(0, 0, (Mathf.Max(1, partDmg)));
+        });
+        gameLogic.InvokeAfterTime(2f, () =>
+        {
+            result = 2;
+        });
+         
+        bossBeh.curState = BossState.UsingSkill;
+        MonoBehaviourSingleton<SndManager>.Instance.PlayCellPoison();
+    }
+
+    public override void OnUpdateLogic()
+    {
+        if (result == 2)
+        {
+            bossBeh.curState = BossState.UsingSkillDone;
+        }
+    }
+
+    public override void OnExitLogic()
+    { 
+    }
+
+    public override float PickChance()
+    {
+        if (playerLogic.PlayerStats.StatsHealth <= 0)
+            return 0;
+        Vector2 dist = enemyBeh.GetDistanceToPlayer();
+        if (dist.x > range || dist.y > range)
+            return 0f;
+        return base.PickChance();
+    }
+
+    public override int GetDamage()
+    {
+        return damage;
+    }
+     
+}

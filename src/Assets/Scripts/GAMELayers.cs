@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class GAMELayers{
+	public static int L_CELLS = 10;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameplaySummary : MonoBehaviour
+{
+    public GameplaySummary()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PauseUtil : MonoBehaviour
+{
+	public KeyCode key = KeyCode.Z;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UnlockMapAnim : MonoBehaviour
+{
+    public void OnAnimFinished()
+    {
+        Object.Destroy(gameObject);
+    }
+}

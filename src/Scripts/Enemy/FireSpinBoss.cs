@@ -1,0 +1,129 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+[System.Serializable]
+public class FireSpinBoss : BossLogicBase
+{
+    public int damage = 10;
+    public int range = 2;
+    
+    public FireSpinBoss()
+    {
+    }
+    
+    public override void Initialize(EnemyBeh enemyBeh, BossBeh bossBeh)
+    {
+        base.Initialize(enemyBeh, bossBeh);
+    }
+    
+    public override void CopyStats(BossLogicBase preset)
+    {
+        base.CopyStats(preset);
+        damage = (preset as FireSpinBoss).damage;
+        range = (preset as FireSpinBoss).range;
+    }
+
+    int result = 0;
+    public override void OnEnterLogic()
+    {
+        result = 0;
+		MonoBehaviourSingleton<ParticleManager>.Instance.PlayParticle(ParticleManager.TYPE.Glow_Fire, enemyBeh.transform.position);
+        
+        List<Cell> cells = gameLogic.GetCellsAroundEnemy(enemyBeh.cell.X, enemyBeh.cell.Y, range, (int)enemyBeh.size.x, (c) => 
+		    { 
+			    if (c && c.IsRegularType())
+				    return true;
+			    else 
+				    return false; 
+		    });
+
+        MonoBehaviourSingleton<SndManager>.Instance.PlayCellFire();
+        gameLogic.InvokeAfterTime(0.25f, () => {
+
+            for (int i = 0; i < cells.Count; i++) 
+            {
+                Cell c = cells[i];
+
+                if (c && c.powerEffect != null)
+                    c.RemoveSpecialForce();
+
+                if ( c && c.IsRegularType() && !c.isGhostLock && c.enemyBeh == null )
+                {
+					if(c.fireBurnEffect)
+					{
+						c.fireBurnEffect.RemoveEffect();
+					}
+                    MonoBehaviourSingleton<CellEffectManager>.Instance.AddEffect(CellEffectType.FireBurn, c, true);
+					c.fireBurnEffect.SetParams(Declarations.CELL_FIRE_DAMAGE, 1, true, false);
+                }
+            }
+            MonoBehaviourSingleton<PlayerLogic>.Instance.Hurt(0, GetDamage(), 0, 0, 0);
+        });
+
+        gameLogic.InvokeAfterTime(0.5f, () =>
+		    {
+                gameLogic.FillEmptyBoardSpots();
+			    result = 1;
+		    });
+
+        gameLogic.InvokeAfterTime(0.8f, () =>
+		    {
+			    result = 2;
+		    });
+
+        bossBeh.curState = BossState.UsingSkill;
+    }
+    
+    public override void OnUpdateLogic()
+    {
+        if (result == 2)
+            bossBeh.curState = BossState.UsingSkillDone;
+    }
+    
+    public override void OnExitLogic()
+    {
+        
+    }
+    
+    public override float PickChance()
+    {
+        if (playerLogic.PlayerStats.StatsHealth <= 0.0f)
+            return 0;
+
+        Vector2 playerDist = enemyBeh.GetDistanceToPlayer();
+        if (playerDist.x > range || playerDist.y > range)
+            return 0;
+
+		List<EnemyBeh> orbList = gameLogic.EnemyMan.GetEnemies().FindAll((EnemyBeh e) => e.EnemyType == Cell.ENEMYTYPE.E_ORB && !e.IsDeath());
+		if(orbList.Count > 2)
+		{
+			return 0.0f;
+		}
+
+        if ((int)playerDist.x > 1 || (int)playerDist.y > 1)
+        {
+            if (bossBeh.previousSkillLogic == (BossLogicBase)this)
+            {
+                return UnityEngine.Random.Range(0.0f, 0.35f);
+            }
+            else if (bossBeh.previousSkillLogic != null)
+            {
+                return UnityEngine.Random.Range(0.35f, 0.7f);
+            }
+            else
+            {
+                return UnityEngine.Random.Range(0.7f, 1.0f);
+            }
+        }
+
+        return base.PickChance();
+    }
+    
+    public override int GetDamage()
+    {
+        return damage;
+    }
+    
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ItemSetBonusInfo {
+    public int itemsCount;
+    public float armor;
+    public float damage;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ItemsSetInfo {
+    public int setId;
+    public string setName = "Set Name";
+}
