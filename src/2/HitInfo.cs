@@ -79,7 +79,7 @@ public class HitInfo {
         DmgLighting = DmgLighting > 0 ? Mathf.CeilToInt((float)(DmgLighting) / (float)splitCount) : 0;
     }
 
-    public void SetDamage(int Damage, int DmgFire, int DmgIce, int DmgPoison, int DmgLighting) {
+    public void SetDamage(int Damage, int DmgFire = 0, int DmgIce = 0, int DmgPoison = 0, int DmgLighting = 0) {
         this.Damage = Damage;
         this.DmgFire = DmgFire;
         this.DmgIce = DmgIce;

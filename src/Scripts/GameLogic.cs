@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.UI;
 
 public partial class GameLogic : MonoBehaviourSingleton<GameLogic> {
     void CreateDecorations()
@@ -14,7 +13,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic> {
         for (int i = 0; i < decors.Count; i++)
         {
             DecorationInfo decorInfo = decors[i];
-            DecorationElem prefab = decorationsSO.GetDecorPrefab(decorInfo.id, (decorInfo.enviroType == Cell.ENVIROTYPE.ET_NONE ? decorInfo.enviroType : mainEnvironment));
+            DecorationElem prefab = decorationsSO.GetDecorPrefab(decorInfo.id, (decorInfo.enviroType == Cell.ENVIROTYPE.E_NONE ? decorInfo.enviroType : mainEnvironment));
             if (prefab != null)
             {
                 DecorationElem elem = Instantiate(prefab) as DecorationElem;
@@ -175,7 +174,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic> {
         }
 
         Cell.SPECIALTYPE currentSpecialType = GetNewSpecialTypeFromCellsCount(selectedRegularCells);
-        if (currentSpecialType != Cell.SPECIALTYPE.ST_NONE)
+        if (currentSpecialType != Cell.SPECIALTYPE.NONE)
         {
             DamageTypeInfo newDamageType = GetDamageTypeFromCells(selectedRegularCells);
             specialDamageType = newDamageType;

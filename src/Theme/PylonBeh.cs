@@ -23,7 +23,7 @@ public class PylonBeh : MonoBehaviour
 	{
         CellA = cA;
         CellB = cB;
-        CellA.Type = CellB.Type = Cell.TYPE.T_EVENT_READY;
+        CellA.Type = CellB.Type = Cell.TYPE.T_PYLON;
         this.transform.position = (CellA.transform.position + CellB.transform.position) * 0.5f;
 		ObjNormal.SetActive (true);
 		ObjActive.SetActive (false);

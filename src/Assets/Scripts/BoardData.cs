@@ -63,25 +63,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
     [HideInInspector]
     public int PlayerCellOffsetY;
 
-    public enum STATE
-    {
-        S_NULL,
-        S_IDLE,
-        S_REACHING,
-        S_REACHED,
-        S_REACHED_WAIT,
-        S_COMBAT,
-        S_COMBAT_WAIT,
-        S_WIN,
-        S_LOSE,
-        S_LOSE_WAIT,
-        S_PORTAL,
-        S_PORTAL_WAIT,
-        S_FALLING,
-        S_FALLING_WAIT,
-    };
-
-    private STATE _State = STATE.S_NULL;
+    private STATE _State = STATE.ST_INVALID;
 
     public LineRenderer selectLine;
 
@@ -272,7 +254,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
     public int testEnemyLvl = -1;
     public WeatherSave weatherSave;
 
-    public BossBombAttack AddBombBossAttack(GameObject ownerBoss, Vector3 startPos, Vector3 finalPos, int attackRange, int damage, DamageType damageType, float t1, float t2)
+    public BossBombAttack AddBombBossAttack(GameObject ownerBoss, Vector3 startPos, Vector3 finalPos, int attackRange, int damage, DamageType damageType, float t1 = 1.5f, float t2 = 0.5f)
     {
         BossBombAttack bombAttackIns = Instantiate(bombBossAttack) as BossBombAttack;
         bombAttackIns.Initialize(ownerBoss);

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
-using Spine;
 
 public class ContainerPvPSummary : MonoBehaviour {
 	public UI2DSprite		SprLeftAvatar;

@@ -78,6 +78,8 @@ public enum DiamondsType {
     public const int STONE_BOMB_DMG_ID   = 90001;
     public const int PYLON_DMG_ID   = 90002;
     public const int CHIMERA_DMG_ID   = 100000;
+
+    public enum DungeonState { Victory = 1 }
     
     public const string English = "English [EN]";
     public const string Polish = "Polish [PL]";

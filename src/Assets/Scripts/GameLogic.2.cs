@@ -103,7 +103,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
                         continue;
                     }
 
-                    if (!secretManager.IsOpen() && BoardArr[i, j].Secret != Cell.SECRET.S_INVALID)
+                    if (!secretManager.IsOpen() && BoardArr[i, j].Secret != CellGameItem.SECRETTYPE.ST_NONE)
                     {
                         continue;
                     }
@@ -414,7 +414,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
                 Cell.TYPE type = networkGame.GetSpawnInfoType(x, y);
                 BoardArr[x, y].InitRegular(x, y, false, type);
                 Cell.SPECIALTYPE special = networkGame.GetSpawnInfoSpecial(x, y);
-                if (special != Cell.SPECIALTYPE.S_INVALID)
+                if (special != Cell.SPECIALTYPE.NONE)
                 {
                     DamageType damageType = DamageType.None;
                     if (type == Cell.TYPE.T_ATTACK)

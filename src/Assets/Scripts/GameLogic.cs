@@ -1,18 +1,10 @@
-using CameraManager;
-using MovementEffects;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Timers;
 using UnityEngine;
-using UnityEngine.Advertisements;
-using UnityEngine.Analytics;
-using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using ilg.Gdcl;
 
 public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
     private void Start()
@@ -104,8 +96,8 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
 
         #region init board cells 
 
-        this.width = this.BoardArr.GetLength(0);
-        this.height = this.BoardArr.GetLength(1);
+        GameLogic.width = this.BoardArr.GetLength(0);
+        GameLogic.height = this.BoardArr.GetLength(1);
         bool bossLevel = isLevelBoss();
         List<Vector2> playerSpawnPoses = new List<Vector2>();
         EnemyBeh last_enemy = null;
@@ -237,7 +229,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
                         var cel = MonoBehaviourSingleton<CellManager>.Instance.GetCell();
                         cel.Secret = data.Secret;
                         var alreadyThereCell = this.BoardArr[i + (int)walkWallPoint.x, j + (int)walkWallPoint.y];
-                        if (alreadyThereCell != null && alreadyThereCell.Secret != SecretType.NONE)
+                        if (alreadyThereCell != null && alreadyThereCell.Secret != CellGameItem.SECRETTYPE.ST_NONE)
                         {
                             secretManager.AddCellExtra(alreadyThereCell);
                         }
@@ -253,11 +245,11 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
                                     continue;
                                     //wall cell stop here because it is first cell;
                                 }
-                                if (i + fin1 + 1 >= this.width)
+                                if (i + fin1 + 1 >= GameLogic.width)
                                 {
                                     continue;
                                 }
-                                if (j + fin2 + 1 >= this.height)
+                                if (j + fin2 + 1 >= GameLogic.height)
                                 {
                                     continue;
                                 }
@@ -300,7 +292,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
                     
 
                 }
-                else if (type == Cell.TYPE.T_FLOOR)
+                else if (type == Cell.TYPE.T_REGULAR)
                 {
                     this.BoardArr[i, j].InitRegular(i, j);
                 }
@@ -430,7 +422,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
         if (gameObj != null)
         {
             networkGame = gameObj.GetComponentInChildren<NetworkGameLogic>();
-            if (networkGame != null && !PhotonNetwork.isMasterClient && networkGame.State == NetworkGameLogic.STATE.ST_NONE)
+            if (networkGame != null && !PhotonNetwork.isMasterClient && networkGame.State == NetworkGameLogic.STATE_GAME.ST_NONE)
             {
                 networkGame.ClientReady();
             }
@@ -724,7 +716,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
         }
         List<Cell> allGems = GetAllGemsOnBoardByCondition(c => {
 
-            if (c.IsRegularType() && !c.isGhostLock && c.enemyBeh == null && c.Secret == SecretType.NONE 
+            if (c.IsRegularType() && !c.isGhostLock && c.enemyBeh == null && c.Secret == CellGameItem.SECRETTYPE.ST_NONE 
             && gatemanager.GetGateArr().Find(g=> g.GateCellArry.Contains(c)) == null)
             {
                 return true;
@@ -748,7 +740,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
         }
     }
     
-    public EnemyBeh SpawnEnemy(EnemyPreset preset, int X, int Y, int difficulty)
+    public EnemyBeh SpawnEnemy(EnemyPreset preset, int X, int Y, int difficulty = 0)
     {
 
         var enemyCell = BoardArr[X, Y];

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using SimpleDebugNameSpace;
-
 public class MonstersListContainer : MonoBehaviour
 {
     public GameObject Grid1;

@@ -23,6 +23,8 @@ public class PlayerSkillBase {
 
     [System.NonSerialized]
     public int result; // 0 - disable, 1 - using, 2 - await, 3 - Successfully
+    public const int NOT_USED = 0;
+    public const int CANT_USE = 2;
     [System.NonSerialized]
     public int turns;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.EventSystems;
 
 public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 {
@@ -23,7 +22,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 					bool isCwhock = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
-						if (q.itemType != ItemType.NONE)
+						if (q.itemType != Item.TYPE.INVALID)
 						{
 							if (q.itemType != enemyKilled.HitInfoArry[j].itemType)
 								continue;
@@ -65,7 +64,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 					bool isCwhock = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
-						if (q.itemType != ItemType.NONE)
+						if (q.itemType != Item.TYPE.INVALID)
 						{
 							if (q.itemType != enemyKilled.HitInfoArry[j].itemType)
 								continue;
@@ -106,7 +105,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 					bool isCwhock = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
-						if (q.itemType != ItemType.NONE)
+						if (q.itemType != Item.TYPE.INVALID)
 						{
 							if (q.itemType != enemyKilled.HitInfoArry[j].itemType)
 								continue;
@@ -147,7 +146,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 					bool isCwhock = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
-						if (q.itemType != ItemType.NONE)
+						if (q.itemType != Item.TYPE.INVALID)
 						{
 							if (q.itemType != enemyKilled.HitInfoArry[j].itemType)
 								continue;
@@ -187,7 +186,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 					bool isCwhock = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
-						if (q.itemType != ItemType.NONE)
+						if (q.itemType != Item.TYPE.INVALID)
 						{
 							if (q.itemType != enemyKilled.HitInfoArry[j].itemType)
 								continue;
@@ -229,7 +228,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 					bool isCwhock = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
-						if (q.itemType != ItemType.NONE)
+						if (q.itemType != Item.TYPE.INVALID)
 						{
 							if (q.itemType != enemyKilled.HitInfoArry[j].itemType)
 								continue;
@@ -268,7 +267,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 			case QuestType.Q_KillEnemy_DamageType:
 				for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 				{
-					if (q.itemType != ItemType.NONE)
+					if (q.itemType != Item.TYPE.INVALID)
 					{
 						if (q.itemType != enemyKilled.HitInfoArry[j].itemType)
 							continue;
@@ -312,7 +311,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 					bool isCwhock = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
-						if (q.itemType != ItemType.NONE)
+						if (q.itemType != Item.TYPE.INVALID)
 						{
 							if (q.itemType != enemyKilled.HitInfoArry[j].itemType)
 								continue;
@@ -376,7 +375,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
         return questUpdated;
     }
 
-    public bool AddQuestValue(QuestType questType, int customId, int addValue, bool saveIfAdded = false)
+    public bool AddQuestValue(QuestType questType, int customId = 0, int addValue = 1, bool saveIfAdded = false)
     {
         bool questUpdated = false;
 
@@ -654,7 +653,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
         return questUpdated;
     }
 
-    public bool UpdateQuestMovePlayer(Cell c, int addValue, bool saveIfAdded = false)
+    public bool UpdateQuestMovePlayer(Cell c, int addValue = 1, bool saveIfAdded = false)
     {
         if (c == null)
             return false;
@@ -709,7 +708,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
         return questUpdated;
     }
 
-    public bool AddCollectGemQuestValue(int customId, int addValue, bool saveIfAdded = false)
+    public bool AddCollectGemQuestValue(int customId, int addValue = 1, bool saveIfAdded = false)
     {
         bool questUpdated = false;
         for (int i = 0; i < dungeonQuests.Count; i++)
@@ -762,7 +761,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
             if (q.IsComplete())
                 continue;
 
-            if (q.itemType != ItemType.NONE)
+            if (q.itemType != Item.TYPE.INVALID)
             {
                 if (playerAttacks.Find(at => at.itemType == q.itemType) != null)
                     continue;
@@ -808,7 +807,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
             if (q.IsComplete())
                 continue;
 
-            if (q.itemType != ItemType.NONE)
+            if (q.itemType != Item.TYPE.INVALID)
             {
                 if (playerAttacks.Find(at => at.itemType == q.itemType) != null)
                     continue;

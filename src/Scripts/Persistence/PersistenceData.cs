@@ -130,7 +130,7 @@ public class PersistenceData : MonoBehaviourSingleton<PersistenceData>
 		Save();
 	}
 
-	public void GameStatisticUpdate(GameStatsType statsType, int addValue, bool saveOnAdd)
+	public void GameStatisticUpdate(GameStatsType statsType, int addValue, bool saveOnAdd = false)
 	{
 		if (SaveData.GameStatistics.Length < 9)
 		{
@@ -687,7 +687,7 @@ public class PersistenceData : MonoBehaviourSingleton<PersistenceData>
 		}
 	}
 
-	public void SetQuestStatus(int questId, bool value, bool save)
+	public void SetQuestStatus(int questId, bool value, bool save = false)
 	{
 		if (SaveData.QuestIsCompleted == null)
 		{
@@ -707,7 +707,7 @@ public class PersistenceData : MonoBehaviourSingleton<PersistenceData>
 			AchievementsManager.TriggerAchievement(AchivementType.CollectAllStars);
 		}
 	}
-	public void SetQuestValue(int questId, int value, bool save)
+	public void SetQuestValue(int questId, int value, bool save = false)
 	{
 		if (SaveData.Quests == null)
 		{

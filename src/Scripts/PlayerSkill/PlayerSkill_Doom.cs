@@ -80,7 +80,7 @@ public class PlayerSkill_Doom : PlayerSkillBase
 			result = (int) SkillState.UsedReady;				
 			GameObject go = MonoBehaviourSingleton<ParticleManager>.Instance.PlayParticle(ParticleManager.TYPE.Doom_Init, enemy.transform.position);
 			go.transform.parent = enemy.transform;
-			enemy.SpotPlayerAction();
+			enemy.SpotPlayerAction(true);
 			playerLogic.InvokeAfterTime(0.75f, ()=>{
 				
 				if(enemy.cell.doomEffect == null)

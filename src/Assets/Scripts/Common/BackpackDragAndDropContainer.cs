@@ -1,5 +1,4 @@
 using UnityEngine;
-using ConveyorLoader;
 
 public class BackpackDragAndDropContainer : UIDragDropContainer
 {

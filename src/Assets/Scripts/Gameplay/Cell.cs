@@ -376,7 +376,7 @@ public class Cell : MonoBehaviour
 		canAddPoints = true;
 	}
 
-	public void InitRegular(int x, int y, bool fromTop, TYPE cellType = TYPE.T_INVALID)
+	public void InitRegular(int x, int y, bool fromTop = false, TYPE cellType = TYPE.T_INVALID)
 	{
 		basicInit(x, y);
 		SpriteRen.enabled = true;
@@ -397,7 +397,7 @@ public class Cell : MonoBehaviour
 		canAddPoints = true;
 	}
 
-	public void SetGhost(bool value, EnemyBeh ghost)
+	public void SetGhost(bool value, EnemyBeh ghost = null)
 	{
 		if (value)
 		{

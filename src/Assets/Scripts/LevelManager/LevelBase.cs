@@ -1,9 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 public class LevelBase : MonoBehaviour
 {

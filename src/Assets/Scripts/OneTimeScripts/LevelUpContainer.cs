@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

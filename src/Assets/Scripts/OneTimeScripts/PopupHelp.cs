@@ -59,7 +59,7 @@ public class PopupHelp : MonoBehaviour
                 Destroy(lls[i].gameObject);
         }
 
-        if (cellToOpen.specialType != CellSpecialType.none)
+        if (cellToOpen.specialType != Cell.SPECIALTYPE.NONE)
         {
             GameObject spObj = NGUITools.AddChild(table.gameObject, cellDescription.gameObject);
             UILabel label = spObj.GetComponent<UILabel>();

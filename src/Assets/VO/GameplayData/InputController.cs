@@ -80,7 +80,7 @@ public class InputController : MonoBehaviourSingleton<InputController> {
     bool AllowDrag(GameLogic.STATE state) {
         if((!canDrag)
         || isOnBlank
-        || (state == GameLogic.STATE.ST_UNDEFINED)
+        || (state == GameLogic.STATE.ST_INVALID)
             || (state == GameLogic.STATE.ST_MAGIC_WORKING)
             || (state == GameLogic.STATE.ST_SELECTING)
             || (state == GameLogic.STATE.ST_ENTERING)

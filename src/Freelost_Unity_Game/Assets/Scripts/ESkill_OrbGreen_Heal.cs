@@ -84,7 +84,7 @@ public class ESkill_OrbGreen_Heal : EnemySkillBase
                         }
 
                         //apply heal to yellow too
-                        var yBoss = MonoBehaviourSingleton<GameLogic>.Instance.EnemyMan.GetBoss(Cell.ENEMYTYPE.YELLOW_BOSS);
+                        var yBoss = MonoBehaviourSingleton<GameLogic>.Instance.EnemyMan.GetBoss(51);
 	                    int gain = Mathf.RoundToInt((enemy.liveMax * (healPercentage / 100f)));
                         int before = enemy.live;
                         enemy.AddHelath(gain);

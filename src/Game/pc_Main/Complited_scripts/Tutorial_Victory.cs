@@ -32,7 +32,7 @@ public class Tutorial_Victory : TutorialBase {
 		}
 		if(itemRed && itemRed.itemData.itemId == 10047 && itemRed.itemData.itemCount > 1){
 			itemRed.RemoveItem();
-			backpack.AddItemPrefab (10047);
+			backpack.AddItemPrefab (10047, 0, 0, true);
 			itemRed = backpack.GetInventoryItem (0);
 			backpack.SaveBackpack(true);
 		}
@@ -42,7 +42,7 @@ public class Tutorial_Victory : TutorialBase {
 			itemRedBack.RemoveItem ();
 		}
 		if(itemRed == null){
-			backpack.AddItemPrefab (10047);
+			backpack.AddItemPrefab (10047, 0, 0, true);
 			itemRed = backpack.GetInventoryItem (0);
 			backpack.SaveBackpack(true);
 		}

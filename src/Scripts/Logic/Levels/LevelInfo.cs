@@ -184,7 +184,9 @@ public class LevelInfo : ScriptableObject {
             SpawnInfo elem = spawners[i];
             if (elem.customEnemies != null) {
                 elem.customEnemies.enemyType = elem.enemyType;
+#if UNITY_EDITOR
                 elem.customEnemies.OnValidate();
+#endif
             }
         }
     }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 /// <summary>

@@ -60,7 +60,7 @@ public class FrostBeamBoss : BossLogicBase
         {
             readyToFreez = false;
             freez();
-            Destroy(chargeObj);
+            GameObject.Destroy(chargeObj);
             status = 2;
             timeCnt = 0;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GalvoviaStuff;
 using Random = UnityEngine.Random;
 
 public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
@@ -811,7 +810,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 
             if (q.questType == QuestType.Q_DealDamage)
             {
-                if (q.itemType != MOFILE_REWARD_TYPE.REWARD_NONE)
+                if (q.itemType != Item.TYPE.INVALID)
                 {
                     if (q.itemType != hitInfo.itemType)
                     {
@@ -945,7 +944,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 
                     for (int k = 0; k < e.HitInfoArry.Count; k++)
                     {
-                        if (q.itemType != MOFILE_REWARD_TYPE.REWARD_NONE)
+                        if (q.itemType != Item.TYPE.INVALID)
                         {
                             if (q.itemType != e.HitInfoArry[k].itemType)
                             {
@@ -981,7 +980,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
                     {
                         killed++;
                     }
-                    else if (q.itemType == MOFILE_REWARD_TYPE.REWARD_NONE)
+                    else if (q.itemType == Item.TYPE.INVALID)
                     {
                         killed++;
                     }

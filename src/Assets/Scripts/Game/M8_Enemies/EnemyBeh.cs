@@ -1,4 +1,3 @@
-using ExtensionMethods;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1618,7 +1617,7 @@ public class EnemyBeh : MonoBehaviour {
         HitInfoArry.Clear();
     }
 
-    public void OnPositionChanged(int curX, int curY, bool checkGhost)
+    public void OnPositionChanged(int curX, int curY, bool checkGhost = true)
     {
         if(ghost != null && checkGhost == true)
         {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using System.Collections.Generic;
 
 [System.Serializable]
@@ -29,12 +28,12 @@ public class EnemySpawner
 	/// <param name="enemyType">Enemy type.</param>
 	public void LoadSpawnLogic (Cell.ENVIROTYPE environment, Cell.ENEMYTYPE enemyType, EnemyPresetsManager enemyPresetManager = null)
 	{
-		if (enemyType == Cell.ENEMYTYPE.NONE) {
+		if (enemyType == Cell.ENEMYTYPE.E_NONE) {
 			return;
 		}
 		this.enemyType = enemyType;
 		// get random environment
-		if (environment == Cell.ENVIROTYPE.NONE) 
+		if (environment == Cell.ENVIROTYPE.E_NONE) 
 		{
 			this.environment = (Cell.ENVIROTYPE)Random.Range (1, 6);
 		}

@@ -15,6 +15,7 @@ public class PlayerSkill_ColorChange : PlayerSkillBase
   List<Cell> cellsToChange;
 
   public int range = 1;
+  public const int ONE_TIME_USING = 1;
 
   public PlayerSkill_ColorChange()
   {
@@ -268,7 +269,7 @@ public  void OnCloseBtn()
     {
       if (c.cellEffects.Count == 1)
       {
-        if (c.GetSpecialType() != CellEffectPowerType.None)
+        if (c.GetSpecialType() != Cell.SPECIALTYPE.NONE)
           cellsToChange.Add (c);
       }
       else

@@ -13,7 +13,7 @@ public class CrystalSucker : BossLogicBase
     List<Cell> cellsToSuck = new List<Cell>();
 	List<SuckedCellInfo> suckedPoses = new List<SuckedCellInfo>();
 	BossBombAttack bombAttack = null;
-	Cell.TYPE colorPicked = Cell.TYPE.NONE;
+	Cell.TYPE colorPicked = Cell.TYPE.T_INVALID;
 	SpawnLogic[] colorsToPick = null;
 	[NonSerialized]
 	public bool isRedActive = false;

@@ -942,7 +942,7 @@ public class ParticleManager : MonoBehaviourSingleton<ParticleManager>
     public void FireArrow(Vector3 startPos, Vector3 endPos, EnemyPreset.ARROWTYPE arrowType, System.Action onArrived = null)
     {
         GameObject prefab = arrowBasicPrefab;
-        if (arrowType == EnemyPreset.ARROWTYPE.DEFAULT)
+        if (arrowType == EnemyPreset.ARROWTYPE.BASIC)
             prefab = arrowBasicPrefab;
         else
         if (arrowType == EnemyPreset.ARROWTYPE.FIRE)

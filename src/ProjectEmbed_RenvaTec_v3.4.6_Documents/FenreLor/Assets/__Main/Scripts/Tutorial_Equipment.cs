@@ -69,14 +69,14 @@ public class Tutorial_Equipment : TutorialBase
 				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnTown.isEnabled = false;
 				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnMap.isEnabled = false;
 				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.containerTown.SetActive(value: false);
-				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.SetAllBottomButtons(setActive: false);
+				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.SetAllBottomButtons(value: false);
 				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnHero.isEnabled = true;
 				FrameInfoText frameTextInfo = MonoBehaviourSingleton<Holder>.Instance.AddFrameInfoText(Localization.Get("tutorial_20"), MonoBehaviourSingleton<Holder>.Instance.overlayLayer, new Vector3(0f, 0f, 0f), 180, 95);
 				GameObject pointer = MonoBehaviourSingleton<Holder>.Instance.AddPointerArrow(MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnHero.gameObject, MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnHero.transform.position, -90f);
 				Helpers.SetDepths(pointer, MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnHero.GetComponent<UIWidget>().depth + 10);
 				HeroContainer heroContainer = MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.containerHero.GetComponent<HeroContainer>();
 				ContainerPlayer containerPlayer = heroContainer.GetComponentInChildren<ContainerPlayer>(includeInactive: true);
-				Helpers.SetAllColliders(containerPlayer.gameObject, setActive: false);
+				Helpers.SetAllColliders(containerPlayer.gameObject, value: false);
 				UIButton btnStatistics = containerPlayer.transform.Find("BtnGameStatistics").GetComponent<UIButton>();
 				btnStatistics.gameObject.SetActive(value: false);
 				while (!heroContainer.gameObject.activeSelf)
@@ -85,7 +85,7 @@ public class Tutorial_Equipment : TutorialBase
 				}
 				Object.Destroy(frameTextInfo.gameObject);
 				Object.Destroy(pointer);
-				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.SetAllBottomButtons(setActive: false);
+				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.SetAllBottomButtons(value: false);
 				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnHero.isEnabled = true;
 				BackpackLogic backpackLogic = MonoBehaviourSingleton<Holder>.Instance.backpackLogic;
 				GameItem inventoryItem = backpackLogic.GetInventoryItem(0);
@@ -109,8 +109,8 @@ public class Tutorial_Equipment : TutorialBase
 				frameTextInfo = MonoBehaviourSingleton<Holder>.Instance.AddFrameInfoText(Localization.Get("tutorial_21"), MonoBehaviourSingleton<Holder>.Instance.overlayLayer, new Vector3(-45f, 80f, 0f), 180, 95);
 				frameTextInfo.transform.position = inventoryItem.transform.position + Vector3.up * 0.4f;
 				pointer = MonoBehaviourSingleton<Holder>.Instance.AddPointerArrow(MonoBehaviourSingleton<Holder>.Instance.overlayLayer, itemContainer.rankup.transform.position, 45f);
-				backpackLogic.SetBackpackColliders(setActive: false);
-				backpackLogic.SetInventoryColliders(setActive: false);
+				backpackLogic.SetBackpackColliders(value: false);
+				backpackLogic.SetInventoryColliders(value: false);
 				Collider[] cols = itemContainer.GetComponentsInChildren<Collider>(includeInactive: true);
 				foreach (Collider collider in cols)
 				{
@@ -123,7 +123,7 @@ public class Tutorial_Equipment : TutorialBase
 				}
 				Object.Destroy(frameTextInfo.gameObject);
 				Object.Destroy(pointer);
-				popupItem.SetCloseColliders(setActive: false);
+				popupItem.SetCloseColliders(value: false);
 				popupItem.btnSell.GetComponent<UIButton>().isEnabled = false;
 				popupItem.btnUnEquip.GetComponent<UIButton>().isEnabled = false;
 				pointer = MonoBehaviourSingleton<Holder>.Instance.AddPointerHand(MonoBehaviourSingleton<Holder>.Instance.overlayLayer, popupItem.btnRank.transform.position, 0f);
@@ -147,12 +147,12 @@ public class Tutorial_Equipment : TutorialBase
 				}
 				popupItem.btnRank.GetComponent<UIButton>().isEnabled = false;
 				frameTextInfo = MonoBehaviourSingleton<Holder>.Instance.AddFrameInfoText(Localization.Get("tutorial_22"), MonoBehaviourSingleton<Holder>.Instance.overlayLayer, new Vector3(-180f, 0f, 0f), 170, 95);
-				frameTextInfo.SetOnClickAcceptBtn(val: true, delegate
+				frameTextInfo.SetOnClickAcceptBtn(active: true, delegate
 				{
 						Object.Destroy(frameTextInfo.gameObject);
-						popupItem.SetOpen(val: false);
+						popupItem.SetOpen(enable: false);
 				});
-				frameTextInfo.SetOnClickBG(val: true, null);
+				frameTextInfo.SetOnClickBG(active: true, null);
 				while ((bool)frameTextInfo)
 				{
 						yield return null;
@@ -166,27 +166,27 @@ public class Tutorial_Equipment : TutorialBase
 						Object.Destroy(pointer);
 				}
 				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.containerTown.SetActive(value: true);
-				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.SetAllBottomButtons(setActive: true);
-				backpackLogic.SetBackpackColliders(setActive: true);
-				backpackLogic.SetInventoryColliders(setActive: true);
-				MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(id, val: true);
+				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.SetAllBottomButtons(value: true);
+				backpackLogic.SetBackpackColliders(value: true);
+				backpackLogic.SetInventoryColliders(value: true);
+				MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(id, value: true);
 				ScrollView.enabled = true;
-				Helpers.SetAllColliders(containerPlayer.gameObject, setActive: true);
+				Helpers.SetAllColliders(containerPlayer.gameObject, value: true);
 				btnStatistics.gameObject.SetActive(value: true);
 				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.RemoveAllLocks();
-				popupItem.SetCloseColliders(setActive: true);
+				popupItem.SetCloseColliders(value: true);
 				popupItem.btnSell.GetComponent<UIButton>().isEnabled = true;
 				popupItem.btnUnEquip.GetComponent<UIButton>().isEnabled = true;
 				popupItem.btnRank.GetComponent<UIButton>().isEnabled = true;
 				Helpers.AddActionToButton(MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnTown, delegate
 				{
 						FrameInfoText frameTutTxt = MonoBehaviourSingleton<Holder>.Instance.AddFrameInfoText(Localization.Get("tutorial_23"), MonoBehaviourSingleton<Holder>.Instance.overlayLayer, new Vector3(0f, 0f, 0f), 180, 95);
-						frameTutTxt.SetOnClickAcceptBtn(val: true, delegate
+						frameTutTxt.SetOnClickAcceptBtn(active: true, delegate
 						{
 								Object.Destroy(frameTutTxt.gameObject);
-								MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(3, val: true);
+								MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(3, value: true);
 						});
-						frameTutTxt.SetOnClickBG(val: true, null);
+						frameTutTxt.SetOnClickBG(active: true, null);
 				}, true, -1);
 				btnStatistics.gameObject.SetActive(value: true);
 				if (MonoBehaviourSingleton<PersistenceData>.Instance.GetTutorial(4) && !MonoBehaviourSingleton<PersistenceData>.Instance.GetTutorial(6))

@@ -1,0 +1,30 @@
+// The scenes' root objects, built in code (the scenes themselves are not in src): only the objects, components
+// and values the jobs need; the engine stand-in fills other serialized fields with blank placeholders.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class Scenes
+{
+	public static void Register()
+	{
+		SceneManager.RegisterSceneBuilder("LoadingScene", BuildLoading);
+		SceneManager.RegisterSceneBuilder("Town", BuildTown);
+		SceneManager.RegisterSceneBuilder("Board", BuildBoard);
+		SceneManager.RegisterSceneBuilder("Outro", BuildOutro);
+	}
+
+	static void BuildLoading()
+	{
+		new GameObject("LoadingSceneLogic").AddComponent<LoadingSceneLogic>();
+	}
+
+	static void BuildTown() { }
+	static void BuildBoard() { }
+	static void BuildOutro() { }
+}
+
+/// The board as the start's `drag` sees it: set by the Board scene builder.
+public static class Board
+{
+	public static System.Func<(int x, int y), Vector2> CellToScreen;
+}

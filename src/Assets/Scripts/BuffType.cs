@@ -1,0 +1,24 @@
+public enum BuffType
+{
+	None,
+	Xp,
+	AllX2,
+	GoldX2,
+	ManaX2,
+	HealthX2,
+	AttackX2,
+	DiscountSpecial,
+	Armor_Magic,
+	Shield_Fire,
+	Shield_Ice,
+	Shield_Poison,
+	Shield_Lighting,
+	Phoenix_feather,
+	Smoke,
+	Berserker,
+	ConnectDamage,
+	Silence,
+	Slime,
+	ChainLength,
+	LifeDrain
+}

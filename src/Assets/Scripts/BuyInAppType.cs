@@ -1,0 +1,8 @@
+public enum BuyInAppType
+{
+	None,
+	MediumPack,
+	BigPack,
+	XXLPack,
+	Subscription
+}

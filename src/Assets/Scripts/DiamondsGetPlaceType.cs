@@ -1,0 +1,7 @@
+public enum DiamondsGetPlaceType
+{
+	OnLevelChest,
+	ChestReward,
+	DiamondBag,
+	Facebook
+}

@@ -1,0 +1,4 @@
+public enum HitItemType
+{
+	Special = Declarations.SPECIAL_DMG_ID
+}

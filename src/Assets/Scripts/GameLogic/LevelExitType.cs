@@ -1,0 +1,8 @@
+public enum LevelExitType
+{
+	Exit,
+	Restart,
+	Dead,
+	NoBread,
+	Door
+}

@@ -1,0 +1,9 @@
+public enum BossState
+{
+	Idle,
+	Attacking,
+	AttackDone,
+	UsingSkill,
+	UsingSkillDone,
+	AllLogicDone
+}

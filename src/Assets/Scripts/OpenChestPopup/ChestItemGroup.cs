@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class ChestItemGroup
+{
+	public RewardType rewardType;
+	public int minCount;
+	public int maxCount;
+}

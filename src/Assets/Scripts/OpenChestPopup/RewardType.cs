@@ -1,0 +1,6 @@
+public enum RewardType
+{
+	Money,
+	Diamond,
+	Item
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class WeatherSave
+{
+	public int roundsToBreak = 6;
+}

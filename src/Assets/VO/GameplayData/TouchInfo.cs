@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TouchInfo
+{
+	public int FingerID;
+	public Vector2 Position;
+}

@@ -1,0 +1,20 @@
+public enum PortraitIconType
+{
+	Xp,
+	AllX2,
+	GoldX2,
+	ManaX2,
+	HealthX2,
+	AttackX2,
+	MoreForLess,
+	Armor_Super,
+	Shield_Fire,
+	Shield_Ice,
+	Shield_Poison,
+	Shield_Lighting,
+	Phoenix_feather,
+	Smoke,
+	ConnectDamage,
+	Radar,
+	Portal
+}

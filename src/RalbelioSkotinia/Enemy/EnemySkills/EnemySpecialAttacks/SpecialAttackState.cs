@@ -1,0 +1,7 @@
+public enum SpecialAttackState
+{
+	None,
+	Working,
+	FinishedStep,
+	FinishedAll
+}

@@ -1,0 +1,5 @@
+public enum EnemySkillTypes
+{
+	WebCells,
+	SpawnChildren
+}

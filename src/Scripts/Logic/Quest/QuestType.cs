@@ -1,0 +1,28 @@
+public enum QuestType
+{
+	Q_KillEnemy_1x1 = 0,
+	Q_KillEnemy_2x2 = 1,
+	Q_KillEnemy_3x3 = 2,
+	Q_KillEnemy_Any = 3,
+	Q_KillEnemy_All = 4,
+	Q_KillEnemy_ID = 5,
+	Q_KillEnemy_DamageType = 6,
+	Q_KillEnemy_Resitance = 7,
+	Q_KillEnemy_OrbsAll = 8,
+	Q_KillEnemy_Group = 9,
+	Q_CollectGem = 10,
+	Q_CollectBrokenOrb = 11,
+	Q_CreateSpecial = 12,
+	Q_CheckAllSpecials = 13,
+	Q_DestroySpecial = 14,
+	Q_RemoveEffect = 15,
+	Q_FireTorch = 16,
+	Q_SuckSpecials = 17,
+	Q_DealDamage = 18,
+	Q_MovedPlayerCheck = 19,
+	Q_DiscoverSecret = 20,
+	Q_Skip_FrostBeamBoss = 21,
+	Q_Skip_DragonBurn = 22,
+	Q_CompleteLevel = 23,
+	Q_CompleteDungeon = 24
+}
