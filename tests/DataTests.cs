@@ -1,0 +1,30 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class DataTests
+{
+	[Fact]
+	public void EveryDungeonFloorLoadsThroughDungeonSOAndLevelInfo()
+	{
+		Engine.Reset();
+		var dungeons = Resources.Load<DungeonsManager>("DungeonsManager");
+		for (int d = 0; d < dungeons.dungeons.Count; d++)
+		{
+			var dungeon = dungeons.GetDungeon(d);
+			dungeon.GenerateDungeon();
+			dungeon.StartDungeon();
+			for (int f = 0; f < dungeon.levels.Count; f++)
+			{
+				var map = dungeon.levels[f];
+				var level = map.levelInfo;
+				Assert.True(level.width > 0 && level.board.Count == level.width * level.height, dungeon.name + " floor " + f);
+				Assert.Contains(level.board, b => b.Type == (int)Cell.TYPE.T_PLAYER);
+				Assert.Equal(level.spawners.Count, map.enemies.Count);
+				Assert.All(map.enemies, e => Assert.NotNull(e.preset));
+				if (f < dungeon.levels.Count - 1)
+					Assert.Single(map.doors);
+			}
+		}
+	}
+}
