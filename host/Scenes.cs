@@ -19,7 +19,6 @@ public static partial class Scenes
 	}
 
 	static void BuildTown() { }
-	static void BuildBoard() { }
 	static void BuildOutro() { }
 }
 

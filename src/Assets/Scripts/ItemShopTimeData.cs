@@ -7,6 +7,7 @@ public class ItemShopTimeData
 	public int itemId;
 	public bool bought;
 
+	public ItemShopTimeData() { }
 	public ItemShopTimeData(int id, int itemId)
 	{
 		this.id = id;

@@ -10,6 +10,7 @@ public class PushNotificationEntry
 	public LocalPushNotify.PUSH_TYPE type;
 	public DateTime fireDate;
 
+	public PushNotificationEntry() { }
 	public PushNotificationEntry(int id, LocalPushNotify.PUSH_TYPE type, DateTime fireDate)
 	{
 		this.id = id;

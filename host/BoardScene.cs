@@ -1,0 +1,290 @@
+// The Board scene (a dungeon floor), built in code: the root objects GameLogic and its managers expect, the prefabs
+// code instantiates (cells, gems) as small code-built objects, the camera, and `show`'s board view.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class Scenes
+{
+	static GameObject Root(string name) => new GameObject(name);
+	static T Add<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
+	static T Child<T>(Component parent, string name) where T : Component
+	{
+		var g = new GameObject(name);
+		g.transform.SetParent(parent.transform, false);
+		return g.AddComponent<T>();
+	}
+
+	static void BuildBoard()
+	{
+		var gm = ASingleton<GameManager>.Instance;
+		FillFromResources(gm);
+
+		// camera: Main Camera (CamareLogic) under a CameraShake parent
+		var shake = Add<CameraShake>("CameraShake");
+		var cam = Child<Camera>(shake, "Main Camera");
+		cam.tag = "MainCamera";
+		cam.orthographic = true;
+		cam.orthographicSize = 5f;
+		cam.gameObject.AddComponent<CamareLogic>();
+		var centerCam = Add<CenterCamera>("CenterCamera");
+
+		var logic = Add<GameLogic>("GameLogic");
+		logic.gameObject.tag = "TAG_GameLogic";
+		logic.gameObject.AddComponent<LevelSpiderA>();
+		logic.camShake = shake;
+		logic.CenterCam = centerCam;
+		logic.enemyPresetManager = Resources.Load<EnemyPresetsManager>("EnemyPresetsManager");
+		logic.Cover = Add<BoardCover>("BoardCover");
+		logic.Cover.SpriteCellTab = new[] { Sprite.Blank("cover") };
+		for (int i = 0; i < 16; i++) Child<SpriteRenderer>(logic.Cover, "Cover" + i).gameObject.SetActive(false);
+		logic.BoardAnchor = new GameObject("BoardAnchor").transform;
+
+		var input = Add<InputController>("InputController");
+		input.Game = logic;
+		input.canterCamera = centerCam;
+
+		var magic = Add<MagicManager>("MagicManager");
+		logic.magicManager = magic;
+
+		var gui = Add<MainGUI>("MainGUI");
+		var holder = Add<Holder>("Holder");
+		holder.backpackLogic = Backpack(holder);
+		logic.backpackLogic = holder.backpackLogic;
+		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_GameplayStart>(holder, 0), Tutorial<Tutorial_GameplayPlay>(holder, 1),
+			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 5), Tutorial<Tutorial_LittleMoves>(holder, 8),
+			Tutorial<Tutorial_ChestFoundBackpack>(holder, 9) };
+		gui.levelupContainer = LevelUp(gui);
+		var fill = Add<FillUpManager>("FillUpManager");
+		var particles = Add<ParticleManager>("ParticleManager");
+		foreach (var f in typeof(ParticleManager).GetFields().Where(f => f.FieldType == typeof(GameObject)))
+		{
+			var p = Engine.NewPrefab(f.Name);
+			Child<ParticleSystem>(p.transform, "ps");
+			f.SetValue(particles, p);
+		}
+		var snd = Add<SndManager>("SndManager");
+		new GameObject("SfxAnchor").transform.SetParent(snd.transform, false);
+		Add<CellManager>("CellManager");
+		// the scene's singletons (MonoBehaviourSingleton.Instance would make bare ones, without the scene fill)
+		Add<TileSpriteTexture>("TileSpriteTexture"); Add<SelectLine>("SelectLine"); Add<PowerIndicator>("PowerIndicator");
+		Add<CellEffectManager>("CellEffectManager"); Add<HealthbarManager>("HealthbarManager"); Add<GemSpriteManager>("GemSpriteManager");
+		Add<ScoreEffectManager>("ScoreEffectManager"); Add<AStar>("AStar"); Add<TeleportManager>("TeleportManager");
+		Add<TorchManager>("TorchManager"); Add<DiabloManager>("DiabloManager"); Add<WeatherManager>("WeatherManager");
+		Add<BoardArry>("BoardArry");
+		Add<PlayerLogic>("PlayerLogic");
+
+		SceneManager.sceneLoaded -= AfterBoardLoaded;
+		SceneManager.sceneLoaded += AfterBoardLoaded;
+		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y].transform.position);
+		Show.Views.Clear();
+		Show.Views.Add(PrintBoard);
+	}
+
+	static TutorialBase Tutorial<T>(Component holder, int id) where T : TutorialBase
+	{
+		var t = Child<T>(holder, typeof(T).Name);
+		t.tuturialName = typeof(T).Name;
+		t.id = id;
+		return t;
+	}
+
+	/// A persistent object's ScriptableObject fields left empty get the asset named by their type (as the scene fill does).
+	static void FillFromResources(Component c)
+	{
+		foreach (var f in c.GetType().GetFields().Where(f => typeof(ScriptableObject).IsAssignableFrom(f.FieldType)))
+			if (f.GetValue(c) as UnityEngine.Object == null) f.SetValue(c, Resources.Load(f.FieldType.Name, f.FieldType));
+	}
+
+	/// The level-up window (B23): three drop surfaces with glows, the draggable orb with a collider.
+	static LevelUpContainer LevelUp(Component parent)
+	{
+		var lu = Child<LevelUpContainer>(parent, "LevelUpContainer");
+		lu.dragLevelItem = new GameObject("DragLevelItem"); lu.dragLevelItem.transform.SetParent(lu.transform, false);
+		lu.dragLevelItem.AddComponent<BoxCollider>();
+		foreach (var n in new[] { "Attack", "Health", "Mana" })
+		{
+			var drop = Child<OnDropLevelSurface>(lu, "Drop" + n);
+			drop.glow = new GameObject("glow"); drop.glow.transform.SetParent(drop.transform, false);
+			drop.levelup = lu;
+			typeof(LevelUpContainer).GetField("Drop" + n).SetValue(lu, drop);
+		}
+		return lu;
+	}
+
+	/// The backpack (the hero's items: slots 0-1 weapons, 2-4 magic, 5-8 potions), as the skill and weapon code reads it.
+	public static BackpackLogic Backpack(Component parent)
+	{
+		var bp = Child<BackpackLogic>(parent, "BackpackLogic");
+		var inv = new GameObject("InventoryElementsContainer"); inv.transform.SetParent(bp.transform, false);
+		var chests = new GameObject("ChestElementsContainer"); chests.transform.SetParent(bp.transform, false);
+		bp.InventorySlotsContainer = inv; bp.ChestSlotsContainer = chests;
+		for (int i = 0; i < 9; i++)
+		{
+			var slot = Child<BackpackDragAndDropContainer>(inv.transform, "InventorySlot" + i);
+			slot.slotId = i; slot.ContainerType = BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY;
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			var slot = Child<BackpackDragAndDropContainer>(chests.transform, "ChestSlot" + i);
+			slot.slotId = i; slot.gameObject.AddComponent<BoxCollider>(); slot.gameObject.AddComponent<Animator>(); slot.ContainerType = BackpackDragAndDropContainer.CONTAINER_TYPE.CHESTS;
+		}
+		var rows = Child<UIGrid>(bp, "BackpackRows");
+		rows.gameObject.AddComponent<UIScrollView>();
+		bp.backpackRowsItemsContainer = rows.gameObject;
+		bp.BackpackSlotsContainer = rows.gameObject;
+		bp.backpackSlotsGrid = rows;
+		var slotPrefab = Engine.NewPrefab("FrameItemSlot");
+		slotPrefab.AddComponent<BackpackDragAndDropContainer>().ContainerType = BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK;
+		bp.prefabFrameItemSlot = slotPrefab;
+		var itemPrefab = Engine.NewPrefab("GameItem");
+		itemPrefab.AddComponent<UI2DSprite>(); itemPrefab.AddComponent<BoxCollider>();
+		itemPrefab.AddComponent<GameItem>(); itemPrefab.AddComponent<BackpackDragAndDropItem>();
+		bp.BackpackPrefab = itemPrefab;
+		bp.chestSliderPrefab = Engine.NewPrefab("ChestSlider"); bp.chestSliderPrefab.AddComponent<UISlider>();
+		bp.chestLabelOpenPrefab = Engine.NewPrefab("ChestLabelOpen").AddComponent<UILabel>();
+		return bp;
+	}
+
+	// Prefabs are made once the scene is loaded, outside the scene fill (it would give a prefab's empty fields blanks).
+	static void AfterBoardLoaded(Scene s, LoadSceneMode m)
+	{
+		SceneManager.sceneLoaded -= AfterBoardLoaded;
+		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
+		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
+		MonoBehaviourSingleton<GameLogic>.Instance.CellBg = CellBgPrefab();
+	}
+
+	static GameObject CellPrefab()
+	{
+		var go = Engine.NewPrefab("Cell");
+		go.layer = GAMELayers.L_CELLS;
+		var box = go.AddComponent<BoxCollider>();
+		box.size = new Vector3(1f, 1f, 0.2f);
+		go.AddComponent<SpriteRenderer>();
+		var cell = go.AddComponent<Cell>();
+		cell.SpriteRen = go.GetComponent<SpriteRenderer>();
+		cell.SpriteRenSelect = Child<SpriteRenderer>(cell, "Select");
+		cell.SpriteFrame = Child<SpriteRenderer>(cell, "Frame");
+		cell.HealthBar = new GameObject("HealthBar"); cell.HealthBar.transform.SetParent(go.transform, false);
+		cell.Mark = new GameObject("Mark"); cell.Mark.transform.SetParent(go.transform, false);
+		cell.Level = new GameObject("Level"); cell.Level.transform.SetParent(go.transform, false);
+		return go;
+	}
+
+	static GameObject GemPrefab()
+	{
+		var go = Engine.NewPrefab("Gem");
+		var gem = go.AddComponent<GemMove>();
+		gem.SpriteRen = go.AddComponent<SpriteRenderer>();
+		return go;
+	}
+
+	static GameObject CellBgPrefab()
+	{
+		var go = Engine.NewPrefab("CellBg");
+		go.AddComponent<SpriteRenderer>();
+		go.AddComponent<CellPreview>();
+		return go;
+	}
+
+	// ---- show: the board as a grid of cell types, the hero, enemies with health, effects; the hero's stats ----
+	static void PrintBoard(TextWriter o)
+	{
+		var logic = UnityEngine.Object.FindObjectOfType<GameLogic>();
+		if (logic == null || logic.BoardArr == null) return;
+		o.WriteLine("state: " + logic.State + "   floor " + (logic.dungeon ? logic.dungeon.curLevelIndex + 1 : 0));
+		o.WriteLine("board (x right, y down; . hole  # wall  @ hero  E enemy  r/g/b/y gem  x exp  D door  C chest  * special; +effect):");
+		for (int y = 0; y < logic.BoardArr.GetLength(1); y++)
+		{
+			var row = new System.Text.StringBuilder(y.ToString().PadLeft(2) + " ");
+			for (int x = 0; x < logic.BoardArr.GetLength(0); x++)
+			{
+				var c = logic.BoardArr[x, y];
+				string t = c == null ? " " : CellChar(c);
+				if (c != null && c.specialType != Cell.SPECIALTYPE.NONE) t = "*";
+				bool eff = c != null && c.cellEffects.Any(e => e != null && e.effectType != CellEffectType.Power);
+				row.Append(t).Append(eff ? "+" : " ");
+			}
+			o.WriteLine(row.ToString());
+		}
+		foreach (var e in logic.EnemyMan.GetEnemies())
+			o.WriteLine("  enemy " + e.name + " id " + e.id + " at " + e.cell?.X + "," + e.cell?.Y + " hp " + e.live + "/" + e.liveMax + (e.wasKilled ? " (killed)" : ""));
+		foreach (var c in logic.BoardArr)
+			if (c != null)
+				foreach (var e in c.cellEffects.Where(e => e != null))
+					o.WriteLine("  effect " + e.effectType + " at " + c.X + "," + c.Y);
+		var h = MonoBehaviourSingleton<PlayerLogic>.Instance.PlayerStats;
+		o.WriteLine("hero: health " + h.StatsHealth + "/" + h.MaxHealth + "  mana " + h.StatsMana + "/" + h.MaxMana + "  attack " + h.StatsAttack + "/" + h.MaxAttack
+			+ "  money " + h.StatsMoney + "  exp " + h.StatsExp + "  level " + h.Level + "  bread " + h.StatsBread);
+	}
+
+	public static string CellChar(Cell c)
+	{
+		switch (c.Type)
+		{
+			case Cell.TYPE.T_HOLE: return ".";
+			case Cell.TYPE.T_WALL: return "#";
+			case Cell.TYPE.T_PLAYER: return "@";
+			case Cell.TYPE.T_ENEMY: return "E";
+			case Cell.TYPE.T_ATTACK: return "r";
+			case Cell.TYPE.T_HEALTH: return "g";
+			case Cell.TYPE.T_MANA: return "b";
+			case Cell.TYPE.T_MONEY: return "y";
+			case Cell.TYPE.T_EXP: return "x";
+			case Cell.TYPE.T_DOOR: return "D";
+			case Cell.TYPE.T_CHEST: return "C";
+			default: return ((int)c.Type).ToString().Substring(0, 1) == "-" ? "?" : "o";
+		}
+	}
+}
+
+/// Drives a floor for the start and the tests: a dungeon from level CSVs, entering it, settling turns, reading cells.
+public static class Floor
+{
+	/// A dungeon whose floors are the given level CSVs (CellLevelEditorHelper format, "type[:id]" per cell), in order.
+	public static DungeonSO Dungeon(Cell.ENVIROTYPE env, params string[] floorCsvs)
+	{
+		var d = ScriptableObject.CreateInstance<DungeonSO>();
+		d.name = "TestDungeon";
+		for (int i = 0; i < floorCsvs.Length; i++)
+		{
+			var info = ScriptableObject.CreateInstance<LevelInfo>();
+			info.name = "Floor_" + (i + 1);
+			info.environment = env;
+			info.levelCSV = new TextAsset(floorCsvs[i]);
+			typeof(LevelInfo).GetMethod("LoadBoardFromCSV", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(info, null);
+			d.levels.Add(new LevelMapInfo { levelInfo = info, environment = env, difficulty_min = 1, difficulty_max = 1 });
+		}
+		return d;
+	}
+
+	/// Sets the dungeon as current (as LevelSelectContainer does), loads "Board" and runs until the first turn waits for input.
+	public static void Enter(DungeonSO dungeon)
+	{
+		ASingleton<GameManager>.Instance.currentDungeon = dungeon;
+		dungeon.StartDungeon();
+		SceneManager.LoadScene("Board");
+		Engine.Step();
+		Settle();
+	}
+
+	public static GameLogic Logic => MonoBehaviourSingleton<GameLogic>.Instance;
+	public static PlayerStats Hero => MonoBehaviourSingleton<PlayerLogic>.Instance.PlayerStats;
+	public static Cell At(int x, int y) => Logic.BoardArr[x, y];
+
+	/// Runs frames until GameLogic waits for input again (ST_DONOTHING) or the scene/state stops (game over); false on timeout.
+	public static bool Settle(float maxSeconds = 30f)
+	{
+		for (int i = 0; i < maxSeconds / Engine.FrameTime; i++)
+		{
+			var l = UnityEngine.Object.FindObjectOfType<GameLogic>();
+			if (l != null && (l.State == GameLogic.STATE.ST_DONOTHING || l.State == GameLogic.STATE.ST_GAMEOVER)) return true;
+			Engine.Step();
+		}
+		return false;
+	}
+}
