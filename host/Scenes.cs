@@ -17,9 +17,6 @@ public static partial class Scenes
 	{
 		new GameObject("LoadingSceneLogic").AddComponent<LoadingSceneLogic>();
 	}
-
-	static void BuildTown() { }
-	static void BuildOutro() { }
 }
 
 /// The board as the start's `drag` sees it: set by the Board scene builder.

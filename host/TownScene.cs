@@ -1,0 +1,258 @@
+// The Town scene's root objects (the hub, the map, the rooms and the popups), built in code: only what the town jobs
+// need; the engine stand-in fills the other serialized fields with blanks.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static GameObject Child(Transform parent, string name)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent);
+		return go;
+	}
+
+	static T Child<T>(Transform parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+
+	/// A panel that code resizes (ResetAndUpdateAnchors on its UIWidget).
+	static GameObject Panel(Transform parent, string name) => Child<UIWidget>(parent, name).gameObject;
+
+	static void BuildTown()
+	{
+		var gm = new GameObject("GameManager").AddComponent<GameManager>();
+		gm.playerSkillsPresets = Resources.Load<PlayerSkillsPresets>("PlayerSkillsPresets");
+		gm.enemySkillsPresets = Resources.Load<EnemySkillsPresets>("EnemySkillsPresets");
+		gm.bossSkillsPresets = Resources.Load<BossSkillsPresets>("BossSkillsPresets");
+		gm.itemsPresetsManager = Resources.Load<ItemsPresetsManager>("ItemsPresetsManager");
+		gm.chestRewardLogic = Resources.Load<ChestRewardLogic>("ChestRewardLogic");
+		gm.dungeonsManager = Resources.Load<DungeonsManager>("DungeonsManager");
+		new GameObject("PersistenceData").AddComponent<PersistenceData>();
+		var snd = new GameObject("SndManager");
+		Child(snd.transform, "SfxAnchor");
+		snd.AddComponent<SndManager>();
+		var pun = new GameObject("PUN");
+		pun.AddComponent<NetworkManager>();
+		pun.AddComponent<NetworkGameLogic>();
+		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
+		var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		cam.orthographic = true;
+		cam.transform.position = new Vector3(0, 0, -10);
+
+		var root = Child<UIPanel>(null, "UI Root").transform;
+		var holder = Child<Holder>(root, "Holder");
+		var menu = Child<ContainerMapMenuLogic>(root, "MapMenuContainer");
+		HolderPrefabs(holder);
+		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
+			Tutorial<Tutorial_Equipment>(holder, 4), Tutorial<Tutorial_Tavern>(holder, 5), Tutorial<Tutorial_Mage>(holder, 6) };
+		var m = menu.transform;
+		menu.dungeonManager = gm.dungeonsManager;
+		menu.containerTown = Child(m, "TownContainer");
+		menu.containerBlacksmith = Child<BlacksmithContainer>(m, "BlacksmithContainer").gameObject;
+		menu.containerShop = Child<ShopContainer>(m, "ShopContainer").gameObject;
+		menu.containerMage = Child<MageContainer>(m, "MageContainer").gameObject;
+		var baker = Child<BakerContainer>(m, "BakerContainer");
+		menu.containerBaker = baker.gameObject;
+		baker.loafContainer = Child<LoafsContainer>(baker.transform, "LoafsContainer");
+		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo");
+		menu.containerTawern = Child<TavernContainer>(m, "TavernContainer").gameObject;
+		menu.containerHero = Child<HeroContainer>(m, "HeroContainer").gameObject;
+		menu.containerSettings = Child<SettingsContainer>(m, "SettingsContainer").gameObject;
+		menu.containerTrophy = Child<TrophyContainer>(m, "TrophyContainer").gameObject;
+		menu.containerTalk = Child<DialogBox>(m, "ContainerTalk").gameObject;
+		Panel(menu.containerTalk.transform, "Frame");
+		foreach (var room in m.GetComponentsInChildren<TownRoomBaseContainer>(true))
+		{
+			var tween = room.GetType().GetField("tweenPos");
+			if (tween == null) continue;
+			var t = Child<UIWidget>(room.transform, "Character").gameObject.AddComponent<TweenPosition>();
+			t.enabled = false;
+			tween.SetValue(room, t);
+		}
+		menu.menuHudBottom = Child<TweenPosition>(m, "MenuHudBottom").gameObject;
+		menu.menuHudBottom.GetComponent<TweenPosition>().enabled = false;
+		foreach (var f in typeof(ContainerMapMenuLogic).GetFields())
+			if (f.FieldType == typeof(UIButton))
+			{
+				var b = Child<UIButton>(menu.menuHudBottom.transform, f.Name);
+				b.gameObject.AddComponent<UIToggle>();
+				b.gameObject.AddComponent<LockItem>();
+				f.SetValue(menu, b);
+			}
+		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
+			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = Child(null, "TownElem_" + place).transform });
+		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "containerShopItems", "containerMageItems", "blacksmithUpgrade",
+			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
+			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
+		Map(menu, m);
+		menu.containerLevelSelect = LevelSelectWindow(m).gameObject;
+
+		var pack = Backpack(m);
+		menu.BackpackLogic = holder.backpackLogic = pack;
+		menu.containerBackpack = pack.gameObject;
+	}
+
+	/// GameObject fields that hold buttons: a child carrying a UIButton each.
+	static void Buttons(Component owner, params string[] fields)
+	{
+		foreach (var f in fields)
+			owner.GetType().GetField(f).SetValue(owner, Child<UIButton>(owner.transform, f).gameObject);
+	}
+
+	/// The tutorial pieces that Holder clones: text frames, pointers, locks, overlays.
+	static void HolderPrefabs(Holder holder)
+	{
+		var frame = Engine.NewPrefab("FrameInfoText");
+		frame.AddComponent<UIWidget>();
+		frame.AddComponent<FrameInfoText>();
+		holder.prefabFrameInfoText = frame;
+		var lockElem = Engine.NewPrefab("LockElem");
+		lockElem.AddComponent<UIWidget>();
+		lockElem.AddComponent<BoxCollider>();
+		holder.prefabLockElem = lockElem;
+		foreach (var name in new[] { "prefabPointerHand", "prefabPointerHand3", "prefabPointerArrow" })
+		{
+			var pointer = Engine.NewPrefab(name);
+			pointer.AddComponent<UIWidget>();
+			typeof(Holder).GetField(name).SetValue(holder, pointer);
+		}
+		var overlay = Child<UI2DSprite>(holder.transform, "BlackOverlay");
+		overlay.gameObject.AddComponent<OnClickNGUI>();
+		overlay.gameObject.SetActive(false);
+		holder.blackOverlay = overlay.gameObject;
+	}
+
+	static TutorialBase Tutorial<T>(Holder holder, int id) where T : TutorialBase
+	{
+		var t = Child<T>(holder.transform, typeof(T).Name);
+		t.id = id;
+		t.tuturialName = typeof(T).Name;
+		return t;
+	}
+
+	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), selectors and the page scroll.
+	static void Map(ContainerMapMenuLogic menu, Transform m)
+	{
+		menu.viewMap = Child(m, "MapContainer");
+		var selectors = Child<MapSelectorsContainer>(menu.viewMap.transform, "MapSelectorsContainer");
+		var grid = Child<UIGrid>(menu.viewMap.transform, "Scroll View");
+		grid.gameObject.AddComponent<UIPanel>();
+		selectors.scrollView = grid.gameObject.AddComponent<UIScrollView>();
+		grid.gameObject.AddComponent<UICenterOnChild>();
+		menu.mapGrid = grid;
+		menu.mapSelectorsContainer = selectors;
+		var pin = Engine.NewPrefab("LevelSelectItem");
+		var ls = pin.AddComponent<LevelSelect>();
+		ls.stars = new GameObject[3];
+		for (int i = 0; i < 3; i++) ls.stars[i] = Child<UI2DSprite>(pin.transform, "Star" + i).gameObject;
+		var names = new System.Collections.Generic.List<string>();
+		var sel = new System.Collections.Generic.List<MapSelector>();
+		for (int page = 0; page < 2; page++)
+		{
+			var mapPage = Child<UI2DSprite>(grid.transform, "MapPage" + (page + 1)).gameObject;
+			selectors.maps.Add(mapPage);
+			names.Add("location_" + page);
+			var selector = Child<MapSelector>(selectors.transform, "MapSelector" + page);
+			selector.gameObject.AddComponent<UIToggle>();
+			selector.centerOn = mapPage.transform;
+			selector.scrollView = selectors.scrollView;
+			sel.Add(selector);
+			if (page > 0)
+			{
+				var mapLock = Child<MapLock>(mapPage.transform, "MapLock");
+				mapLock.starsToUnlock = 3;
+				menu.mapLocks.Add(mapLock);
+			}
+			else menu.mapLocks.Add(null);
+			for (int i = 0; i < 5; i++)
+			{
+				var pos = Child<LevelSelectPosition>(mapPage.transform, "Level" + (page * 5 + i));
+				pos.levelSelectItem = pin;
+				pos.LevelNumber = page * 5 + i;
+				pos.WorldIndex = page;
+				pos.IsBoss = i == 4;
+			}
+		}
+		selectors.locationNames = names.ToArray();
+		selectors.mapSelectors = sel.ToArray();
+	}
+
+	/// The dungeon window: quests, stars, the three star chests, the start button.
+	static LevelSelectContainer LevelSelectWindow(Transform m)
+	{
+		var win = Child<LevelSelectContainer>(m, "LevelSelectContainer");
+		win.gameObject.AddComponent<AspectScale>();
+		var quest = Child<QuestItemContainer>(win.transform, "QuestItem");
+		win.QuestItemPrefab = quest.gameObject;
+		win.chestItems = new GameObject[3];
+		win.stars = new GameObject[3];
+		win.chestRewardIcons = new GameObject[3];
+		win.starsProgress = new UILabel[3];
+		win.chestsOpen = new Sprite[3];
+		win.chestsGet = new Sprite[3];
+		win.chestsClose = new Sprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			win.chestItems[i] = Child<UI2DSprite>(win.transform, "Chest" + i).gameObject;
+			win.chestItems[i].AddComponent<Animator>();
+			win.chestRewardIcons[i] = Child(win.chestItems[i].transform, "RewardIcon");
+			win.stars[i] = Child(win.transform, "Star" + i);
+			win.starsProgress[i] = Child<UILabel>(win.transform, "StarsProgress" + i);
+			win.chestsOpen[i] = Sprite.Blank("chestOpen" + i);
+			win.chestsGet[i] = Sprite.Blank("chestGet" + i);
+			win.chestsClose[i] = Sprite.Blank("chestClose" + i);
+		}
+		return win;
+	}
+
+	static readonly Item.TYPE[] inventorySlotTypes = { Item.TYPE.WEAPON_CLOSE, Item.TYPE.WEAPON_RANGE, Item.TYPE.MAGIC, Item.TYPE.MAGIC,
+		Item.TYPE.MAGIC, Item.TYPE.HELMET, Item.TYPE.RING, Item.TYPE.ARMOR, Item.TYPE.BOOTS };
+
+	static BackpackDragAndDropContainer Slot(Transform parent, string name, BackpackDragAndDropContainer.CONTAINER_TYPE type, int id, Item.TYPE valid)
+	{
+		var slot = Child<BackpackDragAndDropContainer>(parent, name);
+		slot.gameObject.AddComponent<BoxCollider>();
+		slot.ContainerType = type;
+		slot.slotId = id;
+		slot.ValidItemType = valid;
+		return slot;
+	}
+
+	/// The backpack: item grid, 9 equipment slots, 3 chest slots, and the prefabs it clones.
+	static BackpackLogic Backpack(Transform parent)
+	{
+		var pack = Child<BackpackLogic>(parent, "BackpackLogic");
+		var p = pack.transform;
+		var item = Engine.NewPrefab("BackpackItem");
+		item.AddComponent<UI2DSprite>();
+		item.AddComponent<BoxCollider>();
+		item.AddComponent<BackpackDragAndDropItem>();
+		item.AddComponent<GameItem>();
+		pack.BackpackPrefab = item;
+		var slot = Slot(Engine.NewPrefab("FrameItemSlot").transform, "Slot", BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, -1, Item.TYPE.INVALID);
+		pack.prefabFrameItemSlot = Engine.MakePrefab(slot.gameObject);
+		pack.chestSliderPrefab = Engine.NewPrefab("ChestSlider");
+		pack.chestSliderPrefab.AddComponent<UISlider>();
+		foreach (var name in new[] { "chestTimerPrefab", "chestStartPrefab", "diamondPrefab", "chestAdPrefab" })
+		{
+			var pf = Engine.NewPrefab(name);
+			pf.AddComponent<UIWidget>();
+			Child<UILabel>(pf.transform, "Label");
+			typeof(BackpackLogic).GetField(name).SetValue(pack, pf);
+		}
+		pack.chestLabelOpenPrefab = Engine.NewPrefab("ChestLabelOpen").AddComponent<UILabel>();
+		var rows = Child<UIGrid>(p, "BackpackRowsItems");
+		rows.gameObject.AddComponent<UIScrollView>();
+		pack.backpackRowsItemsContainer = pack.BackpackSlotsContainer = rows.gameObject;
+		pack.InventorySlotsContainer = Child(p, "InventoryElementsContainer");
+		var inv = new BackpackDragAndDropContainer[9];
+		for (int i = 0; i < 9; i++)
+			inv[i] = Slot(pack.InventorySlotsContainer.transform, "InventorySlot" + i, BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY, i, inventorySlotTypes[i]);
+		(pack.inventoryWeaponCloseSlot, pack.inventoryWeaponRangeSlot) = (inv[0], inv[1]);
+		(pack.inventoryMagicSlot_1, pack.inventoryMagicSlot_2, pack.inventoryMagicSlot_3) = (inv[2], inv[3], inv[4]);
+		pack.ChestSlotsContainer = Child(p, "ChestElementsContainer");
+		for (int i = 0; i < 3; i++)
+			Slot(pack.ChestSlotsContainer.transform, "ChestSlot" + i, BackpackDragAndDropContainer.CONTAINER_TYPE.CHESTS, i, Item.TYPE.CHEST);
+		return pack;
+	}
+
+	static void BuildOutro() { }
+}
