@@ -39,6 +39,8 @@ public static partial class Scenes
 
 		var root = Child<UIPanel>(null, "UI Root").transform;
 		var holder = Child<Holder>(root, "Holder");
+		var gui = Child<MainGUI>(root, "MainGUI");
+		gui.BoxBlocker = gui.gameObject.AddComponent<BoxCollider>();
 		var menu = Child<ContainerMapMenuLogic>(root, "MapMenuContainer");
 		HolderPrefabs(holder);
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
@@ -84,6 +86,17 @@ public static partial class Scenes
 			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
 		Map(menu, m);
 		menu.containerLevelSelect = LevelSelectWindow(m).gameObject;
+
+		// MainGUI is the Board's HUD: in Town only its input blocker and fade are used; its Board panels stay asleep
+		var asleep = Child(gui.transform, "BoardPanels");
+		asleep.SetActive(false);
+		gui.levelupContainer = Child<LevelUpContainer>(asleep.transform, "LevelUpContainer");
+		gui.levelupPopup = Child<LevelUpPopup>(asleep.transform, "LevelUpPopup");
+		gui.winGameScreen = Child<WinGameScreen>(asleep.transform, "WinGameScreen");
+		gui.gameOverScreen = Child<GameOverScreen>(asleep.transform, "GameOverScreen");
+		gui.settingsContainer = menu.containerSettings.GetComponent<SettingsContainer>();
+		gui.containerLevelSelect = menu.containerLevelSelect.GetComponent<LevelSelectContainer>();
+		gui.playerHUD = Child(asleep.transform, "PlayerHUD");
 
 		var pack = Backpack(m);
 		menu.BackpackLogic = holder.backpackLogic = pack;

@@ -96,4 +96,40 @@ public class TownTests
 		Assert.Equal(10 + 2 * Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static LevelSelectPosition Pin(int level) =>
+		Engine.Components<LevelSelectPosition>(true).First(p => p.LevelNumber == level);
+
+	[Fact]
+	public void T10_MapUnlocksTheFirstDungeonOnlyUntilTheTutorialLevelIsDone()
+	{
+		EnterTown();
+		Go("OnMapBtnClick");
+		Assert.False(Pin(0).IsLocked());
+		Assert.True(Pin(1).IsLocked()); // gated by tutorial 2
+		Assert.True(Pin(5).IsLocked()); // behind the second map's lock (3 stars)
+		Assert.Equal("0", Engine.Components<LevelSelect>().First().labelLevelNumber.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T11_T16_DungeonWindowShowsQuestsAndStartLoadsTheBoardOrAsksForBread()
+	{
+		EnterTown();
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick");
+		var dungeon = GameManager.Instance.currentDungeon;
+		Assert.Equal(0, GameManager.Instance.currentDungeonLevelNumber);
+		Assert.Equal(dungeon.questIds.Length, Engine.Components<QuestItemContainer>().Count);
+		Save.SaveData.breadCount = 0;
+		Tap("LevelSelectContainer.OnLevelStartCliked");
+		Assert.True(Open<NoLoafsPopup>());
+		Stats.StatsDiamonds = Declarations.BREAD_DIAMOND_COST;
+		Tap("NoLoafsPopup.OnUseDiamonds");
+		Assert.Equal(Declarations.BREAD_ADD_INGAMEPLAY_COUNT, Save.GetBreadCount());
+		Assert.Equal(0, Stats.StatsDiamonds);
+		Engine.RunSeconds(2f);
+		Assert.Equal("Board", Play.Scene);
+		Assert.Equal(1, Save.SaveData.DungeonsAttempts[0]);
+	}
 }
