@@ -98,9 +98,50 @@ public static partial class Scenes
 		gui.containerLevelSelect = menu.containerLevelSelect.GetComponent<LevelSelectContainer>();
 		gui.playerHUD = Child(asleep.transform, "PlayerHUD");
 
+		ChestPopups(holder, menu, m);
+
 		var pack = Backpack(m);
 		menu.BackpackLogic = holder.backpackLogic = pack;
 		menu.containerBackpack = pack.gameObject;
+	}
+
+	/// A prefab/child that carries labels and icons found by name (transform.Find).
+	static GameObject Named(GameObject go, params string[] labels)
+	{
+		foreach (var n in labels)
+			if (n.StartsWith("icon") || n == "Icon" || n == "ItemIcon") Child<UI2DSprite>(go.transform, n);
+			else Child<UILabel>(go.transform, n);
+		return go;
+	}
+
+	/// The chest shop (silver, gold, amethyst), the chest popup and the reward window.
+	static void ChestPopups(Holder holder, ContainerMapMenuLogic menu, Transform m)
+	{
+		menu.containerChestsShop = Child(m, "ChestsShopContainer");
+		foreach (var id in new[] { 70002, 70003, 70006 })
+			Child<BuyChest>(menu.containerChestsShop.transform, "BuyChest" + id).chestId = id;
+
+		var popup = Child<OpenChestPopup>(holder.transform, "OpenChestPopup");
+		popup.spriteList = new Sprite[7];
+		for (int i = 0; i < popup.spriteList.Length; i++) popup.spriteList[i] = Sprite.Blank("chest" + i);
+		popup.rewardsContainer = Child<UITable>(popup.transform, "Rewards").gameObject;
+		popup.rewardPrefab = Named(Engine.NewPrefab("ChestRewardRow"), "iconReward", "LabelReward", "LabelRewardValue");
+		popup.btnBuyGo = Named(Child<UIButton>(popup.transform, "BtnBuy").gameObject, "Price");
+		popup.gameObject.SetActive(false);
+		holder.openChestPopup = popup;
+
+		var window = Child<ChestRewardWindow>(holder.transform, "ChestRewardWindow");
+		window.rewardsContainer = Child<UIGrid>(window.transform, "Rewards").gameObject;
+		var reward = Engine.NewPrefab("FrameRewardItem");
+		var item = reward.AddComponent<FrameRewardItem>();
+		item.itemMoney = Named(Child(reward.transform, "ItemMoney"), "Icon", "Label");
+		item.itemDiamond = Named(Child(reward.transform, "ItemDiamond"), "Icon", "Label");
+		item.itemFrame = Named(Child<UI2DSprite>(reward.transform, "ItemFrame").gameObject, "ItemIcon");
+		item.slider = Child<UISlider>(reward.transform, "Slider");
+		item.slider.gameObject.AddComponent<TweenScale>().enabled = false;
+		window.rewardPrefab = reward;
+		window.gameObject.SetActive(false);
+		holder.chestRewardWindow = window;
 	}
 
 	/// GameObject fields that hold buttons: a child carrying a UIButton each.

@@ -132,4 +132,26 @@ public class TownTests
 		Assert.Equal("Board", Play.Scene);
 		Assert.Equal(1, Save.SaveData.DungeonsAttempts[0]);
 	}
+
+	[Fact]
+	public void T18_T19_ChestShopSellsASilverChestForDiamondsAndItsRewardsAreGranted()
+	{
+		EnterTown();
+		Go("OnChestsShopClick");
+		Tap("BuyChest.OnClickChest"); // the silver chest (70002)
+		Tap("OpenChestPopup.OnBuy"); // no diamonds: the diamond shop opens, nothing is given
+		Assert.True(Open<ShopDiamondsPopup>());
+		Assert.False(Open<ChestRewardWindow>());
+		Tap("ShopDiamondsPopup.OnClose");
+		Stats.StatsDiamonds = Declarations.CHEST_SILVER_DIAM_COST;
+		int items = Save.SaveData.PlyPack.Backpack.Count(id => id > 0);
+		Tap("BuyChest.OnClickChest");
+		Tap("OpenChestPopup.OnBuy");
+		Engine.RunSeconds(5f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.InRange(Stats.StatsMoney, 50, 100);
+		Assert.InRange(Stats.StatsDiamonds, 2, 5);
+		Assert.True(Save.SaveData.PlyPack.Backpack.Count(id => id > 0) > items);
+		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+	}
 }
