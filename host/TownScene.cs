@@ -99,6 +99,16 @@ public static partial class Scenes
 		gui.playerHUD = Child(asleep.transform, "PlayerHUD");
 
 		ChestPopups(holder, menu, m);
+		menu.containerDiamondsShop = Child(m, "DiamondsShopContainer");
+		menu.shopDiamondContainer = menu.containerDiamondsShop.AddComponent<ShopDiamondContainer>();
+		var packs = new[] { (IAPurchase.IAP_TYPE.IAP_MEDIUMPACK, Declarations.DiamondsType.Diamonds_1),
+			(IAPurchase.IAP_TYPE.IAP_BIGPACK, Declarations.DiamondsType.Diamonds_2), (IAPurchase.IAP_TYPE.IAP_XXLPACK, Declarations.DiamondsType.Diamonds_3) };
+		menu.shopDiamondContainer.BuyTab = new BuyDiamonds[packs.Length];
+		for (int i = 0; i < packs.Length; i++)
+		{
+			var buy = menu.shopDiamondContainer.BuyTab[i] = Child<BuyDiamonds>(menu.containerDiamondsShop.transform, "BuyDiamonds" + i);
+			(buy.ProductType, buy.diamondsType, buy.DiamondContainer) = (packs[i].Item1, packs[i].Item2, menu.shopDiamondContainer);
+		}
 
 		var pack = Backpack(m);
 		menu.BackpackLogic = holder.backpackLogic = pack;

@@ -154,4 +154,22 @@ public class TownTests
 		Assert.True(Save.SaveData.PlyPack.Backpack.Count(id => id > 0) > items);
 		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
 	}
+
+	[Fact]
+	public void T34_T35_UnpaidPurchasesGrantNoDiamondsAndNoVip()
+	{
+		EnterTown();
+		iOSBasicPlugin.Internet = true;
+		UM_InAppPurchaseManager.TestSetPurchased(DeclarationsIAP.IAP_MEDIUMPACK); // the store says paid; the receipt never validates
+		Go("OnDiamondsShopClick");
+		Tap("BuyDiamonds.OnClickBuy");
+		Tap("ContainerMapMenuLogic.OpenShopDiamonds");
+		Tap("ShopDiamondsPopup.OnClickBuy_1");
+		Tap("VipPackPopup.BuyClick");
+		Engine.RunSeconds(1f);
+		Assert.Equal(0, Stats.StatsDiamonds);
+		Assert.Equal(0, Stats.InAppBuyTotal);
+		Assert.False(Stats.IsSubscribe);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
