@@ -98,6 +98,15 @@ public static partial class Scenes
 		gui.containerLevelSelect = menu.containerLevelSelect.GetComponent<LevelSelectContainer>();
 		gui.playerHUD = Child(asleep.transform, "PlayerHUD");
 
+		menu.menuHudTop = Child(m, "MenuHudTop");
+		Child<UILabel>(menu.menuHudTop.transform, "Gold").gameObject.AddComponent<DisplayGold>();
+		Child<UILabel>(menu.menuHudTop.transform, "Diamonds").gameObject.AddComponent<DisplayDiamonds>();
+		Child<UILabel>(menu.menuHudTop.transform, "Bread").gameObject.AddComponent<DisplayBread>();
+		Child<UILabel>(menu.menuHudTop.transform, "Stars").gameObject.AddComponent<DisplayStars>();
+		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
+		settings.RestartGameQuestion = Child<RestartGameQuestion>(settings.transform, "RestartGameQuestion");
+		settings.RestartGameQuestion.gameObject.SetActive(false);
+
 		ChestPopups(holder, menu, m);
 		menu.containerDiamondsShop = Child(m, "DiamondsShopContainer");
 		menu.shopDiamondContainer = menu.containerDiamondsShop.AddComponent<ShopDiamondContainer>();

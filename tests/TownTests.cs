@@ -9,16 +9,29 @@ public class TownTests
 	static PersistenceData Save => PersistenceData.Instance;
 	static PlayerStats Stats => Save.SaveData.PlyStats;
 
-	/// Start, wait out the loading scene, play through the intro (first visit).
-	static string EnterTown()
+	/// Start, wait out the loading scene, play through the intro (first visit: the first tutorial starts).
+	/// A veteran has done the town tutorials: the town opens with its whole HUD.
+	static string EnterTown(bool veteran = false)
 	{
 		AdNetwork.LoadAds(0);
 		iOSBasicPlugin.Internet = false;
 		string dir = Play.Start();
+		ThroughIntro();
+		if (veteran)
+		{
+			for (int i = 0; i <= 10; i++) Save.SaveTutorial(i, true);
+			Save.Save();
+			Program.Start(dir);
+			ThroughIntro();
+		}
+		return dir;
+	}
+
+	static void ThroughIntro()
+	{
 		Engine.RunSeconds(3.5f);
 		Tap("IntroScenesManager.TapToPlay");
 		Engine.RunSeconds(2f);
-		return dir;
 	}
 
 	static void Tap(string target, string arg = null) =>
@@ -170,6 +183,46 @@ public class TownTests
 		Assert.Equal(0, Stats.StatsDiamonds);
 		Assert.Equal(0, Stats.InAppBuyTotal);
 		Assert.False(Stats.IsSubscribe);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static string Label(string name) => Engine.Components<UILabel>().First(l => l.name == name).text;
+
+	[Fact]
+	public void T40_HudShowsGoldDiamondsBreadAndStars()
+	{
+		EnterTown(veteran: true);
+		Stats.StatsMoney = 321;
+		Stats.StatsDiamonds = 45;
+		Save.SaveData.breadCount = 7;
+		Engine.RunSeconds(0.5f);
+		Assert.Equal("321", Label("Gold"));
+		Assert.Equal("45", Label("Diamonds"));
+		Assert.Equal("7", Label("Bread"));
+		Assert.Equal("0", Label("Stars"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T29_T30_SettingsSaveSoundAndRestartWipesTheSave()
+	{
+		string dir = EnterTown();
+		Go("OnTownSettingsBtnClick");
+		var settings = Engine.Components<SettingsContainer>().Single();
+		settings.soundToggle.value = false; // the toggle flips, then calls OnSound
+		Tap("SettingsContainer.OnSound");
+		Program.Start(dir);
+		Assert.False(Save.SaveData.Sfx);
+		ThroughIntro();
+		Stats.StatsMoney = 500;
+		Save.Save();
+		Go("OnTownSettingsBtnClick");
+		Tap("SettingsContainer.OnRestartGame");
+		Tap("RestartGameQuestion.ClickYes");
+		Engine.RunSeconds(1f);
+		Assert.Equal("Town", Play.Scene);
+		Assert.Equal(0, Stats.StatsMoney);
+		Assert.True(Engine.Components<IntroScenesManager>().Single().isIntroOpen);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
