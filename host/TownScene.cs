@@ -55,7 +55,11 @@ public static partial class Scenes
 		menu.containerBaker = baker.gameObject;
 		baker.loafContainer = Child<LoafsContainer>(baker.transform, "LoafsContainer");
 		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo");
-		menu.containerTawern = Child<TavernContainer>(m, "TavernContainer").gameObject;
+		var tavern = Child<TavernContainer>(m, "TavernContainer");
+		menu.containerTawern = tavern.gameObject;
+		tavern.characterItemsContainer = Child(tavern.transform, "CharacterItems");
+		for (int i = 0; i < 4; i++)
+			Child<SelectHeroTavern>(tavern.characterItemsContainer.transform, "Hero" + i).heroID = i;
 		menu.containerHero = Child<HeroContainer>(m, "HeroContainer").gameObject;
 		menu.containerSettings = Child<SettingsContainer>(m, "SettingsContainer").gameObject;
 		menu.containerTrophy = Child<TrophyContainer>(m, "TrophyContainer").gameObject;

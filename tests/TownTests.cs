@@ -14,6 +14,7 @@ public class TownTests
 	static string EnterTown(bool veteran = false)
 	{
 		AdNetwork.LoadAds(0);
+		AchievementsManager.Triggered.Clear();
 		iOSBasicPlugin.Internet = false;
 		string dir = Play.Start();
 		ThroughIntro();
@@ -223,6 +224,26 @@ public class TownTests
 		Assert.Equal("Town", Play.Scene);
 		Assert.Equal(0, Stats.StatsMoney);
 		Assert.True(Engine.Components<IntroScenesManager>().Single().isIntroOpen);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T25_TavernSellsAHeroForDiamondsAndPicksIt()
+	{
+		EnterTown();
+		Go("OnTownTawernBtnClick");
+		Tap("TavernContainer.TavernShowShop");
+		Engine.Components<SelectHeroTavern>().Single(h => h.heroID == 1).OnSelectHeroClicked(); // the Huntress, 100 diamonds
+		Tap("TavernContainer.OnClickBuy");
+		Assert.True(Open<ShopDiamondsPopup>());
+		Assert.False(Save.IsHeroUnlocked(1));
+		Tap("ShopDiamondsPopup.OnClose");
+		Stats.StatsDiamonds = 120;
+		Tap("TavernContainer.OnClickBuy");
+		Assert.True(Save.IsHeroUnlocked(1));
+		Assert.Equal(1, Save.SaveData.PlayerPortraitId);
+		Assert.Equal(20, Stats.StatsDiamonds);
+		Assert.Contains(AchivementType.UnlockHero, AchievementsManager.Triggered);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
