@@ -49,7 +49,11 @@ public static partial class Scenes
 		menu.dungeonManager = gm.dungeonsManager;
 		menu.containerTown = Child(m, "TownContainer");
 		menu.containerBlacksmith = Child<BlacksmithContainer>(m, "BlacksmithContainer").gameObject;
-		menu.containerShop = Child<ShopContainer>(m, "ShopContainer").gameObject;
+		var shop = Child<ShopContainer>(m, "ShopContainer");
+		menu.containerShop = shop.gameObject;
+		shop.ShopItemsTimeSeconds = 4 * 3600;
+		for (int i = 0; i < 3; i++)
+			shop.itemsShopTimeSlots.Add(Child<ItemShopTime>(shop.transform, "ItemShopTime" + i));
 		menu.containerMage = Child<MageContainer>(m, "MageContainer").gameObject;
 		var baker = Child<BakerContainer>(m, "BakerContainer");
 		menu.containerBaker = baker.gameObject;
@@ -85,7 +89,8 @@ public static partial class Scenes
 			}
 		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
 			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = Child(null, "TownElem_" + place).transform });
-		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "containerShopItems", "containerMageItems", "blacksmithUpgrade",
+		menu.containerShopItems = shop.containerShopItems = Panel(shop.transform, "ShopItems");
+		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "containerMageItems", "blacksmithUpgrade",
 			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
 			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
 		Map(menu, m);

@@ -187,6 +187,9 @@ public class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	/// How many of an item the backpack, equipment and storage hold.
+	static int Owned(int itemId) => Save.SaveData.PlyPack.itemsData.Where(d => d.itemId == itemId).Sum(d => d.itemCount);
+
 	static string Label(string name) => Engine.Components<UILabel>().First(l => l.name == name).text;
 
 	[Fact]
@@ -244,6 +247,28 @@ public class TownTests
 		Assert.Equal(1, Save.SaveData.PlayerPortraitId);
 		Assert.Equal(20, Stats.StatsDiamonds);
 		Assert.Contains(AchivementType.UnlockHero, AchievementsManager.Triggered);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T17_ShopOffersTimedItemsAndSellsOneForGold()
+	{
+		EnterTown();
+		Go("OnTownShopBtnClick");
+		Tap("ShopContainer.ShopShowShop");
+		var offers = Save.SaveData.itemsShopTimeDatas;
+		Assert.Equal(3, offers.Count);
+		var item = GameManager.Instance.itemsPresetsManager.GetPreset(offers[0].itemId);
+		int price = Helpers.GetItemBaseShopPrice(item.levelReq);
+		Tap("ItemShopTime.OnBuy"); // no gold: the gold-for-diamonds popup opens
+		Assert.True(Open<NoMoneyPopup>());
+		Assert.False(offers[0].bought);
+		Stats.StatsMoney = price + 10;
+		int owned = Owned(offers[0].itemId);
+		Tap("ItemShopTime.OnBuy");
+		Assert.True(offers[0].bought);
+		Assert.Equal(10, Stats.StatsMoney);
+		Assert.Equal(owned + 1, Owned(offers[0].itemId));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
