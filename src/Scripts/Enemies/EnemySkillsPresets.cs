@@ -27,6 +27,7 @@ public class EnemySkillsPresets : ScriptableObject
     public ESkill_MinesTrap minesTrap;
     public ESkill_WebCells webCells;
     public ESkill_HiveSpawner hiveSpawner;
+    public ESkill_Charge charge;
 
     public ESkill_OrbGreen_Heal orbGreenHealSkill;
     public ESkill_OrbGreen_Life orbGreenLifeSkill;
@@ -123,6 +124,10 @@ public class EnemySkillsPresets : ScriptableObject
         if (hiveSpawner.id == id)
         {
             return hiveSpawner;
+        }
+        if (charge.id == id)
+        {
+            return charge;
         }
         if (orbGreenHealSkill.id == id)
         {
@@ -250,6 +255,10 @@ public class EnemySkillsPresets : ScriptableObject
         if (hiveSpawner.GetType() == skillClassType)
         {
             return hiveSpawner;
+        }
+        if (charge.GetType() == skillClassType)
+        {
+            return charge;
         }
         if (orbGreenHealSkill.GetType() == skillClassType)
         {

@@ -577,6 +577,13 @@ public class EnemyBeh : MonoBehaviour {
                 skillHiveSpawner.Initialize(this);
                 skillsInUse.Add(skillHiveSpawner);
             }
+            else if (skillPrefab is ESkill_Charge)
+            {
+                var skillCharge = new ESkill_Charge();
+                skillCharge.CopyStats(skillPrefab);
+                skillCharge.Initialize(this);
+                skillsInUse.Add(skillCharge);
+            }
             else if(skillPrefab is ESkill_OrbGreen_Heal)
             {
                 var skillHealer2= new ESkill_OrbGreen_Heal();
