@@ -29,7 +29,8 @@ public static partial class Scenes
 		cam.tag = "MainCamera";
 		cam.orthographic = true;
 		cam.orthographicSize = 5f;
-		cam.gameObject.AddComponent<CamareLogic>();
+		var camLogic = cam.gameObject.AddComponent<CamareLogic>();
+		camLogic.size_16x9 = camLogic.size_4x3 = 10f; // about 7 cells across the portrait screen
 		var centerCam = Add<CenterCamera>("CenterCamera");
 
 		var logic = Add<GameLogic>("GameLogic");
@@ -153,6 +154,22 @@ public static partial class Scenes
 	static void AfterBoardLoaded(Scene s, LoadSceneMode m)
 	{
 		SceneManager.sceneLoaded -= AfterBoardLoaded;
+		// popups, windows and screens start closed, as in the scene
+		var holder = MonoBehaviourSingleton<Holder>.Instance;
+		var gui = MonoBehaviourSingleton<MainGUI>.Instance;
+		foreach (var c in new Component[] { holder.openChestPopup, holder.chestRewardWindow, holder.noMoneyPopup, holder.shopDiamondsPopup, holder.popupItemMagic,
+			holder.containerPopupNote, holder.containerPopupMsg, holder.buffPopup, holder.noLoafsPopup, holder.enemyStatsContainer, holder.popupHelp, holder.vipPackPopup,
+			holder.blacksmithLogic, holder.blacksmithUpgradeLogic, gui.winGameScreen, gui.gameOverScreen, gui.levelupPopup, gui.levelupContainer, gui.containerLevelSelect, gui.settingsContainer })
+			if (c != null) c.gameObject.SetActive(false);
+		// runtime references (a cell, an enemy, the PvP link) are empty in the scene: drop the blanks the fill gave them
+		var runtime = new[] { typeof(Cell), typeof(EnemyBeh), typeof(NetworkGameLogic), typeof(MagicSkill) };
+		foreach (var c in Engine.Components<MonoBehaviour>(true).Where(c => c.GetType().Assembly == typeof(GameLogic).Assembly))
+			foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).Where(f => runtime.Any(t => t.IsAssignableFrom(f.FieldType))))
+				if (f.GetValue(c) is Component blank && blank && blank.name == f.Name && blank.transform.parent == c.transform)
+				{
+					UnityEngine.Object.Destroy(blank.gameObject);
+					f.SetValue(c, null);
+				}
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
 		MonoBehaviourSingleton<GameLogic>.Instance.CellBg = CellBgPrefab();
