@@ -1,0 +1,56 @@
+// The Board scene's board objects (jobs B26–B50): the prefabs their managers instantiate and the values the scene
+// sets on them. Called by BuildBoard once GameLogic exists; other manager fields are left to the scene fill.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class Scenes
+{
+	static void BuildBoardObjects(GameLogic game)
+	{
+		var gates = new GameObject("GateManager").AddComponent<GateManager>();
+		gates.transform.parent = game.transform;
+		gates.gameLogic = game;
+		gates.ColorArry = new[] { Color.green, Color.red, Color.blue, Color.yellow };
+		game.gatemanager = gates;
+		SceneManager.sceneLoaded -= AfterBoardObjectsLoaded;
+		SceneManager.sceneLoaded += AfterBoardObjectsLoaded;
+	}
+
+	// Prefabs after the scene fill (it would give their empty fields blanks).
+	static void AfterBoardObjectsLoaded(Scene s, LoadSceneMode m)
+	{
+		SceneManager.sceneLoaded -= AfterBoardObjectsLoaded;
+		var game = MonoBehaviourSingleton<GameLogic>.Instance;
+		// turn state that the scene leaves empty (the fill would give it a blank cell / enemy)
+		Object.Destroy(game.CellTeleport.gameObject); game.CellTeleport = null;
+		Object.Destroy(game.onEnemy.gameObject); game.onEnemy = null;
+
+		var gates = game.gatemanager;
+		var gate = Engine.NewPrefab("Gate");
+		var gateBeh = gate.AddComponent<GateBeh>();
+		gateBeh.LeverTop = SpriteChild(gate, "LeverTop");
+		gateBeh.GateTopPrefab = Engine.NewPrefab("GateTop");
+		gateBeh.GateTopPrefab.AddComponent<SpriteRenderer>();
+		gateBeh.AnimCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+		gates.GatePrefab = gate;
+		gates.GateOccluderPrefab = Engine.NewPrefab("GateOccluder");
+		gates.GateOccluderPrefab.AddComponent<SpriteRenderer>();
+		SpriteChild(gates.GateOccluderPrefab, "Center");
+
+		// an enemy cell (EnemyBeh.Init): the level number's TextMesh, the health bar's frame and "bar"
+		var cell = MonoBehaviourSingleton<CellManager>.Instance.CellPrefab.GetComponent<Cell>();
+		if (cell.Level.GetComponentInChildren<TextMesh>(true) == null)
+			new GameObject("LevelText").AddComponent<TextMesh>().transform.parent = cell.Level.transform;
+		if (cell.HealthBar.GetComponent<SpriteRenderer>() == null)
+			cell.HealthBar.AddComponent<SpriteRenderer>();
+		if (cell.HealthBar.transform.Find("bar") == null)
+			SpriteChild(cell.HealthBar, "bar");
+	}
+
+	static SpriteRenderer SpriteChild(GameObject parent, string name)
+	{
+		var child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child.AddComponent<SpriteRenderer>();
+	}
+}
