@@ -22,8 +22,8 @@ public static partial class Scenes
 		SceneManager.sceneLoaded -= AfterBoardObjectsLoaded;
 		var game = MonoBehaviourSingleton<GameLogic>.Instance;
 		// turn state that the scene leaves empty (the fill would give it a blank cell / enemy)
-		Object.Destroy(game.CellTeleport.gameObject); game.CellTeleport = null;
-		Object.Destroy(game.onEnemy.gameObject); game.onEnemy = null;
+		if (game.CellTeleport != null) Object.Destroy(game.CellTeleport.gameObject); game.CellTeleport = null;
+		if (game.onEnemy != null) Object.Destroy(game.onEnemy.gameObject); game.onEnemy = null;
 
 		var gates = game.gatemanager;
 		var gate = Engine.NewPrefab("Gate");

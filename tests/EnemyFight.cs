@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+/// Enemy-skill and boss tests: a floor of the game's data entered through Floor, an enemy placed next to the hero
+/// by GameLogic.SpawnEnemy (the floor's own enemies removed silently), rounds played by dragging the hero.
+public static class Fight
+{
+	public static GameLogic Logic => Floor.Logic;
+	public static PlayerStats Hero => Floor.Hero;
+	public static Cell HeroCell => MonoBehaviourSingleton<PlayerLogic>.Instance.playerCell;
+
+	/// Enters floor `floor` of dungeon `dungeon` (0-based, DungeonsManager order) and clears its enemies.
+	public static void Enter(int dungeon = 1, int floor = 0, bool clear = true)
+	{
+		Play.Start();
+		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(dungeon);
+		d.GenerateDungeon();
+		Floor.Enter(d);
+		for (int i = 0; i < floor; i++) { d.LoadNextLevelMap(); UnityEngine.SceneManagement.SceneManager.LoadScene("Board"); Engine.Step(); Floor.Settle(); }
+		if (clear)
+			foreach (var e in Logic.EnemyMan.GetEnemies().ToList()) Logic.EnemyMan.KillSilently(e);
+		Engine.RunSeconds(0.5f);
+		Hero.StatsHealth = Hero.MaxHealth = 500;
+		Engine.Exceptions.Clear(); // the floor start is the Board jobs' concern; these tests check the enemy rounds
+	}
+
+	/// Places preset `id` at the hero + (dx,dy); retries the skill roll (seeded) until the enemy has skill T.
+	public static EnemyBeh Spawn(int id, int dx, int dy, Type skill = null, int level = 0)
+	{
+		var preset = Logic.enemyPresetManager.GetPreset(id);
+		for (int seed = 1; ; seed++)
+		{
+			UnityEngine.Random.InitState(seed);
+			var e = Logic.SpawnEnemy(preset, HeroCell.X + dx, HeroCell.Y + dy, level);
+			if (skill == null || e.skillsInUse.Any(s => s.GetType() == skill) || seed > 40) return e;
+			Logic.EnemyMan.KillSilently(e);
+			Engine.RunFrames(2);
+		}
+	}
+
+	/// One round: the hero walks one step onto a free neighbouring gem, then frames run until input is awaited.
+	public static bool Turn()
+	{
+		var h = HeroCell;
+		foreach (var (dx, dy) in new[] { (0, 1), (0, -1), (1, 0), (-1, 0) })
+		{
+			var c = Logic.getCell(h.X + dx, h.Y + dy);
+			if (c == null || !c.IsRegularType() || c.isGhostLock || c.cellEffects.Count > 0) continue;
+			Commands.Drag(new() { (h.X, h.Y), (c.X, c.Y) });
+			return Floor.Settle();
+		}
+		return false;
+	}
+
+	/// Plays rounds until `done` holds (at most `max`).
+	public static bool Until(Func<bool> done, int max = 12)
+	{
+		for (int i = 0; i < max && !done(); i++) if (!Turn()) return done();
+		return done();
+	}
+
+	public static T Skill<T>(EnemyBeh e) where T : EnemySkillBase => e.skillsInUse.OfType<T>().FirstOrDefault();
+}
