@@ -23,3 +23,84 @@ public class EnemySkillTests
 		Assert.Empty(Engine.Exceptions);
 	}
 }
+
+public class EnemySkillEffectTests
+{
+	static bool AnyEffect(CellEffectType t) => Fight.Logic.BoardArr.Cast<Cell>().Any(c => c != null && c.cellEffects.Any(f => f != null && f.effectType == t));
+
+	[Theory] // B53 berserk, B54 armour up, B55 elemental armour: each skill puts its effect on the enemy's cell
+	[InlineData(17, typeof(ESkill_Berserk), CellEffectType.Berserk)]
+	[InlineData(1, typeof(ESkill_ArmorUp), CellEffectType.ArmorUp)]
+	[InlineData(46, typeof(ESkill_ElementalArmor), CellEffectType.ArmorElemental)]
+	public void SkillPutsItsEffect(int preset, Type skill, CellEffectType effect)
+	{
+		Fight.Enter();
+		Fight.Spawn(preset, 2, 1, skill);
+		Assert.True(Fight.Until(() => AnyEffect(effect)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B61: the slime screen opens over the hero
+	public void SlimeCoversTheHero()
+	{
+		Fight.Enter();
+		Fight.Spawn(54, 2, 1, typeof(ESkill_Slime));
+		Assert.True(Fight.Until(() => Fight.Logic.slime.IsOpen()));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B52: a healer heals a wounded ally
+	public void HealerHealsWoundedAlly()
+	{
+		Fight.Enter();
+		var ally = Fight.Spawn(20, 3, 2);
+		ally.live = ally.liveMax / 4;
+		Fight.Spawn(6, 2, 1, typeof(ESkill_Heal), 3);
+		int hp = ally.live;
+		Assert.True(Fight.Until(() => ally.live > hp));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B63: an enemy with Bite heals itself on its melee hit
+	public void BiteStealsLife()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(14, 1, 0, typeof(ESkill_Bite));
+		e.live = e.liveMax / 3;
+		int hp = e.live;
+		Assert.True(Fight.Until(() => e.live > hp));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B62: a wounded kamikaze rushes the hero and dies on the hit
+	public void KamikazeDiesOnHit()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(5, 2, 1, typeof(ESkill_Kamikaze));
+		e.live = e.liveMax / 5;
+		float hp = Fight.Hero.StatsHealth;
+		Assert.True(Fight.Until(() => e.wasKilled || e.IsDeath()));
+		Assert.True(Fight.Hero.StatsHealth < hp);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B67: Level Up raises the enemy's level
+	public void LevelupRaisesLevel()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(4, 2, 1, typeof(ESkill_Levelup));
+		Assert.True(Fight.Until(() => e.level > 0));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B73: Charge (joined in EnemySkillsPresets and EnemyBeh.Init) rushes through the hero and pushes it on
+	public void ChargePushesHero()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(26, 2, 0, typeof(ESkill_Charge));
+		Assert.NotNull(Fight.Skill<ESkill_Charge>(e));
+		var start = e.GetPos();
+		Assert.True(Fight.Until(() => Fight.Skill<ESkill_Charge>(e).result == 2 || e.GetPos() != start, 6));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
