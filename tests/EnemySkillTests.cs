@@ -28,10 +28,13 @@ public class EnemySkillEffectTests
 {
 	static bool AnyEffect(CellEffectType t) => Fight.Logic.BoardArr.Cast<Cell>().Any(c => c != null && c.cellEffects.Any(f => f != null && f.effectType == t));
 
-	[Theory] // B53 berserk, B54 armour up, B55 elemental armour: each skill puts its effect on the enemy's cell
+	[Theory] // B53 berserk, B54 armour up, B55 elemental armour, B59 mines, B60 traps: each skill puts its effect on the
+	// enemy's cell or on cells near the hero
 	[InlineData(17, typeof(ESkill_Berserk), CellEffectType.Berserk)]
 	[InlineData(1, typeof(ESkill_ArmorUp), CellEffectType.ArmorUp)]
 	[InlineData(46, typeof(ESkill_ElementalArmor), CellEffectType.ArmorElemental)]
+	[InlineData(27, typeof(ESkill_Mines), CellEffectType.Mine)]
+	[InlineData(18, typeof(ESkill_MinesTrap), CellEffectType.Trap)]
 	public void SkillPutsItsEffect(int preset, Type skill, CellEffectType effect)
 	{
 		Fight.Enter();
