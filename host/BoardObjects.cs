@@ -12,6 +12,22 @@ public static partial class Scenes
 		gates.gameLogic = game;
 		gates.ColorArry = new[] { Color.green, Color.red, Color.blue, Color.yellow };
 		game.gatemanager = gates;
+
+		// a chest in the backpack: its start button (a widget with a label) and diamond price
+		var bp = MonoBehaviourSingleton<Holder>.Instance.backpackLogic; // before the backpack loads its items (Awake)
+		bp.chestStartPrefab = Engine.NewPrefab("ChestStart");
+		bp.chestStartPrefab.AddComponent<UIWidget>();
+		Part(bp.chestStartPrefab, "label").AddComponent<UILabel>();
+		bp.diamondPrefab = Engine.NewPrefab("ChestDiamond");
+		Part(bp.diamondPrefab, "label").AddComponent<UILabel>();
+
+		// the "+N" texts over collected diamonds and hits
+		var texts = new GameObject("TextManager").AddComponent<TextManager>();
+		Part(texts.gameObject, "Anchor");
+		texts.ItemPrefab = Part(texts.gameObject, "TextAnim");
+		texts.ItemPrefab.AddComponent<Animator>();
+		texts.ItemPrefab.AddComponent<TextAnim>();
+		Part(texts.ItemPrefab, "Text").AddComponent<TextMesh>();
 		SceneManager.sceneLoaded -= AfterBoardObjectsLoaded;
 		SceneManager.sceneLoaded += AfterBoardObjectsLoaded;
 	}
@@ -22,8 +38,15 @@ public static partial class Scenes
 		SceneManager.sceneLoaded -= AfterBoardObjectsLoaded;
 		var game = MonoBehaviourSingleton<GameLogic>.Instance;
 		// turn state that the scene leaves empty (the fill would give it a blank cell / enemy)
-		Object.Destroy(game.CellTeleport.gameObject); game.CellTeleport = null;
-		Object.Destroy(game.onEnemy.gameObject); game.onEnemy = null;
+		if (game.CellTeleport) Object.Destroy(game.CellTeleport.gameObject);
+		if (game.onEnemy) Object.Destroy(game.onEnemy.gameObject);
+		game.CellTeleport = null; game.onEnemy = null;
+
+		// the note popup (B28): laid out by aspect helpers, scrolled by a bar
+		var note = MonoBehaviourSingleton<Holder>.Instance.containerPopupNote;
+		note.gameObject.AddComponent<AspectPosition>();
+		note.gameObject.AddComponent<AspectScale>();
+		note.scrollView.verticalScrollBar = Part(note.scrollView.gameObject, "ScrollBar").AddComponent<UIProgressBar>();
 
 		var gates = game.gatemanager;
 		var gate = Engine.NewPrefab("Gate");
@@ -45,6 +68,13 @@ public static partial class Scenes
 			cell.HealthBar.AddComponent<SpriteRenderer>();
 		if (cell.HealthBar.transform.Find("bar") == null)
 			SpriteChild(cell.HealthBar, "bar");
+	}
+
+	static GameObject Part(GameObject parent, string name)
+	{
+		var child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
 	}
 
 	static SpriteRenderer SpriteChild(GameObject parent, string name)

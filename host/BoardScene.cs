@@ -81,6 +81,7 @@ public static partial class Scenes
 		SceneManager.sceneLoaded -= AfterBoardLoaded;
 		SceneManager.sceneLoaded += AfterBoardLoaded;
 		BuildBoardObjects(logic);
+		BuildBoardObjects(logic);
 		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y].transform.position);
 		Show.Views.Clear();
 		Show.Views.Add(PrintBoard);
