@@ -188,9 +188,11 @@ public static partial class Scenes
 		cell.SpriteRen = go.GetComponent<SpriteRenderer>();
 		cell.SpriteRenSelect = Child<SpriteRenderer>(cell, "Select");
 		cell.SpriteFrame = Child<SpriteRenderer>(cell, "Frame");
-		cell.HealthBar = new GameObject("HealthBar"); cell.HealthBar.transform.SetParent(go.transform, false);
+		cell.HealthBar = Child<SpriteRenderer>(cell, "HealthBar").gameObject; // an enemy's bar: border + "bar"
+		Child<SpriteRenderer>(cell.HealthBar.transform, "bar");
 		cell.Mark = new GameObject("Mark"); cell.Mark.transform.SetParent(go.transform, false);
 		cell.Level = new GameObject("Level"); cell.Level.transform.SetParent(go.transform, false);
+		Child<TextMesh>(cell.Level.transform, "LevelText"); // an enemy's level
 		return go;
 	}
 
@@ -269,6 +271,8 @@ public static class Floor
 	{
 		var d = ScriptableObject.CreateInstance<DungeonSO>();
 		d.name = "TestDungeon";
+		var game = Resources.Load<DungeonSO>("Dungeons/Dungeon1"); // the game's enemy spawners
+		d.spawner_1x1 = game.spawner_1x1; d.spawner_2x2 = game.spawner_2x2; d.spawner_3x3 = game.spawner_3x3; d.spawner_Hive_1 = game.spawner_Hive_1;
 		for (int i = 0; i < floorCsvs.Length; i++)
 		{
 			var info = ScriptableObject.CreateInstance<LevelInfo>();

@@ -1,0 +1,65 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Board jobs played through the start: a floor entered through Floor (CSV floors where a rule needs an exact layout),
+// input as the start feeds it (drags over cells, taps on handlers), turns run until the game settles.
+public class BoardPlayTests
+{
+	static GameLogic Logic => Floor.Logic;
+	static PlayerStats Hero => Floor.Hero;
+	static PersistenceData Save => MonoBehaviourSingleton<PersistenceData>.Instance;
+
+	/// Starts the game and enters a one-floor CSV dungeon; `enemies` places game presets (id at x,y) on its "20:1" spawners.
+	static DungeonSO Enter(string csv, params (int x, int y, int id)[] enemies)
+	{
+		Play.Start();
+		var d = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, csv);
+		var presets = Resources.Load<EnemyPresetsManager>("EnemyPresetsManager");
+		foreach (var e in enemies) d.levels[0].enemies.Add(new EnemyInstance(e.x, e.y, presets.GetPreset(e.id), 0));
+		Floor.Enter(d);
+		return d;
+	}
+
+	static EnemyBeh Enemy => Logic.EnemyMan.GetEnemies().First();
+	static void Drag(params (int x, int y)[] cells) { Commands.Drag(cells.ToList()); Floor.Settle(); }
+
+	[Fact] // issue 4, B20, B9: an enemy's hit hurts the hero by its damage less the hero's armour; at 0 health the game is over
+	public void EnemyHitHurtsHeroLessArmourAndDeathEndsTheGame()
+	{
+		Enter("0,0,0,0,0\n0,10,0,20:1,0\n0,0,0,0,0\n", (3, 1, 20));
+		var res = MonoBehaviourSingleton<PlayerLogic>.Instance.GetResistances();
+		int Less(int dmg, DamageType t) => Mathf.Max(0, dmg - res.First(r => r.type == t).value);
+		var hit = Enemy.enemyData.Info;
+		Assert.True(res.First(r => r.type == DamageType.Physical).value > 0); // the hero's starting armour
+		int expected = Less(hit.Damage, DamageType.Physical) + Less(hit.DmgFire, DamageType.Fire) + Less(hit.DmgIce, DamageType.Ice)
+			+ Less(hit.DmgPoison, DamageType.Poison) + Less(hit.DmgLighting, DamageType.Lighting);
+		Assert.True(expected < hit.Damage + hit.DmgFire + hit.DmgIce + hit.DmgPoison + hit.DmgLighting);
+		float health = Hero.StatsHealth;
+		Drag((1, 1), (2, 1)); // next to the enemy: it strikes in its round
+		Assert.Equal(health - expected, Hero.StatsHealth);
+
+		Hero.StatsHealth = 1;
+		Drag((2, 1), (2, 2));
+		Assert.Equal(0, Hero.StatsHealth);
+		Assert.Equal(GameLogic.STATE.ST_GAMEOVER, Logic.State);
+		Engine.RunSeconds(3);
+		Assert.True(MonoBehaviourSingleton<MainGUI>.Instance.gameOverScreen.gameObject.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // issue 6, B5: an enemy walks toward the hero along the path AStar finds around a wall
+	public void EnemyWalksAroundAWallAlongTheAStarPath()
+	{
+		// hero (0,0); wall x=1, y=0..2; enemy (2,0): the only way is down and round the wall's end (x=1, y>=3)
+		Enter("10,-1,20:1,0\n0,-1,0,0\n0,-1,0,0\n0,0,0,0\n0,0,0,0\n", (2, 0, 20));
+		var path = AStar.Instance.CalcPath(2, 0, 0, 1);
+		path.Reverse(); // first step first
+		Assert.Contains(path, n => n.LocX == 1 && n.LocY >= 3);
+		Drag((0, 0), (0, 1));
+		var step = path[Enemy.maxMoves - 1];
+		Assert.Equal((step.LocX, step.LocY), (Enemy.cell.X, Enemy.cell.Y));
+		Assert.True(Enemy.cell.Y > 0); // went down along the wall, not through it
+		Assert.Empty(Engine.Exceptions);
+	}
+}
