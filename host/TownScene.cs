@@ -1,0 +1,335 @@
+// The Town scene's root objects (the hub, the map, the rooms and the popups), built in code: only what the town jobs
+// need; the engine stand-in fills the other serialized fields with blanks.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static GameObject Child(Transform parent, string name)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent);
+		return go;
+	}
+
+	static T Child<T>(Transform parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+
+	/// A panel that code resizes (ResetAndUpdateAnchors on its UIWidget).
+	static GameObject Panel(Transform parent, string name) => Child<UIWidget>(parent, name).gameObject;
+
+	static void BuildTown()
+	{
+		var gm = new GameObject("GameManager").AddComponent<GameManager>();
+		gm.playerSkillsPresets = Resources.Load<PlayerSkillsPresets>("PlayerSkillsPresets");
+		gm.enemySkillsPresets = Resources.Load<EnemySkillsPresets>("EnemySkillsPresets");
+		gm.bossSkillsPresets = Resources.Load<BossSkillsPresets>("BossSkillsPresets");
+		gm.itemsPresetsManager = Resources.Load<ItemsPresetsManager>("ItemsPresetsManager");
+		gm.chestRewardLogic = Resources.Load<ChestRewardLogic>("ChestRewardLogic");
+		gm.dungeonsManager = Resources.Load<DungeonsManager>("DungeonsManager");
+		new GameObject("PersistenceData").AddComponent<PersistenceData>();
+		var snd = new GameObject("SndManager");
+		Child(snd.transform, "SfxAnchor");
+		snd.AddComponent<SndManager>();
+		var pun = new GameObject("PUN");
+		pun.AddComponent<NetworkManager>();
+		pun.AddComponent<NetworkGameLogic>();
+		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
+		var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		cam.orthographic = true;
+		cam.transform.position = new Vector3(0, 0, -10);
+
+		var root = Child<UIPanel>(null, "UI Root").transform;
+		var holder = Child<Holder>(root, "Holder");
+		var gui = Child<MainGUI>(root, "MainGUI");
+		gui.BoxBlocker = gui.gameObject.AddComponent<BoxCollider>();
+		var menu = Child<ContainerMapMenuLogic>(root, "MapMenuContainer");
+		HolderPrefabs(holder);
+		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
+			Tutorial<Tutorial_Equipment>(holder, 4), Tutorial<Tutorial_Tavern>(holder, 5), Tutorial<Tutorial_Mage>(holder, 6) };
+		var m = menu.transform;
+		menu.dungeonManager = gm.dungeonsManager;
+		menu.containerTown = Child(m, "TownContainer");
+		menu.containerBlacksmith = Child<BlacksmithContainer>(m, "BlacksmithContainer").gameObject;
+		menu.containerShop = Child<ShopContainer>(m, "ShopContainer").gameObject;
+		menu.containerMage = Child<MageContainer>(m, "MageContainer").gameObject;
+		var baker = Child<BakerContainer>(m, "BakerContainer");
+		menu.containerBaker = baker.gameObject;
+		baker.loafContainer = Child<LoafsContainer>(baker.transform, "LoafsContainer");
+		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo");
+		var tavern = Child<TavernContainer>(m, "TavernContainer");
+		menu.containerTawern = tavern.gameObject;
+		tavern.characterItemsContainer = Child(tavern.transform, "CharacterItems");
+		for (int i = 0; i < 4; i++)
+			Child<SelectHeroTavern>(tavern.characterItemsContainer.transform, "Hero" + i).heroID = i;
+		menu.containerHero = Child<HeroContainer>(m, "HeroContainer").gameObject;
+		menu.containerSettings = Child<SettingsContainer>(m, "SettingsContainer").gameObject;
+		menu.containerTrophy = Child<TrophyContainer>(m, "TrophyContainer").gameObject;
+		menu.containerTalk = Child<DialogBox>(m, "ContainerTalk").gameObject;
+		Panel(menu.containerTalk.transform, "Frame");
+		foreach (var room in m.GetComponentsInChildren<TownRoomBaseContainer>(true))
+		{
+			var tween = room.GetType().GetField("tweenPos");
+			if (tween == null) continue;
+			var t = Child<UIWidget>(room.transform, "Character").gameObject.AddComponent<TweenPosition>();
+			t.enabled = false;
+			tween.SetValue(room, t);
+		}
+		menu.menuHudBottom = Child<TweenPosition>(m, "MenuHudBottom").gameObject;
+		menu.menuHudBottom.GetComponent<TweenPosition>().enabled = false;
+		foreach (var f in typeof(ContainerMapMenuLogic).GetFields())
+			if (f.FieldType == typeof(UIButton))
+			{
+				var b = Child<UIButton>(menu.menuHudBottom.transform, f.Name);
+				b.gameObject.AddComponent<UIToggle>();
+				b.gameObject.AddComponent<LockItem>();
+				f.SetValue(menu, b);
+			}
+		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
+			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = Child(null, "TownElem_" + place).transform });
+		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "containerShopItems", "containerMageItems", "blacksmithUpgrade",
+			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
+			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
+		Map(menu, m);
+		menu.containerLevelSelect = LevelSelectWindow(m).gameObject;
+
+		// MainGUI is the Board's HUD: in Town only its input blocker and fade are used; its Board panels stay asleep
+		var asleep = Child(gui.transform, "BoardPanels");
+		asleep.SetActive(false);
+		gui.levelupContainer = Child<LevelUpContainer>(asleep.transform, "LevelUpContainer");
+		gui.levelupPopup = Child<LevelUpPopup>(asleep.transform, "LevelUpPopup");
+		gui.winGameScreen = Child<WinGameScreen>(asleep.transform, "WinGameScreen");
+		gui.gameOverScreen = Child<GameOverScreen>(asleep.transform, "GameOverScreen");
+		gui.settingsContainer = menu.containerSettings.GetComponent<SettingsContainer>();
+		gui.containerLevelSelect = menu.containerLevelSelect.GetComponent<LevelSelectContainer>();
+		gui.playerHUD = Child(asleep.transform, "PlayerHUD");
+
+		menu.menuHudTop = Child(m, "MenuHudTop");
+		Child<UILabel>(menu.menuHudTop.transform, "Gold").gameObject.AddComponent<DisplayGold>();
+		Child<UILabel>(menu.menuHudTop.transform, "Diamonds").gameObject.AddComponent<DisplayDiamonds>();
+		Child<UILabel>(menu.menuHudTop.transform, "Bread").gameObject.AddComponent<DisplayBread>();
+		Child<UILabel>(menu.menuHudTop.transform, "Stars").gameObject.AddComponent<DisplayStars>();
+		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
+		settings.RestartGameQuestion = Child<RestartGameQuestion>(settings.transform, "RestartGameQuestion");
+		settings.RestartGameQuestion.gameObject.SetActive(false);
+
+		ChestPopups(holder, menu, m);
+		menu.containerDiamondsShop = Child(m, "DiamondsShopContainer");
+		menu.shopDiamondContainer = menu.containerDiamondsShop.AddComponent<ShopDiamondContainer>();
+		var packs = new[] { (IAPurchase.IAP_TYPE.IAP_MEDIUMPACK, Declarations.DiamondsType.Diamonds_1),
+			(IAPurchase.IAP_TYPE.IAP_BIGPACK, Declarations.DiamondsType.Diamonds_2), (IAPurchase.IAP_TYPE.IAP_XXLPACK, Declarations.DiamondsType.Diamonds_3) };
+		menu.shopDiamondContainer.BuyTab = new BuyDiamonds[packs.Length];
+		for (int i = 0; i < packs.Length; i++)
+		{
+			var buy = menu.shopDiamondContainer.BuyTab[i] = Child<BuyDiamonds>(menu.containerDiamondsShop.transform, "BuyDiamonds" + i);
+			(buy.ProductType, buy.diamondsType, buy.DiamondContainer) = (packs[i].Item1, packs[i].Item2, menu.shopDiamondContainer);
+		}
+
+		var pack = Backpack(m);
+		menu.BackpackLogic = holder.backpackLogic = pack;
+		menu.containerBackpack = pack.gameObject;
+	}
+
+	/// A prefab/child that carries labels and icons found by name (transform.Find).
+	static GameObject Named(GameObject go, params string[] labels)
+	{
+		foreach (var n in labels)
+			if (n.StartsWith("icon") || n == "Icon" || n == "ItemIcon") Child<UI2DSprite>(go.transform, n);
+			else Child<UILabel>(go.transform, n);
+		return go;
+	}
+
+	/// The chest shop (silver, gold, amethyst), the chest popup and the reward window.
+	static void ChestPopups(Holder holder, ContainerMapMenuLogic menu, Transform m)
+	{
+		menu.containerChestsShop = Child(m, "ChestsShopContainer");
+		foreach (var id in new[] { 70002, 70003, 70006 })
+			Child<BuyChest>(menu.containerChestsShop.transform, "BuyChest" + id).chestId = id;
+
+		var popup = Child<OpenChestPopup>(holder.transform, "OpenChestPopup");
+		popup.spriteList = new Sprite[7];
+		for (int i = 0; i < popup.spriteList.Length; i++) popup.spriteList[i] = Sprite.Blank("chest" + i);
+		popup.rewardsContainer = Child<UITable>(popup.transform, "Rewards").gameObject;
+		popup.rewardPrefab = Named(Engine.NewPrefab("ChestRewardRow"), "iconReward", "LabelReward", "LabelRewardValue");
+		popup.btnBuyGo = Named(Child<UIButton>(popup.transform, "BtnBuy").gameObject, "Price");
+		popup.gameObject.SetActive(false);
+		holder.openChestPopup = popup;
+
+		var window = Child<ChestRewardWindow>(holder.transform, "ChestRewardWindow");
+		window.rewardsContainer = Child<UIGrid>(window.transform, "Rewards").gameObject;
+		var reward = Engine.NewPrefab("FrameRewardItem");
+		var item = reward.AddComponent<FrameRewardItem>();
+		item.itemMoney = Named(Child(reward.transform, "ItemMoney"), "Icon", "Label");
+		item.itemDiamond = Named(Child(reward.transform, "ItemDiamond"), "Icon", "Label");
+		item.itemFrame = Named(Child<UI2DSprite>(reward.transform, "ItemFrame").gameObject, "ItemIcon");
+		item.slider = Child<UISlider>(reward.transform, "Slider");
+		item.slider.gameObject.AddComponent<TweenScale>().enabled = false;
+		window.rewardPrefab = reward;
+		window.gameObject.SetActive(false);
+		holder.chestRewardWindow = window;
+	}
+
+	/// GameObject fields that hold buttons: a child carrying a UIButton each.
+	static void Buttons(Component owner, params string[] fields)
+	{
+		foreach (var f in fields)
+			owner.GetType().GetField(f).SetValue(owner, Child<UIButton>(owner.transform, f).gameObject);
+	}
+
+	/// The tutorial pieces that Holder clones: text frames, pointers, locks, overlays.
+	static void HolderPrefabs(Holder holder)
+	{
+		var frame = Engine.NewPrefab("FrameInfoText");
+		frame.AddComponent<UIWidget>();
+		frame.AddComponent<FrameInfoText>();
+		holder.prefabFrameInfoText = frame;
+		var lockElem = Engine.NewPrefab("LockElem");
+		lockElem.AddComponent<UIWidget>();
+		lockElem.AddComponent<BoxCollider>();
+		holder.prefabLockElem = lockElem;
+		foreach (var name in new[] { "prefabPointerHand", "prefabPointerHand3", "prefabPointerArrow" })
+		{
+			var pointer = Engine.NewPrefab(name);
+			pointer.AddComponent<UIWidget>();
+			typeof(Holder).GetField(name).SetValue(holder, pointer);
+		}
+		var overlay = Child<UI2DSprite>(holder.transform, "BlackOverlay");
+		overlay.gameObject.AddComponent<OnClickNGUI>();
+		overlay.gameObject.SetActive(false);
+		holder.blackOverlay = overlay.gameObject;
+	}
+
+	static TutorialBase Tutorial<T>(Holder holder, int id) where T : TutorialBase
+	{
+		var t = Child<T>(holder.transform, typeof(T).Name);
+		t.id = id;
+		t.tuturialName = typeof(T).Name;
+		return t;
+	}
+
+	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), selectors and the page scroll.
+	static void Map(ContainerMapMenuLogic menu, Transform m)
+	{
+		menu.viewMap = Child(m, "MapContainer");
+		var selectors = Child<MapSelectorsContainer>(menu.viewMap.transform, "MapSelectorsContainer");
+		var grid = Child<UIGrid>(menu.viewMap.transform, "Scroll View");
+		grid.gameObject.AddComponent<UIPanel>();
+		selectors.scrollView = grid.gameObject.AddComponent<UIScrollView>();
+		grid.gameObject.AddComponent<UICenterOnChild>();
+		menu.mapGrid = grid;
+		menu.mapSelectorsContainer = selectors;
+		var pin = Engine.NewPrefab("LevelSelectItem");
+		var ls = pin.AddComponent<LevelSelect>();
+		ls.stars = new GameObject[3];
+		for (int i = 0; i < 3; i++) ls.stars[i] = Child<UI2DSprite>(pin.transform, "Star" + i).gameObject;
+		var names = new System.Collections.Generic.List<string>();
+		var sel = new System.Collections.Generic.List<MapSelector>();
+		for (int page = 0; page < 2; page++)
+		{
+			var mapPage = Child<UI2DSprite>(grid.transform, "MapPage" + (page + 1)).gameObject;
+			selectors.maps.Add(mapPage);
+			names.Add("location_" + page);
+			var selector = Child<MapSelector>(selectors.transform, "MapSelector" + page);
+			selector.gameObject.AddComponent<UIToggle>();
+			selector.centerOn = mapPage.transform;
+			selector.scrollView = selectors.scrollView;
+			sel.Add(selector);
+			if (page > 0)
+			{
+				var mapLock = Child<MapLock>(mapPage.transform, "MapLock");
+				mapLock.starsToUnlock = 3;
+				menu.mapLocks.Add(mapLock);
+			}
+			else menu.mapLocks.Add(null);
+			for (int i = 0; i < 5; i++)
+			{
+				var pos = Child<LevelSelectPosition>(mapPage.transform, "Level" + (page * 5 + i));
+				pos.levelSelectItem = pin;
+				pos.LevelNumber = page * 5 + i;
+				pos.WorldIndex = page;
+				pos.IsBoss = i == 4;
+			}
+		}
+		selectors.locationNames = names.ToArray();
+		selectors.mapSelectors = sel.ToArray();
+	}
+
+	/// The dungeon window: quests, stars, the three star chests, the start button.
+	static LevelSelectContainer LevelSelectWindow(Transform m)
+	{
+		var win = Child<LevelSelectContainer>(m, "LevelSelectContainer");
+		win.gameObject.AddComponent<AspectScale>();
+		var quest = Child<QuestItemContainer>(win.transform, "QuestItem");
+		win.QuestItemPrefab = quest.gameObject;
+		win.chestItems = new GameObject[3];
+		win.stars = new GameObject[3];
+		win.chestRewardIcons = new GameObject[3];
+		win.starsProgress = new UILabel[3];
+		win.chestsOpen = new Sprite[3];
+		win.chestsGet = new Sprite[3];
+		win.chestsClose = new Sprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			win.chestItems[i] = Child<UI2DSprite>(win.transform, "Chest" + i).gameObject;
+			win.chestItems[i].AddComponent<Animator>();
+			win.chestRewardIcons[i] = Child(win.chestItems[i].transform, "RewardIcon");
+			win.stars[i] = Child(win.transform, "Star" + i);
+			win.starsProgress[i] = Child<UILabel>(win.transform, "StarsProgress" + i);
+			win.chestsOpen[i] = Sprite.Blank("chestOpen" + i);
+			win.chestsGet[i] = Sprite.Blank("chestGet" + i);
+			win.chestsClose[i] = Sprite.Blank("chestClose" + i);
+		}
+		return win;
+	}
+
+	static readonly Item.TYPE[] inventorySlotTypes = { Item.TYPE.WEAPON_CLOSE, Item.TYPE.WEAPON_RANGE, Item.TYPE.MAGIC, Item.TYPE.MAGIC,
+		Item.TYPE.MAGIC, Item.TYPE.HELMET, Item.TYPE.RING, Item.TYPE.ARMOR, Item.TYPE.BOOTS };
+
+	static BackpackDragAndDropContainer Slot(Transform parent, string name, BackpackDragAndDropContainer.CONTAINER_TYPE type, int id, Item.TYPE valid)
+	{
+		var slot = Child<BackpackDragAndDropContainer>(parent, name);
+		slot.gameObject.AddComponent<BoxCollider>();
+		slot.ContainerType = type;
+		slot.slotId = id;
+		slot.ValidItemType = valid;
+		return slot;
+	}
+
+	/// The backpack: item grid, 9 equipment slots, 3 chest slots, and the prefabs it clones.
+	static BackpackLogic Backpack(Transform parent)
+	{
+		var pack = Child<BackpackLogic>(parent, "BackpackLogic");
+		var p = pack.transform;
+		var item = Engine.NewPrefab("BackpackItem");
+		item.AddComponent<UI2DSprite>();
+		item.AddComponent<BoxCollider>();
+		item.AddComponent<BackpackDragAndDropItem>();
+		item.AddComponent<GameItem>();
+		pack.BackpackPrefab = item;
+		var slot = Slot(Engine.NewPrefab("FrameItemSlot").transform, "Slot", BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, -1, Item.TYPE.INVALID);
+		pack.prefabFrameItemSlot = Engine.MakePrefab(slot.gameObject);
+		pack.chestSliderPrefab = Engine.NewPrefab("ChestSlider");
+		pack.chestSliderPrefab.AddComponent<UISlider>();
+		foreach (var name in new[] { "chestTimerPrefab", "chestStartPrefab", "diamondPrefab", "chestAdPrefab" })
+		{
+			var pf = Engine.NewPrefab(name);
+			pf.AddComponent<UIWidget>();
+			Child<UILabel>(pf.transform, "Label");
+			typeof(BackpackLogic).GetField(name).SetValue(pack, pf);
+		}
+		pack.chestLabelOpenPrefab = Engine.NewPrefab("ChestLabelOpen").AddComponent<UILabel>();
+		var rows = Child<UIGrid>(p, "BackpackRowsItems");
+		rows.gameObject.AddComponent<UIScrollView>();
+		pack.backpackRowsItemsContainer = pack.BackpackSlotsContainer = rows.gameObject;
+		pack.InventorySlotsContainer = Child(p, "InventoryElementsContainer");
+		var inv = new BackpackDragAndDropContainer[9];
+		for (int i = 0; i < 9; i++)
+			inv[i] = Slot(pack.InventorySlotsContainer.transform, "InventorySlot" + i, BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY, i, inventorySlotTypes[i]);
+		(pack.inventoryWeaponCloseSlot, pack.inventoryWeaponRangeSlot) = (inv[0], inv[1]);
+		(pack.inventoryMagicSlot_1, pack.inventoryMagicSlot_2, pack.inventoryMagicSlot_3) = (inv[2], inv[3], inv[4]);
+		pack.ChestSlotsContainer = Child(p, "ChestElementsContainer");
+		for (int i = 0; i < 3; i++)
+			Slot(pack.ChestSlotsContainer.transform, "ChestSlot" + i, BackpackDragAndDropContainer.CONTAINER_TYPE.CHESTS, i, Item.TYPE.CHEST);
+		return pack;
+	}
+
+	static void BuildOutro() { }
+}
