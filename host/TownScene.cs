@@ -1,5 +1,6 @@
 // The Town scene's root objects (the hub, the map, the rooms and the popups), built in code: only what the town jobs
 // need; the engine stand-in fills the other serialized fields with blanks.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -43,8 +44,8 @@ public static partial class Scenes
 		gui.BoxBlocker = gui.gameObject.AddComponent<BoxCollider>();
 		var menu = Child<ContainerMapMenuLogic>(root, "MapMenuContainer");
 		HolderPrefabs(holder);
-		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
-			Tutorial<Tutorial_Equipment>(holder, 4), Tutorial<Tutorial_Tavern>(holder, 5), Tutorial<Tutorial_Mage>(holder, 6) };
+		holder.tutorials = new TutorialBase[] { TownTutorial<Tutorial_EnterMap>(holder, 0), TownTutorial<Tutorial_Map>(holder, 1),
+			TownTutorial<Tutorial_Equipment>(holder, 4), TownTutorial<Tutorial_Tavern>(holder, 5), TownTutorial<Tutorial_Mage>(holder, 6) };
 		var m = menu.transform;
 		menu.dungeonManager = gm.dungeonsManager;
 		menu.containerTown = Child(m, "TownContainer");
@@ -128,9 +129,21 @@ public static partial class Scenes
 			(buy.ProductType, buy.diamondsType, buy.DiamondContainer) = (packs[i].Item1, packs[i].Item2, menu.shopDiamondContainer);
 		}
 
-		var pack = Backpack(m);
+		var pack = TownBackpack(m);
 		menu.BackpackLogic = holder.backpackLogic = pack;
 		menu.containerBackpack = pack.gameObject;
+		Show.Views.Clear();
+		Show.Views.Add(PrintPurse);
+	}
+
+	/// `show` in Town: the player's purse and progress from the save.
+	static void PrintPurse(System.IO.TextWriter o)
+	{
+		var save = PersistenceData.Instance.SaveData;
+		var s = save.PlyStats;
+		o.WriteLine("player: gold " + s.StatsMoney + "  diamonds " + s.StatsDiamonds + "  bread " + save.breadCount + "  stars "
+			+ PersistenceData.Instance.GetCompletedQuestsCount() + "  level " + s.Level + "  hero " + save.PlayerPortraitId + (s.IsSubscribe ? "  VIP" : ""));
+		o.WriteLine("backpack: " + string.Join(" ", save.PlyPack.itemsData.Select(d => d.itemId + (d.itemCount > 1 ? "x" + d.itemCount : ""))));
 	}
 
 	/// A prefab/child that carries labels and icons found by name (transform.Find).
@@ -202,7 +215,7 @@ public static partial class Scenes
 		holder.blackOverlay = overlay.gameObject;
 	}
 
-	static TutorialBase Tutorial<T>(Holder holder, int id) where T : TutorialBase
+	static TutorialBase TownTutorial<T>(Holder holder, int id) where T : TutorialBase
 	{
 		var t = Child<T>(holder.transform, typeof(T).Name);
 		t.id = id;
@@ -299,7 +312,7 @@ public static partial class Scenes
 	}
 
 	/// The backpack: item grid, 9 equipment slots, 3 chest slots, and the prefabs it clones.
-	static BackpackLogic Backpack(Transform parent)
+	static BackpackLogic TownBackpack(Transform parent)
 	{
 		var pack = Child<BackpackLogic>(parent, "BackpackLogic");
 		var p = pack.transform;
