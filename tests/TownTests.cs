@@ -271,4 +271,30 @@ public class TownTests
 		Assert.Equal(owned + 1, Owned(offers[0].itemId));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T13_T14_CompletedQuestsGiveExpStarsAndAStarChestOnce()
+	{
+		EnterTown();
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick");
+		var presets = Resources.Load<QuestPresetsSO>("QuestPresetsSO");
+		foreach (int id in GameManager.Instance.currentDungeon.questIds)
+			Save.SetQuestValue(id, presets.GetPreset(id).reqValue); // as the Board records them
+		Tap("LevelSelect.OnClick");
+		foreach (var quest in Engine.Components<QuestItemContainer>()) quest.RewardButtonCicked();
+		Assert.Equal(3, Save.GetCompletedQuestsCount());
+		Assert.Equal(5 + 10 + 15, Stats.StatsExp);
+		Tap("LevelSelect.OnClick");
+		Assert.Equal("3/3", Label("starsTotal"));
+		Tap("LevelSelectContainer.OnCollectReward1"); // the gold bag (70004)
+		Engine.RunSeconds(5f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.True(Save.IsRewardCollected(0, 0));
+		int gold = Stats.StatsMoney;
+		Assert.InRange(gold, 100, 150);
+		Tap("LevelSelectContainer.OnCollectReward1"); // collected: nothing more
+		Assert.Equal(gold, Stats.StatsMoney);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
