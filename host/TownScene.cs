@@ -86,6 +86,7 @@ public static partial class Scenes
 				var b = Child<UIButton>(menu.menuHudBottom.transform, f.Name);
 				b.gameObject.AddComponent<UIToggle>();
 				b.gameObject.AddComponent<LockItem>();
+				b.gameObject.AddComponent<BoxCollider>();
 				f.SetValue(menu, b);
 			}
 		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
@@ -118,6 +119,9 @@ public static partial class Scenes
 		settings.RestartGameQuestion.gameObject.SetActive(false);
 
 		ChestPopups(holder, menu, m);
+		var daily = Child<PushChestPopup>(holder.transform, "OpenChestPushPopup");
+		daily.ChestAnimator = daily.gameObject.AddComponent<Animator>();
+		daily.gameObject.SetActive(false);
 		menu.containerDiamondsShop = Child(m, "DiamondsShopContainer");
 		menu.shopDiamondContainer = menu.containerDiamondsShop.AddComponent<ShopDiamondContainer>();
 		var packs = new[] { (IAPurchase.IAP_TYPE.IAP_MEDIUMPACK, Declarations.DiamondsType.Diamonds_1),

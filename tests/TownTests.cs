@@ -297,4 +297,24 @@ public class TownTests
 		Assert.Equal(gold, Stats.StatsMoney);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T36_T37_DailyChestNeedsAReadyAdAndAnAdUpgradesItToSilver()
+	{
+		string dir = EnterTown(veteran: true);
+		Engine.RunSeconds(3f);
+		Assert.False(Open<PushChestPopup>()); // no ad ready, no VIP: no daily chest
+		AdNetwork.LoadAds(2);
+		Program.Start(dir);
+		ThroughIntro();
+		Engine.RunSeconds(3f);
+		Assert.True(Open<PushChestPopup>());
+		Assert.Equal(System.DateTime.Now.DayOfYear, Stats.LastDayReward);
+		Tap("PushChestPopup.OnClickUgrade"); // watch an ad: wooden to silver
+		Tap("PushChestPopup.OnClickOpen");
+		Engine.RunSeconds(6f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.InRange(Stats.StatsMoney, 50, 100); // the silver chest's gold (a wooden one gives 10-30)
+		Assert.Empty(Engine.Exceptions);
+	}
 }
