@@ -34,6 +34,7 @@ public static partial class Scenes
 		pun.AddComponent<NetworkManager>();
 		pun.AddComponent<NetworkGameLogic>();
 		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
+		new GameObject("HardwareButtonService").AddComponent<HardwareButtonService>();
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		cam.orthographic = true;
 		cam.transform.position = new Vector3(0, 0, -10);
@@ -72,6 +73,7 @@ public static partial class Scenes
 		Panel(menu.containerTalk.transform, "Frame");
 		foreach (var room in m.GetComponentsInChildren<TownRoomBaseContainer>(true))
 		{
+			room.dialogBox = menu.containerTalk.GetComponent<DialogBox>();
 			var tween = room.GetType().GetField("tweenPos");
 			if (tween == null) continue;
 			var t = Child<UIWidget>(room.transform, "Character").gameObject.AddComponent<TweenPosition>();

@@ -317,4 +317,35 @@ public class TownTests
 		Assert.InRange(Stats.StatsMoney, 50, 100); // the silver chest's gold (a wooden one gives 10-30)
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T05_BackButtonClosesTheLastOpenedPanel()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownTawernBtnClick");
+		Tap("TavernContainer.TavernShowShop");
+		var tavern = Engine.Components<TavernContainer>().Single();
+		Assert.True(tavern.containerCharacters.activeSelf);
+		Input.SimulateKey(KeyCode.Escape);
+		Engine.Step();
+		Engine.RunSeconds(2f);
+		Assert.False(tavern.containerCharacters.activeSelf);
+		Assert.True(tavern.buttonsContainer.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T09_RoomTalkShowsTheCharactersDialogLineByLine()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnShowTalk");
+		Assert.Equal(Localization.Get("dialog_1_1"), Engine.Components<DialogBox>().Single().labelText.text);
+		Tap("DialogBox.OnNext");
+		Assert.Equal(Localization.Get("dialog_1_2"), Engine.Components<DialogBox>().Single().labelText.text);
+		Tap("DialogBox.OnNext");
+		Assert.False(Open<DialogBox>());
+		Assert.True(Engine.Components<BakerContainer>().Single().buttonsContainer.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
