@@ -41,9 +41,11 @@ public static partial class Scenes
 
 		var root = Child<UIPanel>(null, "UI Root").transform;
 		var holder = Child<Holder>(root, "Holder");
-		var gui = Child<MainGUI>(root, "MainGUI");
+		// Holder and MainGUI are one object: code finds "MapMenuContainer/..." paths under both (cheats, tutorials)
+		var gui = holder.gameObject.AddComponent<MainGUI>();
 		gui.BoxBlocker = gui.gameObject.AddComponent<BoxCollider>();
-		var menu = Child<ContainerMapMenuLogic>(root, "MapMenuContainer");
+		Child(holder.transform, "HAX_DisableTutorial");
+		var menu = Child<ContainerMapMenuLogic>(holder.transform, "MapMenuContainer");
 		HolderPrefabs(holder);
 		holder.tutorials = new TutorialBase[] { TownTutorial<Tutorial_EnterMap>(holder, 0), TownTutorial<Tutorial_Map>(holder, 1),
 			TownTutorial<Tutorial_Equipment>(holder, 4), TownTutorial<Tutorial_Tavern>(holder, 5), TownTutorial<Tutorial_Mage>(holder, 6) };
@@ -249,6 +251,7 @@ public static partial class Scenes
 		for (int page = 0; page < 2; page++)
 		{
 			var mapPage = Child<UI2DSprite>(grid.transform, "MapPage" + (page + 1)).gameObject;
+			Child(mapPage.transform, page == 0 ? "HAX_Unlock" : "HAX_Unlock (" + page + ")");
 			selectors.maps.Add(mapPage);
 			names.Add("location_" + page);
 			var selector = Child<MapSelector>(selectors.transform, "MapSelector" + page);

@@ -348,4 +348,22 @@ public class TownTests
 		Assert.True(Engine.Components<BakerContainer>().Single().buttonsContainer.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static GameObject Find(string path) => Engine.Components<Holder>().Single().transform.Find(path).gameObject;
+
+	[Fact]
+	public void T45_CheatButtonsShowOnlyWithCheatsOnAndSkipTheTutorial()
+	{
+		EnterTown();
+		Assert.False(Find("HAX_DisableTutorial").activeSelf);
+		Assert.False(Find("MapMenuContainer/MapContainer/Scroll View/MapPage1/HAX_Unlock").activeSelf);
+		GameManager.Instance.cheatsEnabled = true;
+		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
+		Engine.RunSeconds(3f);
+		Assert.True(Find("HAX_DisableTutorial").activeSelf);
+		Assert.True(Find("MapMenuContainer/MapContainer/Scroll View/MapPage2/HAX_Unlock (1)").activeSelf);
+		Assert.True(GameManager.Instance.disableTutorials);
+		Assert.DoesNotContain(Engine.Components<FrameInfoText>(), f => f.labelText.text.StartsWith("Tutorial"));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
