@@ -35,6 +35,9 @@ public static partial class Scenes
 		pun.AddComponent<NetworkGameLogic>();
 		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
 		new GameObject("HardwareButtonService").AddComponent<HardwareButtonService>();
+		var player = new GameObject("PlayerLogic").AddComponent<PlayerLogic>();
+		player.prefabDropItemEffect = Engine.NewPrefab("DropItemEffect");
+		player.prefabDropItemSmallEffect = Engine.NewPrefab("DropItemSmallEffect");
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		cam.orthographic = true;
 		cam.transform.position = new Vector3(0, 0, -10);
@@ -137,9 +140,18 @@ public static partial class Scenes
 			(buy.ProductType, buy.diamondsType, buy.DiamondContainer) = (packs[i].Item1, packs[i].Item2, menu.shopDiamondContainer);
 		}
 
-		var pack = TownBackpack(m);
+		menu.popupItem = Child<PopupItem>(m, "ContainerPopItem");
+		menu.popupItem.itemFrame = Child<UI2DSprite>(menu.popupItem.transform, "ItemFrame").gameObject;
+		var pi = menu.popupItem;
+		pi.apMp = Child<UIGrid>(pi.transform, "ApMp").gameObject;
+		pi.btnCloseGo = Child<BoxCollider>(pi.transform, "BtnClose").gameObject;
+		pi.blackBg = Child<BoxCollider>(pi.transform, "BlackBg").gameObject;
+		Buttons(menu.popupItem, "btnRank", "btnSell", "btnSellConfirm", "btnSellCancel", "btnEquip", "btnUnEquip");
+		holder.popupItemMagic = menu.popupItemMagic = Child<PopupItemMagic>(m, "PopupItemMagic");
+		gui.PopupItem = menu.popupItem;
+		// the backpack and equipment live in the hero screen
+		var pack = TownBackpack(menu.containerHero.transform);
 		menu.BackpackLogic = holder.backpackLogic = pack;
-		menu.containerBackpack = pack.gameObject;
 		Show.Views.Clear();
 		Show.Views.Add(PrintPurse);
 	}

@@ -366,4 +366,33 @@ public class TownTests
 		Assert.DoesNotContain(Engine.Components<FrameInfoText>(), f => f.labelText.text.StartsWith("Tutorial"));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static void TapItem(int itemId) => Engine.Components<GameItem>().First(g => g.item != null && g.item.Id == itemId).GameItemOnClick();
+
+	static ItemData Data(int itemId) => Save.SaveData.PlyPack.itemsData.SingleOrDefault(d => d.itemId == itemId);
+
+	[Fact]
+	public void T21_T22_ItemDetailsEquipUnequipAndSellForGold()
+	{
+		EnterTown(veteran: true);
+		Go("OnHeroBtnClick");
+		TapItem(10047); // a sword in the backpack; the melee slot is empty
+		Assert.True(Open<PopupItem>());
+		Tap("PopupItem.OnEquip");
+		Engine.Step();
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY, Data(10047).containerType);
+		Assert.Equal(0, Data(10047).slotId);
+		TapItem(10047);
+		Tap("PopupItem.OnUnEquip");
+		Engine.Step();
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, Data(10047).containerType);
+		int price = Helpers.GetItemSellPrice(GameManager.Instance.itemsPresetsManager.GetPreset(10047), Data(10047).itemCount, Data(10047).level);
+		TapItem(10047);
+		Tap("PopupItem.OnSell");
+		Tap("PopupItem.OnSellConfirm");
+		Engine.Step();
+		Assert.Equal(price, Stats.StatsMoney);
+		Assert.Null(Data(10047));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
