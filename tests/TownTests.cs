@@ -208,11 +208,19 @@ public class TownTests
 	}
 
 	[Fact]
-	public void T29_T30_SettingsSaveSoundAndRestartWipesTheSave()
+	public void T06_T29_T30_SettingsSilenceMusicSaveSoundAndRestartWipesTheSave()
 	{
 		string dir = EnterTown();
+		var menuTheme = SndManager.Instance.ThemeMenu;
+		Assert.True(menuTheme.isPlaying);
+		Assert.Equal(1f, menuTheme.volume);
 		Go("OnTownSettingsBtnClick");
 		var settings = Engine.Components<SettingsContainer>().Single();
+		settings.musicToggle.value = false;
+		Tap("SettingsContainer.OnMusic");
+		Engine.RunSeconds(1f);
+		Assert.Equal(0f, menuTheme.volume);
+		Assert.False(Save.SaveData.Music);
 		settings.soundToggle.value = false; // the toggle flips, then calls OnSound
 		Tap("SettingsContainer.OnSound");
 		Program.Start(dir);
