@@ -98,8 +98,9 @@ public static partial class Scenes
 			}
 		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
 			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = Child(null, "TownElem_" + place).transform });
+		MageSpells(menu, menu.containerMage.GetComponent<MageContainer>());
 		menu.containerShopItems = shop.containerShopItems = Panel(shop.transform, "ShopItems");
-		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "containerMageItems", "blacksmithUpgrade",
+		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "blacksmithUpgrade",
 			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
 			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
 		Map(menu, m);
@@ -126,6 +127,7 @@ public static partial class Scenes
 		settings.RestartGameQuestion.gameObject.SetActive(false);
 
 		ChestPopups(holder, menu, m);
+		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
 		var daily = Child<PushChestPopup>(holder.transform, "OpenChestPushPopup");
 		daily.ChestAnimator = daily.gameObject.AddComponent<Animator>();
 		daily.gameObject.SetActive(false);
@@ -148,6 +150,7 @@ public static partial class Scenes
 		pi.blackBg = Child<BoxCollider>(pi.transform, "BlackBg").gameObject;
 		Buttons(menu.popupItem, "btnRank", "btnSell", "btnSellConfirm", "btnSellCancel", "btnEquip", "btnUnEquip");
 		holder.popupItemMagic = menu.popupItemMagic = Child<PopupItemMagic>(m, "PopupItemMagic");
+		menu.popupItemMagic.itemFrame = Child<UIWidget>(menu.popupItemMagic.transform, "ItemFrame").gameObject;
 		gui.PopupItem = menu.popupItem;
 		// the backpack and equipment live in the hero screen
 		var pack = TownBackpack(menu.containerHero.transform);
@@ -241,6 +244,30 @@ public static partial class Scenes
 		t.id = id;
 		t.tuturialName = typeof(T).Name;
 		return t;
+	}
+
+	/// The mage's spell list: one research slot per magic preset (as the editor's "REBUILD ITEMS" lays them out).
+	static void MageSpells(ContainerMapMenuLogic menu, MageContainer mage)
+	{
+		var items = Child<UIWidget>(mage.transform, "MageItemsContainerNEW");
+		menu.containerMageItems = mage.containerMageItems = items.gameObject;
+		var logic = items.gameObject.AddComponent<MageLogic>();
+		logic.container = Child(items.transform, "Grid");
+		Child<UISlider>(items.transform, "Slider");
+		var slots = new System.Collections.Generic.List<BackpackDragAndDropContainer>();
+		foreach (var preset in Resources.Load<ItemsPresetsManager>("ItemsPresetsManager").magicPresets)
+		{
+			var spell = Named(Child(logic.container.transform, "Spell" + preset.id), "LabelName", "SpellLabelName");
+			Child(spell.transform, "FrameActive");
+			var slot = Slot(spell.transform, "DragDropContainer", BackpackDragAndDropContainer.CONTAINER_TYPE.SHOP, -1, Item.TYPE.MAGIC);
+			var icon = Child<UIButton>(slot.transform, "BackpackItem_Spell").gameObject;
+			icon.AddComponent<UI2DSprite>();
+			icon.AddComponent<BoxCollider>();
+			icon.AddComponent<BackpackDragAndDropItem>();
+			icon.AddComponent<GameItem>().ItemID = preset.id;
+			slots.Add(slot);
+		}
+		logic.ItemSlots = slots.ToArray();
 	}
 
 	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), selectors and the page scroll.

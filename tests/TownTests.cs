@@ -403,4 +403,30 @@ public class TownTests
 		Assert.Null(Data(10047));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T24_T39_MageResearchesASpellAsksForPushesAndDiamondsSpeedItUp()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownMageBtnClick");
+		Tap("MageContainer.MageShowShop");
+		Engine.RunSeconds(1f);
+		var spell = Engine.Components<GameItem>().First(g => g.ItemID == 30000);
+		spell.GameItemOnClick();
+		Tap("PopupItemMagic.InventClick");
+		Assert.Equal(30000, Save.SaveData.currentMagicUnlockId);
+		Assert.True(Open<PushQuestionPopup>()); // asked once, after the mage tutorial
+		DeviceNotifications.Pending.Clear();
+		Tap("PushQuestionPopup.OnClickYes");
+		Assert.Equal(1, Stats.PushQuestion);
+		Assert.NotEmpty(DeviceNotifications.Pending);
+		Tap("PopupItemMagic.SpeedUpClick"); // no diamonds: still researching
+		Assert.False(Save.IsMagicUnlocked(30000));
+		Stats.StatsDiamonds = 10;
+		Tap("PopupItemMagic.SpeedUpClick");
+		Assert.True(Save.IsMagicUnlocked(30000));
+		Assert.Equal(-1, Save.SaveData.currentMagicUnlockId);
+		Assert.Equal(10 - Helpers.GetDiamondPriceByTime(5 * 60), Stats.StatsDiamonds);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
