@@ -77,6 +77,8 @@ public static partial class Scenes
 		Add<TorchManager>("TorchManager"); Add<DiabloManager>("DiabloManager"); Add<WeatherManager>("WeatherManager");
 		Add<BoardArry>("BoardArry");
 		Add<PlayerLogic>("PlayerLogic");
+		var quests = Add<QuestCompleteContainer>("QuestCompleteContainer"); // "quest complete" popups stack in its container
+		quests.container = new GameObject("Popups"); quests.container.transform.SetParent(quests.transform, false);
 
 		SceneManager.sceneLoaded -= AfterBoardLoaded;
 		SceneManager.sceneLoaded += AfterBoardLoaded;
@@ -172,6 +174,12 @@ public static partial class Scenes
 					UnityEngine.Object.Destroy(blank.gameObject);
 					f.SetValue(c, null);
 				}
+		// the win screen's three stars; the quest-complete popup item (B24)
+		gui.winGameScreen.stars = Enumerable.Range(1, 3).Select(i => { var g = new GameObject("Star" + i); g.transform.SetParent(gui.winGameScreen.transform, false); return g; }).ToArray();
+		var questItem = Engine.NewPrefab("QuestPopupItem").AddComponent<QuestCompletePopupItem>();
+		questItem.iconQuest = Child<UI2DSprite>(questItem, "Icon"); questItem.iconQuestFrame = Child<UI2DSprite>(questItem, "Frame");
+		questItem.labelInfo = Child<UILabel>(questItem, "Info"); questItem.gameObject.AddComponent<TweenPosition>();
+		MonoBehaviourSingleton<QuestCompleteContainer>.Instance.prefabQuestPopupItem = questItem.gameObject;
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
 		MonoBehaviourSingleton<GameLogic>.Instance.CellBg = CellBgPrefab();

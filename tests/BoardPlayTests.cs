@@ -62,4 +62,44 @@ public class BoardPlayTests
 		Assert.True(Enemy.cell.Y > 0); // went down along the wall, not through it
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // issue 9, B7, B8: the door of a dungeon's last floor opens WinGameScreen with the dungeon's figures; completion is saved
+	public void LastFloorDoorOpensWinScreenWithTheFiguresAndSavesCompletion()
+	{
+		Play.Start();
+		var d = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, "0,0,0,0\n0,10,90,0\n0,0,0,0\n");
+		d.questIds = new[] { 0, 1, 2 };
+		Resources.Load<DungeonsManager>("DungeonsManager").dungeons[0] = d; // the floor stands as the first dungeon
+		Save.SetQuestValue(0, 20); Save.SetQuestStatus(0, true, true); // one of its three quests done before
+		Floor.Enter(d);
+		Drag((1, 1), (2, 1));
+		Engine.RunSeconds(1);
+		var win = MonoBehaviourSingleton<MainGUI>.Instance.winGameScreen;
+		Assert.True(win.gameObject.activeSelf);
+		Assert.Equal("1/3", win.labelQuests.text);
+		Assert.Equal(d.GetStarsCount(), win.stars.Count(st => st.activeSelf));
+		Assert.True(Save.GetDungeonCompleteValue(0));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // issue 10, B18, B19, B24: killing a small monster completes "kill 3 small monsters" (2 killed before) and the save keeps it
+	public void KillingAnEnemyCompletesTheKillQuestAndSavesIt()
+	{
+		Play.Start();
+		var d = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, "0,0,0,0\n0,10,20:1,0\n0,0,0,0\n");
+		d.levels[0].enemies.Add(new EnemyInstance(2, 1, Resources.Load<EnemyPresetsManager>("EnemyPresetsManager").GetPreset(20), 0));
+		d.questIds = new[] { 1 };
+		Save.SetQuestValue(1, 2, true);
+		Floor.Enter(d);
+		var enemy = Enemy;
+		enemy.live = 1; // wounded
+		Drag((1, 1), (2, 1));
+		Engine.RunSeconds(1);
+		Assert.True(enemy.IsDeath());
+		Assert.Empty(Engine.Exceptions);
+		Save.Load();
+		Assert.Equal(3, Save.GetQuestValue(1));
+		Assert.True(Save.GetQuestStatus(1));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
