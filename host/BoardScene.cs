@@ -58,6 +58,7 @@ public static partial class Scenes
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_GameplayStart>(holder, 0), Tutorial<Tutorial_GameplayPlay>(holder, 1),
 			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 5), Tutorial<Tutorial_LittleMoves>(holder, 8),
 			Tutorial<Tutorial_ChestFoundBackpack>(holder, 9) };
+		BuildBoardTutorials(holder);
 		gui.levelupContainer = LevelUp(gui);
 		var fill = Add<FillUpManager>("FillUpManager");
 		var particles = Add<ParticleManager>("ParticleManager");
