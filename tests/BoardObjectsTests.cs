@@ -99,15 +99,47 @@ public class BoardObjectsTests
 		NoErrors();
 	}
 
-	[Fact] // B33 + B50: the active chimera burns its line; the enemy standing in it dies at the enemies' round
+	[Fact] // B33 + B50: the active chimera burns its line; the enemy standing in it dies at the enemies' round, giving its XP
 	public void ChimeraBurnsEnemyInItsLine()
 	{
 		var game = Enter();
 		Assert.NotNull(Floor.At(6, 0).enemyBeh);
 		Assert.Equal(2, game.EnemyMan.GetEnemies().Count);
+		int exp = Floor.Hero.StatsExp;
 		Walk((3, 3), (4, 3));
 		Assert.Null(Floor.At(6, 0).enemyBeh);
+		Assert.True(Floor.At(6, 0).IsRegularType());
 		Assert.Single(game.EnemyMan.GetEnemies());
+		Assert.Equal(exp + 50, Floor.Hero.StatsExp); // preset 66's exp
+		NoErrors();
+	}
+
+	[Fact] // B45 + B46 + B47 + B48: the floor's enemy is spawned from the dungeon's spawner preset (66); the hero's attack
+	// hurts it and, in the enemies' round, it spots the hero and strikes back
+	public void EnemyTakesHitAndStrikesBack()
+	{
+		Enter();
+		var enemy = Floor.At(2, 4).enemyBeh;
+		Assert.Equal(66, enemy.id);
+		float live = enemy.live, hp = Floor.Hero.StatsHealth;
+		Walk((3, 3), (2, 4));
+		Assert.True(enemy.live < live);
+		Assert.True(enemy.SpotPlayer);
+		Assert.True(Floor.Hero.StatsHealth < hp);
+		Assert.Equal(new Vector2(3, 3), Hero.GetPos());
+		NoErrors();
+	}
+
+	[Fact] // B34: a level-placed freeze comes back on its cell after the hero walks off and the board refills
+	public void FrozenPlaceRefreezesAfterRefill()
+	{
+		Enter();
+		Assert.NotNull(Floor.At(4, 4).freezeEffect);
+		Walk((3, 3), (4, 4));
+		Assert.Equal(new Vector2(4, 4), Hero.GetPos());
+		Walk((4, 4), (3, 4));
+		Assert.NotNull(Floor.At(4, 4).freezeEffect);
+		Assert.True(Floor.At(4, 4).IsRegularType());
 		NoErrors();
 	}
 }
