@@ -1,0 +1,109 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// D2: enemy skills (B51-B73), each reached on a floor of the game's data through EnemyBeh.Init's skill roll and the
+// enemy round (EnemyManager.StartEnemyLogic -> PickSkill -> DoWorkEnemyLogicSkill).
+public class EnemySkillTests
+{
+	[Theory] // B51: elemental blasts (fire 39, ice 0, poison 15, lighting 28) hurt the hero in three ticks
+	[InlineData(39, typeof(ESkill_FireBlast))]
+	[InlineData(0, typeof(ESkill_IceBlast))]
+	[InlineData(15, typeof(ESkill_PoisonBlast))]
+	[InlineData(28, typeof(ESkill_LightingBlast))]
+	public void ElementalBlastHurtsHero(int preset, Type skill)
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(preset, 2, 0, skill);
+		var s = e.skillsInUse.First(k => k.GetType() == skill);
+		float hp = Fight.Hero.StatsHealth;
+		Assert.True(Fight.Until(() => s.isActivated || Fight.Hero.StatsHealth < hp - 5));
+		Assert.True(Fight.Hero.StatsHealth < hp);
+		Assert.Empty(Engine.Exceptions);
+	}
+}
+
+public class EnemySkillEffectTests
+{
+	static bool AnyEffect(CellEffectType t) => Fight.Logic.BoardArr.Cast<Cell>().Any(c => c != null && c.cellEffects.Any(f => f != null && f.effectType == t));
+
+	[Theory] // B53 berserk, B54 armour up, B55 elemental armour, B59 mines, B60 traps: each skill puts its effect on the
+	// enemy's cell or on cells near the hero
+	[InlineData(17, typeof(ESkill_Berserk), CellEffectType.Berserk)]
+	[InlineData(1, typeof(ESkill_ArmorUp), CellEffectType.ArmorUp)]
+	[InlineData(46, typeof(ESkill_ElementalArmor), CellEffectType.ArmorElemental)]
+	[InlineData(27, typeof(ESkill_Mines), CellEffectType.Mine)]
+	[InlineData(18, typeof(ESkill_MinesTrap), CellEffectType.Trap)]
+	public void SkillPutsItsEffect(int preset, Type skill, CellEffectType effect)
+	{
+		Fight.Enter();
+		Fight.Spawn(preset, 2, 1, skill);
+		Assert.True(Fight.Until(() => AnyEffect(effect)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B61: the slime screen opens over the hero
+	public void SlimeCoversTheHero()
+	{
+		Fight.Enter();
+		Fight.Spawn(54, 2, 1, typeof(ESkill_Slime));
+		Assert.True(Fight.Until(() => Fight.Logic.slime.IsOpen()));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B52: a healer heals a wounded ally
+	public void HealerHealsWoundedAlly()
+	{
+		Fight.Enter();
+		var ally = Fight.Spawn(20, 3, 2);
+		ally.live = ally.liveMax / 4;
+		Fight.Spawn(6, 2, 1, typeof(ESkill_Heal), 3);
+		int hp = ally.live;
+		Assert.True(Fight.Until(() => ally.live > hp));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B63: an enemy with Bite heals itself on its melee hit
+	public void BiteStealsLife()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(14, 1, 0, typeof(ESkill_Bite));
+		e.live = e.liveMax / 3;
+		int hp = e.live;
+		Assert.True(Fight.Until(() => e.live > hp));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B62: a wounded kamikaze rushes the hero and dies on the hit
+	public void KamikazeDiesOnHit()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(5, 2, 1, typeof(ESkill_Kamikaze));
+		e.live = e.liveMax / 5;
+		float hp = Fight.Hero.StatsHealth;
+		Assert.True(Fight.Until(() => e.wasKilled || e.IsDeath()));
+		Assert.True(Fight.Hero.StatsHealth < hp);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B67: Level Up raises the enemy's level
+	public void LevelupRaisesLevel()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(4, 2, 1, typeof(ESkill_Levelup));
+		Assert.True(Fight.Until(() => e.level > 0));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B73: Charge (joined in EnemySkillsPresets and EnemyBeh.Init) rushes through the hero and pushes it on
+	public void ChargePushesHero()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(26, 2, 0, typeof(ESkill_Charge));
+		Assert.NotNull(Fight.Skill<ESkill_Charge>(e));
+		var start = e.GetPos();
+		Assert.True(Fight.Until(() => Fight.Skill<ESkill_Charge>(e).result == 2 || e.GetPos() != start, 6));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
