@@ -59,15 +59,6 @@ public static partial class Scenes
 		gates.GateOccluderPrefab = Engine.NewPrefab("GateOccluder");
 		gates.GateOccluderPrefab.AddComponent<SpriteRenderer>();
 		SpriteChild(gates.GateOccluderPrefab, "Center");
-
-		// an enemy cell (EnemyBeh.Init): the level number's TextMesh, the health bar's frame and "bar"
-		var cell = MonoBehaviourSingleton<CellManager>.Instance.CellPrefab.GetComponent<Cell>();
-		if (cell.Level.GetComponentInChildren<TextMesh>(true) == null)
-			new GameObject("LevelText").AddComponent<TextMesh>().transform.parent = cell.Level.transform;
-		if (cell.HealthBar.GetComponent<SpriteRenderer>() == null)
-			cell.HealthBar.AddComponent<SpriteRenderer>();
-		if (cell.HealthBar.transform.Find("bar") == null)
-			SpriteChild(cell.HealthBar, "bar");
 	}
 
 	static GameObject Part(GameObject parent, string name)
