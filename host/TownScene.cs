@@ -39,6 +39,8 @@ public static partial class Scenes
 
 		var root = Child<UIPanel>(null, "UI Root").transform;
 		var holder = Child<Holder>(root, "Holder");
+		var gui = Child<MainGUI>(root, "MainGUI");
+		gui.BoxBlocker = gui.gameObject.AddComponent<BoxCollider>();
 		var menu = Child<ContainerMapMenuLogic>(root, "MapMenuContainer");
 		HolderPrefabs(holder);
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
@@ -53,7 +55,11 @@ public static partial class Scenes
 		menu.containerBaker = baker.gameObject;
 		baker.loafContainer = Child<LoafsContainer>(baker.transform, "LoafsContainer");
 		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo");
-		menu.containerTawern = Child<TavernContainer>(m, "TavernContainer").gameObject;
+		var tavern = Child<TavernContainer>(m, "TavernContainer");
+		menu.containerTawern = tavern.gameObject;
+		tavern.characterItemsContainer = Child(tavern.transform, "CharacterItems");
+		for (int i = 0; i < 4; i++)
+			Child<SelectHeroTavern>(tavern.characterItemsContainer.transform, "Hero" + i).heroID = i;
 		menu.containerHero = Child<HeroContainer>(m, "HeroContainer").gameObject;
 		menu.containerSettings = Child<SettingsContainer>(m, "SettingsContainer").gameObject;
 		menu.containerTrophy = Child<TrophyContainer>(m, "TrophyContainer").gameObject;
@@ -85,9 +91,80 @@ public static partial class Scenes
 		Map(menu, m);
 		menu.containerLevelSelect = LevelSelectWindow(m).gameObject;
 
+		// MainGUI is the Board's HUD: in Town only its input blocker and fade are used; its Board panels stay asleep
+		var asleep = Child(gui.transform, "BoardPanels");
+		asleep.SetActive(false);
+		gui.levelupContainer = Child<LevelUpContainer>(asleep.transform, "LevelUpContainer");
+		gui.levelupPopup = Child<LevelUpPopup>(asleep.transform, "LevelUpPopup");
+		gui.winGameScreen = Child<WinGameScreen>(asleep.transform, "WinGameScreen");
+		gui.gameOverScreen = Child<GameOverScreen>(asleep.transform, "GameOverScreen");
+		gui.settingsContainer = menu.containerSettings.GetComponent<SettingsContainer>();
+		gui.containerLevelSelect = menu.containerLevelSelect.GetComponent<LevelSelectContainer>();
+		gui.playerHUD = Child(asleep.transform, "PlayerHUD");
+
+		menu.menuHudTop = Child(m, "MenuHudTop");
+		Child<UILabel>(menu.menuHudTop.transform, "Gold").gameObject.AddComponent<DisplayGold>();
+		Child<UILabel>(menu.menuHudTop.transform, "Diamonds").gameObject.AddComponent<DisplayDiamonds>();
+		Child<UILabel>(menu.menuHudTop.transform, "Bread").gameObject.AddComponent<DisplayBread>();
+		Child<UILabel>(menu.menuHudTop.transform, "Stars").gameObject.AddComponent<DisplayStars>();
+		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
+		settings.RestartGameQuestion = Child<RestartGameQuestion>(settings.transform, "RestartGameQuestion");
+		settings.RestartGameQuestion.gameObject.SetActive(false);
+
+		ChestPopups(holder, menu, m);
+		menu.containerDiamondsShop = Child(m, "DiamondsShopContainer");
+		menu.shopDiamondContainer = menu.containerDiamondsShop.AddComponent<ShopDiamondContainer>();
+		var packs = new[] { (IAPurchase.IAP_TYPE.IAP_MEDIUMPACK, Declarations.DiamondsType.Diamonds_1),
+			(IAPurchase.IAP_TYPE.IAP_BIGPACK, Declarations.DiamondsType.Diamonds_2), (IAPurchase.IAP_TYPE.IAP_XXLPACK, Declarations.DiamondsType.Diamonds_3) };
+		menu.shopDiamondContainer.BuyTab = new BuyDiamonds[packs.Length];
+		for (int i = 0; i < packs.Length; i++)
+		{
+			var buy = menu.shopDiamondContainer.BuyTab[i] = Child<BuyDiamonds>(menu.containerDiamondsShop.transform, "BuyDiamonds" + i);
+			(buy.ProductType, buy.diamondsType, buy.DiamondContainer) = (packs[i].Item1, packs[i].Item2, menu.shopDiamondContainer);
+		}
+
 		var pack = Backpack(m);
 		menu.BackpackLogic = holder.backpackLogic = pack;
 		menu.containerBackpack = pack.gameObject;
+	}
+
+	/// A prefab/child that carries labels and icons found by name (transform.Find).
+	static GameObject Named(GameObject go, params string[] labels)
+	{
+		foreach (var n in labels)
+			if (n.StartsWith("icon") || n == "Icon" || n == "ItemIcon") Child<UI2DSprite>(go.transform, n);
+			else Child<UILabel>(go.transform, n);
+		return go;
+	}
+
+	/// The chest shop (silver, gold, amethyst), the chest popup and the reward window.
+	static void ChestPopups(Holder holder, ContainerMapMenuLogic menu, Transform m)
+	{
+		menu.containerChestsShop = Child(m, "ChestsShopContainer");
+		foreach (var id in new[] { 70002, 70003, 70006 })
+			Child<BuyChest>(menu.containerChestsShop.transform, "BuyChest" + id).chestId = id;
+
+		var popup = Child<OpenChestPopup>(holder.transform, "OpenChestPopup");
+		popup.spriteList = new Sprite[7];
+		for (int i = 0; i < popup.spriteList.Length; i++) popup.spriteList[i] = Sprite.Blank("chest" + i);
+		popup.rewardsContainer = Child<UITable>(popup.transform, "Rewards").gameObject;
+		popup.rewardPrefab = Named(Engine.NewPrefab("ChestRewardRow"), "iconReward", "LabelReward", "LabelRewardValue");
+		popup.btnBuyGo = Named(Child<UIButton>(popup.transform, "BtnBuy").gameObject, "Price");
+		popup.gameObject.SetActive(false);
+		holder.openChestPopup = popup;
+
+		var window = Child<ChestRewardWindow>(holder.transform, "ChestRewardWindow");
+		window.rewardsContainer = Child<UIGrid>(window.transform, "Rewards").gameObject;
+		var reward = Engine.NewPrefab("FrameRewardItem");
+		var item = reward.AddComponent<FrameRewardItem>();
+		item.itemMoney = Named(Child(reward.transform, "ItemMoney"), "Icon", "Label");
+		item.itemDiamond = Named(Child(reward.transform, "ItemDiamond"), "Icon", "Label");
+		item.itemFrame = Named(Child<UI2DSprite>(reward.transform, "ItemFrame").gameObject, "ItemIcon");
+		item.slider = Child<UISlider>(reward.transform, "Slider");
+		item.slider.gameObject.AddComponent<TweenScale>().enabled = false;
+		window.rewardPrefab = reward;
+		window.gameObject.SetActive(false);
+		holder.chestRewardWindow = window;
 	}
 
 	/// GameObject fields that hold buttons: a child carrying a UIButton each.
