@@ -82,6 +82,7 @@ public static partial class Scenes
 		SceneManager.sceneLoaded += AfterBoardLoaded;
 		BuildBoardObjects(logic);
 		BuildBoardEnemies();
+		BuildBoardPvp(logic, gui);
 		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y].transform.position);
 		Show.Views.Clear();
 		Show.Views.Add(PrintBoard);

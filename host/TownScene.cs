@@ -30,8 +30,8 @@ public static partial class Scenes
 		Child(snd.transform, "SfxAnchor");
 		snd.AddComponent<SndManager>();
 		var pun = new GameObject("PUN");
-		pun.AddComponent<NetworkManager>();
-		pun.AddComponent<NetworkGameLogic>();
+		pun.AddComponent<NetworkManager>().networkGame = pun.AddComponent<NetworkGameLogic>();
+		pun.GetComponent<NetworkGameLogic>().pvpDungeon = Resources.Load<DungeonSO>("Dungeons/DungeonPvP");
 		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		cam.orthographic = true;
