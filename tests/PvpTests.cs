@@ -106,8 +106,22 @@ public class PvpTests
 		Assert.Equal(EV_SURRENDER, PhotonNetwork.SentEvents.Last().Code);
 		Assert.Equal(NetworkGameLogic.STATE_GAME.S_GAMEOVER, game.State);
 		Engine.RunSeconds(4f);
+		Assert.Equal(GameLogic.STATE.ST_GAMEOVER, logic.State);
 		Assert.True(MonoBehaviourSingleton<MainGUI>.Instance.gameOverScreen.gameObject.activeInHierarchy);
 		Assert.False(MonoBehaviourSingleton<InputController>.Instance.enabled);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // the round GameLogic.ForceWin ends with must leave the board over (it ended playable: ST_DONOTHING)
+	public void OpponentsSurrenderWinsTheDuelAndTheBoardStaysOver()
+	{
+		var game = StartDuelAsMaster();
+		PhotonNetwork.TestOpponentSends(EV_SURRENDER, "");
+		Assert.Equal(NetworkGameLogic.STATE_GAME.S_GAMEOVER, game.State);
+		Engine.RunSeconds(4f);
+		Assert.Equal(GameLogic.STATE.ST_GAMEOVER, Floor.Logic.State);
+		Assert.True(MonoBehaviourSingleton<MainGUI>.Instance.winGameScreen.gameObject.activeInHierarchy);
+		Assert.False(MonoBehaviourSingleton<MainGUI>.Instance.gameOverScreen.gameObject.activeInHierarchy);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

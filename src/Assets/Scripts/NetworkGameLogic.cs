@@ -300,7 +300,12 @@ public class NetworkGameLogic : MonoBehaviour
 
 	public void EndRound()
 	{
-		if (menuPvP != null && State != STATE_GAME.S_GAMEOVER)
+		if (State == STATE_GAME.S_GAMEOVER)
+		{
+			// a surrender ends with a round (GameLogic.Surrender/ForceWin): the board stays over
+			MonoBehaviourSingleton<GameLogic>.Instance.State = GameLogic.STATE.ST_GAMEOVER;
+		}
+		else if (menuPvP != null)
 		{
 			menuPvP.TourChange();
 		}
