@@ -52,6 +52,7 @@ public static partial class Scenes
 		logic.magicManager = magic;
 
 		var gui = Add<MainGUI>("MainGUI");
+		BuildBoardSkills(magic, gui);
 		var holder = Add<Holder>("Holder");
 		holder.backpackLogic = Backpack(holder);
 		logic.backpackLogic = holder.backpackLogic;

@@ -67,7 +67,7 @@ public class Commands
 	}
 
 	public static Type FindType(string name) =>
-		AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name is "Game" or "Stubs")
+		AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name is "Game" or "Stubs" or "Host")
 			.Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
 
 	/// A touch drag over board cells: each cell's world position through the camera to the screen, fed to Input.
