@@ -35,12 +35,22 @@ public static class Skills
 		Enter(string.Join("\n", rows.Select(r => string.Join(",", r))) + "\n", magicIds, at.Select(a => (a.x, a.y, id)).ToArray());
 	}
 
-	/// Taps skill button `slot`; a skill that works without a target is then confirmed on its slid-out panel.
-	public static void Use(int slot, bool confirm = true)
+	/// Taps skill button `slot`; a skill that works without a target is then confirmed on its slid-out panel and run
+	/// until the board waits for input.
+	public static void Use(int slot)
 	{
 		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Select", slot.ToString()));
-		if (confirm) Assert.StartsWith("tapped", Commands.Tap("SkillBar.Confirm", slot.ToString()));
+		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Confirm", slot.ToString()));
 		Floor.Settle();
+	}
+
+	/// Readies an aimed skill, which then waits for its target cell: the button itself (skills hitting a cell) or
+	/// the button and its confirm panel.
+	public static void Aim(int slot, bool viaPanel = false)
+	{
+		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Select", slot.ToString()));
+		if (viaPanel) Assert.StartsWith("tapped", Commands.Tap("SkillBar.Confirm", slot.ToString()));
+		Engine.RunFrames(2);
 	}
 
 	/// Touches one board cell (a skill's target), then runs until the board waits for input.

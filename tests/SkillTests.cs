@@ -17,7 +17,7 @@ public class SkillTests
 			Gem(2, 3, Cell.TYPE.T_HEALTH);
 			MonoBehaviourSingleton<CellEffectManager>.Instance.AddEffect(CellEffectType.Freeze, Floor.At(2, 3));
 			float mana = Hero.StatsMana; int cost = InUse<PlayerSkillBase>().useMana;
-			Use(2, confirm: false);
+			Aim(2);
 			Assert.True(Has(HeroCell, marker));
 			Hit(3, 3);
 			Assert.True(Enemy.live < Enemy.liveMax, id + " hurts the enemy");
@@ -75,7 +75,7 @@ public class SkillTests
 	public void DoomHurtsTheEnemyEachTurnThenEnds()
 	{
 		EnterWithEnemies(new[] { 30030 }, 0, (4, 0));
-		Use(2, confirm: false);
+		Aim(2);
 		Assert.NotNull(HeroCell.doomHeroEffect);
 		Hit(4, 0);
 		var enemy = Enemy;
