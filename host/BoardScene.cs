@@ -52,6 +52,7 @@ public static partial class Scenes
 		logic.magicManager = magic;
 
 		var gui = Add<MainGUI>("MainGUI");
+		BuildBoardSkills(magic, gui);
 		var holder = Add<Holder>("Holder");
 		holder.backpackLogic = Backpack(holder);
 		logic.backpackLogic = holder.backpackLogic;
@@ -85,6 +86,7 @@ public static partial class Scenes
 		SceneManager.sceneLoaded += AfterBoardLoaded;
 		BuildBoardObjects(logic);
 		BuildBoardEnemies();
+		BuildBoardPvp(logic, gui);
 		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y].transform.position);
 		Show.Views.Clear();
 		Show.Views.Add(PrintBoard);
