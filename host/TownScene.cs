@@ -31,8 +31,8 @@ public static partial class Scenes
 		Child(snd.transform, "SfxAnchor");
 		snd.AddComponent<SndManager>();
 		var pun = new GameObject("PUN");
-		pun.AddComponent<NetworkManager>();
-		pun.AddComponent<NetworkGameLogic>();
+		pun.AddComponent<NetworkManager>().networkGame = pun.AddComponent<NetworkGameLogic>();
+		pun.GetComponent<NetworkGameLogic>().pvpDungeon = Resources.Load<DungeonSO>("Dungeons/DungeonPvP");
 		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
 		new GameObject("HardwareButtonService").AddComponent<HardwareButtonService>();
 		var player = new GameObject("PlayerLogic").AddComponent<PlayerLogic>();
