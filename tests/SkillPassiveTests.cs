@@ -78,3 +78,73 @@ public class SkillPassiveTests
 		Assert.Empty(Engine.Exceptions);
 	}
 }
+
+public class SkillFightTests
+{
+	/// The health the hero loses in the round of an enemy standing next to him (a chain walks him along it).
+	static float HitTaken(params int[] magic)
+	{
+		EnterWithEnemies(magic, 20, (3, 2));
+		Hero.StatsHealth = Hero.MaxHealth = 500;
+		float health = Hero.StatsHealth;
+		Gem(2, 1, Cell.TYPE.T_MONEY); Gem(3, 1, Cell.TYPE.T_MONEY);
+		Chain((2, 1), (3, 1));
+		Assert.Empty(Engine.Exceptions);
+		return health - Hero.StatsHealth;
+	}
+
+	[Fact] // B106: a shell armour (here the magic one, physical hits) cuts the enemies' hits on the hero
+	public void ShellArmourCutsEnemyHits()
+	{
+		float plain = HitTaken();
+		Assert.True(plain > 1);
+		float armoured = HitTaken(30018);
+		Assert.True(armoured < plain, armoured + " of " + plain);
+	}
+
+	/// The health an enemy next to the hero loses to a chain of red gems ending on it.
+	static float Strike(Action before, params int[] magic)
+	{
+		EnterWithEnemies(magic, 0, (4, 1));
+		before();
+		int live = Enemy.live;
+		Gem(2, 1, Cell.TYPE.T_ATTACK); Gem(3, 1, Cell.TYPE.T_ATTACK);
+		Chain((2, 1), (3, 1), (4, 1));
+		Assert.Empty(Engine.Exceptions);
+		return live - Enemy.live;
+	}
+
+	[Fact] // B111: connect damage, when equipped, adds damage for every chained gem of an attack
+	public void ConnectDamageAddsDamagePerChainedGem()
+	{
+		float plain = Strike(() => { });
+		Assert.True(plain > 0);
+		Assert.True(Strike(() => { }, 30032) > plain);
+	}
+
+	[Fact] // B114 + B101: life drain marks the hero; his next close attack heals him, then the mark goes
+	public void LifeDrainHealsOnTheNextCloseAttack()
+	{
+		float healed = 0;
+		Strike(() => { Use(2); Assert.NotNull(HeroCell.lifeDrainEffect); Hero.StatsHealth = 5; healed = 5; }, 30011);
+		Assert.True(Hero.StatsHealth > healed);
+		Assert.Null(HeroCell.lifeDrainEffect);
+	}
+
+	[Fact] // B121: the portal marks a cell next to the hero; pressing the skill again later brings him back to it
+	public void PortalBringsTheHeroBack()
+	{
+		Enter(30004);
+		Gem(2, 2, Cell.TYPE.T_MANA);
+		Aim(2);
+		Hit(2, 2);
+		Assert.Equal(Cell.TYPE.T_HOLE, Floor.At(2, 2).Type);
+		Turn();
+		Assert.NotEqual((2, 2), (HeroCell.X, HeroCell.Y));
+		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Select", "2"));
+		Floor.Settle();
+		Assert.Equal((2, 2), (HeroCell.X, HeroCell.Y));
+		Assert.Equal(Cell.TYPE.T_PLAYER, Floor.At(2, 2).Type);
+		Assert.Empty(Engine.Exceptions);
+	}
+}
