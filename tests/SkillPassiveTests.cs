@@ -147,4 +147,21 @@ public class SkillFightTests
 		Assert.Equal(Cell.TYPE.T_PLAYER, Floor.At(2, 2).Type);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	/// Whether a chain of the hero and four gems leaves a special gem on the board.
+	static bool FiveChainMakesASpecial(params int[] magic)
+	{
+		Enter(magic);
+		foreach (var (x, y) in new[] { (2, 1), (3, 1), (4, 1), (4, 2) }) Gem(x, y, Cell.TYPE.T_MONEY);
+		Chain((2, 1), (3, 1), (4, 1), (4, 2));
+		Assert.Empty(Engine.Exceptions);
+		return Floor.Logic.BoardArr.Cast<Cell>().Any(c => c && c.specialType != Cell.SPECIALTYPE.NONE);
+	}
+
+	[Fact] // B110: more-for-less makes a special gem from a chain one gem shorter
+	public void MoreForLessMakesSpecialsFromShorterChains()
+	{
+		Assert.False(FiveChainMakesASpecial());
+		Assert.True(FiveChainMakesASpecial(30033));
+	}
 }
