@@ -59,6 +59,7 @@ public static partial class Scenes
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_GameplayStart>(holder, 0), Tutorial<Tutorial_GameplayPlay>(holder, 1),
 			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 5), Tutorial<Tutorial_LittleMoves>(holder, 8),
 			Tutorial<Tutorial_ChestFoundBackpack>(holder, 9) };
+		BuildBoardTutorials(holder);
 		gui.levelupContainer = LevelUp(gui);
 		var fill = Add<FillUpManager>("FillUpManager");
 		var particles = Add<ParticleManager>("ParticleManager");
@@ -78,11 +79,14 @@ public static partial class Scenes
 		Add<TorchManager>("TorchManager"); Add<DiabloManager>("DiabloManager"); Add<WeatherManager>("WeatherManager");
 		Add<BoardArry>("BoardArry");
 		Add<PlayerLogic>("PlayerLogic");
+		var quests = Add<QuestCompleteContainer>("QuestCompleteContainer"); // "quest complete" popups stack in its container
+		quests.container = new GameObject("Popups"); quests.container.transform.SetParent(quests.transform, false);
 
 		SceneManager.sceneLoaded -= AfterBoardLoaded;
 		SceneManager.sceneLoaded += AfterBoardLoaded;
 		BuildBoardObjects(logic);
 		BuildBoardEnemies();
+		BuildBoardPvp(logic, gui);
 		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y].transform.position);
 		Show.Views.Clear();
 		Show.Views.Add(PrintBoard);
@@ -173,6 +177,12 @@ public static partial class Scenes
 					UnityEngine.Object.Destroy(blank.gameObject);
 					f.SetValue(c, null);
 				}
+		// the win screen's three stars; the quest-complete popup item (B24)
+		gui.winGameScreen.stars = Enumerable.Range(1, 3).Select(i => { var g = new GameObject("Star" + i); g.transform.SetParent(gui.winGameScreen.transform, false); return g; }).ToArray();
+		var questItem = Engine.NewPrefab("QuestPopupItem").AddComponent<QuestCompletePopupItem>();
+		questItem.iconQuest = Child<UI2DSprite>(questItem, "Icon"); questItem.iconQuestFrame = Child<UI2DSprite>(questItem, "Frame");
+		questItem.labelInfo = Child<UILabel>(questItem, "Info"); questItem.gameObject.AddComponent<TweenPosition>();
+		MonoBehaviourSingleton<QuestCompleteContainer>.Instance.prefabQuestPopupItem = questItem.gameObject;
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
 		MonoBehaviourSingleton<GameLogic>.Instance.CellBg = CellBgPrefab();
@@ -189,9 +199,11 @@ public static partial class Scenes
 		cell.SpriteRen = go.GetComponent<SpriteRenderer>();
 		cell.SpriteRenSelect = Child<SpriteRenderer>(cell, "Select");
 		cell.SpriteFrame = Child<SpriteRenderer>(cell, "Frame");
-		cell.HealthBar = new GameObject("HealthBar"); cell.HealthBar.transform.SetParent(go.transform, false);
+		cell.HealthBar = Child<SpriteRenderer>(cell, "HealthBar").gameObject; // an enemy's bar: border + "bar"
+		Child<SpriteRenderer>(cell.HealthBar.transform, "bar");
 		cell.Mark = new GameObject("Mark"); cell.Mark.transform.SetParent(go.transform, false);
 		cell.Level = new GameObject("Level"); cell.Level.transform.SetParent(go.transform, false);
+		Child<TextMesh>(cell.Level.transform, "LevelText"); // an enemy's level
 		return go;
 	}
 
@@ -270,6 +282,8 @@ public static class Floor
 	{
 		var d = ScriptableObject.CreateInstance<DungeonSO>();
 		d.name = "TestDungeon";
+		var game = Resources.Load<DungeonSO>("Dungeons/Dungeon1"); // the game's enemy spawners
+		d.spawner_1x1 = game.spawner_1x1; d.spawner_2x2 = game.spawner_2x2; d.spawner_3x3 = game.spawner_3x3; d.spawner_Hive_1 = game.spawner_Hive_1;
 		for (int i = 0; i < floorCsvs.Length; i++)
 		{
 			var info = ScriptableObject.CreateInstance<LevelInfo>();

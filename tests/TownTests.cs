@@ -1,0 +1,398 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// The town jobs (shared/jobs-town.md T01–T45) through the Town scene that host/TownScene.cs builds.
+public class TownTests
+{
+	static PersistenceData Save => PersistenceData.Instance;
+	static PlayerStats Stats => Save.SaveData.PlyStats;
+
+	/// Start, wait out the loading scene, play through the intro (first visit: the first tutorial starts).
+	/// A veteran has done the town tutorials: the town opens with its whole HUD.
+	static string EnterTown(bool veteran = false)
+	{
+		AdNetwork.LoadAds(0);
+		AchievementsManager.Triggered.Clear();
+		iOSBasicPlugin.Internet = false;
+		string dir = Play.Start();
+		ThroughIntro();
+		if (veteran)
+		{
+			for (int i = 0; i <= 10; i++) Save.SaveTutorial(i, true);
+			Save.Save();
+			Program.Start(dir);
+			ThroughIntro();
+		}
+		return dir;
+	}
+
+	static void ThroughIntro()
+	{
+		Engine.RunSeconds(3.5f);
+		Tap("IntroScenesManager.TapToPlay");
+		Engine.RunSeconds(2f);
+	}
+
+	static void Tap(string target, string arg = null) =>
+		Assert.Equal("tapped " + target, Commands.Tap(target, arg));
+
+	/// A bottom-menu button: the camera flies to the building, then its room opens.
+	static void Go(string button)
+	{
+		Tap("ContainerMapMenuLogic." + button);
+		Engine.RunSeconds(2f);
+	}
+
+	static bool Open<T>() where T : Component => Engine.Components<T>().Any();
+
+	[Fact]
+	public void T01_StartReachesTownWithFreshSaveAndFirstTutorial()
+	{
+		string dir = EnterTown();
+		Assert.Equal("Town", Play.Scene);
+		Assert.True(File.Exists(dir + PersistenceData.PlayerDataPath));
+		Assert.Equal(Declarations.MAX_BREAD_COUNT, Save.GetBreadCount());
+		Assert.False(GameManager.Instance.isFirstTimeTownScene);
+		Assert.Contains(Engine.Components<UILabel>(), l => l.text == Localization.Get("tutorial_0") || l.name == "labelText");
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T02_SaveIsLoadedByTheNextStartAndBackupReplacesMissingFile()
+	{
+		string dir = EnterTown();
+		Stats.StatsMoney = 1234;
+		Save.Save();
+		Save.Save(); // the second save copies the first to the backup
+		Program.Start(dir);
+		Assert.Equal(1234, Stats.StatsMoney);
+		File.Delete(dir + PersistenceData.PlayerDataPath);
+		Program.Start(dir);
+		Assert.Equal(1234, Stats.StatsMoney);
+		Assert.True(File.Exists(dir + PersistenceData.PlayerDataPath));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T07_BottomButtonsOpenTheRooms()
+	{
+		EnterTown();
+		Go("OnTownBakerBtnClick");
+		Assert.True(Open<BakerContainer>());
+		Go("OnMapBtnClick");
+		Assert.False(Open<BakerContainer>());
+		Assert.True(Open<MapSelectorsContainer>());
+		Go("OnTownBtnClick");
+		Assert.False(Open<MapSelectorsContainer>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T15_BakerSellsBreadForDiamondsAndForAWatchedAdOnly()
+	{
+		EnterTown();
+		Save.SaveData.breadCount = 10;
+		Stats.StatsDiamonds = 30;
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnShowBake");
+		Tap("LoafsContainer.OnUseDiamonds");
+		Assert.Equal(10 + Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
+		Assert.Equal(30 - Declarations.BREAD_DIAMOND_COST, Stats.StatsDiamonds);
+		Tap("LoafsContainer.OnUseDiamonds"); // 5 diamonds left: nothing bought
+		Assert.Equal(10 + Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
+		iOSBasicPlugin.Internet = true;
+		Tap("LoafsContainer.OnWatchAd"); // no ad ready
+		Assert.Equal(10 + Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
+		AdNetwork.LoadAds(1);
+		Tap("LoafsContainer.OnWatchAd");
+		Assert.Equal(10 + 2 * Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static LevelSelectPosition Pin(int level) =>
+		Engine.Components<LevelSelectPosition>(true).First(p => p.LevelNumber == level);
+
+	[Fact]
+	public void T10_MapUnlocksTheFirstDungeonOnlyUntilTheTutorialLevelIsDone()
+	{
+		EnterTown();
+		Go("OnMapBtnClick");
+		Assert.False(Pin(0).IsLocked());
+		Assert.True(Pin(1).IsLocked()); // gated by tutorial 2
+		Assert.True(Pin(5).IsLocked()); // behind the second map's lock (3 stars)
+		Assert.Equal("0", Engine.Components<LevelSelect>().First().labelLevelNumber.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T11_T16_DungeonWindowShowsQuestsAndStartLoadsTheBoardOrAsksForBread()
+	{
+		EnterTown();
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick");
+		var dungeon = GameManager.Instance.currentDungeon;
+		Assert.Equal(0, GameManager.Instance.currentDungeonLevelNumber);
+		Assert.Equal(dungeon.questIds.Length, Engine.Components<QuestItemContainer>().Count);
+		Save.SaveData.breadCount = 0;
+		Tap("LevelSelectContainer.OnLevelStartCliked");
+		Assert.True(Open<NoLoafsPopup>());
+		Stats.StatsDiamonds = Declarations.BREAD_DIAMOND_COST;
+		Tap("NoLoafsPopup.OnUseDiamonds");
+		Assert.Equal(Declarations.BREAD_ADD_INGAMEPLAY_COUNT, Save.GetBreadCount());
+		Assert.Equal(0, Stats.StatsDiamonds);
+		Engine.RunSeconds(2f);
+		Assert.Equal("Board", Play.Scene);
+		Assert.Equal(1, Save.SaveData.DungeonsAttempts[0]);
+	}
+
+	[Fact]
+	public void T18_T19_ChestShopSellsASilverChestForDiamondsAndItsRewardsAreGranted()
+	{
+		EnterTown();
+		Go("OnChestsShopClick");
+		Tap("BuyChest.OnClickChest"); // the silver chest (70002)
+		Tap("OpenChestPopup.OnBuy"); // no diamonds: the diamond shop opens, nothing is given
+		Assert.True(Open<ShopDiamondsPopup>());
+		Assert.False(Open<ChestRewardWindow>());
+		Tap("ShopDiamondsPopup.OnClose");
+		Stats.StatsDiamonds = Declarations.CHEST_SILVER_DIAM_COST;
+		int items = Save.SaveData.PlyPack.Backpack.Count(id => id > 0);
+		Tap("BuyChest.OnClickChest");
+		Tap("OpenChestPopup.OnBuy");
+		Engine.RunSeconds(5f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.InRange(Stats.StatsMoney, 50, 100);
+		Assert.InRange(Stats.StatsDiamonds, 2, 5);
+		Assert.True(Save.SaveData.PlyPack.Backpack.Count(id => id > 0) > items);
+		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+	}
+
+	[Fact]
+	public void T34_T35_UnpaidPurchasesGrantNoDiamondsAndNoVip()
+	{
+		EnterTown();
+		iOSBasicPlugin.Internet = true;
+		UM_InAppPurchaseManager.TestSetPurchased(DeclarationsIAP.IAP_MEDIUMPACK); // the store says paid; the receipt never validates
+		Go("OnDiamondsShopClick");
+		Tap("BuyDiamonds.OnClickBuy");
+		Tap("ContainerMapMenuLogic.OpenShopDiamonds");
+		Tap("ShopDiamondsPopup.OnClickBuy_1");
+		Tap("VipPackPopup.BuyClick");
+		Engine.RunSeconds(1f);
+		Assert.Equal(0, Stats.StatsDiamonds);
+		Assert.Equal(0, Stats.InAppBuyTotal);
+		Assert.False(Stats.IsSubscribe);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	/// How many of an item the backpack, equipment and storage hold.
+	static int Owned(int itemId) => Save.SaveData.PlyPack.itemsData.Where(d => d.itemId == itemId).Sum(d => d.itemCount);
+
+	static string Label(string name) => Engine.Components<UILabel>().First(l => l.name == name).text;
+
+	[Fact]
+	public void T40_HudShowsGoldDiamondsBreadAndStars()
+	{
+		EnterTown(veteran: true);
+		Stats.StatsMoney = 321;
+		Stats.StatsDiamonds = 45;
+		Save.SaveData.breadCount = 7;
+		Engine.RunSeconds(0.5f);
+		Assert.Equal("321", Label("Gold"));
+		Assert.Equal("45", Label("Diamonds"));
+		Assert.Equal("7", Label("Bread"));
+		Assert.Equal("0", Label("Stars"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T29_T30_SettingsSaveSoundAndRestartWipesTheSave()
+	{
+		string dir = EnterTown();
+		Go("OnTownSettingsBtnClick");
+		var settings = Engine.Components<SettingsContainer>().Single();
+		settings.soundToggle.value = false; // the toggle flips, then calls OnSound
+		Tap("SettingsContainer.OnSound");
+		Program.Start(dir);
+		Assert.False(Save.SaveData.Sfx);
+		ThroughIntro();
+		Stats.StatsMoney = 500;
+		Save.Save();
+		Go("OnTownSettingsBtnClick");
+		Tap("SettingsContainer.OnRestartGame");
+		Tap("RestartGameQuestion.ClickYes");
+		Engine.RunSeconds(1f);
+		Assert.Equal("Town", Play.Scene);
+		Assert.Equal(0, Stats.StatsMoney);
+		Assert.True(Engine.Components<IntroScenesManager>().Single().isIntroOpen);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T25_TavernSellsAHeroForDiamondsAndPicksIt()
+	{
+		EnterTown();
+		Go("OnTownTawernBtnClick");
+		Tap("TavernContainer.TavernShowShop");
+		Engine.Components<SelectHeroTavern>().Single(h => h.heroID == 1).OnSelectHeroClicked(); // the Huntress, 100 diamonds
+		Tap("TavernContainer.OnClickBuy");
+		Assert.True(Open<ShopDiamondsPopup>());
+		Assert.False(Save.IsHeroUnlocked(1));
+		Tap("ShopDiamondsPopup.OnClose");
+		Stats.StatsDiamonds = 120;
+		Tap("TavernContainer.OnClickBuy");
+		Assert.True(Save.IsHeroUnlocked(1));
+		Assert.Equal(1, Save.SaveData.PlayerPortraitId);
+		Assert.Equal(20, Stats.StatsDiamonds);
+		Assert.Contains(AchivementType.UnlockHero, AchievementsManager.Triggered);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T17_ShopOffersTimedItemsAndSellsOneForGold()
+	{
+		EnterTown();
+		Go("OnTownShopBtnClick");
+		Tap("ShopContainer.ShopShowShop");
+		var offers = Save.SaveData.itemsShopTimeDatas;
+		Assert.Equal(3, offers.Count);
+		var item = GameManager.Instance.itemsPresetsManager.GetPreset(offers[0].itemId);
+		int price = Helpers.GetItemBaseShopPrice(item.levelReq);
+		Tap("ItemShopTime.OnBuy"); // no gold: the gold-for-diamonds popup opens
+		Assert.True(Open<NoMoneyPopup>());
+		Assert.False(offers[0].bought);
+		Stats.StatsMoney = price + 10;
+		int owned = Owned(offers[0].itemId);
+		Tap("ItemShopTime.OnBuy");
+		Assert.True(offers[0].bought);
+		Assert.Equal(10, Stats.StatsMoney);
+		Assert.Equal(owned + 1, Owned(offers[0].itemId));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T13_T14_CompletedQuestsGiveExpStarsAndAStarChestOnce()
+	{
+		EnterTown();
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick");
+		var presets = Resources.Load<QuestPresetsSO>("QuestPresetsSO");
+		foreach (int id in GameManager.Instance.currentDungeon.questIds)
+			Save.SetQuestValue(id, presets.GetPreset(id).reqValue); // as the Board records them
+		Tap("LevelSelect.OnClick");
+		foreach (var quest in Engine.Components<QuestItemContainer>()) quest.RewardButtonCicked();
+		Assert.Equal(3, Save.GetCompletedQuestsCount());
+		Assert.Equal(5 + 10 + 15, Stats.StatsExp);
+		Tap("LevelSelect.OnClick");
+		Assert.Equal("3/3", Label("starsTotal"));
+		Tap("LevelSelectContainer.OnCollectReward1"); // the gold bag (70004)
+		Engine.RunSeconds(5f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.True(Save.IsRewardCollected(0, 0));
+		int gold = Stats.StatsMoney;
+		Assert.InRange(gold, 100, 150);
+		Tap("LevelSelectContainer.OnCollectReward1"); // collected: nothing more
+		Assert.Equal(gold, Stats.StatsMoney);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T36_T37_DailyChestNeedsAReadyAdAndAnAdUpgradesItToSilver()
+	{
+		string dir = EnterTown(veteran: true);
+		Engine.RunSeconds(3f);
+		Assert.False(Open<PushChestPopup>()); // no ad ready, no VIP: no daily chest
+		AdNetwork.LoadAds(2);
+		Program.Start(dir);
+		ThroughIntro();
+		Engine.RunSeconds(3f);
+		Assert.True(Open<PushChestPopup>());
+		Assert.Equal(System.DateTime.Now.DayOfYear, Stats.LastDayReward);
+		Tap("PushChestPopup.OnClickUgrade"); // watch an ad: wooden to silver
+		Tap("PushChestPopup.OnClickOpen");
+		Engine.RunSeconds(6f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.InRange(Stats.StatsMoney, 50, 100); // the silver chest's gold (a wooden one gives 10-30)
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T05_BackButtonClosesTheLastOpenedPanel()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownTawernBtnClick");
+		Tap("TavernContainer.TavernShowShop");
+		var tavern = Engine.Components<TavernContainer>().Single();
+		Assert.True(tavern.containerCharacters.activeSelf);
+		Input.SimulateKey(KeyCode.Escape);
+		Engine.Step();
+		Engine.RunSeconds(2f);
+		Assert.False(tavern.containerCharacters.activeSelf);
+		Assert.True(tavern.buttonsContainer.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T09_RoomTalkShowsTheCharactersDialogLineByLine()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnShowTalk");
+		Assert.Equal(Localization.Get("dialog_1_1"), Engine.Components<DialogBox>().Single().labelText.text);
+		Tap("DialogBox.OnNext");
+		Assert.Equal(Localization.Get("dialog_1_2"), Engine.Components<DialogBox>().Single().labelText.text);
+		Tap("DialogBox.OnNext");
+		Assert.False(Open<DialogBox>());
+		Assert.True(Engine.Components<BakerContainer>().Single().buttonsContainer.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static GameObject Find(string path) => Engine.Components<Holder>().Single().transform.Find(path).gameObject;
+
+	[Fact]
+	public void T45_CheatButtonsShowOnlyWithCheatsOnAndSkipTheTutorial()
+	{
+		EnterTown();
+		Assert.False(Find("HAX_DisableTutorial").activeSelf);
+		Assert.False(Find("MapMenuContainer/MapContainer/Scroll View/MapPage1/HAX_Unlock").activeSelf);
+		GameManager.Instance.cheatsEnabled = true;
+		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
+		Engine.RunSeconds(3f);
+		Assert.True(Find("HAX_DisableTutorial").activeSelf);
+		Assert.True(Find("MapMenuContainer/MapContainer/Scroll View/MapPage2/HAX_Unlock (1)").activeSelf);
+		Assert.True(GameManager.Instance.disableTutorials);
+		Assert.DoesNotContain(Engine.Components<FrameInfoText>(), f => f.labelText.text.StartsWith("Tutorial"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static void TapItem(int itemId) => Engine.Components<GameItem>().First(g => g.item != null && g.item.Id == itemId).GameItemOnClick();
+
+	static ItemData Data(int itemId) => Save.SaveData.PlyPack.itemsData.SingleOrDefault(d => d.itemId == itemId);
+
+	[Fact]
+	public void T21_T22_ItemDetailsEquipUnequipAndSellForGold()
+	{
+		EnterTown(veteran: true);
+		Go("OnHeroBtnClick");
+		TapItem(10047); // a sword in the backpack; the melee slot is empty
+		Assert.True(Open<PopupItem>());
+		Tap("PopupItem.OnEquip");
+		Engine.Step();
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY, Data(10047).containerType);
+		Assert.Equal(0, Data(10047).slotId);
+		TapItem(10047);
+		Tap("PopupItem.OnUnEquip");
+		Engine.Step();
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, Data(10047).containerType);
+		int price = Helpers.GetItemSellPrice(GameManager.Instance.itemsPresetsManager.GetPreset(10047), Data(10047).itemCount, Data(10047).level);
+		TapItem(10047);
+		Tap("PopupItem.OnSell");
+		Tap("PopupItem.OnSellConfirm");
+		Engine.Step();
+		Assert.Equal(price, Stats.StatsMoney);
+		Assert.Null(Data(10047));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
