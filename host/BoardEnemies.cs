@@ -17,5 +17,25 @@ public static partial class Scenes
 		var particles = Object.FindObjectOfType<ParticleManager>();
 		particles.fireBoss1Prefab.AddComponent<ParticleSystem>();
 		particles.prefabEmptySr.AddComponent<SpriteRenderer>();
+		// the bosses' HUD health bars (HealthbarManager.AddBossHealthBar): a grid in a panel, a bar prefab with its slider and labels
+		var bars = Object.FindObjectOfType<HealthbarManager>();
+		bars.panel = Child<UIPanel>(bars, "BossBars");
+		bars.grid = Child<UIGrid>(bars.panel, "Grid");
+		var bar = Engine.NewPrefab("Healthbar");
+		var hb = bar.AddComponent<HealthbarItem>();
+		hb.slider = Child<UISlider>(bar.transform, "Slider"); hb.labelName = Child<UILabel>(bar.transform, "Name"); hb.labelHealth = Child<UILabel>(bar.transform, "Health");
+		bars.prefabHealthbar = bar;
+		// a boss floor's entry: the hero arrives through the portal (an Animator child with the portrait's renderer)
+		var logic = Object.FindObjectOfType<GameLogic>();
+		logic.PortalSequence = new GameObject("PortalSequence");
+		var portal = Child<Animator>(logic.PortalSequence.transform, "Portal");
+		Child<SpriteRenderer>(portal, "Portrait");
+		logic.PortalSequence.SetActive(false);
+		// rock floors' rain (a ParticleSystem with a splash child) and thunder
+		logic.rain = Add<RainEffect>("RainEffect");
+		logic.rain.RainPrefab = Engine.NewPrefab("Rain");
+		Child<ParticleSystem>(Child<ParticleSystem>(logic.rain.RainPrefab.transform, "RainParticle"), "Splash");
+		logic.rain.ThunderPrefab = Engine.NewPrefab("Thunder");
+		Child<ParticleSystem>(logic.rain.ThunderPrefab.transform, "ThunderParticle");
 	}
 }

@@ -190,7 +190,7 @@ public static partial class Scenes
 		cell.SpriteFrame = Child<SpriteRenderer>(cell, "Frame");
 		cell.HealthBar = Child<SpriteRenderer>(cell, "HealthBar").gameObject; // an enemy's bar: border + "bar"
 		Child<SpriteRenderer>(cell.HealthBar.transform, "bar");
-		cell.Mark = new GameObject("Mark"); cell.Mark.transform.SetParent(go.transform, false);
+		cell.Mark = Child<SpriteRenderer>(cell, "Mark").gameObject;
 		cell.Level = new GameObject("Level"); cell.Level.transform.SetParent(go.transform, false);
 		Child<TextMesh>(cell.Level.transform, "LevelText"); // an enemy's level
 		return go;

@@ -28,11 +28,14 @@ public class EnemySkillEffectTests
 {
 	static bool AnyEffect(CellEffectType t) => Fight.Logic.BoardArr.Cast<Cell>().Any(c => c != null && c.cellEffects.Any(f => f != null && f.effectType == t));
 
-	[Theory] // B53 berserk, B54 armour up, B55 elemental armour, B59 mines, B60 traps: each skill puts its effect on the
-	// enemy's cell or on cells near the hero
+	[Theory] // B53 berserk, B54 armour up, B55 elemental armour, B56 fifth element, B57 block, B58 web, B59 mines, B60 traps:
+	// each skill puts its effect on the enemy's cell or on cells near the hero
 	[InlineData(17, typeof(ESkill_Berserk), CellEffectType.Berserk)]
 	[InlineData(1, typeof(ESkill_ArmorUp), CellEffectType.ArmorUp)]
 	[InlineData(46, typeof(ESkill_ElementalArmor), CellEffectType.ArmorElemental)]
+	[InlineData(30, typeof(ESkill_FifthElement), CellEffectType.Negative)]
+	[InlineData(2, typeof(ESkill_BlockCells), CellEffectType.Block)]
+	[InlineData(13, typeof(ESkill_WebCells), CellEffectType.Web)]
 	[InlineData(27, typeof(ESkill_Mines), CellEffectType.Mine)]
 	[InlineData(18, typeof(ESkill_MinesTrap), CellEffectType.Trap)]
 	public void SkillPutsItsEffect(int preset, Type skill, CellEffectType effect)
@@ -61,6 +64,25 @@ public class EnemySkillEffectTests
 		Fight.Spawn(6, 2, 1, typeof(ESkill_Heal), 3);
 		int hp = ally.live;
 		Assert.True(Fight.Until(() => ally.live > hp));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B64: an enemy with Steal takes gold (2 %) on its melee hit
+	public void StealTakesGold()
+	{
+		Fight.Enter();
+		Fight.Spawn(31, 1, 0, typeof(ESkill_Steal));
+		Fight.Hero.StatsMoney = 1000;
+		Assert.True(Fight.Until(() => Fight.Hero.StatsMoney < 1000));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B65: Spawn Ally puts a copy of the enemy on the board
+	public void SpawnAllyAddsEnemy()
+	{
+		Fight.Enter();
+		Fight.Spawn(58, 2, 1, typeof(ESkill_SpawnAlly));
+		Assert.True(Fight.Until(() => Fight.Logic.EnemyMan.GetEnemies().Count(x => !x.IsDeath() && x.id == 58) > 1));
 		Assert.Empty(Engine.Exceptions);
 	}
 
