@@ -52,12 +52,14 @@ public static partial class Scenes
 		logic.magicManager = magic;
 
 		var gui = Add<MainGUI>("MainGUI");
+		BuildBoardSkills(magic, gui);
 		var holder = Add<Holder>("Holder");
 		holder.backpackLogic = Backpack(holder);
 		logic.backpackLogic = holder.backpackLogic;
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_GameplayStart>(holder, 0), Tutorial<Tutorial_GameplayPlay>(holder, 1),
 			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 5), Tutorial<Tutorial_LittleMoves>(holder, 8),
 			Tutorial<Tutorial_ChestFoundBackpack>(holder, 9) };
+		BuildBoardTutorials(holder);
 		gui.levelupContainer = LevelUp(gui);
 		var fill = Add<FillUpManager>("FillUpManager");
 		var particles = Add<ParticleManager>("ParticleManager");
@@ -77,11 +79,14 @@ public static partial class Scenes
 		Add<TorchManager>("TorchManager"); Add<DiabloManager>("DiabloManager"); Add<WeatherManager>("WeatherManager");
 		Add<BoardArry>("BoardArry");
 		Add<PlayerLogic>("PlayerLogic");
+		var quests = Add<QuestCompleteContainer>("QuestCompleteContainer"); // "quest complete" popups stack in its container
+		quests.container = new GameObject("Popups"); quests.container.transform.SetParent(quests.transform, false);
 
 		SceneManager.sceneLoaded -= AfterBoardLoaded;
 		SceneManager.sceneLoaded += AfterBoardLoaded;
 		BuildBoardObjects(logic);
 		BuildBoardEnemies();
+		BuildBoardPvp(logic, gui);
 		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y].transform.position);
 		Show.Views.Clear();
 		Show.Views.Add(PrintBoard);
@@ -172,6 +177,12 @@ public static partial class Scenes
 					UnityEngine.Object.Destroy(blank.gameObject);
 					f.SetValue(c, null);
 				}
+		// the win screen's three stars; the quest-complete popup item (B24)
+		gui.winGameScreen.stars = Enumerable.Range(1, 3).Select(i => { var g = new GameObject("Star" + i); g.transform.SetParent(gui.winGameScreen.transform, false); return g; }).ToArray();
+		var questItem = Engine.NewPrefab("QuestPopupItem").AddComponent<QuestCompletePopupItem>();
+		questItem.iconQuest = Child<UI2DSprite>(questItem, "Icon"); questItem.iconQuestFrame = Child<UI2DSprite>(questItem, "Frame");
+		questItem.labelInfo = Child<UILabel>(questItem, "Info"); questItem.gameObject.AddComponent<TweenPosition>();
+		MonoBehaviourSingleton<QuestCompleteContainer>.Instance.prefabQuestPopupItem = questItem.gameObject;
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
 		MonoBehaviourSingleton<GameLogic>.Instance.CellBg = CellBgPrefab();

@@ -187,6 +187,9 @@ public class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	/// How many of an item the backpack, equipment and storage hold.
+	static int Owned(int itemId) => Save.SaveData.PlyPack.itemsData.Where(d => d.itemId == itemId).Sum(d => d.itemCount);
+
 	static string Label(string name) => Engine.Components<UILabel>().First(l => l.name == name).text;
 
 	[Fact]
@@ -244,6 +247,152 @@ public class TownTests
 		Assert.Equal(1, Save.SaveData.PlayerPortraitId);
 		Assert.Equal(20, Stats.StatsDiamonds);
 		Assert.Contains(AchivementType.UnlockHero, AchievementsManager.Triggered);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T17_ShopOffersTimedItemsAndSellsOneForGold()
+	{
+		EnterTown();
+		Go("OnTownShopBtnClick");
+		Tap("ShopContainer.ShopShowShop");
+		var offers = Save.SaveData.itemsShopTimeDatas;
+		Assert.Equal(3, offers.Count);
+		var item = GameManager.Instance.itemsPresetsManager.GetPreset(offers[0].itemId);
+		int price = Helpers.GetItemBaseShopPrice(item.levelReq);
+		Tap("ItemShopTime.OnBuy"); // no gold: the gold-for-diamonds popup opens
+		Assert.True(Open<NoMoneyPopup>());
+		Assert.False(offers[0].bought);
+		Stats.StatsMoney = price + 10;
+		int owned = Owned(offers[0].itemId);
+		Tap("ItemShopTime.OnBuy");
+		Assert.True(offers[0].bought);
+		Assert.Equal(10, Stats.StatsMoney);
+		Assert.Equal(owned + 1, Owned(offers[0].itemId));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T13_T14_CompletedQuestsGiveExpStarsAndAStarChestOnce()
+	{
+		EnterTown();
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick");
+		var presets = Resources.Load<QuestPresetsSO>("QuestPresetsSO");
+		foreach (int id in GameManager.Instance.currentDungeon.questIds)
+			Save.SetQuestValue(id, presets.GetPreset(id).reqValue); // as the Board records them
+		Tap("LevelSelect.OnClick");
+		foreach (var quest in Engine.Components<QuestItemContainer>()) quest.RewardButtonCicked();
+		Assert.Equal(3, Save.GetCompletedQuestsCount());
+		Assert.Equal(5 + 10 + 15, Stats.StatsExp);
+		Tap("LevelSelect.OnClick");
+		Assert.Equal("3/3", Label("starsTotal"));
+		Tap("LevelSelectContainer.OnCollectReward1"); // the gold bag (70004)
+		Engine.RunSeconds(5f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.True(Save.IsRewardCollected(0, 0));
+		int gold = Stats.StatsMoney;
+		Assert.InRange(gold, 100, 150);
+		Tap("LevelSelectContainer.OnCollectReward1"); // collected: nothing more
+		Assert.Equal(gold, Stats.StatsMoney);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T36_T37_DailyChestNeedsAReadyAdAndAnAdUpgradesItToSilver()
+	{
+		string dir = EnterTown(veteran: true);
+		Engine.RunSeconds(3f);
+		Assert.False(Open<PushChestPopup>()); // no ad ready, no VIP: no daily chest
+		AdNetwork.LoadAds(2);
+		Program.Start(dir);
+		ThroughIntro();
+		Engine.RunSeconds(3f);
+		Assert.True(Open<PushChestPopup>());
+		Assert.Equal(System.DateTime.Now.DayOfYear, Stats.LastDayReward);
+		Tap("PushChestPopup.OnClickUgrade"); // watch an ad: wooden to silver
+		Tap("PushChestPopup.OnClickOpen");
+		Engine.RunSeconds(6f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.InRange(Stats.StatsMoney, 50, 100); // the silver chest's gold (a wooden one gives 10-30)
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T05_BackButtonClosesTheLastOpenedPanel()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownTawernBtnClick");
+		Tap("TavernContainer.TavernShowShop");
+		var tavern = Engine.Components<TavernContainer>().Single();
+		Assert.True(tavern.containerCharacters.activeSelf);
+		Input.SimulateKey(KeyCode.Escape);
+		Engine.Step();
+		Engine.RunSeconds(2f);
+		Assert.False(tavern.containerCharacters.activeSelf);
+		Assert.True(tavern.buttonsContainer.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T09_RoomTalkShowsTheCharactersDialogLineByLine()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnShowTalk");
+		Assert.Equal(Localization.Get("dialog_1_1"), Engine.Components<DialogBox>().Single().labelText.text);
+		Tap("DialogBox.OnNext");
+		Assert.Equal(Localization.Get("dialog_1_2"), Engine.Components<DialogBox>().Single().labelText.text);
+		Tap("DialogBox.OnNext");
+		Assert.False(Open<DialogBox>());
+		Assert.True(Engine.Components<BakerContainer>().Single().buttonsContainer.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static GameObject Find(string path) => Engine.Components<Holder>().Single().transform.Find(path).gameObject;
+
+	[Fact]
+	public void T45_CheatButtonsShowOnlyWithCheatsOnAndSkipTheTutorial()
+	{
+		EnterTown();
+		Assert.False(Find("HAX_DisableTutorial").activeSelf);
+		Assert.False(Find("MapMenuContainer/MapContainer/Scroll View/MapPage1/HAX_Unlock").activeSelf);
+		GameManager.Instance.cheatsEnabled = true;
+		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
+		Engine.RunSeconds(3f);
+		Assert.True(Find("HAX_DisableTutorial").activeSelf);
+		Assert.True(Find("MapMenuContainer/MapContainer/Scroll View/MapPage2/HAX_Unlock (1)").activeSelf);
+		Assert.True(GameManager.Instance.disableTutorials);
+		Assert.DoesNotContain(Engine.Components<FrameInfoText>(), f => f.labelText.text.StartsWith("Tutorial"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static void TapItem(int itemId) => Engine.Components<GameItem>().First(g => g.item != null && g.item.Id == itemId).GameItemOnClick();
+
+	static ItemData Data(int itemId) => Save.SaveData.PlyPack.itemsData.SingleOrDefault(d => d.itemId == itemId);
+
+	[Fact]
+	public void T21_T22_ItemDetailsEquipUnequipAndSellForGold()
+	{
+		EnterTown(veteran: true);
+		Go("OnHeroBtnClick");
+		TapItem(10047); // a sword in the backpack; the melee slot is empty
+		Assert.True(Open<PopupItem>());
+		Tap("PopupItem.OnEquip");
+		Engine.Step();
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY, Data(10047).containerType);
+		Assert.Equal(0, Data(10047).slotId);
+		TapItem(10047);
+		Tap("PopupItem.OnUnEquip");
+		Engine.Step();
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, Data(10047).containerType);
+		int price = Helpers.GetItemSellPrice(GameManager.Instance.itemsPresetsManager.GetPreset(10047), Data(10047).itemCount, Data(10047).level);
+		TapItem(10047);
+		Tap("PopupItem.OnSell");
+		Tap("PopupItem.OnSellConfirm");
+		Engine.Step();
+		Assert.Equal(price, Stats.StatsMoney);
+		Assert.Null(Data(10047));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
