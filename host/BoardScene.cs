@@ -57,7 +57,7 @@ public static partial class Scenes
 		holder.backpackLogic = Backpack(holder);
 		logic.backpackLogic = holder.backpackLogic;
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_GameplayStart>(holder, 0), Tutorial<Tutorial_GameplayPlay>(holder, 1),
-			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 5), Tutorial<Tutorial_LittleMoves>(holder, 8),
+			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 7), Tutorial<Tutorial_LittleMoves>(holder, 8),
 			Tutorial<Tutorial_ChestFoundBackpack>(holder, 9) };
 		BuildBoardTutorials(holder);
 		gui.levelupContainer = LevelUp(gui);
@@ -135,7 +135,7 @@ public static partial class Scenes
 			var slot = Child<BackpackDragAndDropContainer>(inv.transform, "InventorySlot" + i);
 			slot.slotId = i; slot.ContainerType = BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY;
 		}
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < 3; i++)
 		{
 			var slot = Child<BackpackDragAndDropContainer>(chests.transform, "ChestSlot" + i);
 			slot.slotId = i; slot.gameObject.AddComponent<BoxCollider>(); slot.gameObject.AddComponent<Animator>(); slot.ContainerType = BackpackDragAndDropContainer.CONTAINER_TYPE.CHESTS;

@@ -31,9 +31,6 @@ public static partial class Scenes
 		for (int i = 0; i < inv.Length; i++) { inv[i].gameObject.AddComponent<BoxCollider>(); inv[i].ValidItemType = inventorySlotTypes[i]; }
 		(bp.inventoryWeaponCloseSlot, bp.inventoryWeaponRangeSlot) = (inv[0], inv[1]);
 		(bp.inventoryMagicSlot_1, bp.inventoryMagicSlot_2, bp.inventoryMagicSlot_3) = (inv[2], inv[3], inv[4]);
-		// PlayerBackpack keeps 3 chest slots (SaveBackpack indexes it by the scene's slots)
-		foreach (var extra in bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Skip(new PlayerBackpack().ChestSlots.Length))
-			Object.DestroyImmediate(extra.gameObject);
 		bp.prefabFrameItemSlot.AddComponent<BoxCollider>();
 		ItemPopup(MonoBehaviourSingleton<MainGUI>.Instance);
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
