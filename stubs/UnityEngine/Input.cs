@@ -4,11 +4,11 @@
 //   Input.SimulateTouch(Vector2 pos, TouchPhase phase, int fingerId = 0)  adds a touch to the next frame's Input.touches.
 //       Finger 0 also drives the mouse as Unity does on phones: mousePosition follows it, Began presses button 0
 //       (GetMouseButtonDown/GetButtonDown("Fire1") for that frame), Ended/Canceled releases it.
-//   Input.SimulateMouse(Vector2 pos, bool pressed)  moves the mouse; a change of `pressed` gives Down/Up for the next frame.
+//   Input.SimulateMouse(Vector2 pos, bool pressed)  moves the mouse; a press gives Down for the next frame.
 //   Input.SimulateKey(KeyCode key)  GetKeyDown(key) is true for the next frame.
 //   Input.acceleration  settable (zero by default).
 //   Input.ClearSimulated()  forgets all of it.
-// Touches, Down/Up edges and key presses last for exactly one Engine.Step (cleared at its end); the mouse position
+// Touches, Down edges and key presses last for exactly one Engine.Step (cleared at its end); the mouse position
 // and the held button last until changed.
 using System.Collections.Generic;
 using System.Linq;
@@ -31,21 +31,17 @@ namespace UnityEngine
 	{
 		static readonly List<Touch> frameTouches = new List<Touch>();
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		static bool mouseHeld, mouseDown, mouseUp;
+		static bool mouseHeld, mouseDown;
 		public static bool touchPressureSupported = false;
 		public static Vector3 acceleration { get; set; }
 		public static Vector3 mousePosition { get; private set; }
 		public static Touch[] touches => frameTouches.ToArray();
-		public static int touchCount => frameTouches.Count;
-		public static Touch GetTouch(int index) => frameTouches[index];
 
 		public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
-		public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
 		/// "Fire1" is mouse button 0.
 		public static bool GetButton(string buttonName) => buttonName == "Fire1" && mouseHeld;
 		public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" && mouseDown;
-		public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && mouseUp;
 		public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
 
 		public static void SimulateTouch(Vector2 pos, TouchPhase phase, int fingerId = 0)
@@ -59,16 +55,15 @@ namespace UnityEngine
 		{
 			mousePosition = pos;
 			if (pressed && !mouseHeld) mouseDown = true;
-			if (!pressed && mouseHeld) mouseUp = true;
 			mouseHeld = pressed;
 		}
 		public static void SimulateKey(KeyCode key) => keysDown.Add(key);
 		public static void ClearSimulated()
 		{
 			frameTouches.Clear(); keysDown.Clear();
-			mouseHeld = mouseDown = mouseUp = false;
+			mouseHeld = mouseDown = false;
 			mousePosition = Vector3.zero; acceleration = Vector3.zero;
 		}
-		internal static void EndFrame() { frameTouches.Clear(); keysDown.Clear(); mouseDown = mouseUp = false; }
+		internal static void EndFrame() { frameTouches.Clear(); keysDown.Clear(); mouseDown = false; }
 	}
 }

@@ -19,18 +19,15 @@ namespace UnityEngine
 		public static void Break() { }
 	}
 
-	/// Game time advances by Engine.FrameTime x timeScale each Engine.Step; realtimeSinceStartup and unscaledTime
-	/// advance by Engine.FrameTime (simulated, so runs are repeatable).
+	/// Game time advances by Engine.FrameTime x timeScale each Engine.Step; realtimeSinceStartup
+	/// advances by Engine.FrameTime (simulated, so runs are repeatable).
 	public static class Time
 	{
 		internal static double timeD, unscaledD;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime => Engine.FrameTime * timeScale;
-		public static float unscaledDeltaTime => Engine.FrameTime;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float time => (float)timeD;
-		public static float unscaledTime => (float)unscaledD;
 		public static float realtimeSinceStartup => (float)unscaledD;
 		internal static void Advance() { frameCount++; unscaledD += Engine.FrameTime; timeD += (double)Engine.FrameTime * timeScale; }
 		internal static void ResetClock() { timeD = unscaledD = 0; frameCount = 0; timeScale = 1f; }

@@ -38,7 +38,6 @@ namespace UnityEngine
 		}
 
 		public static void Register(string path, Object asset) => registered[path] = asset;
-		public static void Unregister(string path) => registered.Remove(path);
 		internal static void ClearCache() { cache.Clear(); registered.Clear(); }
 
 		public static Object Load(string path) => Load(path, typeof(Object));
