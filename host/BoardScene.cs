@@ -84,6 +84,8 @@ public static partial class Scenes
 
 		SceneManager.sceneLoaded -= AfterBoardLoaded;
 		SceneManager.sceneLoaded += AfterBoardLoaded;
+		// DecorationsSO.secret ("Prefabs/SecretElem"): the secret area's parent that CreateSecret clones (floors with a SECRET)
+		Resources.Register("Prefabs/SecretElem", Engine.NewPrefab("SecretElem").AddComponent<SecretElem>());
 		BuildBoardObjects(logic);
 		BuildBoardEnemies();
 		BuildBoardPvp(logic, gui);
@@ -186,6 +188,11 @@ public static partial class Scenes
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
 		MonoBehaviourSingleton<GameLogic>.Instance.CellBg = CellBgPrefab();
+		// ParticleManager.Awake switches its template fireBoss1Prefab off; the skills' shot (FireBoss1) needs an active one
+		var shot = Engine.NewPrefab("FireBoss1Shot"); shot.AddComponent<ParticleSystem>();
+		UnityEngine.Object.FindObjectOfType<ParticleManager>().fireBoss1Prefab = shot;
+		var secretBg = Engine.NewPrefab("SecretBg"); secretBg.AddComponent<SpriteRenderer>(); // a secret area's cover tile (B29)
+		MonoBehaviourSingleton<GameLogic>.Instance.secretManager.secretPrefab = secretBg;
 	}
 
 	static GameObject CellPrefab()

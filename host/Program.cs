@@ -13,6 +13,9 @@ public static class Program
 		string data = Path.Combine(Path.GetTempPath(), "DarkestHunters");
 		for (int i = 0; i < args.Length - 1; i++)
 			if (args[i] == "--data") data = args[i + 1];
+		// the game reseeds Random from the clock in places (DungeonSO.GenerateChests): the start replays a command file the same way
+		int reseeds = 0;
+		UnityEngine.Random.SeedFilter = seed => UnityEngine.Random.DefaultSeed + 7919 * reseeds++;
 		Start(data);
 		var commands = new Commands(Console.Out);
 		string line;

@@ -41,7 +41,9 @@ namespace UnityEngine
 		/// The seed that Engine.Reset uses.
 		public static int DefaultSeed { get; set; } = 12345;
 		static System.Random rng = new System.Random(DefaultSeed);
-		public static void InitState(int seed) => rng = new System.Random(seed);
+		/// The start may map the seeds the game passes (some come from the clock) so that a command file replays the same.
+		public static Func<int, int> SeedFilter { get; set; }
+		public static void InitState(int seed) => rng = new System.Random(SeedFilter != null ? SeedFilter(seed) : seed);
 		/// [min, max) for ints; min when max <= min.
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 		/// [min, max] for floats.

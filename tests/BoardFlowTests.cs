@@ -1,0 +1,123 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Board flow jobs played as the start plays them: from the town through its taps (B1), or a CSV floor entered
+// through Floor; input as the start feeds it (drags over cells, taps on handlers); turns run until the game settles.
+public class BoardFlowTests
+{
+	static PersistenceData Save => PersistenceData.Instance;
+	static GameLogic Logic => Floor.Logic;
+
+	static void Tap(string target) => Assert.Equal("tapped " + target, Commands.Tap(target, null));
+	static void Drag(params (int x, int y)[] cells) { Commands.Drag(cells.ToList()); Floor.Settle(); }
+	static Cell Gem(int x, int y, Cell.TYPE t) { Floor.At(x, y).InitRegular(x, y, false, t); return Floor.At(x, y); }
+
+	static void EnterCsv(string csv)
+	{
+		AdNetwork.LoadAds(0);
+		iOSBasicPlugin.Internet = false;
+		Play.Start();
+		Floor.Enter(Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, csv));
+	}
+
+	[Fact] // B1: town -> map -> dungeon 0 -> Play: the Board scene builds the dungeon's first floor; a move costs one bread
+	public void PlayFromTheMapEntersTheFirstFloorAndAMoveSpendsBread()
+	{
+		Play.Start();
+		Engine.RunSeconds(3.5f);
+		Tap("IntroScenesManager.TapToPlay");
+		Engine.RunSeconds(2f);
+		Tap("ContainerMapMenuLogic.Hax_DisableTutorial"); // as board.txt: the gameplay tutorial is its own job (B128)
+		Engine.RunSeconds(2f);
+		Tap("ContainerMapMenuLogic.OnMapBtnClick");
+		Engine.RunSeconds(2f);
+		Tap("LevelSelect.OnClick");
+		Tap("LevelSelectContainer.OnLevelStartCliked");
+		Engine.RunSeconds(3f);
+		Assert.Equal("Board", Play.Scene);
+		Assert.True(Floor.Settle());
+		Assert.Same(GameManager.Instance.dungeonsManager.GetDungeon(0), Logic.dungeon);
+		Assert.Equal(0, Logic.dungeon.curLevelIndex);
+		Assert.Equal(Cell.TYPE.T_PLAYER, Logic.FindPlayer().Type);
+		Assert.Contains(Logic.BoardArr.Cast<Cell>(), c => c != null && c.Type == Cell.TYPE.T_DOOR);
+		Assert.Equal(1, Save.SaveData.DungeonsAttempts[0]);
+		int bread = Save.GetBreadCount();
+		Assert.Equal(bread, Floor.Hero.StatsBread);
+		var hero = Logic.FindPlayer();
+		var next = Logic.BoardArr.Cast<Cell>().First(c => c != null && c.IsRegularType() && Mathf.Abs(c.X - hero.X) <= 1 && Mathf.Abs(c.Y - hero.Y) <= 1);
+		Drag((hero.X, hero.Y), (next.X, next.Y));
+		Assert.Equal(bread - 1, Save.GetBreadCount());
+		Assert.Equal(bread - 1, Floor.Hero.StatsBread);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B12 (via B9's CheckOnGameLose): the last bread eaten mid-floor opens NoLoafsPopup; no ad ready -> nothing;
+	       // a ready ad -> +25 bread and play goes on; next time 25 diamonds buy the 25 loaves
+	public void OutOfBreadOffersAnAdOrDiamondsAndPlayGoesOn()
+	{
+		EnterCsv("0,0,0,0\n0,10,0,0\n0,0,0,0\n");
+		Save.SaveData.breadCount = 1;
+		Drag((1, 1), (2, 1));
+		Engine.RunSeconds(1f);
+		var popup = Holder.Instance.noLoafsPopup;
+		Assert.Equal(0, Save.GetBreadCount());
+		Assert.True(popup.gameObject.activeSelf);
+
+		iOSBasicPlugin.Internet = true;
+		Tap("NoLoafsPopup.OnWatchAd");
+		Assert.Equal(0, Save.GetBreadCount()); // no ad ready: no bread
+		AdNetwork.LoadAds(1);
+		Tap("NoLoafsPopup.OnWatchAd");
+		Engine.RunSeconds(1f);
+		Assert.Equal(Declarations.BREAD_ADD_INGAMEPLAY_COUNT, Save.GetBreadCount());
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.True(Floor.Settle());
+		Assert.Equal(GameLogic.STATE.ST_DONOTHING, Logic.State);
+
+		Save.SaveData.breadCount = 1;
+		Save.SaveData.PlyStats.StatsDiamonds = Declarations.BREAD_DIAMOND_COST;
+		Drag((2, 1), (2, 2));
+		Engine.RunSeconds(1f);
+		Assert.True(popup.gameObject.activeSelf);
+		Tap("NoLoafsPopup.OnUseDiamonds");
+		Assert.Equal(Declarations.BREAD_ADD_INGAMEPLAY_COUNT, Save.GetBreadCount());
+		Assert.Equal(0, Save.SaveData.PlyStats.StatsDiamonds);
+		Assert.Equal(Declarations.BREAD_ADD_INGAMEPLAY_COUNT, Floor.Hero.StatsBread);
+		Assert.True(Floor.Settle());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B16: a chain of 5 red gems ending in a horizontal step makes a red LINE_X special with fire power
+	public void FiveGemChainMakesALineSpecialOfItsColour()
+	{
+		EnterCsv("0,0,0,0,0,0,0\n10,0,0,0,0,0,0\n0,0,0,0,0,0,0\n");
+		for (int x = 1; x <= 5; x++) Gem(x, 1, Cell.TYPE.T_ATTACK);
+		Gem(6, 1, Cell.TYPE.T_HEALTH);
+		Drag((0, 1), (1, 1), (2, 1), (3, 1), (4, 1), (5, 1));
+		var specials = Logic.BoardArr.Cast<Cell>().Where(c => c != null && c.specialType != Cell.SPECIALTYPE.NONE).ToList();
+		var special = Assert.Single(specials);
+		Assert.Equal(Cell.SPECIALTYPE.LINE_X, special.specialType);
+		Assert.Equal(Cell.TYPE.T_ATTACK, special.Type);
+		Assert.Contains(special.cellEffects, e => e is CellEffectPower p && p.damageType == DamageType.Fire);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B17: a LINE_X special walked over blasts its row at the path end: the enemy in the row is hurt, the special is spent
+	public void WalkedLineSpecialBlastsItsRowAndHurtsTheEnemyInIt()
+	{
+		AdNetwork.LoadAds(0);
+		Play.Start();
+		var d = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, "0,0,0,0,0,0\n10,0,0,0,0,0\n0,0,0,0,20:1,0\n0,0,0,0,0,0\n");
+		d.levels[0].enemies.Add(new EnemyInstance(4, 2, Resources.Load<EnemyPresetsManager>("EnemyPresetsManager").GetPreset(20), 0));
+		Floor.Enter(d);
+		var enemy = Logic.EnemyMan.GetEnemies().First();
+		int live = enemy.live;
+		Gem(1, 2, Cell.TYPE.T_ATTACK).SetSpecial(Cell.SPECIALTYPE.LINE_X, DamageType.Fire);
+		Gem(2, 2, Cell.TYPE.T_ATTACK);
+		Drag((0, 1), (1, 2), (2, 2));
+		Assert.DoesNotContain(Logic.BoardArr.Cast<Cell>(), c => c != null && c.specialType != Cell.SPECIALTYPE.NONE);
+		Assert.True(enemy.live < live || enemy.IsDeath());
+		Assert.Empty(Engine.Exceptions);
+	}
+}
