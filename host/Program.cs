@@ -13,9 +13,6 @@ public static class Program
 		string data = Path.Combine(Path.GetTempPath(), "DarkestHunters");
 		for (int i = 0; i < args.Length - 1; i++)
 			if (args[i] == "--data") data = args[i + 1];
-		// the game reseeds Random from the clock in places (DungeonSO.GenerateChests): the start replays a command file the same way
-		int reseeds = 0;
-		UnityEngine.Random.SeedFilter = seed => UnityEngine.Random.DefaultSeed + 7919 * reseeds++;
 		Start(data);
 		var commands = new Commands(Console.Out);
 		string line;
@@ -28,6 +25,9 @@ public static class Program
 	public static void Start(string dataFolder)
 	{
 		Engine.Reset();
+		// the game reseeds Random from the clock in places (DungeonSO.GenerateChests): the start replays a run the same way
+		int reseeds = 0;
+		UnityEngine.Random.SeedFilter = seed => UnityEngine.Random.DefaultSeed + 7919 * reseeds++;
 		Directory.CreateDirectory(dataFolder);
 		Application.persistentDataPath = dataFolder;
 		Scenes.Register();

@@ -18,6 +18,8 @@ public class BoardPlayTests
 		var presets = Resources.Load<EnemyPresetsManager>("EnemyPresetsManager");
 		foreach (var e in enemies) d.levels[0].enemies.Add(new EnemyInstance(e.x, e.y, presets.GetPreset(e.id), 0));
 		Floor.Enter(d);
+		foreach (var c in Logic.BoardArr) // the floor's random diamond would block the walks the tests make
+			if (c && c.Type == Cell.TYPE.T_DIAMOND) Skills.Gem(c.X, c.Y, Cell.TYPE.T_MONEY);
 		return d;
 	}
 
