@@ -133,11 +133,18 @@ public class BoardObjectsTests
 	[Fact] // B34: a level-placed freeze comes back on its cell after the hero walks off and the board refills
 	public void FrozenPlaceRefreezesAfterRefill()
 	{
-		Enter();
+		var game = Enter();
+		// the start's random diamond (AddDiamondsOnBoard) may have taken the frozen gem: a gem again, with the level's kept freeze
+		if (Floor.At(4, 4).Type == Cell.TYPE.T_DIAMOND) Floor.At(4, 4).InitRegular(4, 4);
+		Assert.NotNull(game.GetFrozenPlace(4, 4));
+		game.RefreshFrozenEffects();
 		Assert.NotNull(Floor.At(4, 4).freezeEffect);
 		Walk((3, 3), (4, 4));
 		Assert.Equal(new Vector2(4, 4), Hero.GetPos());
-		Walk((4, 4), (3, 4));
+		// the floor's enemy follows the hero onto (3,3) or (3,4), whichever its random path picks: step off onto the other
+		var off = Floor.At(3, 4).Type == Cell.TYPE.T_ENEMY ? (3, 3) : (3, 4);
+		Walk((4, 4), off);
+		Assert.Equal(new Vector2(off.Item1, off.Item2), Hero.GetPos());
 		Assert.NotNull(Floor.At(4, 4).freezeEffect);
 		Assert.True(Floor.At(4, 4).IsRegularType());
 		NoErrors();

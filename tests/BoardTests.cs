@@ -24,7 +24,10 @@ public class BoardTests
 		Assert.Equal(Cell.TYPE.T_HOLE, Floor.At(3, 3).Type); // a wall: drawn, not walkable
 		Assert.True(Floor.At(3, 3).SpriteRen.enabled);
 		Assert.Equal(Cell.TYPE.T_DOOR, Floor.At(4, 3).Type);
-		Assert.True(Cell.IsRegularType((int)Floor.At(0, 0).Type));
+		// the "0" cells are gems, but for the one the start's random diamond (AddDiamondsOnBoard) took
+		var zeros = Room.Trim().Split('\n').SelectMany((row, y) => row.Split(',').Select((v, x) => (v, x, y))).Where(c => c.v == "0").Select(c => Floor.At(c.x, c.y)).ToList();
+		Assert.Single(zeros, c => c.Type == Cell.TYPE.T_DIAMOND);
+		Assert.All(zeros.Where(c => c.Type != Cell.TYPE.T_DIAMOND), c => Assert.True(Cell.IsRegularType((int)c.Type)));
 		Assert.Empty(Engine.Exceptions);
 	}
 
