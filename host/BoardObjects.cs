@@ -21,6 +21,8 @@ public static partial class Scenes
 		bp.diamondPrefab = Engine.NewPrefab("ChestDiamond");
 		Part(bp.diamondPrefab, "label").AddComponent<UILabel>();
 
+		ChestWindows(MonoBehaviourSingleton<Holder>.Instance); // the chest question (B26) and its reward window, as in the town
+
 		// the "+N" texts over collected diamonds and hits
 		var texts = new GameObject("TextManager").AddComponent<TextManager>();
 		Part(texts.gameObject, "Anchor");

@@ -143,7 +143,12 @@ public static partial class Scenes
 		menu.containerChestsShop = Child(m, "ChestsShopContainer");
 		foreach (var id in new[] { 70002, 70003, 70006 })
 			Child<BuyChest>(menu.containerChestsShop.transform, "BuyChest" + id).chestId = id;
+		ChestWindows(holder);
+	}
 
+	/// The chest popup (its rewards table, buy button, labels) and the reward window; the town's and the board's.
+	static void ChestWindows(Holder holder)
+	{
 		var popup = Child<OpenChestPopup>(holder.transform, "OpenChestPopup");
 		popup.spriteList = new Sprite[7];
 		for (int i = 0; i < popup.spriteList.Length; i++) popup.spriteList[i] = Sprite.Blank("chest" + i);

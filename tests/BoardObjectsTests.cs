@@ -149,4 +149,29 @@ public class BoardObjectsTests
 		Assert.True(Floor.At(4, 4).IsRegularType());
 		NoErrors();
 	}
+
+	[Fact] // B26: with every chest slot taken, a chain onto a chest asks; opening it now costs its diamonds and shows its rewards
+	public void FullBackpackChestIsOpenedNowForDiamonds()
+	{
+		var game = Enter();
+		var save = MonoBehaviourSingleton<PersistenceData>.Instance;
+		save.SaveTutorial(MonoBehaviourSingleton<Holder>.Instance.GetTutororial("Tutorial_ChestFoundBackpack").id, true);
+		while (game.backpackLogic.GetBackbackFreeSlotId_Chest() > -1) Assert.True(game.backpackLogic.AddItemToBackpack(70000, 1));
+		var popup = MonoBehaviourSingleton<Holder>.Instance.openChestPopup;
+		Walk((3, 3), (2, 2));
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal(Cell.TYPE.T_CHEST, Floor.At(2, 2).Type); // asked, not taken
+		Assert.Equal(new Vector2(3, 3), Hero.GetPos());
+		var stats = save.SaveData.PlyStats;
+		int price = Helpers.GetDiamondPriceByTime(ASingleton<GameManager>.Instance.itemsPresetsManager.GetPreset(70000).value);
+		stats.StatsDiamonds = price;
+		int spent = stats.DiamondsSpentTotal;
+		Commands.Tap("OpenChestPopup.OnOpenChest", null);
+		Assert.True(Floor.Settle());
+		Assert.Equal(spent + price, stats.DiamondsSpentTotal);
+		Assert.True(MonoBehaviourSingleton<Holder>.Instance.chestRewardWindow.IsOpen());
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.NotEqual(Cell.TYPE.T_CHEST, Floor.At(2, 2)?.Type);
+		NoErrors();
+	}
 }

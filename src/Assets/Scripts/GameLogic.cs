@@ -390,6 +390,10 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>{
                 {
                     this.BoardArr[i, j].InitExtraType(i, j, Cell.TYPE.T_STONE_BOMB, data.Id);
                 }
+                else if (type >= Cell.TYPE.T_ORB_BROKEN_RED && type <= Cell.TYPE.T_ORB_BROKEN_YELLOW)
+                {
+                    this.BoardArr[i, j].InitExtraType(i, j, type, data.Id);
+                }
                 if (BoardArr[i,j] != null && data != null)
                 {
 
