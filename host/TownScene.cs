@@ -1,5 +1,6 @@
 // The Town scene's root objects (the hub, the map, the rooms and the popups), built in code: only what the town jobs
 // need; the engine stand-in fills the other serialized fields with blanks.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -33,23 +34,33 @@ public static partial class Scenes
 		pun.AddComponent<NetworkManager>().networkGame = pun.AddComponent<NetworkGameLogic>();
 		pun.GetComponent<NetworkGameLogic>().pvpDungeon = Resources.Load<DungeonSO>("Dungeons/DungeonPvP");
 		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
+		new GameObject("HardwareButtonService").AddComponent<HardwareButtonService>();
+		var player = new GameObject("PlayerLogic").AddComponent<PlayerLogic>();
+		player.prefabDropItemEffect = Engine.NewPrefab("DropItemEffect");
+		player.prefabDropItemSmallEffect = Engine.NewPrefab("DropItemSmallEffect");
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		cam.orthographic = true;
 		cam.transform.position = new Vector3(0, 0, -10);
 
 		var root = Child<UIPanel>(null, "UI Root").transform;
 		var holder = Child<Holder>(root, "Holder");
-		var gui = Child<MainGUI>(root, "MainGUI");
+		// Holder and MainGUI are one object: code finds "MapMenuContainer/..." paths under both (cheats, tutorials)
+		var gui = holder.gameObject.AddComponent<MainGUI>();
 		gui.BoxBlocker = gui.gameObject.AddComponent<BoxCollider>();
-		var menu = Child<ContainerMapMenuLogic>(root, "MapMenuContainer");
+		Child(holder.transform, "HAX_DisableTutorial");
+		var menu = Child<ContainerMapMenuLogic>(holder.transform, "MapMenuContainer");
 		HolderPrefabs(holder);
-		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
-			Tutorial<Tutorial_Equipment>(holder, 4), Tutorial<Tutorial_Tavern>(holder, 5), Tutorial<Tutorial_Mage>(holder, 6) };
+		holder.tutorials = new TutorialBase[] { TownTutorial<Tutorial_EnterMap>(holder, 0), TownTutorial<Tutorial_Map>(holder, 1),
+			TownTutorial<Tutorial_Equipment>(holder, 4), TownTutorial<Tutorial_Tavern>(holder, 5), TownTutorial<Tutorial_Mage>(holder, 6) };
 		var m = menu.transform;
 		menu.dungeonManager = gm.dungeonsManager;
 		menu.containerTown = Child(m, "TownContainer");
 		menu.containerBlacksmith = Child<BlacksmithContainer>(m, "BlacksmithContainer").gameObject;
-		menu.containerShop = Child<ShopContainer>(m, "ShopContainer").gameObject;
+		var shop = Child<ShopContainer>(m, "ShopContainer");
+		menu.containerShop = shop.gameObject;
+		shop.ShopItemsTimeSeconds = 4 * 3600;
+		for (int i = 0; i < 3; i++)
+			shop.itemsShopTimeSlots.Add(Child<ItemShopTime>(shop.transform, "ItemShopTime" + i));
 		menu.containerMage = Child<MageContainer>(m, "MageContainer").gameObject;
 		var baker = Child<BakerContainer>(m, "BakerContainer");
 		menu.containerBaker = baker.gameObject;
@@ -67,6 +78,7 @@ public static partial class Scenes
 		Panel(menu.containerTalk.transform, "Frame");
 		foreach (var room in m.GetComponentsInChildren<TownRoomBaseContainer>(true))
 		{
+			room.dialogBox = menu.containerTalk.GetComponent<DialogBox>();
 			var tween = room.GetType().GetField("tweenPos");
 			if (tween == null) continue;
 			var t = Child<UIWidget>(room.transform, "Character").gameObject.AddComponent<TweenPosition>();
@@ -81,11 +93,14 @@ public static partial class Scenes
 				var b = Child<UIButton>(menu.menuHudBottom.transform, f.Name);
 				b.gameObject.AddComponent<UIToggle>();
 				b.gameObject.AddComponent<LockItem>();
+				b.gameObject.AddComponent<BoxCollider>();
 				f.SetValue(menu, b);
 			}
 		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
 			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = Child(null, "TownElem_" + place).transform });
-		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "containerShopItems", "containerMageItems", "blacksmithUpgrade",
+		MageSpells(menu, menu.containerMage.GetComponent<MageContainer>());
+		menu.containerShopItems = shop.containerShopItems = Panel(shop.transform, "ShopItems");
+		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "blacksmithUpgrade",
 			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
 			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
 		Map(menu, m);
@@ -112,6 +127,10 @@ public static partial class Scenes
 		settings.RestartGameQuestion.gameObject.SetActive(false);
 
 		ChestPopups(holder, menu, m);
+		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
+		var daily = Child<PushChestPopup>(holder.transform, "OpenChestPushPopup");
+		daily.ChestAnimator = daily.gameObject.AddComponent<Animator>();
+		daily.gameObject.SetActive(false);
 		menu.containerDiamondsShop = Child(m, "DiamondsShopContainer");
 		menu.shopDiamondContainer = menu.containerDiamondsShop.AddComponent<ShopDiamondContainer>();
 		var packs = new[] { (IAPurchase.IAP_TYPE.IAP_MEDIUMPACK, Declarations.DiamondsType.Diamonds_1),
@@ -123,9 +142,31 @@ public static partial class Scenes
 			(buy.ProductType, buy.diamondsType, buy.DiamondContainer) = (packs[i].Item1, packs[i].Item2, menu.shopDiamondContainer);
 		}
 
-		var pack = Backpack(m);
+		menu.popupItem = Child<PopupItem>(m, "ContainerPopItem");
+		menu.popupItem.itemFrame = Child<UI2DSprite>(menu.popupItem.transform, "ItemFrame").gameObject;
+		var pi = menu.popupItem;
+		pi.apMp = Child<UIGrid>(pi.transform, "ApMp").gameObject;
+		pi.btnCloseGo = Child<BoxCollider>(pi.transform, "BtnClose").gameObject;
+		pi.blackBg = Child<BoxCollider>(pi.transform, "BlackBg").gameObject;
+		Buttons(menu.popupItem, "btnRank", "btnSell", "btnSellConfirm", "btnSellCancel", "btnEquip", "btnUnEquip");
+		holder.popupItemMagic = menu.popupItemMagic = Child<PopupItemMagic>(m, "PopupItemMagic");
+		menu.popupItemMagic.itemFrame = Child<UIWidget>(menu.popupItemMagic.transform, "ItemFrame").gameObject;
+		gui.PopupItem = menu.popupItem;
+		// the backpack and equipment live in the hero screen
+		var pack = TownBackpack(menu.containerHero.transform);
 		menu.BackpackLogic = holder.backpackLogic = pack;
-		menu.containerBackpack = pack.gameObject;
+		Show.Views.Clear();
+		Show.Views.Add(PrintPurse);
+	}
+
+	/// `show` in Town: the player's purse and progress from the save.
+	static void PrintPurse(System.IO.TextWriter o)
+	{
+		var save = PersistenceData.Instance.SaveData;
+		var s = save.PlyStats;
+		o.WriteLine("player: gold " + s.StatsMoney + "  diamonds " + s.StatsDiamonds + "  bread " + save.breadCount + "  stars "
+			+ PersistenceData.Instance.GetCompletedQuestsCount() + "  level " + s.Level + "  hero " + save.PlayerPortraitId + (s.IsSubscribe ? "  VIP" : ""));
+		o.WriteLine("backpack: " + string.Join(" ", save.PlyPack.itemsData.Select(d => d.itemId + (d.itemCount > 1 ? "x" + d.itemCount : ""))));
 	}
 
 	/// A prefab/child that carries labels and icons found by name (transform.Find).
@@ -202,12 +243,36 @@ public static partial class Scenes
 		holder.blackOverlay = overlay.gameObject;
 	}
 
-	static TutorialBase Tutorial<T>(Holder holder, int id) where T : TutorialBase
+	static TutorialBase TownTutorial<T>(Holder holder, int id) where T : TutorialBase
 	{
 		var t = Child<T>(holder.transform, typeof(T).Name);
 		t.id = id;
 		t.tuturialName = typeof(T).Name;
 		return t;
+	}
+
+	/// The mage's spell list: one research slot per magic preset (as the editor's "REBUILD ITEMS" lays them out).
+	static void MageSpells(ContainerMapMenuLogic menu, MageContainer mage)
+	{
+		var items = Child<UIWidget>(mage.transform, "MageItemsContainerNEW");
+		menu.containerMageItems = mage.containerMageItems = items.gameObject;
+		var logic = items.gameObject.AddComponent<MageLogic>();
+		logic.container = Child(items.transform, "Grid");
+		Child<UISlider>(items.transform, "Slider");
+		var slots = new System.Collections.Generic.List<BackpackDragAndDropContainer>();
+		foreach (var preset in Resources.Load<ItemsPresetsManager>("ItemsPresetsManager").magicPresets)
+		{
+			var spell = Named(Child(logic.container.transform, "Spell" + preset.id), "LabelName", "SpellLabelName");
+			Child(spell.transform, "FrameActive");
+			var slot = Slot(spell.transform, "DragDropContainer", BackpackDragAndDropContainer.CONTAINER_TYPE.SHOP, -1, Item.TYPE.MAGIC);
+			var icon = Child<UIButton>(slot.transform, "BackpackItem_Spell").gameObject;
+			icon.AddComponent<UI2DSprite>();
+			icon.AddComponent<BoxCollider>();
+			icon.AddComponent<BackpackDragAndDropItem>();
+			icon.AddComponent<GameItem>().ItemID = preset.id;
+			slots.Add(slot);
+		}
+		logic.ItemSlots = slots.ToArray();
 	}
 
 	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), selectors and the page scroll.
@@ -230,6 +295,7 @@ public static partial class Scenes
 		for (int page = 0; page < 2; page++)
 		{
 			var mapPage = Child<UI2DSprite>(grid.transform, "MapPage" + (page + 1)).gameObject;
+			Child(mapPage.transform, page == 0 ? "HAX_Unlock" : "HAX_Unlock (" + page + ")");
 			selectors.maps.Add(mapPage);
 			names.Add("location_" + page);
 			var selector = Child<MapSelector>(selectors.transform, "MapSelector" + page);
@@ -299,7 +365,7 @@ public static partial class Scenes
 	}
 
 	/// The backpack: item grid, 9 equipment slots, 3 chest slots, and the prefabs it clones.
-	static BackpackLogic Backpack(Transform parent)
+	static BackpackLogic TownBackpack(Transform parent)
 	{
 		var pack = Child<BackpackLogic>(parent, "BackpackLogic");
 		var p = pack.transform;
