@@ -55,8 +55,6 @@ public class BoardPlayTests
 	{
 		// hero (0,0); wall x=1, y=0..2; enemy (2,0): the only way is down and round the wall's end (x=1, y>=3)
 		Enter("10,-1,20:1,0\n0,-1,0,0\n0,-1,0,0\n0,0,0,0\n0,0,0,0\n", (2, 0, 20));
-		// the start's random diamond (AddDiamondsOnBoard) blocks walkers: in the corridor at x=0 it would close the way; a gem again
-		foreach (var c in Logic.BoardArr) if (c != null && c.Type == Cell.TYPE.T_DIAMOND) c.InitRegular(c.X, c.Y);
 		var path = AStar.Instance.CalcPath(2, 0, 0, 1);
 		path.Reverse(); // first step first
 		Assert.Contains(path, n => n.LocX == 1 && n.LocY >= 3);
