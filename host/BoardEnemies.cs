@@ -16,6 +16,9 @@ public static partial class Scenes
 		// the flying shots that skills fire (FireBoss1 colours its ParticleSystem, FireSprite sets its SpriteRenderer)
 		var particles = Object.FindObjectOfType<ParticleManager>();
 		particles.fireBoss1Prefab.AddComponent<ParticleSystem>();
+		// ParticleManager.Awake deactivates the shot template, yet FireBoss1 reads the clone's ParticleSystem before activating it:
+		// the template is made active again once the scene has woken
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += ShotTemplateActive;
 		particles.prefabEmptySr.AddComponent<SpriteRenderer>();
 		// the bosses' HUD health bars (HealthbarManager.AddBossHealthBar): a grid in a panel, a bar prefab with its slider and labels
 		var bars = Object.FindObjectOfType<HealthbarManager>();
@@ -31,11 +34,22 @@ public static partial class Scenes
 		var portal = Child<Animator>(logic.PortalSequence.transform, "Portal");
 		Child<SpriteRenderer>(portal, "Portrait");
 		logic.PortalSequence.SetActive(false);
+		// Diablo's Armageddon: marks on the aimed cells and the meteors that fall on them
+		var diablo = Object.FindObjectOfType<DiabloManager>();
+		logic.diabloManager = diablo; diablo.gameLogic = logic;
+		diablo.prefabMeteor = Engine.NewPrefab("Meteor"); diablo.prefabMeteor.AddComponent<MeteorBeh>();
+		diablo.prefabMark = Engine.NewPrefab("Mark"); diablo.prefabMark.AddComponent<SpriteRenderer>();
 		// rock floors' rain (a ParticleSystem with a splash child) and thunder
 		logic.rain = Add<RainEffect>("RainEffect");
 		logic.rain.RainPrefab = Engine.NewPrefab("Rain");
 		Child<ParticleSystem>(Child<ParticleSystem>(logic.rain.RainPrefab.transform, "RainParticle"), "Splash");
 		logic.rain.ThunderPrefab = Engine.NewPrefab("Thunder");
 		Child<ParticleSystem>(logic.rain.ThunderPrefab.transform, "ThunderParticle");
+	}
+
+	static void ShotTemplateActive(UnityEngine.SceneManagement.Scene s, UnityEngine.SceneManagement.LoadSceneMode m)
+	{
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= ShotTemplateActive;
+		Object.FindObjectOfType<ParticleManager>().fireBoss1Prefab.SetActive(true);
 	}
 }

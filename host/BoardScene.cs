@@ -202,7 +202,7 @@ public static partial class Scenes
 		cell.HealthBar = Child<SpriteRenderer>(cell, "HealthBar").gameObject; // an enemy's bar: border + "bar"
 		Child<SpriteRenderer>(cell.HealthBar.transform, "bar");
 		cell.Mark = Child<SpriteRenderer>(cell, "Mark").gameObject;
-		cell.Level = new GameObject("Level"); cell.Level.transform.SetParent(go.transform, false);
+		cell.Level = Child<SpriteRenderer>(cell, "Level").gameObject; // the level badge (sorted above a boss as it lands)
 		Child<TextMesh>(cell.Level.transform, "LevelText"); // an enemy's level
 		return go;
 	}

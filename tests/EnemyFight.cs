@@ -25,6 +25,17 @@ public static class Fight
 		Engine.Exceptions.Clear(); // the floor start is the Board jobs' concern; these tests check the enemy rounds
 	}
 
+	/// Enters a boss floor of the game's data (the floor's own enemies kept) and waits out the boss's entrance; returns boss `id`.
+	public static EnemyBeh EnterBoss(int dungeon, int floor, int id)
+	{
+		Enter(dungeon, floor, false);
+		for (int i = 0; i < 20 && !(InputController.Instance.enabled && HeroCell.gameObject.activeSelf); i++) Engine.RunSeconds(0.5f);
+		Engine.Exceptions.Clear();
+		Hero.StatsHealth = Hero.MaxHealth = 500;
+		UnityEngine.Random.InitState(1);
+		return Logic.EnemyMan.GetEnemies().First(e => e.id == id);
+	}
+
 	/// Places preset `id` at the hero + (dx,dy); retries the skill roll (seeded) until the enemy has skill T.
 	public static EnemyBeh Spawn(int id, int dx, int dy, Type skill = null, int level = 0)
 	{
@@ -59,6 +70,11 @@ public static class Fight
 		for (int i = 0; i < max && !done(); i++) if (!Turn()) return done();
 		return done();
 	}
+
+	/// The boss is using or has just used its logic T (BossBeh.DoLogic).
+	public static bool Used<T>(EnemyBeh boss) where T : BossLogicBase => boss.bossBeh.currentSkillLogic is T || boss.bossBeh.previousSkillLogic is T;
+	public static int Effects(CellEffectType t) => Logic.BoardArr.Cast<Cell>().Count(c => c != null && c.cellEffects.Any(f => f != null && f.effectType == t));
+	public static int Enemies => Logic.EnemyMan.GetEnemies().Count(e => !e.IsDeath());
 
 	public static T Skill<T>(EnemyBeh e) where T : EnemySkillBase => e.skillsInUse.OfType<T>().FirstOrDefault();
 }

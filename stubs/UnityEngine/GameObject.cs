@@ -65,8 +65,7 @@ namespace UnityEngine
 		public T GetComponent<T>() => Live.OfType<T>().FirstOrDefault();
 		public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-		// an inactive object still finds its own component (ParticleManager.FireBoss1 reads the shot's ParticleSystem from a clone of a template its Awake deactivated)
-		public T GetComponentInChildren<T>(bool includeInactive) => (includeInactive || activeInHierarchy ? SelfAndDescendants(includeInactive) : new[] { this }).SelectMany(g => g.Live).OfType<T>().FirstOrDefault();
+		public T GetComponentInChildren<T>(bool includeInactive) => SelfAndDescendants(includeInactive).SelectMany(g => g.Live).OfType<T>().FirstOrDefault();
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => SelfAndDescendants(includeInactive).SelectMany(g => g.Live).OfType<T>().ToArray();
 		public T[] GetComponents<T>() => Live.OfType<T>().ToArray();

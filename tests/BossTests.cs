@@ -1,0 +1,106 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// E: bosses (B74-B90), each on its boss floor of the game's data (Fight.EnterBoss: dungeon, floor, boss id) or placed
+// next to the hero; rounds are played until the boss's logic (BossBeh.DoLogic -> BossLogicBase) shows its effect.
+public class BossTests
+{
+	[Fact] // B74: the boss spots the hero and its turn picks one of its logics (here the Giant Wasp's summons)
+	public void BossTurnPicksALogic()
+	{
+		var b = Fight.EnterBoss(1, 1, 24);
+		Assert.True(Fight.Until(() => b.SpotPlayer && b.bossBeh.previousSkillLogic != null));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B75: the Giant Spider webs cells near the hero
+	public void GiantSpiderWebsCells()
+	{
+		Fight.Enter();
+		var b = Fight.Spawn(23, 3, -1);
+		Assert.True(Fight.Until(() => Fight.Effects(CellEffectType.Web) > 0));
+		Assert.True(Fight.Used<WebCellsBoss>(b));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Theory] // B76 Giant Wasp, B77 Spider Queen: SpawnChildrenBoss summons minions
+	[InlineData(1, 1, 24)]
+	[InlineData(1, 2, 25)]
+	public void BossSummonsMinions(int dungeon, int floor, int id)
+	{
+		var b = Fight.EnterBoss(dungeon, floor, id);
+		int n = Fight.Enemies;
+		Assert.True(Fight.Until(() => Fight.Enemies > n, 20));
+		Assert.True(Fight.Used<SpawnChildrenBoss>(b));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B77: the Spider Queen's arena starts webbed (GameLogic.Start) and she webs more cells near the hero
+	public void SpiderQueenWebsCells()
+	{
+		var b = Fight.EnterBoss(1, 2, 25);
+		int webs = Fight.Effects(CellEffectType.Web);
+		Assert.True(webs > 0);
+		Assert.True(Fight.Until(() => Fight.Effects(CellEffectType.Web) > webs));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B78: the Ant Queen jumps and hurts the hero (JumpDestroySpecials)
+	public void AntQueenJumps()
+	{
+		var b = Fight.EnterBoss(4, 2, 36);
+		Assert.True(Fight.Until(() => Fight.Used<JumpDestroySpecials>(b) || Fight.Used<TeleportAway>(b)));
+		Assert.True(Fight.Hero.StatsHealth < 500);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B80: the World Eater sucks gems and reacts (berserk, heal, tranquilized hero or poison bomb)
+	public void WorldEaterSucksCrystals()
+	{
+		var b = Fight.EnterBoss(5, 0, 38);
+		b.live = b.liveMax / 2;
+		int hp = b.live;
+		Assert.True(Fight.Until(() => Fight.Used<CrystalSucker>(b) && (Fight.Effects(CellEffectType.Tranquilize) > 0
+			|| Fight.Effects(CellEffectType.Berserk) > 0 || b.live > hp || Fight.Logic.EnemyMan.specialAttacksList.Count > 0)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B81: the Blue Abomination freezes cells around the hero
+	public void BlueAbominationFreezes()
+	{
+		var b = Fight.EnterBoss(2, 1, 10);
+		Assert.True(Fight.Until(() => Fight.Effects(CellEffectType.Freeze) > 0));
+		Assert.True(Fight.Used<FreezeBallBoss>(b));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B81: below 90 % health the Blue Abomination splits off an ice clone (75)
+	public void BlueAbominationClones()
+	{
+		var b = Fight.EnterBoss(2, 1, 10);
+		b.live = b.liveMax * 85 / 100;
+		Assert.True(Fight.Until(() => Fight.Logic.EnemyMan.GetEnemies().Any(e => e.id == 75)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Theory] // B82 Jotun King (ice spin, ice bomb), B83 Lord Mornteeth (frost beam, ice bomb): ice damage to the hero
+	[InlineData(2, 2, 11)]
+	[InlineData(3, 0, 12)]
+	public void IceBossHurtsHero(int dungeon, int floor, int id)
+	{
+		var b = Fight.EnterBoss(dungeon, floor, id);
+		Assert.True(Fight.Until(() => Fight.Used<IceSpinBoss>(b) || Fight.Used<IceBombBoss>(b) || Fight.Used<FrostBeamBoss>(b), 20));
+		Assert.True(Fight.Until(() => Fight.Hero.StatsHealth < 500, 3));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B90: Diablo 2 burns cells (FireWallBoss) and rains meteors (ArmagedonBoss)
+	public void DiabloBurnsCells()
+	{
+		var b = Fight.EnterBoss(9, 1, 78);
+		Assert.True(Fight.Until(() => Fight.Effects(CellEffectType.FireBurn) > 0));
+		Assert.True(Fight.Used<FireWallBoss>(b));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
