@@ -208,11 +208,19 @@ public class TownTests
 	}
 
 	[Fact]
-	public void T29_T30_SettingsSaveSoundAndRestartWipesTheSave()
+	public void T06_T29_T30_SettingsSilenceMusicSaveSoundAndRestartWipesTheSave()
 	{
 		string dir = EnterTown();
+		var menuTheme = SndManager.Instance.ThemeMenu;
+		Assert.True(menuTheme.isPlaying);
+		Assert.Equal(1f, menuTheme.volume);
 		Go("OnTownSettingsBtnClick");
 		var settings = Engine.Components<SettingsContainer>().Single();
+		settings.musicToggle.value = false;
+		Tap("SettingsContainer.OnMusic");
+		Engine.RunSeconds(1f);
+		Assert.Equal(0f, menuTheme.volume);
+		Assert.False(Save.SaveData.Music);
 		settings.soundToggle.value = false; // the toggle flips, then calls OnSound
 		Tap("SettingsContainer.OnSound");
 		Program.Start(dir);
@@ -393,6 +401,32 @@ public class TownTests
 		Engine.Step();
 		Assert.Equal(price, Stats.StatsMoney);
 		Assert.Null(Data(10047));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T24_T39_MageResearchesASpellAsksForPushesAndDiamondsSpeedItUp()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownMageBtnClick");
+		Tap("MageContainer.MageShowShop");
+		Engine.RunSeconds(1f);
+		var spell = Engine.Components<GameItem>().First(g => g.ItemID == 30000);
+		spell.GameItemOnClick();
+		Tap("PopupItemMagic.InventClick");
+		Assert.Equal(30000, Save.SaveData.currentMagicUnlockId);
+		Assert.True(Open<PushQuestionPopup>()); // asked once, after the mage tutorial
+		DeviceNotifications.Pending.Clear();
+		Tap("PushQuestionPopup.OnClickYes");
+		Assert.Equal(1, Stats.PushQuestion);
+		Assert.NotEmpty(DeviceNotifications.Pending);
+		Tap("PopupItemMagic.SpeedUpClick"); // no diamonds: still researching
+		Assert.False(Save.IsMagicUnlocked(30000));
+		Stats.StatsDiamonds = 10;
+		Tap("PopupItemMagic.SpeedUpClick");
+		Assert.True(Save.IsMagicUnlocked(30000));
+		Assert.Equal(-1, Save.SaveData.currentMagicUnlockId);
+		Assert.Equal(10 - Helpers.GetDiamondPriceByTime(5 * 60), Stats.StatsDiamonds);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
