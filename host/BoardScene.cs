@@ -31,7 +31,7 @@ public static partial class Scenes
 		cam.orthographicSize = 5f;
 		var camLogic = cam.gameObject.AddComponent<CamareLogic>();
 		camLogic.size_16x9 = camLogic.size_4x3 = 10f; // about 7 cells across the portrait screen
-		var centerCam = Add<CenterCamera>("CenterCamera");
+		var centerCam = cam.gameObject.AddComponent<CenterCamera>(); // the tutorials move it as Camera.main's
 
 		var logic = Add<GameLogic>("GameLogic");
 		logic.gameObject.tag = "TAG_GameLogic";

@@ -20,7 +20,9 @@ public static partial class Scenes
 			if (onClick != null) b.onClick.Add(new EventDelegate(onClick));
 			return b;
 		}
-		var btnBackpack = Button(hud, "btnBackpack", () => bp.ToggleBackpack()).gameObject;
+		var gui = MonoBehaviourSingleton<MainGUI>.Instance;
+		var btnBackpack = Button(gui.playerHUD, "btnBackpack", () => bp.ToggleBackpack()).gameObject; // the hero's portrait
+		PlayerHud(gui, btnBackpack);
 		var btnClose = Button(bp.gameObject, "btnCloseBackpack", bp.OnClose).gameObject;
 		var btnQuests = Button(bp.gameObject, "btnQuests").gameObject;
 		var btnStatistics = Button(bp.gameObject, "btnStatistics").gameObject;
@@ -55,6 +57,25 @@ public static partial class Scenes
 		play.btnBackpack = btnBackpack; play.btnCloseBackpack = btnClose; play.btnQuests = btnQuests;
 		play.btnStatistics = btnStatistics; play.btnLevelUp = btnLevelUp;
 		play.inventoryContainer = bp.InventorySlotsContainer; play.packContainer = bp.backpackRowsItemsContainer; play.chestContainer = bp.ChestSlotsContainer;
+	}
+
+	/// The player's HUD (ContainerPlayer): stat labels and bars, the portrait (the backpack button), the level-up icon, the chest icon.
+	static void PlayerHud(MainGUI gui, GameObject portrait)
+	{
+		var hud = gui.playerHUD.AddComponent<ContainerPlayer>();
+		foreach (var f in typeof(ContainerPlayer).GetFields().Where(f => f.FieldType == typeof(UILabel)))
+			f.SetValue(hud, Child<UILabel>(hud, f.Name));
+		foreach (var f in typeof(ContainerPlayer).GetFields().Where(f => f.FieldType == typeof(UI2DSprite) && f.Name != "SprPlayer"))
+			f.SetValue(hud, Child<UI2DSprite>(hud, f.Name));
+		hud.SprPlayer = portrait.AddComponent<UI2DSprite>();
+		hud.ChestSprArry = Enumerable.Range(0, 4).Select(i => Sprite.Blank("chest" + i)).ToArray();
+		hud.NewChestIcon = Child<UI2DSprite>(hud, "NewChestIcon").gameObject; hud.NewChestIcon.SetActive(false);
+		hud.iconLevelUp = Part(gui.playerHUD, "iconLevelUp"); hud.iconLevelUp.SetActive(false);
+		foreach (var n in new[] { "healthBarDanger", "dangerFullScreenLoop" })
+		{
+			var t = Child<TweenAlpha>(hud, n); t.enabled = false; t.gameObject.SetActive(false);
+			typeof(ContainerPlayer).GetField(n).SetValue(hud, t);
+		}
 	}
 
 	/// The item popup (a backpack item's tap): its close button under "frame", the black backdrop, action buttons, arrows.
