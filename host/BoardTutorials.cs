@@ -91,8 +91,14 @@ public static partial class Scenes
 		black.gameObject.AddComponent<BoxCollider>();
 		black.onClick.Add(new EventDelegate(() => popup.SetOpen(false)));
 		popup.blackBg = black.gameObject;
-		foreach (var f in new[] { "btnRank", "btnSell", "btnSellConfirm", "btnSellCancel", "btnEquip", "btnUnEquip" })
-			typeof(PopupItem).GetField(f).SetValue(popup, Child<UIButton>(frame.transform, f).gameObject);
+		foreach (var (f, handler) in new (string, EventDelegate.Callback)[] { ("btnRank", popup.OnRankUp), ("btnSell", popup.OnSell), ("btnSellConfirm", popup.OnSellConfirm),
+			("btnSellCancel", popup.OnSellCancel), ("btnEquip", popup.OnEquip), ("btnUnEquip", popup.OnUnEquip) })
+		{
+			var b = Child<UIButton>(frame.transform, f);
+			b.gameObject.AddComponent<BoxCollider>();
+			b.onClick.Add(new EventDelegate(handler));
+			typeof(PopupItem).GetField(f).SetValue(popup, b.gameObject);
+		}
 		popup.nextItemArrows = new[] { Part(frame, "ArrowPrev"), Part(frame, "ArrowNext") };
 		popup.itemFrame = Child<UI2DSprite>(frame.transform, "itemFrame").gameObject;
 		popup.apMp = Child<UIGrid>(frame.transform, "apMp").gameObject;

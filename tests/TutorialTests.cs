@@ -10,6 +10,7 @@ public class TutorialTests
 	static Holder Holder => MonoBehaviourSingleton<Holder>.Instance;
 	static T Tut<T>() where T : TutorialBase => Holder.tutorials.OfType<T>().First();
 	static FrameInfoText Frame => Engine.Components<FrameInfoText>().LastOrDefault();
+	static void Drag(params (int x, int y)[] cells) { Commands.Drag(cells.ToList()); Floor.Settle(); }
 	static void Click(GameObject button) { button.SendMessage("OnClick"); Engine.RunSeconds(0.3f); }
 
 	/// A fresh save entering the first dungeon's first floor (dungeon 0, whose tutorials are GameplayStart and GameplayPlay).
@@ -50,6 +51,40 @@ public class TutorialTests
 		Click(tut.btnCloseBackpack); // "close the backpack": done
 		Engine.RunSeconds(1);
 		Assert.True(Save.GetTutorial(tut.id));
-		// it then starts Holder.tutorials[1] (GameplayPlay), whose Initialize needs MagicManager.skillButtons (B4, not on the Board yet)
+		Assert.True(Tut<Tutorial_GameplayPlay>().IsWorking()); // it chains into GameplayPlay
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B130 (first part): GameplayPlay's scripted chains, the tap attack, the backpack from the portrait, equipping the bow
+	public void GameplayPlayTeachesChainsAttackAndEquipping()
+	{
+		Play.Start();
+		Save.SaveTutorial(0, true); // GameplayStart (id 0 on the Board) seen: the first floor starts GameplayPlay
+		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(0);
+		d.GenerateDungeon();
+		Floor.Enter(d);
+		Engine.RunSeconds(2);
+		var tut = Tut<Tutorial_GameplayPlay>();
+		Assert.True(tut.IsWorking());
+		Assert.Equal(Cell.TYPE.T_CHEST, Floor.At(19, 6).Type);
+		Assert.Equal(10047, Holder.backpackLogic.GetInventoryItem(0).item.Id); // the sword in hand, the bow in the pack
+		Drag((1, 6), (2, 6), (3, 6), (4, 6)); Engine.RunSeconds(3); // "tutorial_5a": the feather's 4 cells
+		Assert.Equal(Cell.TYPE.T_PLAYER, Floor.At(4, 6).Type);
+		Drag((4, 6), (5, 6), (6, 6), (7, 6), (8, 6)); Engine.RunSeconds(3); // "tutorial_5": 5 cells up to the enemy
+		Assert.Equal(Cell.TYPE.T_PLAYER, Floor.At(8, 6).Type);
+		var enemy = Floor.At(9, 6).enemyBeh;
+		Assert.Equal(19, enemy.id);
+		Drag((9, 6)); Engine.RunSeconds(3); // "tutorial_5b": tap the enemy to strike
+		Assert.True(enemy.live < enemy.liveMax);
+		Click(tut.btnBackpack); Engine.RunSeconds(1); // "tutorial_6": the portrait opens the backpack
+		var bp = Holder.backpackLogic;
+		Assert.True(bp.gameObject.activeSelf);
+		bp.GetBackpackItemById(10009).GameItemOnClick(); Engine.RunSeconds(1); // "tutorial_7": the bow
+		Click(MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.btnEquip); Engine.RunSeconds(1); // "tutorial_8": equip it
+		Assert.Equal(10009, bp.GetInventoryItem(1).item.Id);
+		Click(tut.btnCloseBackpack); Engine.RunSeconds(1);
+		Assert.False(bp.gameObject.activeSelf);
+		Assert.Equal(Localization.Get("tutorial_9"), Frame.GetComponentInChildren<UILabel>(true).text); // next: shoot the enemy at 13,3
+		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -12,8 +12,8 @@ public class CellManager : MonoBehaviourSingleton<CellManager>
 		Cell cell;
 		if (poolFree.Count > 0)
 		{
-			cell = poolFree[poolFree.Count - 1];
-			poolFree.RemoveAt(poolFree.Count - 1);
+			cell = poolFree[0];
+			poolFree.RemoveAt(0);
 		}
 		else
 		{

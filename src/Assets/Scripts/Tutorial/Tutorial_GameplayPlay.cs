@@ -224,7 +224,7 @@ public class Tutorial_GameplayPlay : TutorialBase
 		if(backpackLogic.GetBackpackItem(1) != null)
 			backpackLogic.GetBackpackItem(1).RemoveItem();
 		
-		backpackLogic.AddItemPrefab(10047, 0, 0);
+		backpackLogic.AddItemPrefab(10047, 0, 0, true);
 		backpackLogic.AddItemPrefab(10009, 0, 0, false);
 		MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[0].UpdateSlot();
 		MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[1].UpdateSlot();
