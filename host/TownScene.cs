@@ -87,13 +87,18 @@ public static partial class Scenes
 		}
 		menu.menuHudBottom = Child<TweenPosition>(m, "MenuHudBottom").gameObject;
 		menu.menuHudBottom.GetComponent<TweenPosition>().enabled = false;
+		var handlers = new System.Collections.Generic.Dictionary<string, string> {
+			["btnDiamondShop"] = "OnDiamondsShopClick", ["btnChestShop"] = "OnChestsShopClick", ["btnSettings"] = "OnTownSettingsBtnClick",
+			["btnTrophy"] = "OnTownTrophyBtnClick", ["btnHero"] = "OnHeroBtnClick", ["btnMap"] = "OnMapBtnClick", ["btnTown"] = "OnTownBtnClick",
+			["btnTownBlacksmith"] = "OnTownBlacksmithBtnClick", ["btnTownShop"] = "OnTownShopBtnClick", ["btnTownMage"] = "OnTownMageBtnClick",
+			["btnTownBaker"] = "OnTownBakerBtnClick", ["btnTownTawern"] = "OnTownTawernBtnClick", ["btnTownKing"] = "OnTownKingBtnClick" };
 		foreach (var f in typeof(ContainerMapMenuLogic).GetFields())
 			if (f.FieldType == typeof(UIButton))
 			{
 				var b = Child<UIButton>(menu.menuHudBottom.transform, f.Name);
 				b.gameObject.AddComponent<UIToggle>();
-				b.gameObject.AddComponent<LockItem>();
 				b.gameObject.AddComponent<BoxCollider>();
+				b.onClick.Add(new EventDelegate(menu, handlers[f.Name]));
 				f.SetValue(menu, b);
 			}
 		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
@@ -104,7 +109,15 @@ public static partial class Scenes
 			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
 			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
 		Map(menu, m);
-		menu.containerLevelSelect = LevelSelectWindow(m).gameObject;
+		var window = LevelSelectWindow(m);
+		menu.containerLevelSelect = window.gameObject;
+		var tutMap = (Tutorial_Map)holder.tutorials[1];
+		tutMap.map = menu.mapSelectorsContainer.scrollView.gameObject;
+		tutMap.map.AddComponent<UIDragScrollView>();
+		tutMap.mapSelectors = menu.mapSelectorsContainer.gameObject;
+		tutMap.levelSelectPosition = menu.viewMap.GetComponentsInChildren<LevelSelectPosition>(true)[0].gameObject;
+		tutMap.containerLevelSelect = window.gameObject;
+		tutMap.fightButton = window.StartBtn;
 
 		// MainGUI is the Board's HUD: in Town only its input blocker and fade are used; its Board panels stay asleep
 		var asleep = Child(gui.transform, "BoardPanels");
@@ -225,6 +238,7 @@ public static partial class Scenes
 		var lockElem = Engine.NewPrefab("LockElem");
 		lockElem.AddComponent<UIWidget>();
 		lockElem.AddComponent<BoxCollider>();
+		lockElem.AddComponent<LockItem>();
 		holder.prefabLockElem = lockElem;
 		foreach (var name in new[] { "prefabPointerHand", "prefabPointerHand3", "prefabPointerArrow" })
 		{
@@ -281,8 +295,11 @@ public static partial class Scenes
 		grid.gameObject.AddComponent<UICenterOnChild>();
 		menu.mapGrid = grid;
 		menu.mapSelectorsContainer = selectors;
+		selectors.arrow_L = Child<UIButton>(selectors.transform, "Arrow_L").gameObject;
+		selectors.arrow_R = Child<UIButton>(selectors.transform, "Arrow_R").gameObject;
 		var pin = Engine.NewPrefab("LevelSelectItem");
 		var ls = pin.AddComponent<LevelSelect>();
+		pin.AddComponent<UIDragScrollView>();
 		ls.stars = new GameObject[3];
 		for (int i = 0; i < 3; i++) ls.stars[i] = Child<UI2DSprite>(pin.transform, "Star" + i).gameObject;
 		var names = new System.Collections.Generic.List<string>();
@@ -324,6 +341,10 @@ public static partial class Scenes
 		var win = Child<LevelSelectContainer>(m, "LevelSelectContainer");
 		win.gameObject.AddComponent<AspectScale>();
 		var quest = Child<QuestItemContainer>(win.transform, "QuestItem");
+		Child<BoxCollider>(win.transform, "Close");
+		Child<BoxCollider>(win.transform, "Background");
+		win.StartBtn = Child<UIButton>(win.transform, "StartBtn").gameObject;
+		win.StartBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(win, "OnLevelStartCliked"));
 		win.QuestItemPrefab = quest.gameObject;
 		win.chestItems = new GameObject[3];
 		win.stars = new GameObject[3];

@@ -429,4 +429,27 @@ public class TownTests
 		Assert.Equal(10 - Helpers.GetDiamondPriceByTime(5 * 60), Stats.StatsDiamonds);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static void Click(Component button) { button.SendMessage("OnClick"); Engine.RunSeconds(1f); }
+
+	[Fact]
+	public void T42_FirstTutorialLocksTheTownAndLeadsToTheMap()
+	{
+		EnterTown();
+		var menu = ContainerMapMenuLogic.Instance;
+		var tutorials = Engine.Components<Holder>().Single().tutorials;
+		Assert.True(tutorials[0].IsWorking());
+		Assert.NotNull(menu.btnTownBaker.GetComponentInChildren<LockItem>());
+		var frame = Engine.Components<FrameInfoText>().Single();
+		Assert.Equal(Localization.Get("tutorial_1"), frame.labelText.text);
+		Click(frame.btnAccept);
+		Assert.Null(menu.btnMap.GetComponentInChildren<LockItem>()); // the map's lock is lifted, the others stay
+		Assert.NotNull(menu.btnTownBaker.GetComponentInChildren<LockItem>());
+		Assert.Equal(Localization.Get("tutorial_2"), Engine.Components<FrameInfoText>().Single().labelText.text);
+		Click(menu.btnMap);
+		Engine.RunSeconds(2f);
+		Assert.True(menu.viewMap.activeSelf);
+		Assert.True(tutorials[1].IsWorking()); // Tutorial_Map: the first pin
+		Assert.Empty(Engine.Exceptions);
+	}
 }
