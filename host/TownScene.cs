@@ -141,6 +141,7 @@ public static partial class Scenes
 
 		ChestPopups(holder, menu, m);
 		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
+		TavernNotes(holder, menu);
 		var daily = Child<PushChestPopup>(holder.transform, "OpenChestPushPopup");
 		daily.ChestAnimator = daily.gameObject.AddComponent<Animator>();
 		daily.gameObject.SetActive(false);
@@ -282,6 +283,37 @@ public static partial class Scenes
 			slots.Add(slot);
 		}
 		logic.ItemSlots = slots.ToArray();
+	}
+
+	static UIScrollView ScrollWithBar(Transform parent, string name)
+	{
+		var scroll = Child<UIScrollView>(parent, name);
+		scroll.verticalScrollBar = Child<UIProgressBar>(scroll.transform, "ScrollBar");
+		return scroll;
+	}
+
+	/// The tavern's notes: the list (15 notes cloned from a prefab) and the note popup.
+	static void TavernNotes(Holder holder, ContainerMapMenuLogic menu)
+	{
+		var popup = Child<PopupNote>(holder.transform, "PopupNote");
+		popup.gameObject.AddComponent<AspectPosition>();
+		popup.gameObject.AddComponent<AspectScale>();
+		popup.scrollView = ScrollWithBar(popup.transform, "Scroll");
+		popup.gameObject.SetActive(false);
+		holder.containerPopupNote = popup;
+		menu.notesContainer = Child(menu.containerTawern.transform, "NotesContainer");
+		menu.notesContainer.SetActive(false);
+		var notes = menu.notesContainer.AddComponent<NotesListContainer>();
+		notes.gridParrent = Child<UIGrid>(notes.transform, "Grid").gameObject;
+		notes.scrollView = ScrollWithBar(notes.transform, "Scroll");
+		notes.popupNote = popup;
+		var note = Engine.NewPrefab("NoteItem");
+		note.AddComponent<UIToggle>();
+		note.AddComponent<BoxCollider>();
+		var menuItem = note.AddComponent<NotesSelectMenu>();
+		menuItem.button = note.AddComponent<UIButton>();
+		menuItem.popupNote = popup;
+		notes.notePrefab = note;
 	}
 
 	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), selectors and the page scroll.

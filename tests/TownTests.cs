@@ -452,4 +452,21 @@ public class TownTests
 		Assert.True(tutorials[1].IsWorking()); // Tutorial_Map: the first pin
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T26_TavernNotesShowFoundNotesOnly()
+	{
+		EnterTown(veteran: true);
+		Save.SetNoteUnlocked(2, true, true); // found in a dungeon
+		Go("OnTownTawernBtnClick");
+		Tap("TavernContainer.TavernShowNotes");
+		Engine.Step();
+		var notes = Engine.Components<NotesSelectMenu>();
+		Assert.Equal(15, notes.Count);
+		Assert.True(Open<PopupNote>()); // the last found note opens
+		Assert.Equal(Localization.Get("note_2"), Engine.Components<PopupNote>().Single().noteText.text);
+		notes.First(n => n.noteId == 1).NoteClick(); // not found: the popup closes
+		Assert.False(Open<PopupNote>());
+		Assert.Empty(Engine.Exceptions);
+	}
 }
