@@ -142,6 +142,8 @@ public static partial class Scenes
 		ChestPopups(holder, menu, m);
 		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
 		TavernNotes(holder, menu);
+		var trophy = menu.containerTrophy.GetComponent<TrophyContainer>();
+		trophy.containerMultiplayer = Panel(trophy.transform, "ContainerMultiplayer");
 		var daily = Child<PushChestPopup>(holder.transform, "OpenChestPushPopup");
 		daily.ChestAnimator = daily.gameObject.AddComponent<Animator>();
 		daily.gameObject.SetActive(false);

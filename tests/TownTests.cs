@@ -469,4 +469,19 @@ public class TownTests
 		Assert.False(Open<PopupNote>());
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T32_T33_TrophyRoomOffersPvPButItCannotConnectHere()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownTrophyBtnClick");
+		Assert.True(Open<TrophyContainer>());
+		Tap("TrophyContainer.ShowMultiPlayer"); // no spell that PvP forbids: the PvP menu, but offline no room is found
+		var trophy = Engine.Components<TrophyContainer>().Single();
+		Assert.False(PhotonNetwork.connected);
+		Assert.Equal(Localization.Get("MultiError"), Label("TxtMsg"));
+		Assert.False(trophy.containerMultiplayer.activeSelf);
+		Assert.True(trophy.buttonsContainer.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
