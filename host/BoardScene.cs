@@ -57,7 +57,7 @@ public static partial class Scenes
 		holder.backpackLogic = Backpack(holder);
 		logic.backpackLogic = holder.backpackLogic;
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_GameplayStart>(holder, 0), Tutorial<Tutorial_GameplayPlay>(holder, 1),
-			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 5), Tutorial<Tutorial_LittleMoves>(holder, 8),
+			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 7), Tutorial<Tutorial_LittleMoves>(holder, 8),
 			Tutorial<Tutorial_ChestFoundBackpack>(holder, 9) };
 		BuildBoardTutorials(holder);
 		gui.levelupContainer = LevelUp(gui);
@@ -84,6 +84,8 @@ public static partial class Scenes
 
 		SceneManager.sceneLoaded -= AfterBoardLoaded;
 		SceneManager.sceneLoaded += AfterBoardLoaded;
+		// DecorationsSO.secret ("Prefabs/SecretElem"): the secret area's parent that CreateSecret clones (floors with a SECRET)
+		Resources.Register("Prefabs/SecretElem", Engine.NewPrefab("SecretElem").AddComponent<SecretElem>());
 		BuildBoardObjects(logic);
 		BuildBoardEnemies();
 		BuildBoardPvp(logic, gui);
@@ -135,7 +137,7 @@ public static partial class Scenes
 			var slot = Child<BackpackDragAndDropContainer>(inv.transform, "InventorySlot" + i);
 			slot.slotId = i; slot.ContainerType = BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY;
 		}
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < 3; i++)
 		{
 			var slot = Child<BackpackDragAndDropContainer>(chests.transform, "ChestSlot" + i);
 			slot.slotId = i; slot.gameObject.AddComponent<BoxCollider>(); slot.gameObject.AddComponent<Animator>(); slot.ContainerType = BackpackDragAndDropContainer.CONTAINER_TYPE.CHESTS;
@@ -186,6 +188,11 @@ public static partial class Scenes
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
 		MonoBehaviourSingleton<GameLogic>.Instance.CellBg = CellBgPrefab();
+		// ParticleManager.Awake switches its template fireBoss1Prefab off; the skills' shot (FireBoss1) needs an active one
+		var shot = Engine.NewPrefab("FireBoss1Shot"); shot.AddComponent<ParticleSystem>();
+		UnityEngine.Object.FindObjectOfType<ParticleManager>().fireBoss1Prefab = shot;
+		var secretBg = Engine.NewPrefab("SecretBg"); secretBg.AddComponent<SpriteRenderer>(); // a secret area's cover tile (B29)
+		MonoBehaviourSingleton<GameLogic>.Instance.secretManager.secretPrefab = secretBg;
 	}
 
 	static GameObject CellPrefab()
@@ -201,7 +208,7 @@ public static partial class Scenes
 		cell.SpriteFrame = Child<SpriteRenderer>(cell, "Frame");
 		cell.HealthBar = Child<SpriteRenderer>(cell, "HealthBar").gameObject; // an enemy's bar: border + "bar"
 		Child<SpriteRenderer>(cell.HealthBar.transform, "bar");
-		cell.Mark = new GameObject("Mark"); cell.Mark.transform.SetParent(go.transform, false);
+		cell.Mark = Child<SpriteRenderer>(cell, "Mark").gameObject;
 		cell.Level = new GameObject("Level"); cell.Level.transform.SetParent(go.transform, false);
 		Child<TextMesh>(cell.Level.transform, "LevelText"); // an enemy's level
 		return go;

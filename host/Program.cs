@@ -25,6 +25,9 @@ public static class Program
 	public static void Start(string dataFolder)
 	{
 		Engine.Reset();
+		// the game reseeds Random from the clock in places (DungeonSO.GenerateChests): the start replays a run the same way
+		int reseeds = 0;
+		UnityEngine.Random.SeedFilter = seed => UnityEngine.Random.DefaultSeed + 7919 * reseeds++;
 		Directory.CreateDirectory(dataFolder);
 		Application.persistentDataPath = dataFolder;
 		Scenes.Register();

@@ -133,13 +133,45 @@ public class BoardObjectsTests
 	[Fact] // B34: a level-placed freeze comes back on its cell after the hero walks off and the board refills
 	public void FrozenPlaceRefreezesAfterRefill()
 	{
-		Enter();
+		var game = Enter();
+		// the start's random diamond (AddDiamondsOnBoard) may have taken the frozen gem: a gem again, with the level's kept freeze
+		if (Floor.At(4, 4).Type == Cell.TYPE.T_DIAMOND) Floor.At(4, 4).InitRegular(4, 4);
+		Assert.NotNull(game.GetFrozenPlace(4, 4));
+		game.RefreshFrozenEffects();
 		Assert.NotNull(Floor.At(4, 4).freezeEffect);
 		Walk((3, 3), (4, 4));
 		Assert.Equal(new Vector2(4, 4), Hero.GetPos());
-		Walk((4, 4), (3, 4));
+		// the floor's enemy follows the hero onto (3,3) or (3,4), whichever its random path picks: step off onto the other
+		var off = Floor.At(3, 4).Type == Cell.TYPE.T_ENEMY ? (3, 3) : (3, 4);
+		Walk((4, 4), off);
+		Assert.Equal(new Vector2(off.Item1, off.Item2), Hero.GetPos());
 		Assert.NotNull(Floor.At(4, 4).freezeEffect);
 		Assert.True(Floor.At(4, 4).IsRegularType());
+		NoErrors();
+	}
+
+	[Fact] // B26: with every chest slot taken, a chain onto a chest asks; opening it now costs its diamonds and shows its rewards
+	public void FullBackpackChestIsOpenedNowForDiamonds()
+	{
+		var game = Enter();
+		var save = MonoBehaviourSingleton<PersistenceData>.Instance;
+		save.SaveTutorial(MonoBehaviourSingleton<Holder>.Instance.GetTutororial("Tutorial_ChestFoundBackpack").id, true);
+		while (game.backpackLogic.GetBackbackFreeSlotId_Chest() > -1) Assert.True(game.backpackLogic.AddItemToBackpack(70000, 1));
+		var popup = MonoBehaviourSingleton<Holder>.Instance.openChestPopup;
+		Walk((3, 3), (2, 2));
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal(Cell.TYPE.T_CHEST, Floor.At(2, 2).Type); // asked, not taken
+		Assert.Equal(new Vector2(3, 3), Hero.GetPos());
+		var stats = save.SaveData.PlyStats;
+		int price = Helpers.GetDiamondPriceByTime(ASingleton<GameManager>.Instance.itemsPresetsManager.GetPreset(70000).value);
+		stats.StatsDiamonds = price;
+		int spent = stats.DiamondsSpentTotal;
+		Commands.Tap("OpenChestPopup.OnOpenChest", null);
+		Assert.True(Floor.Settle());
+		Assert.Equal(spent + price, stats.DiamondsSpentTotal);
+		Assert.True(MonoBehaviourSingleton<Holder>.Instance.chestRewardWindow.IsOpen());
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.NotEqual(Cell.TYPE.T_CHEST, Floor.At(2, 2)?.Type);
 		NoErrors();
 	}
 }
