@@ -473,6 +473,7 @@ public class TownTests
 	[Fact]
 	public void T32_T33_TrophyRoomOffersPvPButItCannotConnectHere()
 	{
+		PhotonNetwork.TestSetConnected(false, false); // offline, whatever an earlier test set
 		EnterTown(veteran: true);
 		Go("OnTownTrophyBtnClick");
 		Assert.True(Open<TrophyContainer>());
