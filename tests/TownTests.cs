@@ -429,4 +429,60 @@ public class TownTests
 		Assert.Equal(10 - Helpers.GetDiamondPriceByTime(5 * 60), Stats.StatsDiamonds);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static void Click(Component button) { button.SendMessage("OnClick"); Engine.RunSeconds(1f); }
+
+	[Fact]
+	public void T42_FirstTutorialLocksTheTownAndLeadsToTheMap()
+	{
+		EnterTown();
+		var menu = ContainerMapMenuLogic.Instance;
+		var tutorials = Engine.Components<Holder>().Single().tutorials;
+		Assert.True(tutorials[0].IsWorking());
+		Assert.NotNull(menu.btnTownBaker.GetComponentInChildren<LockItem>());
+		var frame = Engine.Components<FrameInfoText>().Single();
+		Assert.Equal(Localization.Get("tutorial_1"), frame.labelText.text);
+		Click(frame.btnAccept);
+		Assert.Null(menu.btnMap.GetComponentInChildren<LockItem>()); // the map's lock is lifted, the others stay
+		Assert.NotNull(menu.btnTownBaker.GetComponentInChildren<LockItem>());
+		Assert.Equal(Localization.Get("tutorial_2"), Engine.Components<FrameInfoText>().Single().labelText.text);
+		Click(menu.btnMap);
+		Engine.RunSeconds(2f);
+		Assert.True(menu.viewMap.activeSelf);
+		Assert.True(tutorials[1].IsWorking()); // Tutorial_Map: the first pin
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T26_TavernNotesShowFoundNotesOnly()
+	{
+		EnterTown(veteran: true);
+		Save.SetNoteUnlocked(2, true, true); // found in a dungeon
+		Go("OnTownTawernBtnClick");
+		Tap("TavernContainer.TavernShowNotes");
+		Engine.Step();
+		var notes = Engine.Components<NotesSelectMenu>();
+		Assert.Equal(15, notes.Count);
+		Assert.True(Open<PopupNote>()); // the last found note opens
+		Assert.Equal(Localization.Get("note_2"), Engine.Components<PopupNote>().Single().noteText.text);
+		notes.First(n => n.noteId == 1).NoteClick(); // not found: the popup closes
+		Assert.False(Open<PopupNote>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T32_T33_TrophyRoomOffersPvPButItCannotConnectHere()
+	{
+		PhotonNetwork.TestSetConnected(false, false); // offline, whatever an earlier test set
+		EnterTown(veteran: true);
+		Go("OnTownTrophyBtnClick");
+		Assert.True(Open<TrophyContainer>());
+		Tap("TrophyContainer.ShowMultiPlayer"); // no spell that PvP forbids: the PvP menu, but offline no room is found
+		var trophy = Engine.Components<TrophyContainer>().Single();
+		Assert.False(PhotonNetwork.connected);
+		Assert.Equal(Localization.Get("MultiError"), Label("TxtMsg"));
+		Assert.False(trophy.containerMultiplayer.activeSelf);
+		Assert.True(trophy.buttonsContainer.activeSelf);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
