@@ -173,6 +173,7 @@ public static partial class Scenes
 		menu.BackpackLogic = holder.backpackLogic = pack;
 		Show.Views.Clear();
 		Show.Views.Add(PrintPurse);
+		TownRooms(holder, menu);
 	}
 
 	/// `show` in Town: the player's purse and progress from the save.

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// The town jobs (shared/jobs-town.md T01–T45) through the Town scene that host/TownScene.cs builds.
-public class TownTests
+public partial class TownTests
 {
 	static PersistenceData Save => PersistenceData.Instance;
 	static PlayerStats Stats => Save.SaveData.PlyStats;

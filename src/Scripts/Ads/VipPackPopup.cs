@@ -17,8 +17,8 @@ public class VipPackPopup : MonoBehaviour
 		{
 			MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyStats.VipPackCounter++;
 
-			if (MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.DungeonsCompleted [1] &&
-			   !MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.DungeonsCompleted [2] ||
+			if (MonoBehaviourSingleton<PersistenceData>.Instance.GetDungeonCompleteValue(1) &&
+			   !MonoBehaviourSingleton<PersistenceData>.Instance.GetDungeonCompleteValue(2) ||
 			   (MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyStats.VipPackCounter >= 3 && MonoBehaviourSingleton<PersistenceData>.Instance.GetBreadCount() < 20) ||
 			   (MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyStats.VipPackCounter >= 7 &&
 			   ASingleton<GameManager>.Instance.lastDungeonState == (int)Declarations.DungeonState.Victory &&

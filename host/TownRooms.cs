@@ -1,0 +1,97 @@
+// The Town rooms' inner panels: the blacksmith's storage and upgrade slots, the bestiary, the hero's level-up points,
+// the credits and the rate-us popup (T20, T27, T28, T31, T38); called once from BuildTown.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static void TownRooms(Holder holder, ContainerMapMenuLogic menu)
+	{
+		// the blacksmith: storage (PlayerBackpack.Blacksmith) and the upgrade slot; its backpack and equipment are the hero screen's
+		var smith = menu.containerBlacksmith.GetComponent<BlacksmithContainer>();
+		(smith.blacksmithItems, smith.blacksmithUpgrade) = (menu.blacksmithItems, menu.blacksmithUpgrade);
+		smith.containerBackpack = smith.containerInventory = menu.containerHero;
+		holder.blacksmithLogic = menu.BlacksmithLogic = SmithSlots<BlacksmithLogic>(menu.blacksmithItems, BackpackDragAndDropContainer.CONTAINER_TYPE.BLACKSMITH, 12);
+		holder.blacksmithUpgradeLogic = SmithSlots<BlacksmithUpgradeLogic>(menu.blacksmithUpgrade, BackpackDragAndDropContainer.CONTAINER_TYPE.BLACKSMITH_UPGRADE, 1);
+
+		// the tavern's bestiary and the enemy card it fills
+		var stats = Child<EnemyStatsContainer>(holder.transform, "EnemyStatsContainer");
+		stats.gameObject.AddComponent<AspectPosition>();
+		Labels(stats);
+		stats.prefabSkillElem = Named(Child<UIWidget>(stats.transform, "SkillElem").gameObject, "Icon", "LabelName", "LabelInfo");
+		stats.skillsGrid = Child<UIGrid>(stats.transform, "SkillsGrid");
+		stats.scrollView = Child<UIScrollView>(stats.transform, "Scroll");
+		stats.gameObject.SetActive(false);
+		holder.enemyStatsContainer = stats;
+		menu.monstersContainer = Child(menu.containerTawern.transform, "MonstersContainer");
+		menu.monstersContainer.SetActive(false);
+		var monsters = menu.monstersContainer.AddComponent<MonstersListContainer>();
+		(monsters.Grid1, monsters.Grid2, monsters.Grid3, monsters.Grid4, monsters.Grid5) = (MonsterGrid(monsters, 1), MonsterGrid(monsters, 2),
+			MonsterGrid(monsters, 3), MonsterGrid(monsters, 4), MonsterGrid(monsters, 5));
+		monsters.scrollViewMonsters = ScrollWithBar(monsters.transform, "Scroll");
+		var monster = Engine.NewPrefab("MonsterItem");
+		monster.AddComponent<UIButton>();
+		monster.AddComponent<UIToggle>();
+		monster.AddComponent<BoxCollider>();
+		monster.AddComponent<MonsterSelectMenu>().enemyStatsContainer = stats;
+		monsters.EnemyPrefab = monster;
+
+		// the hero screen's level-up points
+		var levelUp = Child<LevelUpContainer>(menu.containerHero.transform, "LevelUpContainer");
+		Labels(levelUp);
+		levelUp.dragLevelItem = Child<BoxCollider>(levelUp.transform, "DragLevelItem").gameObject;
+		foreach (var f in new[] { "DropAttack", "DropHealth", "DropMana" })
+		{
+			var drop = Child<OnDropLevelSurface>(levelUp.transform, f);
+			drop.levelup = levelUp;
+			drop.glow = Child(drop.transform, "Glow");
+			typeof(LevelUpContainer).GetField(f).SetValue(levelUp, drop);
+		}
+
+		// the credits, scrolling up by themselves
+		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
+		var credits = Child<ScrollCreditsAnim>(settings.transform, "PopupCredits");
+		credits.scrollView = Child<UIScrollView>(credits.transform, "Scroll");
+		credits.speedVec = new Vector3(0, 40f, 0);
+		credits.gameObject.SetActive(false);
+		settings.PopupCredits = credits.gameObject;
+
+		// rate us / like us on Facebook
+		var rate = Child<RateFacebookPopup>(holder.transform, "RateFacebookPopup");
+		rate.MenuRateus = Child(rate.transform, "MenuRateus");
+		rate.MenuFacebook = Child(rate.transform, "MenuFacebook");
+		rate.TxtFacebookPrize = Child<UILabel>(rate.MenuFacebook.transform, "TxtFacebookPrize");
+		rate.MenuRateus.SetActive(false);
+		rate.MenuFacebook.SetActive(false);
+		rate.gameObject.SetActive(false);
+		menu.RateFacebook = rate;
+		Show.Views.Add(PrintRooms);
+	}
+
+	static T SmithSlots<T>(GameObject panel, BackpackDragAndDropContainer.CONTAINER_TYPE type, int count) where T : BlacksmithSlotsLogic
+	{
+		var logic = panel.AddComponent<T>();
+		logic.slotsContainer = Child<UIGrid>(panel.transform, "Slots").gameObject;
+		for (int i = 0; i < count; i++)
+			Slot(logic.slotsContainer.transform, type + "Slot" + i, type, i, Item.TYPE.INVALID);
+		return logic;
+	}
+
+	static GameObject MonsterGrid(MonstersListContainer list, int n) => Child<UIGrid>(list.transform, "Grid" + n).gameObject;
+
+	/// The NGUI labels and sprites a panel's fields name (the scene fill leaves stand-in types empty).
+	static void Labels(Component owner)
+	{
+		foreach (var f in owner.GetType().GetFields())
+			if (f.GetValue(owner) == null && (f.FieldType == typeof(UILabel) || f.FieldType == typeof(UI2DSprite)))
+				f.SetValue(owner, Child(owner.transform, f.Name).AddComponent(f.FieldType));
+	}
+
+	/// `show` in Town: the blacksmith's slots and the hero's stat points.
+	static void PrintRooms(System.IO.TextWriter o)
+	{
+		var pack = PersistenceData.Instance.SaveData.PlyPack;
+		var s = PersistenceData.Instance.SaveData.PlyStats;
+		o.WriteLine("blacksmith: storage " + string.Join(" ", System.Array.FindAll(pack.Blacksmith, id => id > 0)) + "  upgrade " + pack.BlacksmithUpgrade[0]);
+		o.WriteLine("hero: points " + s.PointsToSpend + "  attack " + s.MaxAttack + "  health " + s.MaxHealth + "  mana " + s.MaxMana);
+	}
+}

@@ -1,0 +1,185 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// The rooms' inner panels that host/TownRooms.cs builds: blacksmith, backpack drags, catalogue, bestiary, level-up, credits, rate-us.
+public partial class TownTests
+{
+	static GameItem Held(int itemId) => Engine.Components<GameItem>().First(g => g.item != null && g.item.Id == itemId);
+
+	static GameObject SlotOf(BlacksmithSlotsLogic logic, int i) => logic.slotsContainer.transform.GetChild(i).gameObject;
+
+	/// A drag as NGUI feeds it: the item is picked up, moved, and let go over the surface.
+	static void DragTo(GameItem item, GameObject surface)
+	{
+		UICamera.Drag(item.gameObject, surface, new Vector2(5, 5));
+		Engine.Step();
+	}
+
+	[Fact]
+	public void T20_BlacksmithKeepsADraggedItemAcrossRestartsAndUpgradesItOneLevel()
+	{
+		string dir = EnterTown(veteran: true);
+		Go("OnTownBlacksmithBtnClick");
+		Tap("BlacksmithContainer.OnStoprageOpen");
+		var holder = Engine.Components<Holder>().Single();
+		DragTo(Held(10047), SlotOf(holder.blacksmithLogic, 0));
+		Assert.Equal(10047, Save.SaveData.PlyPack.Blacksmith[0]);
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.BLACKSMITH, Data(10047).containerType);
+
+		Program.Start(dir);
+		ThroughIntro();
+		Go("OnTownBlacksmithBtnClick");
+		Tap("BlacksmithContainer.OnStoprageOpen");
+		holder = Engine.Components<Holder>().Single();
+		Assert.Equal(10047, SlotOf(holder.blacksmithLogic, 0).GetComponentInChildren<GameItem>().item.Id);
+		var free = holder.backpackLogic.BackpackSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>().First(c => c.GetComponentInChildren<GameItem>() == null);
+		DragTo(Held(10047), free.gameObject); // back to the backpack
+		Assert.Equal(0, Save.SaveData.PlyPack.Blacksmith[0]);
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, Data(10047).containerType);
+		Tap("BlacksmithContainer.OnStoprageHide");
+		Tap("BlacksmithContainer.OnUpgradeOpen");
+		DragTo(Held(10047), SlotOf(holder.blacksmithUpgradeLogic, 0));
+		Assert.Equal(10047, Save.SaveData.PlyPack.BlacksmithUpgrade[0]);
+		Tap("BlacksmithContainer.OnUpgrade");
+		Engine.Step();
+		Assert.Equal(0, Save.SaveData.PlyPack.BlacksmithUpgrade[0]);
+		Assert.Equal(1, Data(10047).level);
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, Data(10047).containerType);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T22_DraggingEquipsAnItemOnlyOnItsOwnSlot()
+	{
+		EnterTown(veteran: true);
+		Go("OnHeroBtnClick");
+		var pack = Engine.Components<BackpackLogic>().Single();
+		DragTo(Held(10047), pack.inventoryWeaponRangeSlot.gameObject); // a sword is not a bow
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, Data(10047).containerType);
+		DragTo(Held(10047), pack.inventoryWeaponCloseSlot.gameObject);
+		Engine.Step();
+		Assert.Equal(BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY, Data(10047).containerType);
+		Assert.Equal(0, Data(10047).slotId);
+		Assert.Equal(10047, pack.GetInventoryItem(0).item.Id);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T23_CatalogueBuildsEachPresetsItemAndScalesItByLevel()
+	{
+		EnterTown(veteran: true);
+		var presets = Resources.Load<ItemsPresetsManager>("ItemsPresetsManager");
+		var items = MonoBehaviourSingleton<ItemsLogic>.Instance;
+		foreach (var (list, type) in new[] { (presets.weaponPresets, typeof(ItemWeapon)), (presets.armorPresets, typeof(ItemArmor)),
+			(presets.magicPresets, typeof(ItemMagic)), (presets.chestPresets, typeof(ItemChest)) })
+			foreach (var p in list)
+			{
+				Assert.IsType(type, items.GetItem(p.id));
+				Assert.Equal(p.id, items.GetItem(p.id).Id);
+			}
+		Assert.Equal(-1, items.GetItem(99999).Id); // no such preset: an empty item
+		var sword = items.GetItem(10047);
+		var level0 = new ItemData(10047, 0, 0, BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK);
+		var level1 = new ItemData(10047, 0, 1, BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK);
+		Assert.Equal(presets.GetPreset(10047).damage, sword.GetDamage(level0));
+		Assert.True(sword.GetDamage(level1) > sword.GetDamage(level0));
+		Go("OnHeroBtnClick");
+		Assert.Same(sword, Held(10047).item); // the backpack shows the catalogue's items
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T27_BestiaryListsTheMonstersAndShowsOnlyMetOnesStats()
+	{
+		EnterTown(veteran: true);
+		Save.SetMonsterUnlocked(14, true); // a grass monster met on a board (EnemyBeh unlocks by id; the list asks by index == id)
+		Go("OnTownTawernBtnClick");
+		Tap("TavernContainer.TavernShowMonsters");
+		var monsters = Engine.Components<MonsterSelectMenu>().ToList();
+		Assert.Equal(Resources.Load<EnemyPresetsManager>("EnemyPresetsManager").enemyPresets.Count - 7, monsters.Count); // 7 ids skipped
+		Assert.Equal(new[] { 14 }, monsters.Where(m => m.GetUnlocked()).Select(m => m.monsterId));
+		var card = Engine.Components<EnemyStatsContainer>().Single(); // the first met grass monster is selected
+		Assert.Equal(Localization.Get("enemy_name_14"), card.labelName.text);
+		Assert.Equal("55", card.labelHealthValue.text);
+		monsters.First(m => !m.GetUnlocked()).MonstrerClick();
+		Assert.False(Open<EnemyStatsContainer>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T28_HeroSpendsLevelPointsAndBuysAResetWithDiamonds()
+	{
+		EnterTown(veteran: true);
+		(Stats.Level, Stats.PointsToSpend, Stats.StatsDiamonds) = (2, 2, 1000);
+		float attack = Stats.MaxAttack, health = Stats.MaxHealth;
+		Go("OnHeroBtnClick");
+		Tap("LevelUpContainer.OnOpen");
+		foreach (var b in new[] { "OnAddAttack", "OnAddAttack", "OnAddAttack", "OnMinusAttack", "OnAddHealth" })
+			Tap("LevelUpContainer." + b); // the third point isn't there
+		Assert.Equal(attack, Stats.MaxAttack); // nothing is kept before Accept
+		Tap("LevelUpContainer.OnAccept");
+		Assert.Equal((attack + 1, health + 1, 0), (Stats.MaxAttack, Stats.MaxHealth, Stats.PointsToSpend));
+		var so = MonoBehaviourSingleton<PlayerLogic>.Instance.playerStatsSO;
+		Tap("LevelUpContainer.OnNoAccept");
+		Assert.Equal(1000 - 2 * so.baseResetCostPerLevel, Stats.StatsDiamonds);
+		Assert.Equal((so.baseAttack, so.baseHealth, 2 * so.PointsPerLevel), ((int)Stats.MaxAttack, (int)Stats.MaxHealth, Stats.PointsToSpend));
+		Stats.StatsDiamonds = 0;
+		Tap("LevelUpContainer.OnNoAccept"); // no diamonds: the diamond shop instead
+		Assert.True(Open<ShopDiamondsPopup>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T31_CreditsScrollUpUntilHeld()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownSettingsBtnClick");
+		Tap("SettingsContainer.OnCredits");
+		var scroll = Engine.Components<ScrollCreditsAnim>().Single().scrollView.transform;
+		float y = scroll.localPosition.y;
+		Engine.RunSeconds(2f);
+		Assert.True(scroll.localPosition.y > y);
+		Tap("ScrollCreditsAnim.OnPress", "true");
+		y = scroll.localPosition.y;
+		Engine.RunSeconds(1f);
+		Assert.Equal(y, scroll.localPosition.y);
+		Tap("SettingsContainer.OnHideCredits");
+		Assert.False(Open<ScrollCreditsAnim>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	/// Back in town after a won dungeon (WinGameScreen sets GameManager.lastDungeonState).
+	static void BackFromVictory()
+	{
+		GameManager.Instance.lastDungeonState = (int)Declarations.DungeonState.Victory;
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Town");
+		Engine.RunSeconds(2f);
+	}
+
+	[Fact]
+	public void T38_EveryFifthVictoryAsksForARatingThenForALikeWorth50Diamonds()
+	{
+		EnterTown(veteran: true);
+		iOSBasicPlugin.Internet = true;
+		Stats.RateFBCounter = 3;
+		Save.Save();
+		BackFromVictory();
+		Assert.False(Open<RateFacebookPopup>());
+		BackFromVictory(); // the fifth
+		Assert.True(Engine.Components<RateFacebookPopup>().Single().MenuRateus.activeSelf);
+		Tap("RateFacebookPopup.ClickYes");
+		Assert.Equal(1, Stats.RateStatus);
+		Assert.False(Open<RateFacebookPopup>());
+		Stats.RateFBCounter = 4;
+		Save.Save();
+		BackFromVictory();
+		Assert.True(Engine.Components<RateFacebookPopup>().Single().MenuFacebook.activeSelf);
+		int diamonds = Stats.StatsDiamonds;
+		Tap("RateFacebookPopup.ClickFacebook");
+		Assert.Equal(diamonds + Declarations.FB_PRICE, Stats.StatsDiamonds);
+		Assert.True(Stats.FBPrize);
+		iOSBasicPlugin.Internet = false;
+		Assert.Empty(Engine.Exceptions);
+	}
+}
