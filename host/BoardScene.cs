@@ -89,6 +89,7 @@ public static partial class Scenes
 		BuildBoardObjects(logic);
 		BuildBoardEnemies();
 		BuildBoardPvp(logic, gui);
+		BuildBoardFlow(logic, input, gui, holder);
 		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y].transform.position);
 		Show.Views.Clear();
 		Show.Views.Add(PrintBoard);

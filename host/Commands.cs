@@ -25,6 +25,7 @@ public class Commands
 			case "wait": Engine.RunSeconds(float.Parse(parts[1], CultureInfo.InvariantCulture)); break;
 			case "show": Show.Print(output); break;
 			case "tap": output.WriteLine(Tap(parts[1], parts.Length > 2 ? string.Join(" ", parts.Skip(2)) : null)); break;
+			case "hold": output.WriteLine(BoardHud.Hold(ParseCell(parts[1]), parts.Length > 2 ? float.Parse(parts[2], CultureInfo.InvariantCulture) : 1.2f)); break;
 			case "drag": output.WriteLine(Drag(parts.Skip(1).Select(ParseCell).ToList())); break;
 			default: output.WriteLine("unknown command: " + parts[0]); break;
 		}

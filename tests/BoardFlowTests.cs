@@ -120,4 +120,151 @@ public class BoardFlowTests
 		Assert.True(enemy.live < live || enemy.IsDeath());
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static void Press(string button) => Assert.Equal("tapped BoardHud.Press", Commands.Tap("BoardHud.Press", button));
+	static bool Open<T>() where T : Component => Engine.Components<T>().Any();
+
+	[Fact] // B10: with the phoenix feather a killing blow revives the hero at full health once (the button locks); the next death ends the game
+	public void PhoenixFeatherRevivesTheHeroOnce()
+	{
+		Skills.EnterWithEnemies(new[] { 30034 }, 20, (3, 1));
+		var feather = Skills.InUse<PlayerSkill_PhoenixFeather>();
+		Floor.Hero.StatsHealth = 1;
+		Skills.Gem(2, 1, Cell.TYPE.T_MONEY);
+		Drag((1, 1), (2, 1)); // next to the enemy: its blow kills, the feather revives after its 5 s
+		Assert.Equal(GameLogic.STATE.ST_DONOTHING, Logic.State);
+		Assert.Equal(Floor.Hero.MaxHealth, Floor.Hero.StatsHealth);
+		Assert.False(feather.CanUseSkill());
+		Assert.True(MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[2].lockGo.activeSelf);
+
+		Floor.Hero.StatsHealth = 1;
+		Skills.Gem(2, 2, Cell.TYPE.T_MONEY);
+		Drag((2, 1), (2, 2));
+		Assert.Equal(GameLogic.STATE.ST_GAMEOVER, Logic.State);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B11: the HUD's settings button opens the pause menu (input blocked); restart rebuilds the floor from the
+	       // dungeon's start; without bread restart offers bread instead; exit goes to the town
+	public void PauseMenuRestartsTheFloorOrExitsToTown()
+	{
+		AdNetwork.LoadAds(0);
+		iOSBasicPlugin.Internet = false;
+		Play.Start();
+		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(1);
+		d.GenerateDungeon();
+		Floor.Enter(d);
+		var before = Logic;
+		Skills.Turn();
+		Assert.Equal(1, d.moves);
+		Press("btnSettings");
+		Assert.True(Open<SettingsContainer>());
+		Assert.False(InputController.Instance.enabled);
+		Tap("SettingsContainer.OnRestartLevel");
+		Assert.True(Floor.Settle());
+		Assert.Equal("Board", Play.Scene);
+		Assert.NotSame(before, Logic);
+		Assert.Equal(0, d.moves);
+		Assert.Equal(0, d.curLevelIndex);
+		Assert.True(InputController.Instance.enabled);
+
+		Save.SaveData.breadCount = 0;
+		Press("btnSettings");
+		Tap("SettingsContainer.OnRestartLevel");
+		Assert.True(Holder.Instance.noLoafsPopup.gameObject.activeSelf);
+		Tap("NoLoafsPopup.Close");
+		Tap("SettingsContainer.OnExitToMenu");
+		Engine.RunSeconds(1f);
+		Assert.Equal("Town", Play.Scene);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B21: the pause menu's map button zooms the camera out to the whole floor, hiding the cells not yet seen;
+	       // a second press zooms back and shows them again
+	public void MapPreviewZoomsOutAndBack()
+	{
+		var row = string.Join(",", Enumerable.Repeat("0", 16));
+		EnterCsv("10" + row.Substring(1) + "\n" + string.Concat(Enumerable.Repeat(row + "\n", 23))); // a floor larger than the view
+		var cam = Camera.main;
+		float size = cam.orthographicSize;
+		Press("btnSettings");
+		Tap("SettingsContainer.ClickMapPreview");
+		Engine.RunSeconds(1f);
+		Assert.True(Logic.InPreviewMode);
+		Assert.Equal(17f, cam.orthographicSize);
+		Assert.Contains(Logic.BoardArr.Cast<Cell>(), c => c != null && !c.gameObject.activeSelf); // the far rows are unseen
+		Tap("SettingsContainer.ClickMapPreview");
+		Engine.RunSeconds(1f);
+		Assert.False(Logic.InPreviewMode);
+		Assert.Equal(size, cam.orthographicSize);
+		Assert.DoesNotContain(Logic.BoardArr.Cast<Cell>(), c => c != null && !c.gameObject.activeSelf);
+		Tap("SettingsContainer.OnClose");
+		Assert.True(InputController.Instance.enabled);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B22: holding on an enemy opens its card (its health); on a gem the help popup; on the bow's button the item popup
+	public void LongPressOpensEnemyCardHelpAndItemPopups()
+	{
+		Skills.EnterWithEnemies(new int[0], 20, (3, 1));
+		Assert.Equal("held 3,1", BoardHud.Hold((3, 1), 1.2f));
+		var card = Holder.Instance.enemyStatsContainer;
+		Assert.True(card.IsOpen());
+		Assert.Equal(Skills.Enemy.live.ToString(), card.labelHealthValue.text);
+		Assert.False(InputController.Instance.enabled);
+		Tap("EnemyStatsContainer.Close");
+		Assert.True(InputController.Instance.enabled);
+		Assert.Equal(GameLogic.STATE.ST_DONOTHING, Logic.State);
+
+		BoardHud.Hold((2, 2), 1.2f);
+		Assert.True(Holder.Instance.popupHelp.gameObject.activeSelf);
+
+		Holder.Instance.popupHelp.gameObject.SetActive(false);
+		Assert.Equal("tapped BoardHud.HoldSkill", Commands.Tap("BoardHud.HoldSkill", "1"));
+		var popup = MonoBehaviourSingleton<MainGUI>.Instance.PopupItem;
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal(Localization.Get("item_name_" + MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[1].gameItem.item.Id), popup.labelName.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B23: experience past a level gives points (the level-up popup shows them); the level-up window spends them on attack
+	public void LevelUpGivesPointsToSpendOnStats()
+	{
+		Skills.Enter();
+		var so = MonoBehaviourSingleton<PlayerLogic>.Instance.playerStatsSO;
+		Floor.Hero.Level = 1; Floor.Hero.PointsToSpend = 0;
+		Floor.Hero.StatsExp = so.Levels[1] - 1;
+		Skills.Turn();
+		Assert.Equal(2, Floor.Hero.Level);
+		Assert.Equal(so.PointsPerLevel, Floor.Hero.PointsToSpend);
+		var gui = MonoBehaviourSingleton<MainGUI>.Instance;
+		Assert.Equal(so.PointsPerLevel.ToString(), gui.levelupPopup.labelPoints.text);
+		float attack = Floor.Hero.MaxAttack;
+		Press("btnLevelUp");
+		Assert.True(Open<LevelUpContainer>());
+		for (int i = 0; i <= so.PointsPerLevel; i++) Tap("LevelUpContainer.OnAddAttack"); // one more than the points: ignored
+		Tap("LevelUpContainer.OnAccept");
+		Tap("LevelUpContainer.OnClose");
+		Assert.Equal(attack + so.PointsPerLevel, Floor.Hero.MaxAttack);
+		Assert.Equal(0, Floor.Hero.PointsToSpend);
+		Assert.True(InputController.Instance.enabled);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B25: the hero's statistics window lights the buffs in force (the unused phoenix feather); an icon opens its description
+	public void StatisticsWindowShowsActiveBuffsAndTheirPopup()
+	{
+		Skills.Enter(30034);
+		Press("btnBackpack");
+		Press("btnStatistics");
+		Assert.True(Open<GameStatisticsContainer>());
+		var icons = Engine.Components<BuffIconElem>().ToDictionary(b => b.type);
+		Assert.Equal(Color.white, icons[BuffType.Phoenix_feather].spr.color);
+		Assert.Equal(Color.black, icons[BuffType.Xp].spr.color);
+		Press("Buff_Phoenix_feather");
+		var popup = Holder.Instance.buffPopup;
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal(Localization.Get("item_name_30034"), popup.labelTitle.text);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

@@ -1,0 +1,90 @@
+// The Board's flow UI (B10-B25): the HUD's settings button and the settings panel (restart, exit, map preview), the
+// level-up button, the hero statistics window with its buff icons, the enemy card; and holds (long presses):
+//   tap BoardHud.Press btnSettings     clicks the named button (its UIButton's onClick), as a tap on it
+//   tap BoardHud.HoldSkill 1           holds skill button 1 (NGUI OnPress) for a second: its item's popup
+//   hold x,y [seconds]                 keeps a touch on a board cell (default 1.2 s), then lifts it
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class BoardHud : MonoBehaviour
+{
+	public void Press(GameObject button) => button.SendMessage("OnClick");
+
+	public void HoldSkill(int slot)
+	{
+		var go = MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[slot].gameObject;
+		go.SendMessage("OnPress", true);
+		Engine.RunSeconds(1f);
+		go.SendMessage("OnPress", false);
+	}
+
+	public static string Hold((int x, int y) cell, float seconds)
+	{
+		if (Board.CellToScreen == null) return "no board on screen";
+		Input.SimulateTouch(Board.CellToScreen(cell), TouchPhase.Began);
+		Engine.RunSeconds(seconds);
+		Input.SimulateTouch(Board.CellToScreen(cell), TouchPhase.Ended);
+		Engine.Step();
+		return "held " + cell.x + "," + cell.y;
+	}
+}
+
+public static partial class Scenes
+{
+	static UIButton FlowButton(Component parent, string name, EventDelegate.Callback onClick)
+	{
+		var b = Child<UIButton>(parent, name);
+		b.gameObject.AddComponent<BoxCollider>();
+		if (onClick != null) b.onClick.Add(new EventDelegate(onClick));
+		return b;
+	}
+
+	static void BuildBoardFlow(GameLogic logic, InputController input, MainGUI gui, Holder holder)
+	{
+		gui.gameObject.AddComponent<BoardHud>();
+		// the settings panel opened by the HUD's settings button; its map button shows the board preview (B11, B21)
+		var settings = Child<SettingsContainer>(gui, "SettingsContainer");
+		gui.settingsContainer = input.settingsContainer = settings;
+		settings.centerCamToggle = Child<UIToggle>(settings, "centerCamToggle");
+		FlowButton(gui, "btnSettings", settings.ToggleContainer);
+		// the hero statistics window (backpack's statistics button) and its buff icons, each opening the buff popup (B25)
+		var stats = Child<GameStatisticsContainer>(holder, "GameStatisticsContainer");
+		stats.itemPrefab = Engine.NewPrefab("GameStatsItem"); stats.itemPrefab.AddComponent<GameStatsItem>();
+		stats.parentContainer = Child<UIGrid>(stats, "Grid").gameObject;
+		stats.scrollView = Child<UIScrollView>(stats, "ScrollView");
+		stats.scrollView.verticalScrollBar = Child<UIProgressBar>(stats, "ScrollBar");
+		stats.buffsContainer = new GameObject("Buffs"); stats.buffsContainer.transform.SetParent(stats.transform, false);
+		foreach (BuffType t in System.Enum.GetValues(typeof(BuffType)).Cast<BuffType>().Where(t => t != BuffType.None))
+		{
+			var icon = FlowButton(stats.buffsContainer.transform, "Buff_" + t, null).gameObject.AddComponent<BuffIconElem>();
+			icon.type = t; icon.spr = icon.gameObject.AddComponent<UI2DSprite>();
+			icon.GetComponent<UIButton>().onClick.Add(new EventDelegate(icon.OnClickBuff));
+		}
+		holder.buffPopup = Child<BuffPopup>(holder, "BuffPopup");
+		// the enemy card a long press opens (B22): an AspectPosition and a skill line template
+		var card = Child<EnemyStatsContainer>(holder, "EnemyStatsContainer");
+		card.gameObject.AddComponent<AspectPosition>();
+		card.prefabSkillElem = new GameObject("SkillElem"); card.prefabSkillElem.transform.SetParent(card.transform, false);
+		card.prefabSkillElem.AddComponent<UIWidget>();
+		Child<UI2DSprite>(card.prefabSkillElem.transform, "Icon"); Child<UILabel>(card.prefabSkillElem.transform, "LabelName"); Child<UILabel>(card.prefabSkillElem.transform, "LabelInfo");
+		card.skillsGrid = Child<UIGrid>(card, "SkillsGrid");
+		card.scrollView = Child<UIScrollView>(card, "ScrollView");
+		holder.enemyStatsContainer = card;
+		// the level-up window's button (B23) and the statistics button in the backpack
+		SceneManager.sceneLoaded -= WireFlowButtons;
+		SceneManager.sceneLoaded += WireFlowButtons;
+	}
+
+	// the tutorials' HUD buttons exist once their builder ran: give the level-up and statistics ones their handlers
+	static void WireFlowButtons(Scene s, LoadSceneMode m)
+	{
+		SceneManager.sceneLoaded -= WireFlowButtons;
+		var gui = MonoBehaviourSingleton<MainGUI>.Instance;
+		var stats = Engine.Components<GameStatisticsContainer>(true).First();
+		stats.gameObject.SetActive(false);
+		foreach (var b in Engine.Components<UIButton>(true))
+			if (b.name == "btnLevelUp") b.onClick.Add(new EventDelegate(gui.levelupContainer.OnOpen));
+			else if (b.name == "btnStatistics") b.onClick.Add(new EventDelegate(stats.OnOpen));
+	}
+}
