@@ -56,8 +56,9 @@ public static partial class Scenes
 		var holder = Add<Holder>("Holder");
 		holder.backpackLogic = Backpack(holder);
 		logic.backpackLogic = holder.backpackLogic;
-		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_GameplayStart>(holder, 0), Tutorial<Tutorial_GameplayPlay>(holder, 1),
-			Tutorial<Tutorial_Victory>(holder, 2), Tutorial<Tutorial_Levelup>(holder, 7), Tutorial<Tutorial_LittleMoves>(holder, 8),
+		// ids as Declarations.TUTORIAL_ID_* (one save array with the town's 0..6); GAMEPLAY 2 is "first dungeon won", saved by Victory
+		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_GameplayStart>(holder, 11), Tutorial<Tutorial_GameplayPlay>(holder, 12),
+			Tutorial<Tutorial_Victory>(holder, 7), Tutorial<Tutorial_Levelup>(holder, 8), Tutorial<Tutorial_LittleMoves>(holder, 10),
 			Tutorial<Tutorial_ChestFoundBackpack>(holder, 9) };
 		BuildBoardTutorials(holder);
 		gui.levelupContainer = LevelUp(gui);

@@ -59,7 +59,7 @@ public class TutorialTests
 	public void GameplayPlayTeachesChainsAttackAndEquipping()
 	{
 		Play.Start();
-		Save.SaveTutorial(0, true); // GameplayStart (id 0 on the Board) seen: the first floor starts GameplayPlay
+		Save.SaveTutorial(11, true); // GameplayStart (id 11 on the Board) seen: the first floor starts GameplayPlay
 		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(0);
 		d.GenerateDungeon();
 		Floor.Enter(d);
