@@ -30,8 +30,22 @@ public static partial class Scenes
 		texts.ItemPrefab.AddComponent<Animator>();
 		texts.ItemPrefab.AddComponent<TextAnim>();
 		Part(texts.ItemPrefab, "Text").AddComponent<TextMesh>();
+		// the Vessel of the Wicked's three spikes (B39): animated (SpikeBeh.Awake takes its Animator), small, big and corner
+		var pylons = new GameObject("PylonManager").AddComponent<PylonManager>();
+		pylons.transform.parent = game.transform;
+		game.pylonManager = pylons;
+		pylons.Spike1 = Spike(pylons, SpikeBeh.STYPE.SMALL); pylons.Spike2 = Spike(pylons, SpikeBeh.STYPE.BIG); pylons.Spike3 = Spike(pylons, SpikeBeh.STYPE.CORNER);
 		SceneManager.sceneLoaded -= AfterBoardObjectsLoaded;
 		SceneManager.sceneLoaded += AfterBoardObjectsLoaded;
+	}
+
+	static SpikeBeh Spike(PylonManager pylons, SpikeBeh.STYPE type)
+	{
+		var go = Part(pylons.gameObject, "Spike" + type);
+		go.AddComponent<Animator>();
+		var spike = go.AddComponent<SpikeBeh>();
+		spike.SType = type;
+		return spike;
 	}
 
 	// Prefabs after the scene fill (it would give their empty fields blanks).
@@ -61,6 +75,36 @@ public static partial class Scenes
 		gates.GateOccluderPrefab = Engine.NewPrefab("GateOccluder");
 		gates.GateOccluderPrefab.AddComponent<SpriteRenderer>();
 		SpriteChild(gates.GateOccluderPrefab, "Center");
+
+		// chimera statues' breath (B33; the Iron Giant's floor re-sorts one, B41): a particle system per element
+		var chimeras = game.chimeraManager;
+		chimeras.Fire = Breath("Fire"); chimeras.Poison = Breath("Poison"); chimeras.Electric = Breath("Electric"); chimeras.Ice = Breath("Ice");
+		// the Feral Ogre's stone bomb (B37): a countdown text
+		var bomb = Engine.NewPrefab("StoneBomb").AddComponent<StoneBombBeh>();
+		bomb.textMesh = Part(bomb.gameObject, "Countdown").AddComponent<TextMesh>();
+		game.stoneBombManager.stoneBombPrefab = bomb.gameObject;
+		// the Rock Golem's generators (B38): three charge lights; the zone's lightning
+		var generator = Engine.NewPrefab("Generator").AddComponent<GeneratorBeh>();
+		generator.light_1 = Part(generator.gameObject, "Light1"); generator.light_2 = Part(generator.gameObject, "Light2"); generator.light_3 = Part(generator.gameObject, "Light3");
+		game.generatorManager.generatorPrefab = generator.gameObject;
+		game.generatorManager.blowEffectPrefab = Engine.NewPrefab("GeneratorBlow");
+		SpriteChild(game.generatorManager.blowEffectPrefab, "Lightning");
+		// the Vessel of the Wicked's pylon pairs (B39): normal, active and charging looks
+		var pylon = Engine.NewPrefab("Pylon").AddComponent<PylonBeh>();
+		pylon.ObjNormal = Part(pylon.gameObject, "Normal"); pylon.ObjActive = Part(pylon.gameObject, "Active"); pylon.ObjCharging = Part(pylon.gameObject, "Charging");
+		game.pylonManager.PylonPrefab = pylon.gameObject;
+		// the Golden Dragon's burning cells (B40)
+		var burn = Engine.NewPrefab("Burn").AddComponent<BurnBeh>();
+		burn.SprRen = burn.gameObject.AddComponent<SpriteRenderer>();
+		game.incirenateManager.BurnPrefab = burn.gameObject;
+	}
+
+	static GameObject Breath(string element)
+	{
+		var breath = Engine.NewPrefab("Chimera" + element);
+		var ps = Part(breath, "Breath");
+		ps.AddComponent<ParticleSystem>(); ps.AddComponent<ParticleSystemRenderer>();
+		return breath;
 	}
 
 	static GameObject Part(GameObject parent, string name)
