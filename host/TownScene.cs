@@ -171,8 +171,41 @@ public static partial class Scenes
 		// the backpack and equipment live in the hero screen
 		var pack = TownBackpack(menu.containerHero.transform);
 		menu.BackpackLogic = holder.backpackLogic = pack;
+		var msg = Child<PopupMsg>(holder.transform, "PopupMsg");
+		msg.TxtMsg = Child<UILabel>(msg.transform, "TxtMsg");
+		msg.gameObject.SetActive(false);
+		holder.containerPopupMsg = msg;
+		new GameObject("WWWLoader").AddComponent<WWWLoader>();
 		Show.Views.Clear();
 		Show.Views.Add(PrintPurse);
+		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
+		Ambience();
+	}
+
+	/// T08: the parallax layers and the people who walk their paths (one person prefab stands for the 16 kinds).
+	static void Ambience()
+	{
+		var town = new GameObject("TownLogic").AddComponent<TownLogic>();
+		var layers = Enumerable.Range(0, 7).Select(i => Child(town.transform, "Layer" + i).transform).ToArray();
+		(town.Layer0, town.Layer1, town.Layer2, town.Layer3, town.Layer4, town.Layer5, town.Layer6) = (layers[0], layers[1], layers[2], layers[3], layers[4], layers[5], layers[6]);
+		town.PeopleAnchor = Child(town.transform, "People").transform;
+		for (int i = 1; i <= 6; i++)
+		{
+			var layer = Child(town.PeopleAnchor, "Layer" + i).transform;
+			if (i == 1 || i == 3) continue;
+			var path = Child<PathT>(layer, "Path");
+			Child(path.transform, "A").transform.localPosition = new Vector3(-1.5f, -0.2f * i, 0);
+			Child(path.transform, "B").transform.localPosition = new Vector3(0, -0.2f * i - 0.1f, 0);
+			Child(path.transform, "C").transform.localPosition = new Vector3(1.5f, -0.2f * i, 0);
+		}
+		var person = Engine.NewPrefab("Person");
+		var beh = person.AddComponent<PersonBeh>();
+		beh.SprRenderer = person.AddComponent<SpriteRenderer>();
+		beh.SprShadow = Child<SpriteRenderer>(person.transform, "Shadow");
+		var people = new GameObject("PeopleManager").AddComponent<PeopleManager>();
+		foreach (var f in typeof(PeopleManager).GetFields().Where(f => f.FieldType == typeof(GameObject)))
+			f.SetValue(people, person);
+		Show.Views.Add(o => o.WriteLine("ambience: " + Engine.Components<PersonBeh>().Count(p => p.transform.parent != people.transform) + " people walking"));
 	}
 
 	/// `show` in Town: the player's purse and progress from the save.

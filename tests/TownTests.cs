@@ -6,12 +6,12 @@ using Xunit;
 /// The town jobs (shared/jobs-town.md T01–T45) through the Town scene that host/TownScene.cs builds.
 public class TownTests
 {
-	static PersistenceData Save => PersistenceData.Instance;
-	static PlayerStats Stats => Save.SaveData.PlyStats;
+	internal static PersistenceData Save => PersistenceData.Instance;
+	internal static PlayerStats Stats => Save.SaveData.PlyStats;
 
 	/// Start, wait out the loading scene, play through the intro (first visit: the first tutorial starts).
 	/// A veteran has done the town tutorials: the town opens with its whole HUD.
-	static string EnterTown(bool veteran = false)
+	internal static string EnterTown(bool veteran = false)
 	{
 		AdNetwork.LoadAds(0);
 		AchievementsManager.Triggered.Clear();
@@ -28,24 +28,24 @@ public class TownTests
 		return dir;
 	}
 
-	static void ThroughIntro()
+	internal static void ThroughIntro()
 	{
 		Engine.RunSeconds(3.5f);
 		Tap("IntroScenesManager.TapToPlay");
 		Engine.RunSeconds(2f);
 	}
 
-	static void Tap(string target, string arg = null) =>
+	internal static void Tap(string target, string arg = null) =>
 		Assert.Equal("tapped " + target, Commands.Tap(target, arg));
 
 	/// A bottom-menu button: the camera flies to the building, then its room opens.
-	static void Go(string button)
+	internal static void Go(string button)
 	{
 		Tap("ContainerMapMenuLogic." + button);
 		Engine.RunSeconds(2f);
 	}
 
-	static bool Open<T>() where T : Component => Engine.Components<T>().Any();
+	internal static bool Open<T>() where T : Component => Engine.Components<T>().Any();
 
 	[Fact]
 	public void T01_StartReachesTownWithFreshSaveAndFirstTutorial()
@@ -158,14 +158,14 @@ public class TownTests
 		Assert.False(Open<ChestRewardWindow>());
 		Tap("ShopDiamondsPopup.OnClose");
 		Stats.StatsDiamonds = Declarations.CHEST_SILVER_DIAM_COST;
-		int items = Save.SaveData.PlyPack.Backpack.Count(id => id > 0);
+		int items = Save.SaveData.PlyPack.itemsData.Sum(d => d.itemCount); // new items, or more of ones already owned
 		Tap("BuyChest.OnClickChest");
 		Tap("OpenChestPopup.OnBuy");
 		Engine.RunSeconds(5f);
 		Assert.True(Open<ChestRewardWindow>());
 		Assert.InRange(Stats.StatsMoney, 50, 100);
 		Assert.InRange(Stats.StatsDiamonds, 2, 5);
-		Assert.True(Save.SaveData.PlyPack.Backpack.Count(id => id > 0) > items);
+		Assert.True(Save.SaveData.PlyPack.itemsData.Sum(d => d.itemCount) > items);
 		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
 	}
 
@@ -375,9 +375,9 @@ public class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	static void TapItem(int itemId) => Engine.Components<GameItem>().First(g => g.item != null && g.item.Id == itemId).GameItemOnClick();
+	internal static void TapItem(int itemId) => Engine.Components<GameItem>().First(g => g.item != null && g.item.Id == itemId).GameItemOnClick();
 
-	static ItemData Data(int itemId) => Save.SaveData.PlyPack.itemsData.SingleOrDefault(d => d.itemId == itemId);
+	internal static ItemData Data(int itemId) => Save.SaveData.PlyPack.itemsData.SingleOrDefault(d => d.itemId == itemId);
 
 	[Fact]
 	public void T21_T22_ItemDetailsEquipUnequipAndSellForGold()
