@@ -30,11 +30,11 @@ public class TownTests2
 		Assert.Equal(Stats.GetCloudData(), cloud["k_ply"]);
 		Assert.Equal(Save.SaveData.PlyPack.GetCloudData(), cloud["k_pak"]);
 		Assert.Equal((magic + 1).ToString(), cloud["k_mag"]);
-		// progress: all but the monsters met, the play-time statistics and the bread, which the Board has moved on since
+		// progress: all but the monsters met, the play-time statistics, the tutorials and the bread, which the Board has moved on since
 		var sent = cloud["k_prg"].Split('#');
 		var now = Save.GetCloudProgressData().Split('#');
 		Assert.Equal(now.Length, sent.Length);
-		foreach (int i in Enumerable.Range(0, now.Length).Except(new[] { 8, 9, 14, 15 }))
+		foreach (int i in Enumerable.Range(0, now.Length).Except(new[] { 8, 9, 10, 14, 15 }))
 			Assert.Equal(now[i], sent[i]);
 		Assert.Empty(Engine.Exceptions);
 	}
