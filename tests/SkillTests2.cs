@@ -103,4 +103,23 @@ public class SkillTargetTests
 		Assert.Null(HeroCell.philosopherStoneEffect);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // B119 + B96: lure, aimed at a gem, puts a decoy there; the enemy walks to it and leaves the hero alone
+	public void LurePutsADecoyAndLuresEnemies()
+	{
+		EnterWithEnemies(new[] { 30029 }, 0, (4, 0));
+		Aim(2);
+		Assert.NotNull(HeroCell.lureHeroEffect);
+		Hit(2, 3);
+		Assert.NotNull(Floor.At(2, 3).lureTargetEffect);
+		Assert.NotNull(Enemy.cell.lureEnemyEffect);
+		Assert.Equal((2, 2), (Enemy.cell.X, Enemy.cell.Y));
+		Assert.Null(HeroCell.lureHeroEffect);
+		var skill = InUse<PlayerSkill_LureEnemy>();
+		while (skill.turns > 0) Turn();
+		Assert.Equal(Hero.MaxHealth, Hero.StatsHealth);
+		Assert.Null(Enemy.cell.lureEnemyEffect);
+		Assert.True(Floor.At(2, 3).lureTargetEffect == null); // destroyed
+		Assert.Empty(Engine.Exceptions);
+	}
 }
