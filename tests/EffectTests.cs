@@ -67,3 +67,68 @@ public class EffectTests
 		Assert.Equal(0, Hero.StatsMana);
 	}
 }
+
+// Effects that enemies' skills put on the board (their sources: B54/B55 armour skills, B56 fifth element, B59 mines),
+// met in enemy rounds on a floor of the game's data.
+public class EnemyEffectTests
+{
+	static int Def(EnemyBeh e) => e.enemyData.Info.Armor + e.enemyData.Info.DefFire;
+
+	[Theory] // B99: the armour markers come with the armour skill's raise and go with it when its turns end
+	[InlineData(42, typeof(ESkill_ArmorUp), CellEffectType.ArmorUp)]
+	[InlineData(46, typeof(ESkill_ElementalArmor), CellEffectType.ArmorElemental)]
+	public void ArmourMarkerLastsAsLongAsTheRaise(int preset, System.Type skill, CellEffectType marker)
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(preset, 2, 1, skill);
+		int def = Def(e);
+		Assert.True(Fight.Until(() => Fight.Effects(marker) > 0));
+		Assert.True(Def(e) > def);
+		Assert.True(Fight.Until(() => Fight.Effects(marker) == 0, 15));
+		Assert.Equal(def, Def(e));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B102 (mine): the mines an enemy throws blow up by themselves after their rounds and leave the board
+	public void ThrownMinesBlowUpAfterTheirRounds()
+	{
+		Fight.Enter();
+		Fight.Spawn(27, 2, 1, typeof(ESkill_Mines));
+		Assert.True(Fight.Until(() => Fight.Effects(CellEffectType.Mine) > 0));
+		Assert.True(Fight.Until(() => Fight.Effects(CellEffectType.Mine) == 0, 4));
+		Assert.Empty(Fight.Logic.mines);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B102 (shield): a full shield (as ESkill_OrbBlue_UltraShield sets it) takes the hero's hit down to the 1-point minimum and is spent by it
+	public void ShieldTakesOneHit()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(20, 1, 0);
+		MonoBehaviourSingleton<CellEffectManager>.Instance.AddEffect(CellEffectType.Shield, e.cell);
+		e.cell.shieldEffect.SetParams(4);
+		int live = e.live;
+		Commands.Drag(new() { (Fight.HeroCell.X, Fight.HeroCell.Y), (e.cell.X, e.cell.Y) });
+		Floor.Settle();
+		Assert.Equal(live - 1, e.live);
+		Assert.Null(e.cell.shieldEffect);
+		Assert.Empty(Engine.Exceptions);
+	}
+}
+
+// B102 (negative): a negative gem (ESkill_FifthElement's mark) in a chain takes the chain's special away
+public class NegativeEffectTests
+{
+	[Fact]
+	public void NegativeGemInAChainMakesNoSpecial()
+	{
+		Skills.Enter();
+		var chain = new[] { (2, 1), (3, 1), (4, 1), (4, 2), (3, 2) };
+		foreach (var (x, y) in chain) Skills.Gem(x, y, Cell.TYPE.T_MONEY);
+		MonoBehaviourSingleton<CellEffectManager>.Instance.AddEffect(CellEffectType.Negative, Floor.At(3, 1));
+		Skills.Chain(chain);
+		Assert.Equal((3, 2), (Skills.HeroCell.X, Skills.HeroCell.Y));
+		Assert.DoesNotContain(Floor.Logic.BoardArr.Cast<Cell>(), c => c && c.specialType != Cell.SPECIALTYPE.NONE);
+		Assert.Empty(Engine.Exceptions);
+	}
+}
