@@ -97,6 +97,8 @@ public static partial class Scenes
 		var burn = Engine.NewPrefab("Burn").AddComponent<BurnBeh>();
 		burn.SprRen = burn.gameObject.AddComponent<SpriteRenderer>();
 		game.incirenateManager.BurnPrefab = burn.gameObject;
+		// the Iron Giant's metal-lock lever (B41): flipped when pulled
+		game.lockManager.lever.gameObject.AddComponent<SpriteRenderer>();
 	}
 
 	static GameObject Breath(string element)

@@ -175,3 +175,127 @@ public class BoardObjectsTests
 		NoErrors();
 	}
 }
+
+// Board objects on the floors of the game's data (Dungeons/DungeonN, DungeonsManager order, 0-based): secrets, weather and
+// the boss floors' objects.
+public class BoardFloorObjectsTests
+{
+	/// Enters floor `floor` of dungeon `dungeon` from the start and waits out a boss floor's entrance; the hero gets a big purse of health.
+	static GameLogic Enter(int dungeon, int floor)
+	{
+		Play.Start();
+		for (int i = 0; i <= 10; i++) MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(i, true); // a hero past the tutorials
+		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(dungeon);
+		d.GenerateDungeon();
+		Floor.Enter(d);
+		for (int i = 0; i < floor; i++) { d.LoadNextLevelMap(); UnityEngine.SceneManagement.SceneManager.LoadScene("Board"); Engine.Step(); Floor.Settle(); }
+		Ready();
+		Floor.Hero.StatsHealth = Floor.Hero.MaxHealth = 100000;
+		return Floor.Logic;
+	}
+
+	static void Ready() { for (int i = 0; i < 60 && !(InputController.Instance.enabled && Fight.HeroCell.gameObject.activeSelf); i++) Engine.RunSeconds(0.5f); }
+
+	/// Rounds of one step each (waiting for the input the game's camera sequences take away) until `done` holds.
+	static bool Until(System.Func<bool> done, int max = 12)
+	{
+		for (int i = 0; i < max && !done(); i++) { Ready(); Fight.Turn(); }
+		return done();
+	}
+
+	/// The hero chains the given cells, their gems (and the start's random diamond) painted red.
+	static void Chain(params (int x, int y)[] path)
+	{
+		foreach (var (x, y) in path.Where(p => Floor.At(p.x, p.y).IsRegularType() || Floor.At(p.x, p.y).Type == Cell.TYPE.T_DIAMOND)) Skills.Gem(x, y, Cell.TYPE.T_ATTACK);
+		Skills.Chain(path);
+	}
+
+	static void NoErrors() => Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + " @ " + string.Join(" / ", (e.StackTrace ?? "").Split('\n').Take(3).Select(l => l.Trim()))).Distinct()));
+
+	[Fact] // B29: Dungeon1's second floor hides a room east of 10,4; a chain through the trigger reveals it
+	public void SecretRoomOpensOnItsTrigger()
+	{
+		Enter(0, 1);
+		AchievementsManager.Triggered.Clear();
+		Assert.Equal(Cell.TYPE.T_HOLE, Floor.At(11, 4).Type);
+		Chain((2, 9), (3, 8), (4, 7), (5, 7), (6, 7), (7, 6), (8, 5), (9, 4), (10, 4));
+		Assert.NotEqual(Cell.TYPE.T_HOLE, Floor.At(11, 4).Type);
+		Assert.Contains(AchivementType.FindFirstSecret, AchievementsManager.Triggered);
+		NoErrors();
+	}
+
+	[Fact] // B36: on a desert floor a tornado sweeps a row near the hero every few rounds (ST_LAND_BREAK), stripping its specials
+	public void DesertTornadoSweepsARow()
+	{
+		var game = Enter(4, 0);
+		Assert.True(Until(() => game.weatherSave.roundsToBreak == 1, 8));
+		var hero = Fight.HeroCell;
+		int hx = hero.X, hy = hero.Y;
+		var marked = game.BoardArr.Cast<Cell>().Where(c => c != null && c.IsRegularType() && (System.Math.Abs(c.X - hx) > 1 || c.Y > hy + 1 || c.Y < hy - 3)).ToList();
+		foreach (var c in marked) c.SetSpecial(Cell.SPECIALTYPE.LINE_X, DamageType.Fire);
+		Skills.Gem(hx, hy - 1, Cell.TYPE.T_ATTACK); Skills.Gem(hx, hy - 2, Cell.TYPE.T_ATTACK);
+		Commands.Drag(new() { (hx, hy), (hx, hy - 1), (hx, hy - 2) }); // two rows up: the swept row (hero's row ±2) is inside the board
+		bool swept = false;
+		for (int i = 0; i < 600 && !(swept && game.State == GameLogic.STATE.ST_DONOTHING); i++) { Engine.Step(); swept |= game.State == GameLogic.STATE.ST_LAND_BREAK; }
+		Assert.True(swept);
+		Assert.InRange(game.weatherSave.roundsToBreak, 5, 8);
+		var tornadoRow = marked.GroupBy(c => c.Y).FirstOrDefault(row => row.All(c => c.specialType == Cell.SPECIALTYPE.NONE));
+		Assert.True(tornadoRow != null, "hero at " + Fight.HeroCell.X + "," + Fight.HeroCell.Y + "; rows with specials left: " + string.Join(",", marked.Where(c => c.specialType != Cell.SPECIALTYPE.NONE).Select(c => c.Y).Distinct()));
+		NoErrors();
+	}
+
+	[Fact] // B37: on the Feral Ogre's floor a chain onto a stone bomb throws it back toward the Ogre, where it blows up
+	public void StoneBombIsThrownBack()
+	{
+		var game = Enter(8, 0);
+		var bomb = game.stoneBombManager.FindStoneBombBeh(Floor.At(4, 6));
+		Assert.Equal("3", bomb.textMesh.text);
+		Chain((3, 10), (3, 9), (4, 8), (4, 7)); // beside the bomb (it ends a chain only as its first cell)
+		Ready();
+		Chain((4, 6));
+		Engine.RunSeconds(3f);
+		Assert.True(bomb == null); // blown up where it landed
+		Assert.NotEqual(Cell.TYPE.T_STONE_BOMB, Floor.At(4, 6).Type);
+		NoErrors();
+	}
+
+	[Fact] // B35 + B38: on the Rock Golem's floor thunder charges the generator of the Golem's zone; a full one electrifies its zone
+	public void ThunderChargesGeneratorThatBlowsItsZone()
+	{
+		var game = Enter(9, 0);
+		var gens = game.generatorManager.generators;
+		Assert.Equal(4, gens.Count);
+		Assert.All(gens, g => Assert.Equal(0, g.lightLevel));
+		Assert.True(Until(() => gens.Any(g => g.lightLevel > 0), 6));
+		var boss = game.generatorManager.boss;
+		foreach (var g in gens) g.SetLevel(2, 0f);
+		int hp = boss.live;
+		Assert.True(Until(() => boss.live <= hp - boss.liveMax / 4, 8));
+		NoErrors();
+	}
+
+	[Fact] // B39: on the Vessel of the Wicked's floor, rain striking a special beside a pylon pair activates it
+	public void RainActivatesPylon()
+	{
+		var game = Enter(8, 1);
+		var near = Floor.At(3, 11);
+		near.SetSpecial(Cell.SPECIALTYPE.LINE_X, DamageType.Fire);
+		var pylon = game.pylonManager.GetComponentsInChildren<PylonBeh>().Single(p => p.IsClose(near));
+		Assert.Equal(PylonBeh.P_STATE.P_NORMAL, pylon.State);
+		Assert.True(Until(() => pylon.State != PylonBeh.P_STATE.P_NORMAL, 3));
+		NoErrors();
+	}
+
+	[Fact] // B41: on the Iron Giant's floor a chain to the metal lock pulls the lever: the giant's shield drops, its fire blast wakes
+	public void MetalLockDropsGiantShield()
+	{
+		var game = Enter(6, 1);
+		var giant = game.lockManager.boss;
+		Assert.Equal(100, giant.enemyData.Info.Armor);
+		Chain((19, 32), (19, 33), (19, 34), (19, 35), (19, 36));
+		Engine.RunSeconds(8f);
+		Assert.Equal(10, giant.enemyData.Info.Armor);
+		Assert.True(((FireBlastBoss)giant.bossBeh.skillsLogics[0]).Active);
+		NoErrors();
+	}
+}
