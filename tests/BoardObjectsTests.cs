@@ -212,6 +212,16 @@ public class BoardFloorObjectsTests
 
 	static void NoErrors() => Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + " @ " + string.Join(" / ", (e.StackTrace ?? "").Split('\n').Take(3).Select(l => l.Trim()))).Distinct()));
 
+	/// One round: the hero strikes the enemy when it stands beside him (the enemies close in), else steps.
+	static void StrikeOrStep(EnemyBeh e)
+	{
+		Ready();
+		var h = Fight.HeroCell;
+		int live = e.live;
+		if (e.cell != null) { Commands.Drag(new() { (h.X, h.Y), (e.cell.X, e.cell.Y) }); Floor.Settle(); }
+		if (e.live == live && !e.IsDeath()) Fight.Turn();
+	}
+
 	[Fact] // B29: Dungeon1's second floor hides a room east of 10,4; a chain through the trigger reveals it
 	public void SecretRoomOpensOnItsTrigger()
 	{
@@ -296,6 +306,38 @@ public class BoardFloorObjectsTests
 		Engine.RunSeconds(8f);
 		Assert.Equal(10, giant.enemyData.Info.Armor);
 		Assert.True(((FireBlastBoss)giant.bossBeh.skillsLogics[0]).Active);
+		NoErrors();
+	}
+
+	[Fact] // B50: on Dungeon1's last floor the hero kills the last boss: its XP and the kill statistics are granted, a chest and the exit door appear
+	public void KillingLastBossGivesRewards()
+	{
+		var game = Enter(0, 2);
+		var boss = game.EnemyMan.GetEnemies().Single(e => e.Type == EnemyBeh.E_TYPE.BOSS);
+		foreach (var e in game.EnemyMan.GetEnemies().Where(e => e != boss).ToList()) game.EnemyMan.KillSilently(e);
+		var save = MonoBehaviourSingleton<PersistenceData>.Instance;
+		int exp = Floor.Hero.StatsExp, bosses = save.GetStatisticValue(GameStatsType.BossesKilled), kills = save.GetStatisticValue(GameStatsType.KilledEnemies);
+		Assert.DoesNotContain(game.BoardArr.Cast<Cell>(), c => c != null && (c.Type == Cell.TYPE.T_DOOR || c.Type == Cell.TYPE.T_CHEST));
+		boss.live = 1;
+		for (int i = 0; i < 15 && !boss.IsDeath(); i++) StrikeOrStep(boss);
+		Engine.RunSeconds(3f);
+		Assert.True(Floor.Hero.StatsExp >= exp + boss.exp); // (and any exp gems walked over)
+		Assert.Equal(bosses + 1, save.GetStatisticValue(GameStatsType.BossesKilled));
+		Assert.Equal(kills + 1, save.GetStatisticValue(GameStatsType.KilledEnemies));
+		Assert.Contains(game.BoardArr.Cast<Cell>(), c => c != null && c.Type == Cell.TYPE.T_DOOR);
+		Assert.Contains(game.BoardArr.Cast<Cell>(), c => c != null && c.Type == Cell.TYPE.T_CHEST);
+		NoErrors();
+	}
+
+	[Fact] // B40: on the Golden Dragon's floor, hit three times, the dragon leaves the board and burns the rows or columns across the hero's
+	public void DragonIncineratesRows()
+	{
+		var game = Enter(6, 0);
+		var dragon = game.incirenateManager.boss;
+		Assert.NotNull(dragon);
+		for (int i = 0; i < 20 && Fight.Effects(CellEffectType.FireBurn) == 0; i++) StrikeOrStep(dragon);
+		Assert.True(Fight.Used<Incirenate>(dragon));
+		Assert.True(Fight.Effects(CellEffectType.FireBurn) > 0);
 		NoErrors();
 	}
 }
