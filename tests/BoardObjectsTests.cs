@@ -284,15 +284,20 @@ public class BoardFloorObjectsTests
 		NoErrors();
 	}
 
-	[Fact] // B39: on the Vessel of the Wicked's floor, rain striking a special beside a pylon pair activates it
-	public void RainActivatesPylon()
+	[Fact] // B39: on the Vessel of the Wicked's floor, rain striking a special beside a pylon pair activates it; the Vessel
+	// coming close to it is hurt, and answers with telekinesis: it leaves the board while spikes strike, then returns
+	public void PylonHurtsVesselWhichStrikesWithSpikes()
 	{
 		var game = Enter(8, 1);
 		var near = Floor.At(3, 11);
 		near.SetSpecial(Cell.SPECIALTYPE.LINE_X, DamageType.Fire);
 		var pylon = game.pylonManager.GetComponentsInChildren<PylonBeh>().Single(p => p.IsClose(near));
+		var vessel = game.pylonManager.boss;
 		Assert.Equal(PylonBeh.P_STATE.P_NORMAL, pylon.State);
 		Assert.True(Until(() => pylon.State != PylonBeh.P_STATE.P_NORMAL, 3));
+		Assert.True(Until(() => vessel.live < vessel.liveMax, 12));
+		Assert.True(Until(() => Fight.Used<Telekinesis>(vessel), 4));
+		for (int i = 0; i < 4; i++) { Ready(); Assert.True(Fight.Turn()); }
 		NoErrors();
 	}
 
