@@ -345,4 +345,17 @@ public class BoardFloorObjectsTests
 		Assert.True(Fight.Effects(CellEffectType.FireBurn) > 0);
 		NoErrors();
 	}
+
+	[Fact] // B49: the Giant Scorpion throws a poison bomb at the hero's area; it waits in the special-attack queue and explodes on a later enemy round
+	public void QueuedBombExplodesLater()
+	{
+		var game = Enter(4, 1);
+		Assert.NotNull(game.EnemyMan.GetBoss(37));
+		var queue = game.EnemyMan.specialAttacksList;
+		Assert.True(Until(() => queue.Count > 0, 15));
+		var bomb = queue[0];
+		Assert.True(Until(() => !queue.Contains(bomb), 4));
+		Assert.True(Floor.Hero.StatsHealth < Floor.Hero.MaxHealth);
+		NoErrors();
+	}
 }
