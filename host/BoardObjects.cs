@@ -44,6 +44,7 @@ public static partial class Scenes
 		var go = Part(pylons.gameObject, "Spike" + type);
 		go.AddComponent<Animator>();
 		var spike = go.AddComponent<SpikeBeh>();
+		go.AddComponent<SpikeAttackClip>();
 		spike.SType = type;
 		return spike;
 	}
@@ -97,6 +98,8 @@ public static partial class Scenes
 		var burn = Engine.NewPrefab("Burn").AddComponent<BurnBeh>();
 		burn.SprRen = burn.gameObject.AddComponent<SpriteRenderer>();
 		game.incirenateManager.BurnPrefab = burn.gameObject;
+		// the Iron Giant's metal-lock lever (B41): flipped when pulled
+		game.lockManager.lever.gameObject.AddComponent<SpriteRenderer>();
 	}
 
 	static GameObject Breath(string element)
@@ -119,5 +122,20 @@ public static partial class Scenes
 		var child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child.AddComponent<SpriteRenderer>();
+	}
+}
+
+/// The spikes' "Attack" clip: its closing animation event calls SpikeBeh.AnimOver (the strike lands, the boss's turn goes on).
+public class SpikeAttackClip : MonoBehaviour
+{
+	bool struck;
+
+	void Update()
+	{
+		var clip = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+		if (!clip.IsName("Attack")) { struck = false; return; }
+		if (struck || clip.normalizedTime < 1f) return;
+		struck = true;
+		GetComponent<SpikeBeh>().AnimOver();
 	}
 }
