@@ -2,6 +2,7 @@
 // pointers, overlay), each tutorial's feather line, the HUD/backpack buttons the tutorials point at and lock.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static partial class Scenes
 {
@@ -35,6 +36,10 @@ public static partial class Scenes
 		(bp.inventoryMagicSlot_1, bp.inventoryMagicSlot_2, bp.inventoryMagicSlot_3) = (inv[2], inv[3], inv[4]);
 		bp.prefabFrameItemSlot.AddComponent<BoxCollider>();
 		ItemPopup(MonoBehaviourSingleton<MainGUI>.Instance);
+		EnemyStats(holder);
+		bp.chestTimerPrefab = Engine.NewPrefab("ChestTimer"); Part(bp.chestTimerPrefab, "Label").AddComponent<UILabel>(); // a started chest's countdown (B133)
+		SceneManager.sceneLoaded -= AfterBoardTutorialsLoaded;
+		SceneManager.sceneLoaded += AfterBoardTutorialsLoaded;
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
 		foreach (var t in holder.tutorials)
 		{
@@ -56,6 +61,9 @@ public static partial class Scenes
 		var play = holder.tutorials.OfType<Tutorial_GameplayPlay>().First();
 		play.btnBackpack = btnBackpack; play.btnCloseBackpack = btnClose; play.btnQuests = btnQuests;
 		play.btnStatistics = btnStatistics; play.btnLevelUp = btnLevelUp;
+		var crystals = Engine.NewPrefab("CrystalsWindow"); crystals.AddComponent<UIWidget>(); // "where health comes from", closed by its button
+		Child<UIButton>(Part(crystals, "frame").transform, "btnClose").gameObject.AddComponent<BoxCollider>();
+		play.prefabCrustalsWindow = crystals;
 		play.inventoryContainer = bp.InventorySlotsContainer; play.packContainer = bp.backpackRowsItemsContainer; play.chestContainer = bp.ChestSlotsContainer;
 	}
 
@@ -76,6 +84,42 @@ public static partial class Scenes
 			var t = Child<TweenAlpha>(hud, n); t.enabled = false; t.gameObject.SetActive(false);
 			typeof(ContainerPlayer).GetField(n).SetValue(hud, t);
 		}
+	}
+
+	/// The chest popup's pieces ChestFoundBackpack locks (its black backdrop, Frame/btnClose) and the diamond price it zeroes.
+	static void AfterBoardTutorialsLoaded(Scene s, LoadSceneMode m)
+	{
+		SceneManager.sceneLoaded -= AfterBoardTutorialsLoaded;
+		var popup = MonoBehaviourSingleton<Holder>.Instance.openChestPopup;
+		var black = Part(popup.gameObject, "BLACK").AddComponent<OnClickNGUI>();
+		black.gameObject.AddComponent<BoxCollider>();
+		black.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
+		var close = Child<UIButton>(Part(popup.gameObject, "Frame").transform, "btnClose");
+		close.gameObject.AddComponent<BoxCollider>();
+		close.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
+		if (!popup.labelDiamonds) popup.labelDiamonds = Child<UILabel>(popup, "LabelDiamonds");
+	}
+
+	/// The enemy stats window (a long press on an enemy; GameplayPlay's step 10): its labels, icons, skill list and close button.
+	static void EnemyStats(Holder holder)
+	{
+		var stats = holder.enemyStatsContainer = Child<EnemyStatsContainer>(holder, "EnemyStatsContainer");
+		stats.gameObject.AddComponent<AspectPosition>();
+		foreach (var f in typeof(EnemyStatsContainer).GetFields().Where(f => f.FieldType == typeof(UILabel) || f.FieldType == typeof(UI2DSprite)))
+			f.SetValue(stats, Part(stats.gameObject, f.Name).AddComponent(f.FieldType));
+		stats.scrollView = Child<UIScrollView>(stats, "ScrollView");
+		stats.enemySlider = Child<UISlider>(stats, "EnemySlider");
+		stats.skillsGrid = Child<UIGrid>(stats, "SkillsGrid");
+		stats.lineSkills = Part(stats.gameObject, "LineSkills");
+		stats.descGo = Part(stats.gameObject, "Desc");
+		stats.labelEnemyDescInfo.transform.SetParent(stats.descGo.transform, false);
+		var skill = Child<UIWidget>(stats, "SkillElem");
+		Child<UI2DSprite>(skill, "Icon"); Child<UILabel>(skill, "LabelName"); Child<UILabel>(skill, "LabelInfo");
+		stats.prefabSkillElem = skill.gameObject;
+		var close = Child<UIButton>(stats, "btnClose");
+		close.gameObject.AddComponent<BoxCollider>();
+		close.onClick.Add(new EventDelegate(stats.Close));
+		stats.btnClose = close.gameObject;
 	}
 
 	/// The item popup (a backpack item's tap): its close button under "frame", the black backdrop, action buttons, arrows.

@@ -55,8 +55,8 @@ public class TutorialTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact] // B130 (first part): GameplayPlay's scripted chains, the tap attack, the backpack from the portrait, equipping the bow
-	public void GameplayPlayTeachesChainsAttackAndEquipping()
+	[Fact] // B130 + B133: GameplayPlay's scripted chains, taps, backpack, bow, enemy stats, specials, view drag, chest; ChestFoundBackpack inside it
+	public void GameplayPlayRunsToItsEndWithTheChestTutorial()
 	{
 		Play.Start();
 		Save.SaveTutorial(11, true); // GameplayStart (id 11 on the Board) seen: the first floor starts GameplayPlay
@@ -85,6 +85,44 @@ public class TutorialTests
 		Click(tut.btnCloseBackpack); Engine.RunSeconds(1);
 		Assert.False(bp.gameObject.activeSelf);
 		Assert.Equal(Localization.Get("tutorial_9"), Frame.GetComponentInChildren<UILabel>(true).text); // next: shoot the enemy at 13,3
+		Assert.Empty(Engine.Exceptions);
+		var far = Floor.At(13, 3).enemyBeh;
+		Drag((13, 3)); Engine.RunSeconds(3); // tap the far enemy: the equipped bow shoots it
+		Assert.True(far.IsDeath());
+		Assert.Equal(7, enemy.live); // the near one is untouched (the sword hit it once: 9 - 2)
+		Engine.RunSeconds(3);
+		var (hx, hy) = (Floor.Logic.FindPlayer().X, Floor.Logic.FindPlayer().Y);
+		var big = Floor.At(13, 8).enemyBeh;
+		Drag((hx, hy), (hx + 1, hy + 1), (hx + 2, hy + 1), (hx + 3, hy + 1), (hx + 3, hy + 2), (hx + 4, hy + 2), (hx + 5, hy + 2)); Engine.RunSeconds(3); // 7 cells onto the enemy
+		Assert.False(big.IsDeath());
+		var p = Board.CellToScreen((13, 8)); // "tutorial_10": hold on the enemy: its stats
+		Input.SimulateTouch(p, TouchPhase.Began); Engine.RunSeconds(1); Input.SimulateTouch(p, TouchPhase.Ended); Engine.RunSeconds(1);
+		Assert.True(Holder.enemyStatsContainer.IsOpen());
+		Click(Frame.btnAccept.gameObject); Click(Frame.btnAccept.gameObject); // "tutorial_11", "tutorial_12"
+		Assert.False(Holder.enemyStatsContainer.IsOpen());
+		(hx, hy) = (Floor.Logic.FindPlayer().X, Floor.Logic.FindPlayer().Y);
+		Drag((hx, hy), (hx - 1, hy)); Engine.RunSeconds(3); // "tutorial_13": onto the special the chain made: it blasts the enemy
+		Assert.True(big.live < 5);
+		var crystals = Engine.Components<UIButton>().Single(b => b.name == "btnClose" && b.transform.parent.parent.name.StartsWith("CrystalsWindow"));
+		Click(crystals.gameObject); Engine.RunSeconds(2);
+		Assert.Equal(Localization.Get("tutorial_17"), Frame.labelText.text); // drag the view
+		Input.SimulateTouch(new Vector2(500, 700), TouchPhase.Began); Engine.Step();
+		for (int k = 1; k <= 5; k++) { Input.SimulateTouch(new Vector2(500 - 40 * k, 700 - 60 * k), TouchPhase.Moved); Engine.Step(); }
+		Input.SimulateTouch(new Vector2(300, 400), TouchPhase.Ended); Engine.RunSeconds(4);
+		(hx, hy) = (Floor.Logic.FindPlayer().X, Floor.Logic.FindPlayer().Y); // "tutorial_37": the feather's way to the chest at 19,6
+		Drag(Enumerable.Range(0, 7).Select(k => (hx + k, hy)).Concat(new[] { (hx + 7, hy - 1), (hx + 8, hy - 2) }).ToArray()); Engine.RunSeconds(2);
+		var chestTut = Tut<Tutorial_ChestFoundBackpack>(); // B133: the chest collected starts it, the backpack open
+		Assert.True(chestTut.IsWorking());
+		var chest = Holder.backpackLogic.GetChestsGameItems()[0];
+		chest.GameItemOnClick(); Engine.RunSeconds(1); // "tutorial_26": start the chest
+		Assert.True(chest.IsCountDownStarted());
+		chest.GameItemOnClick(); Engine.RunSeconds(1); // "tutorial_27": open it, for free
+		Commands.Tap("OpenChestPopup.OnOpenChest", null); Engine.RunSeconds(2);
+		Assert.True(Holder.chestRewardWindow.IsOpen());
+		Holder.chestRewardWindow.CloseWindow(); Engine.RunSeconds(2);
+		Assert.True(Save.GetTutorial(chestTut.id));
+		Click(Frame.btnAccept.gameObject); Engine.RunSeconds(3); // "tutorial_18": done
+		Assert.True(Save.GetTutorial(tut.id));
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -434,11 +434,7 @@ public class PlayerLogic : MonoBehaviourSingleton<PlayerLogic>
 		{
 			return gameItemInUse;
 		}
-		if (isClose)
-		{
-			return MonoBehaviourSingleton<Holder>.Instance.backpackLogic.GetInventoryItem(Declarations.SLOT_WEAPON_CLOSE);
-		}
-		return null;
+		return MonoBehaviourSingleton<Holder>.Instance.backpackLogic.GetInventoryItem(isClose ? Declarations.SLOT_WEAPON_CLOSE : Declarations.SLOT_WEAPON_RANGE);
 	}
 
 	private bool ConsumeWeaponPoints(GameItem weapon)

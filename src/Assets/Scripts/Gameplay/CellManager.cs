@@ -10,10 +10,11 @@ public class CellManager : MonoBehaviourSingleton<CellManager>
 	public Cell GetCell()
 	{
 		Cell cell;
-		if (poolFree.Count > 0)
+		int free = poolFree.FindIndex(c => c.GetComponent<EnemyBeh>() == null); // a cell freed this frame still carries its enemy until Destroy runs
+		if (free >= 0)
 		{
-			cell = poolFree[0];
-			poolFree.RemoveAt(0);
+			cell = poolFree[free];
+			poolFree.RemoveAt(free);
 		}
 		else
 		{
