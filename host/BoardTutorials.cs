@@ -40,6 +40,10 @@ public static partial class Scenes
 		bp.chestTimerPrefab = Engine.NewPrefab("ChestTimer"); Part(bp.chestTimerPrefab, "Label").AddComponent<UILabel>(); // a started chest's countdown (B133)
 		SceneManager.sceneLoaded -= AfterBoardTutorialsLoaded;
 		SceneManager.sceneLoaded += AfterBoardTutorialsLoaded;
+		var popup = gui.levelupPopup = Child<LevelUpPopup>(gui, "LevelUpPopup"); // "level up!": level, points, a button Levelup locks
+		(popup.labelLevel, popup.labelPoints) = (Child<UILabel>(popup, "Level"), Child<UILabel>(popup, "Points"));
+		Child<UIButton>(popup, "Button");
+		popup.gameObject.SetActive(false);
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
 		foreach (var t in holder.tutorials)
 		{
@@ -98,6 +102,13 @@ public static partial class Scenes
 		close.gameObject.AddComponent<BoxCollider>();
 		close.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
 		if (!popup.labelDiamonds) popup.labelDiamonds = Child<UILabel>(popup, "LabelDiamonds");
+		// the level-up window's labels and bars, its black backdrop, the orb dragged (as a copy) onto a stat (B132)
+		var lu = MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer;
+		foreach (var f in typeof(LevelUpContainer).GetFields().Where(f => f.FieldType == typeof(UILabel) || f.FieldType == typeof(UI2DSprite)))
+			f.SetValue(lu, Part(lu.gameObject, f.Name).AddComponent(f.FieldType));
+		Part(lu.gameObject, "BLACK").AddComponent<OnClickNGUI>();
+		lu.dragLevelItem.AddComponent<UIDragDropItem>().cloneOnDrag = true;
+		(lu.DropAttack.onDropAction, lu.DropHealth.onDropAction, lu.DropMana.onDropAction) = (new EventDelegate(lu.OnAddAttack), new EventDelegate(lu.OnAddHealth), new EventDelegate(lu.OnAddMana));
 	}
 
 	/// The enemy stats window (a long press on an enemy; GameplayPlay's step 10): its labels, icons, skill list and close button.

@@ -125,4 +125,31 @@ public class TutorialTests
 		Assert.True(Save.GetTutorial(tut.id));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // B132: the first level-up on a board starts Levelup; the player drags the orb onto the stats until no point is left
+	public void LevelupRunsOnTheFirstLevelUp()
+	{
+		Play.Start();
+		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(1);
+		d.GenerateDungeon();
+		Floor.Enter(d);
+		Floor.Settle();
+		var player = MonoBehaviourSingleton<PlayerLogic>.Instance;
+		float attack = Floor.Hero.MaxAttack;
+		player.AddExp(player.playerStatsSO.Levels[0]); // level 0 -> 1
+		var tut = Tut<Tutorial_Levelup>();
+		Assert.True(tut.IsWorking());
+		Engine.RunSeconds(4); // the "level up" popup closes by itself
+		Assert.Equal(Localization.Get("tutorial_24"), Frame.labelText.text);
+		Click(Tut<Tutorial_GameplayPlay>().btnBackpack); // the portrait: the tutorial turns it into the level-up window
+		var lu = MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer;
+		Assert.True(lu.gameObject.activeSelf);
+		Assert.Equal(3, lu.pointsToSpend);
+		while (lu.pointsToSpend > 0) { UICamera.Drag(lu.dragLevelItem, lu.DropAttack.gameObject, new Vector2(100, 100)); Engine.Step(); } // "tutorial_25"
+		Engine.RunSeconds(2);
+		Assert.True(Save.GetTutorial(tut.id));
+		Commands.Tap("LevelUpContainer.OnAccept", null);
+		Assert.Equal(attack + 3, Floor.Hero.MaxAttack);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
