@@ -308,6 +308,7 @@ public static class Floor
 	public static void Enter(DungeonSO dungeon)
 	{
 		ASingleton<GameManager>.Instance.currentDungeon = dungeon;
+		ASingleton<GameManager>.Instance.currentDungeonLevelNumber = Resources.Load<DungeonsManager>("DungeonsManager").dungeons.IndexOf(dungeon);
 		dungeon.StartDungeon();
 		SceneManager.LoadScene("Board");
 		Engine.Step();

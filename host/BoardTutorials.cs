@@ -10,6 +10,7 @@ public static partial class Scenes
 	{
 		HolderPrefabs(holder);
 		holder.prefabPointerHand.AddComponent<Animator>(); holder.prefabPointerHand3.AddComponent<Animator>();
+		Part(holder.prefabPointerHand3, "pointer"); Part(holder.prefabPointerHand3, "pointer2"); // Victory's hands on the first two chests
 		holder.overlayLayer = Part(holder.gameObject, "OverlayLayer");
 		var bp = holder.backpackLogic;
 		// the HUD's backpack button and the backpack's own buttons
@@ -44,6 +45,12 @@ public static partial class Scenes
 		(popup.labelLevel, popup.labelPoints) = (Child<UILabel>(popup, "Level"), Child<UILabel>(popup, "Points"));
 		Child<UIButton>(popup, "Button");
 		popup.gameObject.SetActive(false);
+		// the win screen and its summary (the town's level window: quests, stars, three star chests) as Victory walks them (B134)
+		gui.containerLevelSelect = LevelSelectWindow(gui.transform);
+		gui.winGameScreen = Child<WinGameScreen>(gui, "WinGameScreen");
+		gui.winGameScreen.levelSelectContainer = gui.containerLevelSelect;
+		Buttons(gui.winGameScreen, "btnAdGo", "btnContinueGo", "btnDiamondsGo");
+		Buttons(gui.containerLevelSelect, "RestartBtn", "SummaryToTownBtn");
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
 		foreach (var t in holder.tutorials)
 		{

@@ -152,4 +152,32 @@ public class TutorialTests
 		Assert.Equal(attack + 3, Floor.Hero.MaxAttack);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // B134: winning the first dungeon starts Victory: the summary's three star chests in turn, then the way to town; the intro tutorials are saved done
+	public void VictoryLeadsThroughTheStarChests()
+	{
+		Play.Start();
+		var d = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, "0,0,0,0\n0,10,90,0\n0,0,0,0\n");
+		d.questIds = new[] { 0, 1, 2 };
+		Resources.Load<DungeonsManager>("DungeonsManager").dungeons[0] = d; // the floor stands as the first dungeon
+		foreach (var q in d.questIds) { Save.SetQuestValue(q, 100); Save.SetQuestStatus(q, true, true); } // three stars
+		Floor.Enter(d);
+		Commands.Drag(new() { (1, 1), (2, 1) }); Engine.RunSeconds(1); // the door: the dungeon is won
+		var tut = Tut<Tutorial_Victory>();
+		Assert.True(tut.IsWorking());
+		Assert.False(MonoBehaviourSingleton<MainGUI>.Instance.winGameScreen.btnAdGo.GetComponent<UIButton>().enabled);
+		Engine.RunSeconds(4); // the summary opens
+		var summary = MonoBehaviourSingleton<MainGUI>.Instance.containerLevelSelect;
+		Assert.Equal(Localization.Get("tutorial_19"), Frame.labelText.text);
+		Assert.False(summary.SummaryToTownBtn.activeSelf);
+		foreach (var n in new[] { "OnCollectReward1", "OnCollectReward2", "OnCollectReward3" }) // the chests in turn, as the hand points
+		{
+			Commands.Tap("LevelSelectContainer." + n, null); Engine.RunSeconds(1);
+			Assert.True(Holder.chestRewardWindow.IsOpen());
+			Holder.chestRewardWindow.CloseWindow(); Engine.RunSeconds(1);
+		}
+		Assert.True(summary.SummaryToTownBtn.activeSelf);
+		Assert.All(new[] { 0, 1, 2, tut.id }, id => Assert.True(Save.GetTutorial(id)));
+		Assert.Empty(Engine.Exceptions);
+	}
 }

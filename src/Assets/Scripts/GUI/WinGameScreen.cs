@@ -40,6 +40,13 @@ public class WinGameScreen : MonoBehaviour
 		btnDiamondsGo.SetActive(false);
 		btnContinueGo.SetActive(true);
 
+		// the first dungeon won: Tutorial_Victory leads through the summary's three star chests
+		TutorialBase victory = MonoBehaviourSingleton<Holder>.Instance.GetTutororial("Tutorial_Victory");
+		if (victory != null && ASingleton<GameManager>.Instance.GetDungeonId(dungeon) == 0 && !ASingleton<GameManager>.Instance.disableTutorials && !victory.IsCompleted() && !victory.IsWorking())
+		{
+			victory.StartTutorial();
+		}
+
 		MonoBehaviourSingleton<SndManager>.Instance.PlayGameWin();
 
 		StopCoroutine("Do_ShowSummary");
