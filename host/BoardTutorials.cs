@@ -51,6 +51,14 @@ public static partial class Scenes
 		gui.winGameScreen.levelSelectContainer = gui.containerLevelSelect;
 		Buttons(gui.winGameScreen, "btnAdGo", "btnContinueGo", "btnDiamondsGo");
 		Buttons(gui.containerLevelSelect, "RestartBtn", "SummaryToTownBtn");
+		// the settings (under the Holder, where GameManager.SetCheats looks) with the cheat buttons it shows only when cheats are on (B136)
+		var settings = Child<SettingsContainer>(holder, "SettingsContainer");
+		gui.settingsContainer = settings;
+		Button(settings.gameObject, "HackAddExp", () => MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer.Hack_Add_100Exp());
+		Button(settings.gameObject, "HackAddChest", bp.Hack_AddChestToSlot);
+		settings.immortalToggle = Child<UIToggle>(Part(settings.gameObject, "ButtonsContainer").transform, "ToggleImmortal");
+		settings.immortalToggle.gameObject.AddComponent<BoxCollider>();
+		settings.immortalToggle.onChange.Add(new EventDelegate(settings.OnImmortal));
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
 		foreach (var t in holder.tutorials)
 		{

@@ -180,4 +180,34 @@ public class TutorialTests
 		Assert.All(new[] { 0, 1, 2, tut.id }, id => Assert.True(Save.GetTutorial(id)));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // B136: the level's cheat buttons show only with GameManager.cheatsEnabled; they add experience, a chest, immortality, diamonds
+	public void CheatsShowOnlyWhenEnabledAndWork()
+	{
+		Play.Start();
+		var d = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, "0,0,0,0\n0,10,0,0\n0,0,0,0\n");
+		ASingleton<GameManager>.Instance.cheatsEnabled = false; // as shipped (the town's cheat test turns them on)
+		Floor.Enter(d);
+		GameObject Hax(string path) => Holder.transform.Find("SettingsContainer/" + path).gameObject;
+		Assert.False(Hax("HackAddExp").activeSelf);
+		Assert.False(Hax("ButtonsContainer/ToggleImmortal").activeSelf);
+		ASingleton<GameManager>.Instance.cheatsEnabled = true;
+		Floor.Enter(d);
+		var settings = MonoBehaviourSingleton<MainGUI>.Instance.settingsContainer;
+		settings.gameObject.SetActive(true); // the settings open
+		Assert.True(Hax("HackAddExp").activeSelf && Hax("HackAddChest").activeSelf && Hax("ButtonsContainer/ToggleImmortal").activeSelf);
+		int level = Floor.Hero.Level;
+		Click(Hax("HackAddExp"));
+		Assert.True(Floor.Hero.Level > level);
+		int chests = Holder.backpackLogic.GetChestsGameItems().Count(c => c != null && c.item != null);
+		Click(Hax("HackAddChest"));
+		Assert.Equal(chests + 1, Holder.backpackLogic.GetChestsGameItems().Count(c => c != null && c.item != null));
+		Click(Hax("ButtonsContainer/ToggleImmortal"));
+		Assert.True(MonoBehaviourSingleton<PlayerLogic>.Instance.autoRefillLife);
+		int diamonds = Save.SaveData.PlyStats.StatsDiamonds;
+		settings.OnAddMoney();
+		Assert.Equal(diamonds + 1000, Save.SaveData.PlyStats.StatsDiamonds);
+		ASingleton<GameManager>.Instance.cheatsEnabled = false;
+		Assert.Empty(Engine.Exceptions);
+	}
 }
