@@ -103,4 +103,58 @@ public class BossTests
 		Assert.True(Fight.Used<FireWallBoss>(b));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // B79: the Giant Scorpion's poison bomb lands on the hero's area and explodes on a later round (input comes back after the camera pans)
+	public void GiantScorpionPoisonBomb()
+	{
+		var b = Fight.EnterBoss(4, 1, 37);
+		Assert.True(Fight.Until(() => Fight.Used<PoisonBombBoss>(b)));
+		Assert.True(Fight.Until(() => Fight.Hero.StatsHealth < 500, 3));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	/// Rounds in which the hero strikes `b` when it stands next to it, else steps (toward it), until `done`.
+	static bool StrikeUntil(EnemyBeh b, System.Func<bool> done, bool approach = true, int max = 20)
+	{
+		for (int i = 0; i < max && !done(); i++) if (!Fight.Strike(b)) Fight.Turn(approach ? b : null);
+		return done();
+	}
+
+	[Fact] // B85: the Feral Ogre jumps to the back row (FeralOgreJumpBoss, zones of its floor) or throws stones and bombs
+	public void FeralOgreActs()
+	{
+		var b = Fight.EnterBoss(8, 0, 63);
+		Assert.True(StrikeUntil(b, () => Fight.Used<FeralOgreJumpBoss>(b) || Fight.Used<StoneBombThrowerBoss>(b)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B86: a hit on the Vessel of the Wicked (at 55 % health) forces its telekinesis: it leaves, spikes strike, it returns
+	public void VesselTelekinesis()
+	{
+		var b = Fight.EnterBoss(8, 1, 64);
+		b.live = b.liveMax * 55 / 100;
+		Assert.True(StrikeUntil(b, () => Fight.Used<Telekinesis>(b), false));
+		Assert.True(b.Sleeping);
+		Assert.True(Fight.Until(() => !b.Sleeping, 8)); // the spikes have struck (clip event) and it is back on the board
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B87: after three hits the Golden Dragon leaves the board and burns the hero's rows (Incirenate)
+	public void GoldenDragonIncinerates()
+	{
+		var b = Fight.EnterBoss(6, 0, 49);
+		Assert.True(StrikeUntil(b, () => Fight.Used<Incirenate>(b)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B89: with at most two of its orbs alive, the Dark Lord spins fire around itself (FireSpinBoss)
+	public void DarkLordFireSpin()
+	{
+		var b = Fight.EnterBoss(7, 0, 51);
+		foreach (var orb in Fight.Logic.EnemyMan.GetEnemies().Where(e => e.EnemyType == Cell.ENEMYTYPE.E_ORB).Take(2).ToList())
+			Fight.Logic.EnemyMan.KillSilently(orb);
+		Assert.True(StrikeUntil(b, () => Fight.Used<FireSpinBoss>(b)));
+		Assert.True(Fight.Effects(CellEffectType.FireBurn) > 0 || Fight.Hero.StatsHealth < 500);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

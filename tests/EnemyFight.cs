@@ -51,16 +51,44 @@ public static class Fight
 	}
 
 	/// One round: the hero walks one step onto a free neighbouring gem, then frames run until input is awaited.
-	public static bool Turn()
+	public static bool Turn() => Turn(null);
+
+	/// One round: the hero steps onto the free neighbouring gem nearest to enemy `toward` (any free one when null).
+	public static bool Turn(EnemyBeh toward)
 	{
 		var h = HeroCell;
-		foreach (var (dx, dy) in new[] { (0, 1), (0, -1), (1, 0), (-1, 0) })
+		var steps = new[] { (0, 1), (0, -1), (1, 0), (-1, 0) }.AsEnumerable();
+		if (toward != null) steps = steps.OrderBy(d => (new Vector2(h.X + d.Item1, h.Y + d.Item2) - toward.GetPos() - (toward.size - Vector2.one) / 2).sqrMagnitude);
+		foreach (var (dx, dy) in steps)
 		{
 			var c = Logic.getCell(h.X + dx, h.Y + dy);
 			if (c == null || !c.IsRegularType() || c.isGhostLock || c.cellEffects.Count > 0) continue;
 			Commands.Drag(new() { (h.X, h.Y), (c.X, c.Y) });
-			return Floor.Settle();
+			return Settle();
 		}
+		return false;
+	}
+
+	/// Floor.Settle, then the frames until the camera pan that a boss's skill ends with gives input back (CenterCamera.CustomMove's callback).
+	public static bool Settle()
+	{
+		bool ok = Floor.Settle();
+		for (int i = 0; i < 150 && !InputController.Instance.enabled; i++) Engine.Step();
+		return ok;
+	}
+
+	/// One round: the hero's chain ends on a cell of enemy `e` next to it (an attack); false when no cell of it is adjacent.
+	public static bool Strike(EnemyBeh e)
+	{
+		var h = HeroCell;
+		for (int dx = -1; dx <= 1; dx++)
+			for (int dy = -1; dy <= 1; dy++)
+			{
+				var c = Logic.getCell(h.X + dx, h.Y + dy);
+				if (c == null || (c.enemyBeh != e && c.ghost != e)) continue;
+				Commands.Drag(new() { (h.X, h.Y), (c.X, c.Y) });
+				return Settle();
+			}
 		return false;
 	}
 

@@ -128,4 +128,29 @@ public class EnemySkillEffectTests
 		Assert.True(Fight.Until(() => Fight.Skill<ESkill_Charge>(e).result == 2 || e.GetPos() != start, 6));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // B66: a hit wakes a hive, which then spawns enemies near itself
+	public void HiveSpawnsWhenHit()
+	{
+		Fight.Enter();
+		var hive = Fight.Spawn(22, 1, 0);
+		hive.live = hive.liveMax = 5000;
+		Assert.True(Fight.Strike(hive));
+		Assert.True(Fight.Until(() => Fight.Logic.EnemyMan.GetEnemies().Any(e => e.parentEnemy == hive)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B68: a killed enemy with Resurrection stands up again with full health, once
+	public void ResurrectionRevives()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(7, 1, 0, typeof(ESkill_Ressurection));
+		e.live = 1;
+		Assert.True(Fight.Strike(e));
+		Assert.False(e.IsDeath());
+		Assert.Equal(e.liveMax, e.live);
+		Assert.Equal(0, e.ressurection.useCount);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 }
