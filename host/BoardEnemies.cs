@@ -45,46 +45,20 @@ public static partial class Scenes
 		Child<ParticleSystem>(Child<ParticleSystem>(logic.rain.RainPrefab.transform, "RainParticle"), "Splash");
 		logic.rain.ThunderPrefab = Engine.NewPrefab("Thunder");
 		Child<ParticleSystem>(logic.rain.ThunderPrefab.transform, "ThunderParticle");
-		// the Feral Ogre's countdown stone bombs (a TextMesh shows the turns left) and the Vessel's pylon pairs (normal/active/charging looks)
-		logic.stoneBombManager = Add<StoneBombManager>("StoneBombManager");
-		var bomb = Engine.NewPrefab("StoneBomb");
-		bomb.AddComponent<StoneBombBeh>().textMesh = Child<TextMesh>(bomb.transform, "Turns");
-		logic.stoneBombManager.stoneBombPrefab = bomb;
-		logic.pylonManager = Add<PylonManager>("PylonManager");
-		logic.pylonManager.gameLogic = logic;
-		var pylon = Engine.NewPrefab("Pylon");
-		var pb = pylon.AddComponent<PylonBeh>();
-		pb.ObjNormal = Child(pylon.transform, "Normal");
-		pb.ObjActive = Child(pylon.transform, "Active");
-		pb.ObjCharging = Child(pylon.transform, "Charging");
-		logic.pylonManager.PylonPrefab = pylon;
-		// the Vessel's telekinesis spikes (small, big, corner): the "Attack" clip's event calls AnimOver
-		logic.pylonManager.Spike1 = Spike(logic.pylonManager, SpikeBeh.STYPE.SMALL);
-		logic.pylonManager.Spike2 = Spike(logic.pylonManager, SpikeBeh.STYPE.BIG);
-		logic.pylonManager.Spike3 = Spike(logic.pylonManager, SpikeBeh.STYPE.CORNER);
-		// the Golden Dragon's incineration: the dragon flying over the board and the burning-cell marks
-		logic.incirenateManager = Add<IncirenateManager>("IncirenateManager");
-		logic.incirenateManager.gameLogic = logic;
-		logic.incirenateManager.Dragon = Child(logic.incirenateManager.transform, "Dragon");
-		var burn = Engine.NewPrefab("Burn");
-		burn.AddComponent<BurnBeh>().SprRen = burn.AddComponent<SpriteRenderer>();
-		logic.incirenateManager.BurnPrefab = burn;
-	}
-
-	static SpikeBeh Spike(PylonManager pylons, SpikeBeh.STYPE type)
-	{
-		var go = Child(pylons.transform, "Spike" + type);
-		go.AddComponent<Animator>();
-		var ev = go.AddComponent<ClipEvent>(); ev.state = "Attack"; ev.method = "AnimOver";
-		var spike = go.AddComponent<SpikeBeh>();
-		spike.SType = type;
-		return spike;
+		// the Vessel's telekinesis spikes (BuildBoardObjects): their "Attack" clip's event calls AnimOver
+		foreach (var spike in new[] { logic.pylonManager.Spike1, logic.pylonManager.Spike2, logic.pylonManager.Spike3 })
+		{
+			var ev = spike.gameObject.AddComponent<ClipEvent>(); ev.state = "Attack"; ev.method = "AnimOver";
+		}
 	}
 
 	static void ShotTemplateActive(UnityEngine.SceneManagement.Scene s, UnityEngine.SceneManagement.LoadSceneMode m)
 	{
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= ShotTemplateActive;
 		Object.FindObjectOfType<ParticleManager>().fireBoss1Prefab.SetActive(true);
+		// the Iron Giant's lever flips its sprite when pulled (LockManager.EndBlowing)
+		var lever = Object.FindObjectOfType<GameLogic>().lockManager.lever;
+		if (lever != null && lever.GetComponent<SpriteRenderer>() == null) lever.gameObject.AddComponent<SpriteRenderer>();
 	}
 }
 

@@ -116,7 +116,7 @@ public class BossTests
 	/// Rounds in which the hero strikes `b` when it stands next to it, else steps (toward it), until `done`.
 	static bool StrikeUntil(EnemyBeh b, System.Func<bool> done, bool approach = true, int max = 20)
 	{
-		for (int i = 0; i < max && !done(); i++) if (!Fight.Strike(b)) Fight.Turn(approach ? b : null);
+		for (int i = 0; i < max && !done(); i++) if (!Fight.Strike(b)) { if (approach) Fight.Turn(b); else Fight.Turn(); }
 		return done();
 	}
 
@@ -155,6 +155,28 @@ public class BossTests
 			Fight.Logic.EnemyMan.KillSilently(orb);
 		Assert.True(StrikeUntil(b, () => Fight.Used<FireSpinBoss>(b)));
 		Assert.True(Fight.Effects(CellEffectType.FireBurn) > 0 || Fight.Hero.StatsHealth < 500);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B84: the Giant Rock Golem (a big rock floor with generators and teleports) jumps into the hero's zone or stones its teleports
+	public void RockGolemJumpsOrStones()
+	{
+		var b = Fight.EnterBoss(9, 0, 62);
+		Assert.True(StrikeUntil(b, () => Fight.Used<JumpToPlayerBoss>(b) || Fight.Used<StoneThrowPortalBoss>(b)));
+		Assert.True(Fight.Until(() => Fight.Hero.StatsHealth < 500, 4));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B88: the Iron Giant's lever (a chain ending on the metal lock) drops its shield and unlocks its fire blast (LockManager)
+	public void IronGiantLeverUnlocksFireBlast()
+	{
+		var b = Fight.EnterBoss(6, 1, 50);
+		var lever = new Vector2(19, 36);
+		for (int i = 0; i < 12 && (Mathf.Abs(Fight.HeroCell.X - 19) > 1 || Mathf.Abs(Fight.HeroCell.Y - 36) > 1); i++) Fight.Turn(lever);
+		Commands.Drag(new() { (Fight.HeroCell.X, Fight.HeroCell.Y), (19, 36) });
+		Fight.Settle();
+		var blast = b.bossBeh.skillsLogics.OfType<FireBlastBoss>().First();
+		Assert.True(blast.Active);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -51,14 +51,17 @@ public static class Fight
 	}
 
 	/// One round: the hero walks one step onto a free neighbouring gem, then frames run until input is awaited.
-	public static bool Turn() => Turn(null);
+	public static bool Turn() => Turn((Vector2?)null);
 
-	/// One round: the hero steps onto the free neighbouring gem nearest to enemy `toward` (any free one when null).
-	public static bool Turn(EnemyBeh toward)
+	/// One round: the hero steps onto the free neighbouring gem nearest to enemy `toward` (its centre).
+	public static bool Turn(EnemyBeh toward) => Turn(toward.GetPos() + (toward.size - Vector2.one) / 2);
+
+	/// One round: the hero steps onto the free neighbouring gem nearest to board position `toward` (any free one when null).
+	public static bool Turn(Vector2? toward)
 	{
 		var h = HeroCell;
 		var steps = new[] { (0, 1), (0, -1), (1, 0), (-1, 0) }.AsEnumerable();
-		if (toward != null) steps = steps.OrderBy(d => (new Vector2(h.X + d.Item1, h.Y + d.Item2) - toward.GetPos() - (toward.size - Vector2.one) / 2).sqrMagnitude);
+		if (toward != null) steps = steps.OrderBy(d => (new Vector2(h.X + d.Item1, h.Y + d.Item2) - toward.Value).sqrMagnitude);
 		foreach (var (dx, dy) in steps)
 		{
 			var c = Logic.getCell(h.X + dx, h.Y + dy);

@@ -153,4 +153,29 @@ public class EnemySkillEffectTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	static EnemyBeh Orb(int id) => Fight.Logic.EnemyMan.GetEnemies().First(e => e.id == id);
+
+	[Fact] // B69 red orb fire bomb, B70 green orb heal, B71 blue orb shields, on the Dark Lord's floor (dungeon 8)
+	public void OrbsBombShieldAndHeal()
+	{
+		var boss = Fight.EnterBoss(7, 0, 51);
+		var blue = Orb(81);
+		blue.live = blue.liveMax * 2 / 5;
+		int hp = blue.live;
+		bool bomb = false;
+		Assert.True(Fight.Until(() => (bomb |= Fight.Logic.EnemyMan.specialAttacksList.OfType<BossBombAttack>().Any(a => a.enemyBeh == Orb(79)))
+			&& Fight.Effects(CellEffectType.Shield) > 0 && blue.live > hp, 20));
+		Assert.True(Fight.Hero.StatsHealth < 500);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B72: a hit on the yellow orb makes it summon a golem next to it
+	public void YellowOrbSummonsWhenHit()
+	{
+		Fight.EnterBoss(7, 0, 51);
+		var yellow = Orb(82);
+		for (int i = 0; i < 20 && !Fight.Strike(yellow); i++) Fight.Turn(yellow);
+		Assert.True(Fight.Until(() => Fight.Logic.EnemyMan.GetEnemies().Any(e => e.parentEnemy == yellow), 4));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
