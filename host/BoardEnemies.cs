@@ -45,11 +45,36 @@ public static partial class Scenes
 		Child<ParticleSystem>(Child<ParticleSystem>(logic.rain.RainPrefab.transform, "RainParticle"), "Splash");
 		logic.rain.ThunderPrefab = Engine.NewPrefab("Thunder");
 		Child<ParticleSystem>(logic.rain.ThunderPrefab.transform, "ThunderParticle");
+		// the Vessel's telekinesis spikes (BuildBoardObjects): their "Attack" clip's event calls AnimOver
+		foreach (var spike in new[] { logic.pylonManager.Spike1, logic.pylonManager.Spike2, logic.pylonManager.Spike3 })
+		{
+			var ev = spike.gameObject.AddComponent<ClipEvent>(); ev.state = "Attack"; ev.method = "AnimOver";
+		}
 	}
 
 	static void ShotTemplateActive(UnityEngine.SceneManagement.Scene s, UnityEngine.SceneManagement.LoadSceneMode m)
 	{
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= ShotTemplateActive;
 		Object.FindObjectOfType<ParticleManager>().fireBoss1Prefab.SetActive(true);
+		// the Iron Giant's lever flips its sprite when pulled (LockManager.EndBlowing)
+		var lever = Object.FindObjectOfType<GameLogic>().lockManager.lever;
+		if (lever != null && lever.GetComponent<SpriteRenderer>() == null) lever.gameObject.AddComponent<SpriteRenderer>();
+	}
+}
+
+/// An animation clip's event (Unity calls a method of the object at a time of the clip): once the object's Animator has
+/// played `state` for `time` seconds, `method` is sent to the object.
+public class ClipEvent : MonoBehaviour
+{
+	public string state, method;
+	public float time = 0.9f;
+	float last = float.MaxValue;
+
+	void Update()
+	{
+		var info = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+		float t = info.IsName(state) ? info.normalizedTime : -1f;
+		if (t >= time && last < time) SendMessage(method);
+		last = t;
 	}
 }

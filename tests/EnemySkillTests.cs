@@ -128,4 +128,54 @@ public class EnemySkillEffectTests
 		Assert.True(Fight.Until(() => Fight.Skill<ESkill_Charge>(e).result == 2 || e.GetPos() != start, 6));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // B66: a hit wakes a hive, which then spawns enemies near itself
+	public void HiveSpawnsWhenHit()
+	{
+		Fight.Enter();
+		var hive = Fight.Spawn(22, 1, 0);
+		hive.live = hive.liveMax = 5000;
+		Assert.True(Fight.Strike(hive));
+		Assert.True(Fight.Until(() => Fight.Logic.EnemyMan.GetEnemies().Any(e => e.parentEnemy == hive)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B68: a killed enemy with Resurrection stands up again with full health, once
+	public void ResurrectionRevives()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(7, 1, 0, typeof(ESkill_Ressurection));
+		e.live = 1;
+		Assert.True(Fight.Strike(e));
+		Assert.False(e.IsDeath());
+		Assert.Equal(e.liveMax, e.live);
+		Assert.Equal(0, e.ressurection.useCount);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static EnemyBeh Orb(int id) => Fight.Logic.EnemyMan.GetEnemies().First(e => e.id == id);
+
+	[Fact] // B69 red orb fire bomb, B70 green orb heal, B71 blue orb shields, on the Dark Lord's floor (dungeon 8)
+	public void OrbsBombShieldAndHeal()
+	{
+		var boss = Fight.EnterBoss(7, 0, 51);
+		var blue = Orb(81);
+		blue.live = blue.liveMax * 2 / 5;
+		int hp = blue.live;
+		bool bomb = false;
+		Assert.True(Fight.Until(() => (bomb |= Fight.Logic.EnemyMan.specialAttacksList.OfType<BossBombAttack>().Any(a => a.enemyBeh == Orb(79)))
+			&& Fight.Effects(CellEffectType.Shield) > 0 && blue.live > hp, 20));
+		Assert.True(Fight.Hero.StatsHealth < 500);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B72: a hit on the yellow orb makes it summon a golem next to it
+	public void YellowOrbSummonsWhenHit()
+	{
+		Fight.EnterBoss(7, 0, 51);
+		var yellow = Orb(82);
+		for (int i = 0; i < 20 && !Fight.Strike(yellow); i++) Fight.Turn(yellow);
+		Assert.True(Fight.Until(() => Fight.Logic.EnemyMan.GetEnemies().Any(e => e.parentEnemy == yellow), 4));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
