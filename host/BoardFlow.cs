@@ -62,15 +62,6 @@ public static partial class Scenes
 			icon.GetComponent<UIButton>().onClick.Add(new EventDelegate(icon.OnClickBuff));
 		}
 		holder.buffPopup = Child<BuffPopup>(holder, "BuffPopup");
-		// the enemy card a long press opens (B22): an AspectPosition and a skill line template
-		var card = Child<EnemyStatsContainer>(holder, "EnemyStatsContainer");
-		card.gameObject.AddComponent<AspectPosition>();
-		card.prefabSkillElem = new GameObject("SkillElem"); card.prefabSkillElem.transform.SetParent(card.transform, false);
-		card.prefabSkillElem.AddComponent<UIWidget>();
-		Child<UI2DSprite>(card.prefabSkillElem.transform, "Icon"); Child<UILabel>(card.prefabSkillElem.transform, "LabelName"); Child<UILabel>(card.prefabSkillElem.transform, "LabelInfo");
-		card.skillsGrid = Child<UIGrid>(card, "SkillsGrid");
-		card.scrollView = Child<UIScrollView>(card, "ScrollView");
-		holder.enemyStatsContainer = card;
 		// the level-up window's button (B23) and the statistics button in the backpack
 		SceneManager.sceneLoaded -= WireFlowButtons;
 		SceneManager.sceneLoaded += WireFlowButtons;

@@ -20,7 +20,7 @@ public partial class TownTests
 		ThroughIntro();
 		if (veteran)
 		{
-			for (int i = 0; i <= 10; i++) Save.SaveTutorial(i, true);
+			for (int i = 0; i <= 12; i++) Save.SaveTutorial(i, true);
 			Save.Save();
 			Program.Start(dir);
 			ThroughIntro();
