@@ -35,6 +35,16 @@ public static partial class Scenes
 		pylons.transform.parent = game.transform;
 		game.pylonManager = pylons;
 		pylons.Spike1 = Spike(pylons, SpikeBeh.STYPE.SMALL); pylons.Spike2 = Spike(pylons, SpikeBeh.STYPE.BIG); pylons.Spike3 = Spike(pylons, SpikeBeh.STYPE.CORNER);
+		// level dressing (B44): the decorations DecorationsSO names ("Prefabs/Decor<Enviro><id>"), one sprite each
+		foreach (var (env, count) in new[] { (Cell.ENVIROTYPE.E_NONE, 1), (Cell.ENVIROTYPE.E_GRASS, 2) })
+			for (int id = 0; id < count; id++)
+			{
+				var decor = Engine.NewPrefab("Decor" + (env == Cell.ENVIROTYPE.E_NONE ? "Custom" : "Grass") + id);
+				decor.AddComponent<SpriteRenderer>();
+				var elem = decor.AddComponent<DecorationElem>();
+				elem.id = id; elem.enviroType = env;
+				Resources.Register("Prefabs/" + decor.name, elem);
+			}
 		SceneManager.sceneLoaded -= AfterBoardObjectsLoaded;
 		SceneManager.sceneLoaded += AfterBoardObjectsLoaded;
 	}

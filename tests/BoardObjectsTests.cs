@@ -358,4 +358,69 @@ public class BoardFloorObjectsTests
 		Assert.True(Floor.Hero.StatsHealth < Floor.Hero.MaxHealth);
 		NoErrors();
 	}
+
+	[Fact] // B42: on Diablo's arena (Dungeon10's second floor) the grass gate opens after the entrance; a chain ending on the
+	// active (green) broken orb collects it, and at the round's end the next (lava) gate opens and the red orb becomes active
+	public void DiabloOrbOpensNextGate()
+	{
+		var game = Enter(9, 1);
+		var diablo = game.diabloManager;
+		var gates = game.gatemanager.GetGateArr();
+		Assert.Equal(GateBeh.STYPE.G_OPENED, gates[0].SType);
+		Assert.NotEqual(GateBeh.STYPE.G_OPENED, gates[1].SType);
+		Assert.True(diablo.GreenActive);
+		Assert.Equal(Cell.TYPE.T_ORB_BROKEN_GREEN, Floor.At(13, 6).Type);
+		Chain((3, 7), (4, 8), (5, 9), (6, 9), (7, 9), (8, 9), (9, 9), (10, 9), (11, 8), (12, 7), (13, 6));
+		Engine.RunSeconds(3f);
+		Assert.NotEqual(Cell.TYPE.T_ORB_BROKEN_GREEN, Floor.At(13, 6).Type);
+		Assert.False(diablo.GreenActive);
+		Assert.True(diablo.RedActive);
+		Assert.Equal(GateBeh.STYPE.G_OPENED, gates[1].SType);
+		NoErrors();
+	}
+
+	[Fact] // B42: Diablo's Armageddon marks cells around the hero; on his next turn meteors fall on the marks, hurting the
+	// hero who stands on one
+	public void DiabloMeteorsFallOnMarks()
+	{
+		var game = Enter(9, 1);
+		System.Collections.Generic.List<GameObject> Marks() => Engine.AllObjects.Where(o => o && o.activeInHierarchy && o.name == "Mark(Clone)").ToList();
+		Assert.True(Until(() => Marks().Count > 0, 20));
+		var h = Fight.HeroCell;
+		var marked = Marks().Select(m => game.BoardArr.Cast<Cell>().FirstOrDefault(c => c != null && c.transform.position == m.transform.position)).ToList();
+		Assert.Contains(h, marked);
+		// a marked gem beside the hero, or two steps away over a gem: the hero walks onto it before the meteors fall
+		(int x, int y) Step(Cell c) => (h.X + System.Math.Sign(c.X - h.X), h.Y + System.Math.Sign(c.Y - h.Y));
+		var to = marked.First(c => c != null && c != h && c.IsRegularType() && Floor.At(Step(c).x, Step(c).y).IsRegularType());
+		var path = new[] { Step(to), (to.X, to.Y) }.Distinct().ToArray();
+		float hp = Floor.Hero.StatsHealth;
+		Chain(path);
+		Engine.RunSeconds(2f);
+		Assert.Empty(Marks());
+		Assert.True(game.diabloManager.IsMeteorFinished());
+		Assert.True(Floor.Hero.StatsHealth < hp);
+		NoErrors();
+	}
+
+	[Fact] // B44: Dungeon1's first floor is dressed: a grass tile under every walkable cell, the background tiled with grass, and
+	// the level's three decorations (two grass ones, one custom) placed, turned and scaled as its DECOR entry says
+	public void FloorIsDressed()
+	{
+		var game = Enter(0, 0);
+		var grass = game.enviroSprManager.GetSprite(Cell.ENVIROTYPE.E_GRASS, Cell.TYPE.T_REGULAR);
+		int floorCells = game.BoardArr.Cast<Cell>().Count(c => c.Type != Cell.TYPE.T_WALL && c.Type != Cell.TYPE.T_HOLE);
+		Assert.Equal(floorCells, game.BoardTailArr.Count);
+		Assert.All(game.BoardTailArr, t => Assert.Same(grass, t.sprite));
+		var bg = TileSpriteTexture.Instance;
+		Assert.Equal(new Vector3(200, 200, 1), bg.transform.localScale);
+		Assert.NotNull(bg.MatBg.mainTexture);
+		var decors = Engine.Components<DecorationElem>(false).OrderBy(d => d.transform.localPosition.x).ToList();
+		Assert.Equal(new[] { (1, Cell.ENVIROTYPE.E_GRASS), (0, Cell.ENVIROTYPE.E_GRASS), (0, Cell.ENVIROTYPE.E_NONE) }, decors.Select(d => (d.id, d.enviroType)));
+		var origin = Helpers.BoardToWorldPos(Vector2.zero);
+		Assert.Equal(origin + new Vector3(5, -2, 0) * Declarations.WIDTH_CELL, decors[1].transform.localPosition);
+		Assert.Same(game.BoardAnchor, decors[1].transform.parent);
+		Assert.Equal(90f, decors[0].transform.rotation.eulerAngles.z, 2);
+		Assert.Equal(2f / 0.65f, decors[0].transform.localScale.x, 3);
+		NoErrors();
+	}
 }
