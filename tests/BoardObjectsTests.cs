@@ -184,7 +184,7 @@ public class BoardFloorObjectsTests
 	static GameLogic Enter(int dungeon, int floor)
 	{
 		Play.Start();
-		for (int i = 0; i <= 10; i++) MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(i, true); // a hero past the tutorials
+		for (int i = 0; i <= 12; i++) MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(i, true); // a hero past the tutorials
 		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(dungeon);
 		d.GenerateDungeon();
 		Floor.Enter(d);
