@@ -54,7 +54,6 @@ public static partial class Scenes
 		var go = Part(pylons.gameObject, "Spike" + type);
 		go.AddComponent<Animator>();
 		var spike = go.AddComponent<SpikeBeh>();
-		go.AddComponent<SpikeAttackClip>();
 		spike.SType = type;
 		return spike;
 	}
@@ -132,20 +131,5 @@ public static partial class Scenes
 		var child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child.AddComponent<SpriteRenderer>();
-	}
-}
-
-/// The spikes' "Attack" clip: its closing animation event calls SpikeBeh.AnimOver (the strike lands, the boss's turn goes on).
-public class SpikeAttackClip : MonoBehaviour
-{
-	bool struck;
-
-	void Update()
-	{
-		var clip = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
-		if (!clip.IsName("Attack")) { struck = false; return; }
-		if (struck || clip.normalizedTime < 1f) return;
-		struck = true;
-		GetComponent<SpikeBeh>().AnimOver();
 	}
 }
