@@ -6,6 +6,7 @@ public static partial class Scenes
 {
 	static void BuildBoardEnemies()
 	{
+		// the "+N" texts over hits and collected diamonds
 		var text = Add<TextManager>("TextManager");
 		new GameObject("Anchor").transform.SetParent(text.transform, false);
 		var item = new GameObject("TextItem");

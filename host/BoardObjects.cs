@@ -23,13 +23,6 @@ public static partial class Scenes
 
 		ChestWindows(MonoBehaviourSingleton<Holder>.Instance); // the chest question (B26) and its reward window, as in the town
 
-		// the "+N" texts over collected diamonds and hits
-		var texts = new GameObject("TextManager").AddComponent<TextManager>();
-		Part(texts.gameObject, "Anchor");
-		texts.ItemPrefab = Part(texts.gameObject, "TextAnim");
-		texts.ItemPrefab.AddComponent<Animator>();
-		texts.ItemPrefab.AddComponent<TextAnim>();
-		Part(texts.ItemPrefab, "Text").AddComponent<TextMesh>();
 		// the Vessel of the Wicked's three spikes (B39): animated (SpikeBeh.Awake takes its Animator), small, big and corner
 		var pylons = new GameObject("PylonManager").AddComponent<PylonManager>();
 		pylons.transform.parent = game.transform;
