@@ -238,7 +238,7 @@ public static partial class Scenes
 		var logic = UnityEngine.Object.FindObjectOfType<GameLogic>();
 		if (logic == null || logic.BoardArr == null) return;
 		o.WriteLine("state: " + logic.State + "   floor " + (logic.dungeon ? logic.dungeon.curLevelIndex + 1 : 0));
-		o.WriteLine("board (x right, y down; . hole  # wall  @ hero  E enemy  r/g/b/y gem  x exp  D door  C chest  * special; +effect):");
+		o.WriteLine("board (x right, y down; . hole  # wall  @ hero  E enemy  r/g/b/y gem  x exp  D door  C chest  o object (listed below)  * special; +effect):");
 		for (int y = 0; y < logic.BoardArr.GetLength(1); y++)
 		{
 			var row = new System.Text.StringBuilder(y.ToString().PadLeft(2) + " ");
@@ -254,6 +254,9 @@ public static partial class Scenes
 		}
 		foreach (var e in logic.EnemyMan.GetEnemies())
 			o.WriteLine("  enemy " + e.name + " id " + e.id + " at " + e.cell?.X + "," + e.cell?.Y + " hp " + e.live + "/" + e.liveMax + (e.wasKilled ? " (killed)" : ""));
+		foreach (var c in logic.BoardArr)
+			if (c != null && CellChar(c) == "o")
+				o.WriteLine("  object " + c.Type + " at " + c.X + "," + c.Y);
 		foreach (var c in logic.BoardArr)
 			if (c != null)
 				foreach (var e in c.cellEffects.Where(e => e != null))

@@ -38,14 +38,15 @@ public class Commands
 		return (int.Parse(xy[0]), int.Parse(xy[1]));
 	}
 
-	/// A button wired to Component.Method, as an NGUI EventDelegate calls it: the first active component of that type.
+	/// A button wired to Component.Method, as an NGUI EventDelegate calls it: the first active component of that type
+	/// (`Object/Component.Method`: the first one on or under the object of that name, e.g. one dungeon pin of the map).
 	public static string Tap(string target, string arg)
 	{
-		int dot = target.LastIndexOf('.');
-		string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
+		int dot = target.LastIndexOf('.'), slash = target.IndexOf('/');
+		string typeName = target.Substring(slash + 1, dot - slash - 1), method = target.Substring(dot + 1), scope = slash < 0 ? null : target.Substring(0, slash);
 		var type = FindType(typeName);
 		if (type == null) return "no such component: " + typeName;
-		var comp = Engine.Components<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
+		var comp = Engine.Components<Component>().FirstOrDefault(c => type.IsInstanceOfType(c) && (scope == null || Under(c.transform, scope)));
 		if (comp == null) return "nothing on screen has " + typeName;
 		var m = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 			.Where(x => x.Name == method && x.GetParameters().Length <= (arg == null ? 0 : 1)).OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
@@ -56,6 +57,12 @@ public class Commands
 		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return "tap " + target + " failed: " + e.InnerException.Message; }
 		Engine.Step();
 		return "tapped " + target;
+	}
+
+	static bool Under(Transform t, string name)
+	{
+		for (; t != null; t = t.parent) if (t.name == name) return true;
+		return false;
 	}
 
 	static object Convert(string arg, Type t)
