@@ -78,7 +78,7 @@ public static partial class Scenes
 		Add<CellEffectManager>("CellEffectManager"); Add<HealthbarManager>("HealthbarManager"); Add<GemSpriteManager>("GemSpriteManager");
 		Add<ScoreEffectManager>("ScoreEffectManager"); Add<AStar>("AStar"); Add<TeleportManager>("TeleportManager");
 		Add<TorchManager>("TorchManager"); Add<DiabloManager>("DiabloManager"); Add<WeatherManager>("WeatherManager");
-		Add<BoardArry>("BoardArry");
+		Add<BoardArry>("BoardArry"); Add<Radar>("Radar"); // Radar.prefabRadarItem: the radar markers' scene item
 		Add<PlayerLogic>("PlayerLogic");
 		var quests = Add<QuestCompleteContainer>("QuestCompleteContainer"); // "quest complete" popups stack in its container
 		quests.container = new GameObject("Popups"); quests.container.transform.SetParent(quests.transform, false);

@@ -88,4 +88,23 @@ public class SkillTests
 		Assert.True(enemy.wasKilled || enemy.cell.doomEffect == null);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // B126 + B100: the radar, confirmed on the skill bar, marks the diamonds, chests and doors for its turns
+	public void RadarMarksDiamondsAndDoorsForItsTurns()
+	{
+		Enter(30036);
+		Gem(3, 0, Cell.TYPE.T_DIAMOND);
+		float mana = Hero.StatsMana;
+		Use(2);
+		var radar = InUse<PlayerSkill_Radar>();
+		Assert.Equal(mana - radar.useMana, Hero.StatsMana);
+		Assert.NotNull(Floor.At(3, 0).radarEffect);
+		Assert.NotNull(Floor.At(4, 3).radarEffect);
+		Assert.Equal(Floor.Logic.BoardArr.Cast<Cell>().Count(c => c && c.radarEffect), MonoBehaviourSingleton<Radar>.Instance.radarItems.Count);
+		for (int i = 0; i < radar.MAX_TURNS; i++) Turn();
+		Assert.Empty(MonoBehaviourSingleton<Radar>.Instance.radarItems);
+		Assert.Null(Floor.At(4, 3).radarEffect);
+		Assert.False(radar.isActivated);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

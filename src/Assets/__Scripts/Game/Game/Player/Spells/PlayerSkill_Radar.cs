@@ -9,7 +9,6 @@ public class PlayerSkill_Radar : PlayerSkillBase
 	public override void Initialize(GameItem gameItem)
 	{
 		base.Initialize(gameItem);
-		isPassive = true;
 		MonoBehaviourSingleton<PortraitEffectsIcons>.Instance.SetIcon(PortraitIconType.Radar, true);
 	}
 
