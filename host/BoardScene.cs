@@ -43,6 +43,8 @@ public static partial class Scenes
 		logic.Cover.SpriteCellTab = new[] { Sprite.Blank("cover") };
 		for (int i = 0; i < 16; i++) Child<SpriteRenderer>(logic.Cover, "Cover" + i).gameObject.SetActive(false);
 		logic.BoardAnchor = new GameObject("BoardAnchor").transform;
+		logic.bonusDmgElem = Child<BonusDmgElem>(logic, "BonusDmgElem"); // over the aimed enemy: one line per bonus damage of the chain
+		logic.bonusDmgElem.labels = Enumerable.Range(0, 5).Select(i => Child<TextMesh>(logic.bonusDmgElem, "Label" + i)).ToArray();
 
 		var input = Add<InputController>("InputController");
 		input.Game = logic;

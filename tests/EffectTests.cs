@@ -66,6 +66,27 @@ public class EffectTests
 		Assert.Null(cell.stoneEffect);
 		Assert.Equal(0, Hero.StatsMana);
 	}
+
+	[Fact] // B98: a chain through a colour-modifier gem at an enemy shows the modifier's bonus damage type over it (red fire,
+	// yellow lightning, blue ice, green poison) and the gem takes it away
+	public void ModifierGemShowsItsBonusDamageOverTheAimedEnemy()
+	{
+		foreach (var (effect, type) in new[] { (CellEffectType.Attack_Modifier_Red, DamageType.Fire), (CellEffectType.Defense_Modifier_Yellow, DamageType.Lighting),
+			(CellEffectType.Movement_Modifier_Blue, DamageType.Ice), (CellEffectType.Heal_Modifier_Green, DamageType.Poison) })
+		{
+			Enter("0,0,0,0,0\n0,10,0:-1:0:0:False:0:" + (int)effect + ",0,20:1\n0,0,0,0,0\n0,0,0,0,90\n", new int[0], (4, 1, 0));
+			var cell = Floor.At(2, 1);
+			if (!Has(cell, effect)) MonoBehaviourSingleton<CellEffectManager>.Instance.AddEffect(effect, cell); // a random diamond took it
+			Gem(2, 1, Cell.TYPE.T_MONEY); Gem(3, 1, Cell.TYPE.T_MONEY);
+			Chain((2, 1), (3, 1), (4, 1));
+			var labels = Floor.Logic.bonusDmgElem.labels; // shown while aiming; the strike hides the element, its lines stay
+			Assert.Single(labels, l => l.gameObject.activeSelf); // the unequipped connect damage counts every third cell: the hero's
+			Assert.Equal(PowerIndicator.GetDamageColor(type), labels[0].color);
+			Assert.Matches(@"^\+[1-9]", labels[0].text);
+			Assert.False(Has(cell, effect));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
 }
 
 // Effects that enemies' skills put on the board (their sources: B54/B55 armour skills, B56 fifth element, B59 mines),
