@@ -43,6 +43,8 @@ public static partial class Scenes
 		logic.Cover.SpriteCellTab = new[] { Sprite.Blank("cover") };
 		for (int i = 0; i < 16; i++) Child<SpriteRenderer>(logic.Cover, "Cover" + i).gameObject.SetActive(false);
 		logic.BoardAnchor = new GameObject("BoardAnchor").transform;
+		logic.bonusDmgElem = Child<BonusDmgElem>(logic, "BonusDmgElem"); // over the aimed enemy: one line per bonus damage of the chain
+		logic.bonusDmgElem.labels = Enumerable.Range(0, 5).Select(i => Child<TextMesh>(logic.bonusDmgElem, "Label" + i)).ToArray();
 
 		var input = Add<InputController>("InputController");
 		input.Game = logic;
@@ -78,7 +80,7 @@ public static partial class Scenes
 		Add<CellEffectManager>("CellEffectManager"); Add<HealthbarManager>("HealthbarManager"); Add<GemSpriteManager>("GemSpriteManager");
 		Add<ScoreEffectManager>("ScoreEffectManager"); Add<AStar>("AStar"); Add<TeleportManager>("TeleportManager");
 		Add<TorchManager>("TorchManager"); Add<DiabloManager>("DiabloManager"); Add<WeatherManager>("WeatherManager");
-		Add<BoardArry>("BoardArry");
+		Add<BoardArry>("BoardArry"); Add<Radar>("Radar"); // Radar.prefabRadarItem: the radar markers' scene item
 		Add<PlayerLogic>("PlayerLogic");
 		var quests = Add<QuestCompleteContainer>("QuestCompleteContainer"); // "quest complete" popups stack in its container
 		quests.container = new GameObject("Popups"); quests.container.transform.SetParent(quests.transform, false);
