@@ -175,8 +175,10 @@ public class BossTests
 		for (int i = 0; i < 12 && (Mathf.Abs(Fight.HeroCell.X - 19) > 1 || Mathf.Abs(Fight.HeroCell.Y - 36) > 1); i++) Fight.Turn(lever);
 		Commands.Drag(new() { (Fight.HeroCell.X, Fight.HeroCell.Y), (19, 36) });
 		Fight.Settle();
-		var blast = b.bossBeh.skillsLogics.OfType<FireBlastBoss>().First();
-		Assert.True(blast.Active);
+		Assert.True(b.bossBeh.skillsLogics.OfType<FireBlastBoss>().First().Active);
+		for (int i = 0; i < 20 && !Fight.Used<FireBlastBoss>(b); i++) Fight.Turn(b); // steps toward the giant (its 3-cell range)
+		Assert.True(Fight.Used<FireBlastBoss>(b));
+		Assert.True(Fight.Hero.StatsHealth < 500);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
