@@ -169,6 +169,20 @@ public class EnemySkillEffectTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact] // B43: while any orb lives the Dark Lord takes no damage from the hero's hit
+	public void DarkLordShieldedByOrbs()
+	{
+		var boss = Fight.EnterBoss(7, 0, 51);
+		int live = boss.live;
+		bool hit = false;
+		boss.OnDoHurt += () => hit = true;
+		for (int i = 0; i < 20 && !hit; i++) if (!Fight.Strike(boss)) Fight.Turn(boss);
+		Assert.True(hit);
+		Assert.Contains(Fight.Logic.EnemyMan.GetEnemies(), e => e.EnemyType == Cell.ENEMYTYPE.E_ORB && !e.IsDeath());
+		Assert.Equal(live, boss.live);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact] // B72: a hit on the yellow orb makes it summon a golem next to it
 	public void YellowOrbSummonsWhenHit()
 	{
