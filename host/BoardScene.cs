@@ -31,6 +31,7 @@ public static partial class Scenes
 		cam.orthographicSize = 5f;
 		var camLogic = cam.gameObject.AddComponent<CamareLogic>();
 		camLogic.size_16x9 = camLogic.size_4x3 = 10f; // about 7 cells across the portrait screen
+		camLogic.boingCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)); // a boss entrance's bounce: up and back
 		var centerCam = cam.gameObject.AddComponent<CenterCamera>(); // the tutorials move it as Camera.main's
 
 		var logic = Add<GameLogic>("GameLogic");
