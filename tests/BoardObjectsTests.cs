@@ -217,6 +217,20 @@ public class BoardFloorObjectsTests
 		NoErrors();
 	}
 
+	[Fact] // B98: Dungeon2's first floor puts a red modifier on the gem at 2,2; a chain through it at the enemy shows a fire
+	// bonus over the enemy, and the collected gem takes the modifier away
+	public void RedModifierGemShowsFireBonusOverTheAimedEnemy()
+	{
+		Enter(1, 0);
+		Assert.Contains(Floor.At(2, 2).cellEffects, e => e.effectType == CellEffectType.Attack_Modifier_Red);
+		Chain((2, 2), (3, 1), (4, 2));
+		var labels = Floor.Logic.bonusDmgElem.labels; // shown while aiming; the strike hides the element, its lines stay
+		Assert.Single(labels, l => l.gameObject.activeSelf);
+		Assert.Equal(PowerIndicator.GetDamageColor(DamageType.Fire), labels[0].color);
+		Assert.DoesNotContain(Floor.At(2, 2).cellEffects, e => e.effectType == CellEffectType.Attack_Modifier_Red);
+		NoErrors();
+	}
+
 	[Fact] // B34: on Dungeon3's ice floor a level-placed freeze (4,3) comes back on its cell after the hero walks off and the board refills
 	public void FrozenPlaceRefreezesAfterRefill()
 	{

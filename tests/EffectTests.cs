@@ -67,11 +67,11 @@ public class EffectTests
 		Assert.Equal(0, Hero.StatsMana);
 	}
 
-	[Fact] // B98: a chain through a colour-modifier gem at an enemy shows the modifier's bonus damage type over it (red fire,
-	// yellow lightning, blue ice, green poison) and the gem takes it away
+	[Fact] // B98 (red on Dungeon2's floor: BoardFloorObjectsTests): the other colour modifiers' bonus damage types (yellow
+	// lightning, blue ice, green poison) over the aimed enemy; the gem takes the modifier away
 	public void ModifierGemShowsItsBonusDamageOverTheAimedEnemy()
 	{
-		foreach (var (effect, type) in new[] { (CellEffectType.Attack_Modifier_Red, DamageType.Fire), (CellEffectType.Defense_Modifier_Yellow, DamageType.Lighting),
+		foreach (var (effect, type) in new[] { (CellEffectType.Defense_Modifier_Yellow, DamageType.Lighting),
 			(CellEffectType.Movement_Modifier_Blue, DamageType.Ice), (CellEffectType.Heal_Modifier_Green, DamageType.Poison) })
 		{
 			Enter("0,0,0,0,0\n0,10,0:-1:0:0:False:0:" + (int)effect + ",0,20:1\n0,0,0,0,0\n0,0,0,0,90\n", new int[0], (4, 1, 0));
