@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Board flow jobs played as the start plays them: from the town through its taps (B1), or a CSV floor entered
 // through Floor; input as the start feeds it (drags over cells, taps on handlers); turns run until the game settles.
@@ -9,8 +10,6 @@ public class BoardFlowTests
 	static PersistenceData Save => PersistenceData.Instance;
 	static GameLogic Logic => Floor.Logic;
 
-	static void Tap(string target) => Assert.Equal("tapped " + target, Commands.Tap(target, null));
-	static void Drag(params (int x, int y)[] cells) { Commands.Drag(cells.ToList()); Floor.Settle(); }
 	static Cell Gem(int x, int y, Cell.TYPE t) { Floor.At(x, y).InitRegular(x, y, false, t); return Floor.At(x, y); }
 
 	static void EnterCsv(string csv)
@@ -121,7 +120,7 @@ public class BoardFlowTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	static void Press(string button) => Assert.Equal("tapped BoardHud.Press", Commands.Tap("BoardHud.Press", button));
+	static void Press(string button) => Tap("BoardHud.Press", button);
 	static bool Open<T>() where T : Component => Engine.Components<T>().Any();
 
 	[Fact] // B10: with the phoenix feather a killing blow revives the hero at full health once (the button locks); the next death ends the game
@@ -151,9 +150,7 @@ public class BoardFlowTests
 		AdNetwork.LoadAds(0);
 		iOSBasicPlugin.Internet = false;
 		Play.Start();
-		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(1);
-		d.GenerateDungeon();
-		Floor.Enter(d);
+		var d = Play.EnterDungeon(1);
 		var before = Logic;
 		Skills.Turn();
 		Assert.Equal(1, d.moves);
@@ -220,7 +217,7 @@ public class BoardFlowTests
 		Assert.True(Holder.Instance.popupHelp.gameObject.activeSelf);
 
 		Holder.Instance.popupHelp.gameObject.SetActive(false);
-		Assert.Equal("tapped BoardHud.HoldSkill", Commands.Tap("BoardHud.HoldSkill", "1"));
+		Tap("BoardHud.HoldSkill", "1");
 		var popup = MonoBehaviourSingleton<MainGUI>.Instance.PopupItem;
 		Assert.True(popup.gameObject.activeSelf);
 		Assert.Equal(Localization.Get("item_name_" + MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[1].gameItem.item.Id), popup.labelName.text);

@@ -11,10 +11,7 @@ public class BoardFloorObjectsTests
 	{
 		Play.Start();
 		for (int i = 0; i <= 12; i++) MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(i, true); // a hero past the tutorials
-		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(dungeon);
-		d.GenerateDungeon();
-		Floor.Enter(d);
-		for (int i = 0; i < floor; i++) { d.LoadNextLevelMap(); UnityEngine.SceneManagement.SceneManager.LoadScene("Board"); Engine.Step(); Floor.Settle(); }
+		Play.EnterDungeon(dungeon, floor);
 		Ready();
 		Floor.Hero.StatsHealth = Floor.Hero.MaxHealth = 100000;
 		return Floor.Logic;

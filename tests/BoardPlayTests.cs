@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Board jobs played through the start: a floor entered through Floor (CSV floors where a rule needs an exact layout),
 // input as the start feeds it (drags over cells, taps on handlers), turns run until the game settles.
@@ -24,7 +25,6 @@ public class BoardPlayTests
 	}
 
 	static EnemyBeh Enemy => Logic.EnemyMan.GetEnemies().First();
-	static void Drag(params (int x, int y)[] cells) { Commands.Drag(cells.ToList()); Floor.Settle(); }
 
 	[Fact] // issue 4, B20, B9: an enemy's hit hurts the hero by its damage less the hero's armour; at 0 health the game is over
 	public void EnemyHitHurtsHeroLessArmourAndDeathEndsTheGame()

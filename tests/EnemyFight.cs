@@ -14,10 +14,7 @@ public static class Fight
 	public static void Enter(int dungeon = 1, int floor = 0, bool clear = true)
 	{
 		Play.Start();
-		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(dungeon);
-		d.GenerateDungeon();
-		Floor.Enter(d);
-		for (int i = 0; i < floor; i++) { d.LoadNextLevelMap(); UnityEngine.SceneManagement.SceneManager.LoadScene("Board"); Engine.Step(); Floor.Settle(); }
+		Play.EnterDungeon(dungeon, floor);
 		if (clear)
 			foreach (var e in Logic.EnemyMan.GetEnemies().ToList()) Logic.EnemyMan.KillSilently(e);
 		Engine.RunSeconds(0.5f);

@@ -102,7 +102,7 @@ public class PvpTests
 
 		// surrender: the map button opens the surrender window; yes ends the duel (lost) and tells the opponent
 		MonoBehaviourSingleton<MainGUI>.Instance.containerLevelSelect.ShowLevelSelecContainer(); // the map button's handler
-		Assert.Equal("tapped ContainerPvPSurrender.ClickYes", Commands.Tap("ContainerPvPSurrender.ClickYes", null));
+		Play.Tap("ContainerPvPSurrender.ClickYes");
 		Assert.Equal(EV_SURRENDER, PhotonNetwork.SentEvents.Last().Code);
 		Assert.Equal(NetworkGameLogic.STATE_GAME.S_GAMEOVER, game.State);
 		Engine.RunSeconds(4f);

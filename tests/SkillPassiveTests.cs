@@ -141,7 +141,7 @@ public class SkillFightTests
 		Assert.Equal(Cell.TYPE.T_HOLE, Floor.At(2, 2).Type);
 		Turn();
 		Assert.NotEqual((2, 2), (HeroCell.X, HeroCell.Y));
-		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Select", "2"));
+		Play.Tap("SkillBar.Select", "2");
 		Floor.Settle();
 		Assert.Equal((2, 2), (HeroCell.X, HeroCell.Y));
 		Assert.Equal(Cell.TYPE.T_PLAYER, Floor.At(2, 2).Type);

@@ -44,8 +44,8 @@ public static class Skills
 	/// until the board waits for input.
 	public static void Use(int slot)
 	{
-		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Select", slot.ToString()));
-		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Confirm", slot.ToString()));
+		Play.Tap("SkillBar.Select", slot.ToString());
+		Play.Tap("SkillBar.Confirm", slot.ToString());
 		Floor.Settle();
 	}
 
@@ -53,8 +53,8 @@ public static class Skills
 	/// the button and its confirm panel.
 	public static void Aim(int slot, bool viaPanel = false)
 	{
-		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Select", slot.ToString()));
-		if (viaPanel) Assert.StartsWith("tapped", Commands.Tap("SkillBar.Confirm", slot.ToString()));
+		Play.Tap("SkillBar.Select", slot.ToString());
+		if (viaPanel) Play.Tap("SkillBar.Confirm", slot.ToString());
 		Engine.RunFrames(2);
 	}
 

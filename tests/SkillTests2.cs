@@ -70,7 +70,7 @@ public class SkillTargetTests
 		Commands.Drag(new() { (3, 2) }); Engine.RunSeconds(0.5f);
 		Assert.Null(Floor.At(3, 2).freezeEffect);
 		Assert.Equal(mana - 4, Hero.StatsMana);
-		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Select", "2"));
+		Play.Tap("SkillBar.Select", "2");
 		Floor.Settle();
 		Assert.Null(HeroCell.telekinesisHeroEffect);
 		Assert.Empty(Engine.Exceptions);
@@ -96,7 +96,7 @@ public class SkillTargetTests
 		for (int x = 2; x <= 4; x++) for (int y = 1; y <= 3; y++) if (Floor.At(x, y).IsRegularType()) Gem(x, y, Cell.TYPE.T_HEALTH);
 		Aim(2);
 		Assert.NotNull(HeroCell.philosopherStoneEffect);
-		Assert.StartsWith("tapped", Commands.Tap("SkillBar.Colour", "mana"));
+		Play.Tap("SkillBar.Colour", "mana");
 		Hit(3, 2);
 		for (int x = 2; x <= 4; x++) for (int y = 1; y <= 3; y++)
 			if (Floor.At(x, y).IsRegularType()) Assert.Equal(Cell.TYPE.T_MANA, Floor.At(x, y).Type);

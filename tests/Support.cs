@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -17,4 +18,20 @@ public static class Play
 	}
 
 	public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
+	/// Generates dungeon `dungeon` (0-based, DungeonsManager order) and enters its floor `floor`, the earlier floors' doors taken.
+	public static DungeonSO EnterDungeon(int dungeon, int floor = 0)
+	{
+		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(dungeon);
+		d.GenerateDungeon();
+		Floor.Enter(d);
+		for (int i = 0; i < floor; i++) { d.LoadNextLevelMap(); UnityEngine.SceneManagement.SceneManager.LoadScene("Board"); Engine.Step(); Floor.Settle(); }
+		return d;
+	}
+
+	/// The start's `tap`, which must reach its handler.
+	public static void Tap(string target, string arg = null) => Assert.Equal("tapped " + target, Commands.Tap(target, arg));
+
+	/// The start's `drag` over board cells, then frames until the board waits for input.
+	public static void Drag(params (int x, int y)[] cells) { Commands.Drag(cells.ToList()); Floor.Settle(); }
 }

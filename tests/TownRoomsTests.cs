@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// The rooms' inner panels that host/TownRooms.cs builds: blacksmith, backpack drags, catalogue, bestiary, level-up, credits, rate-us.
 public partial class TownTests

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// The town jobs (shared/jobs-town.md T01–T45) through the Town scene that host/TownScene.cs builds.
 public partial class TownTests
@@ -34,9 +35,6 @@ public partial class TownTests
 		Tap("IntroScenesManager.TapToPlay");
 		Engine.RunSeconds(2f);
 	}
-
-	internal static void Tap(string target, string arg = null) =>
-		Assert.Equal("tapped " + target, Commands.Tap(target, arg));
 
 	/// A bottom-menu button: the camera flies to the building, then its room opens.
 	internal static void Go(string button)

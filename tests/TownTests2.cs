@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// The town jobs T03, T04, T08, T41, T43, T44 (shared/jobs-town.md) through the scenes that host/ builds.
 public class TownTests2
 {
 	static PersistenceData Save => TownTests.Save;
 	static PlayerStats Stats => TownTests.Stats;
-	static void Tap(string target) => TownTests.Tap(target);
 
 	[Fact]
 	public void T03_StartingALevelSendsTheSaveToTheCloud()

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The in-level tutorials (B128–B134) from a fresh save: started by the game's own triggers, followed as a player would
 // (taps on the buttons they point at, drags over the cells they draw), completion read back from the save.
@@ -10,16 +11,13 @@ public class TutorialTests
 	static Holder Holder => MonoBehaviourSingleton<Holder>.Instance;
 	static T Tut<T>() where T : TutorialBase => Holder.tutorials.OfType<T>().First();
 	static FrameInfoText Frame => Engine.Components<FrameInfoText>().LastOrDefault();
-	static void Drag(params (int x, int y)[] cells) { Commands.Drag(cells.ToList()); Floor.Settle(); }
 	static void Click(GameObject button) { button.SendMessage("OnClick"); Engine.RunSeconds(0.3f); }
 
 	/// A fresh save entering the first dungeon's first floor (dungeon 0, whose tutorials are GameplayStart and GameplayPlay).
 	static void EnterFirstDungeon()
 	{
 		Play.Start();
-		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(0);
-		d.GenerateDungeon();
-		Floor.Enter(d);
+		Play.EnterDungeon(0);
 		Engine.RunSeconds(1);
 	}
 
@@ -60,9 +58,7 @@ public class TutorialTests
 	{
 		Play.Start();
 		Save.SaveTutorial(11, true); // GameplayStart (id 11 on the Board) seen: the first floor starts GameplayPlay
-		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(0);
-		d.GenerateDungeon();
-		Floor.Enter(d);
+		Play.EnterDungeon(0);
 		Engine.RunSeconds(2);
 		var tut = Tut<Tutorial_GameplayPlay>();
 		Assert.True(tut.IsWorking());
@@ -130,9 +126,7 @@ public class TutorialTests
 	public void LevelupRunsOnTheFirstLevelUp()
 	{
 		Play.Start();
-		var d = Resources.Load<DungeonsManager>("DungeonsManager").GetDungeon(1);
-		d.GenerateDungeon();
-		Floor.Enter(d);
+		Play.EnterDungeon(1);
 		Floor.Settle();
 		var player = MonoBehaviourSingleton<PlayerLogic>.Instance;
 		float attack = Floor.Hero.MaxAttack;
