@@ -14,13 +14,9 @@ public class AppsFlyer : MonoBehaviour
 		failedMethod = callbackFailedMethod;
 	}
 
-	/// In-app events tracked so far (name and values), kept for tests.
-	public static readonly List<KeyValuePair<string, Dictionary<string, string>>> TrackedEvents = new List<KeyValuePair<string, Dictionary<string, string>>>();
-
 	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
 	{
 		Debug.Log("AppsFlyer: event " + eventName);
-		TrackedEvents.Add(new KeyValuePair<string, Dictionary<string, string>>(eventName, eventValues));
 	}
 
 	public static void validateReceipt(string publicKey, string purchaseData, string signature, string price, string currency, Dictionary<string, string> extraParams)

@@ -1,14 +1,10 @@
 // Stands in for the video ad network's SDK (rewarded videos and interstitials). No ad is ready unless a test's own
 // call loads one (AdNetwork.LoadAds); a shown ad then plays at once and reports that it was watched to the end.
 using System;
-using System.Collections.Generic;
 
 public static class AdNetwork
 {
 	static int adsReady;
-
-	/// <summary>Placements of the ads shown so far, in order.</summary>
-	public static readonly List<string> Shown = new List<string>();
 
 	/// <summary>Test hook: makes that many ads ready to be shown (0 makes none ready).</summary>
 	public static void LoadAds(int count)
@@ -27,7 +23,6 @@ public static class AdNetwork
 		if (adsReady <= 0)
 			return false;
 		adsReady--;
-		Shown.Add(placement);
 		if (onFinished != null)
 			onFinished(true);
 		return true;

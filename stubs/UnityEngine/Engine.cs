@@ -87,11 +87,9 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		static List<MonoBehaviour> Behaviours() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
-
 		static void RunStarts()
 		{
-			foreach (var mb in Behaviours())
+			foreach (var mb in Components<MonoBehaviour>())
 				if (mb.awoken && !mb.started && mb.isActiveAndEnabled)
 				{
 					mb.started = true;
@@ -101,7 +99,7 @@ namespace UnityEngine
 
 		static void Broadcast(string message)
 		{
-			foreach (var mb in Behaviours())
+			foreach (var mb in Components<MonoBehaviour>())
 				if (mb.started && mb.isActiveAndEnabled) Send(mb, message);
 		}
 
@@ -216,7 +214,7 @@ namespace UnityEngine
 				else
 				{
 					if (mb.awoken && mb.enabledField) Send(mb, "OnDisable");
-					foreach (var co in coroutines) if (co.owner == mb) co.done = true;
+					mb.StopAllCoroutines();
 				}
 			}
 			foreach (var child in g.transform.children.ToList())
@@ -242,7 +240,7 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb)
 				{
 					if (mb.awoken && mb.enabledField && mb.gameObject.activeInHierarchy) Send(mb, "OnDisable");
-					foreach (var co in coroutines) if (co.owner == mb) co.done = true;
+					mb.StopAllCoroutines();
 					if (mb.awoken) Send(mb, "OnDestroy");
 				}
 				c.destroyed = true;

@@ -39,7 +39,7 @@ namespace UnityEngine
 			IEnumerable<Object> found;
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) found = Engine.scriptables.Where(s => !s.destroyed && type.IsInstanceOfType(s));
 			else if (type == typeof(GameObject)) found = Engine.objects.Where(g => g.activeInHierarchy);
-			else found = Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c));
+			else found = Engine.Components<Component>().Where(type.IsInstanceOfType);
 			var list = found.ToList();
 			var arr = Array.CreateInstance(type, list.Count);
 			for (int i = 0; i < list.Count; i++) arr.SetValue(list[i], i);
@@ -177,7 +177,12 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 		public static ScriptableObject CreateInstance(Type type)
 		{
-			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			return Enable((ScriptableObject)Activator.CreateInstance(type, true));
+		}
+
+		/// A new asset joins the loaded ones and gets Awake and OnEnable.
+		internal static ScriptableObject Enable(ScriptableObject so)
+		{
 			Engine.scriptables.Add(so);
 			Engine.Send(so, "Awake");
 			Engine.Send(so, "OnEnable");

@@ -65,10 +65,7 @@ namespace UnityEngine
 			if (type == typeof(Object) || type == typeof(TextAsset))
 				foreach (var ext in textExts)
 					if (FileFor(path, ext) is string tf) return new TextAsset(File.ReadAllBytes(tf)) { name = leaf };
-			if (type == typeof(Sprite)) return Sprite.Blank(path);
-			if (type == typeof(AudioClip)) return AudioClip.Blank(path);
-			if (type == typeof(Material)) return new Material { name = path };
-			if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(64, 64) { name = path };
+			if (Placeholder(type, path) is Object placeholder) return placeholder;
 			var json = FileFor(path, ".json");
 			if (json == null) return null;
 			if (type == typeof(TextAsset)) return new TextAsset(File.ReadAllBytes(json)) { name = leaf };
@@ -84,10 +81,17 @@ namespace UnityEngine
 			so.name = leaf;
 			cache[path] = so; // assets that name each other resolve to this one
 			JsonConvert.PopulateObject(text, so, Settings);
-			Engine.scriptables.Add(so);
-			Engine.Send(so, "Awake");
-			Engine.Send(so, "OnEnable");
-			return so;
+			return ScriptableObject.Enable(so);
+		}
+
+		/// A blank sprite, sound, material or texture of that name (art is not shipped); null for other types.
+		internal static Object Placeholder(Type t, string name)
+		{
+			if (t == typeof(Sprite)) return Sprite.Blank(name);
+			if (t == typeof(AudioClip)) return AudioClip.Blank(name);
+			if (t == typeof(Material)) return new Material { name = name };
+			if (t == typeof(Texture) || t == typeof(Texture2D)) return new Texture2D(64, 64) { name = name };
+			return null;
 		}
 
 		static Type FindType(string name) => AppDomain.CurrentDomain.GetAssemblies()

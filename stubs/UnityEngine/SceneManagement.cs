@@ -126,10 +126,7 @@ namespace UnityEngine.SceneManagement
 			if (t.IsArray) return t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0) : null;
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
 			if (t == typeof(AnimationCurve)) return AnimationCurve.Linear(0, 0, 1, 1);
-			if (t == typeof(Sprite)) return Sprite.Blank(fieldName);
-			if (t == typeof(AudioClip)) return AudioClip.Blank(fieldName);
-			if (t == typeof(Material)) return new Material { name = fieldName };
-			if (t == typeof(Texture) || t == typeof(Texture2D)) return new Texture2D(64, 64) { name = fieldName };
+			if (Resources.Placeholder(t, fieldName) is Object placeholder) return placeholder;
 			if (typeof(ScriptableObject).IsAssignableFrom(t)) return Resources.Load(t.Name, t);
 			if (t == typeof(GameObject)) return Child(owner, fieldName).gameObject;
 			if (typeof(Component).IsAssignableFrom(t))
