@@ -14,12 +14,8 @@ public static partial class Scenes
 		Child<TextMesh>(item.transform, "Text");
 		item.AddComponent<TextAnim>();
 		text.ItemPrefab = item;
-		// the flying shots that skills fire (FireBoss1 colours its ParticleSystem, FireSprite sets its SpriteRenderer)
+		// the flying shots that skills fire (FireSprite sets its SpriteRenderer; FireBoss1's shot is made in AfterBoardLoaded)
 		var particles = Object.FindObjectOfType<ParticleManager>();
-		particles.fireBoss1Prefab.AddComponent<ParticleSystem>();
-		// ParticleManager.Awake deactivates the shot template, yet FireBoss1 reads the clone's ParticleSystem before activating it:
-		// the template is made active again once the scene has woken
-		UnityEngine.SceneManagement.SceneManager.sceneLoaded += ShotTemplateActive;
 		particles.prefabEmptySr.AddComponent<SpriteRenderer>();
 		// the bosses' HUD health bars (HealthbarManager.AddBossHealthBar): a grid in a panel, a bar prefab with its slider and labels
 		var bars = Object.FindObjectOfType<HealthbarManager>();
@@ -51,15 +47,6 @@ public static partial class Scenes
 		{
 			var ev = spike.gameObject.AddComponent<ClipEvent>(); ev.state = "Attack"; ev.method = "AnimOver";
 		}
-	}
-
-	static void ShotTemplateActive(UnityEngine.SceneManagement.Scene s, UnityEngine.SceneManagement.LoadSceneMode m)
-	{
-		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= ShotTemplateActive;
-		Object.FindObjectOfType<ParticleManager>().fireBoss1Prefab.SetActive(true);
-		// the Iron Giant's lever flips its sprite when pulled (LockManager.EndBlowing)
-		var lever = Object.FindObjectOfType<GameLogic>().lockManager.lever;
-		if (lever != null && lever.GetComponent<SpriteRenderer>() == null) lever.gameObject.AddComponent<SpriteRenderer>();
 	}
 }
 
