@@ -56,10 +56,6 @@ public static partial class Scenes
 	{
 		SceneManager.sceneLoaded -= AfterBoardObjectsLoaded;
 		var game = MonoBehaviourSingleton<GameLogic>.Instance;
-		// turn state that the scene leaves empty (the fill would give it a blank cell / enemy)
-		if (game.CellTeleport) Object.Destroy(game.CellTeleport.gameObject);
-		if (game.onEnemy) Object.Destroy(game.onEnemy.gameObject);
-		game.CellTeleport = null; game.onEnemy = null;
 
 		// the note popup (B28): laid out by aspect helpers, scrolled by a bar
 		var note = MonoBehaviourSingleton<Holder>.Instance.containerPopupNote;
