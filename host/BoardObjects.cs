@@ -17,9 +17,9 @@ public static partial class Scenes
 		var bp = MonoBehaviourSingleton<Holder>.Instance.backpackLogic; // before the backpack loads its items (Awake)
 		bp.chestStartPrefab = Engine.NewPrefab("ChestStart");
 		bp.chestStartPrefab.AddComponent<UIWidget>();
-		Part(bp.chestStartPrefab, "label").AddComponent<UILabel>();
+		Child(bp.chestStartPrefab.transform, "label").AddComponent<UILabel>();
 		bp.diamondPrefab = Engine.NewPrefab("ChestDiamond");
-		Part(bp.diamondPrefab, "label").AddComponent<UILabel>();
+		Child(bp.diamondPrefab.transform, "label").AddComponent<UILabel>();
 
 		ChestWindows(MonoBehaviourSingleton<Holder>.Instance); // the chest question (B26) and its reward window, as in the town
 
@@ -44,7 +44,7 @@ public static partial class Scenes
 
 	static SpikeBeh Spike(PylonManager pylons, SpikeBeh.STYPE type)
 	{
-		var go = Part(pylons.gameObject, "Spike" + type);
+		var go = Child(pylons.transform, "Spike" + type);
 		go.AddComponent<Animator>();
 		var spike = go.AddComponent<SpikeBeh>();
 		spike.SType = type;
@@ -61,36 +61,36 @@ public static partial class Scenes
 		var note = MonoBehaviourSingleton<Holder>.Instance.containerPopupNote;
 		note.gameObject.AddComponent<AspectPosition>();
 		note.gameObject.AddComponent<AspectScale>();
-		note.scrollView.verticalScrollBar = Part(note.scrollView.gameObject, "ScrollBar").AddComponent<UIProgressBar>();
+		note.scrollView.verticalScrollBar = Child(note.scrollView.transform, "ScrollBar").AddComponent<UIProgressBar>();
 
 		var gates = game.gatemanager;
 		var gate = Engine.NewPrefab("Gate");
 		var gateBeh = gate.AddComponent<GateBeh>();
-		gateBeh.LeverTop = SpriteChild(gate, "LeverTop");
+		gateBeh.LeverTop = Child<SpriteRenderer>(gate.transform, "LeverTop");
 		gateBeh.GateTopPrefab = Engine.NewPrefab("GateTop");
 		gateBeh.GateTopPrefab.AddComponent<SpriteRenderer>();
 		gateBeh.AnimCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
 		gates.GatePrefab = gate;
 		gates.GateOccluderPrefab = Engine.NewPrefab("GateOccluder");
 		gates.GateOccluderPrefab.AddComponent<SpriteRenderer>();
-		SpriteChild(gates.GateOccluderPrefab, "Center");
+		Child<SpriteRenderer>(gates.GateOccluderPrefab.transform, "Center");
 
 		// chimera statues' breath (B33; the Iron Giant's floor re-sorts one, B41): a particle system per element
 		var chimeras = game.chimeraManager;
 		chimeras.Fire = Breath("Fire"); chimeras.Poison = Breath("Poison"); chimeras.Electric = Breath("Electric"); chimeras.Ice = Breath("Ice");
 		// the Feral Ogre's stone bomb (B37): a countdown text
 		var bomb = Engine.NewPrefab("StoneBomb").AddComponent<StoneBombBeh>();
-		bomb.textMesh = Part(bomb.gameObject, "Countdown").AddComponent<TextMesh>();
+		bomb.textMesh = Child(bomb.transform, "Countdown").AddComponent<TextMesh>();
 		game.stoneBombManager.stoneBombPrefab = bomb.gameObject;
 		// the Rock Golem's generators (B38): three charge lights; the zone's lightning
 		var generator = Engine.NewPrefab("Generator").AddComponent<GeneratorBeh>();
-		generator.light_1 = Part(generator.gameObject, "Light1"); generator.light_2 = Part(generator.gameObject, "Light2"); generator.light_3 = Part(generator.gameObject, "Light3");
+		generator.light_1 = Child(generator.transform, "Light1"); generator.light_2 = Child(generator.transform, "Light2"); generator.light_3 = Child(generator.transform, "Light3");
 		game.generatorManager.generatorPrefab = generator.gameObject;
 		game.generatorManager.blowEffectPrefab = Engine.NewPrefab("GeneratorBlow");
-		SpriteChild(game.generatorManager.blowEffectPrefab, "Lightning");
+		Child<SpriteRenderer>(game.generatorManager.blowEffectPrefab.transform, "Lightning");
 		// the Vessel of the Wicked's pylon pairs (B39): normal, active and charging looks
 		var pylon = Engine.NewPrefab("Pylon").AddComponent<PylonBeh>();
-		pylon.ObjNormal = Part(pylon.gameObject, "Normal"); pylon.ObjActive = Part(pylon.gameObject, "Active"); pylon.ObjCharging = Part(pylon.gameObject, "Charging");
+		pylon.ObjNormal = Child(pylon.transform, "Normal"); pylon.ObjActive = Child(pylon.transform, "Active"); pylon.ObjCharging = Child(pylon.transform, "Charging");
 		game.pylonManager.PylonPrefab = pylon.gameObject;
 		// the Golden Dragon's burning cells (B40)
 		var burn = Engine.NewPrefab("Burn").AddComponent<BurnBeh>();
@@ -103,22 +103,8 @@ public static partial class Scenes
 	static GameObject Breath(string element)
 	{
 		var breath = Engine.NewPrefab("Chimera" + element);
-		var ps = Part(breath, "Breath");
+		var ps = Child(breath.transform, "Breath");
 		ps.AddComponent<ParticleSystem>(); ps.AddComponent<ParticleSystemRenderer>();
 		return breath;
-	}
-
-	static GameObject Part(GameObject parent, string name)
-	{
-		var child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child;
-	}
-
-	static SpriteRenderer SpriteChild(GameObject parent, string name)
-	{
-		var child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child.AddComponent<SpriteRenderer>();
 	}
 }

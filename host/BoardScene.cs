@@ -9,7 +9,6 @@ using UnityEngine.SceneManagement;
 
 public static partial class Scenes
 {
-	static GameObject Root(string name) => new GameObject(name);
 	static T Add<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
 	static T Child<T>(Component parent, string name) where T : Component
 	{

@@ -10,11 +10,11 @@ public static partial class Scenes
 	{
 		HolderPrefabs(holder);
 		holder.prefabPointerHand.AddComponent<Animator>(); holder.prefabPointerHand3.AddComponent<Animator>();
-		Part(holder.prefabPointerHand3, "pointer"); Part(holder.prefabPointerHand3, "pointer2"); // Victory's hands on the first two chests
-		holder.overlayLayer = Part(holder.gameObject, "OverlayLayer");
+		Child(holder.prefabPointerHand3.transform, "pointer"); Child(holder.prefabPointerHand3.transform, "pointer2"); // Victory's hands on the first two chests
+		holder.overlayLayer = Child(holder.transform, "OverlayLayer");
 		var bp = holder.backpackLogic;
 		// the HUD's backpack button and the backpack's own buttons
-		var hud = Part(holder.gameObject, "TutorialButtons");
+		var hud = Child(holder.transform, "TutorialButtons");
 		UIButton Button(GameObject parent, string name, EventDelegate.Callback onClick = null)
 		{
 			var b = Child<UIButton>(parent.transform, name);
@@ -29,7 +29,7 @@ public static partial class Scenes
 		var btnQuests = Button(bp.gameObject, "btnQuests").gameObject;
 		var btnStatistics = Button(bp.gameObject, "btnStatistics").gameObject;
 		var btnLevelUp = Button(hud, "btnLevelUp").gameObject;
-		var dragArea = Part(bp.gameObject, "DragItemsArea"); dragArea.AddComponent<BoxCollider>();
+		var dragArea = Child(bp.transform, "DragItemsArea"); dragArea.AddComponent<BoxCollider>();
 		// the equipment slots as in the town's backpack: typed, with colliders, the named ones the code asks for
 		var inv = bp.InventorySlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true);
 		for (int i = 0; i < inv.Length; i++) { inv[i].gameObject.AddComponent<BoxCollider>(); inv[i].ValidItemType = inventorySlotTypes[i]; }
@@ -38,7 +38,7 @@ public static partial class Scenes
 		bp.prefabFrameItemSlot.AddComponent<BoxCollider>();
 		ItemPopup(MonoBehaviourSingleton<MainGUI>.Instance);
 		EnemyStats(holder);
-		bp.chestTimerPrefab = Engine.NewPrefab("ChestTimer"); Part(bp.chestTimerPrefab, "Label").AddComponent<UILabel>(); // a started chest's countdown (B133)
+		bp.chestTimerPrefab = Engine.NewPrefab("ChestTimer"); Child(bp.chestTimerPrefab.transform, "Label").AddComponent<UILabel>(); // a started chest's countdown (B133)
 		SceneManager.sceneLoaded -= AfterBoardTutorialsLoaded;
 		SceneManager.sceneLoaded += AfterBoardTutorialsLoaded;
 		var popup = gui.levelupPopup = Child<LevelUpPopup>(gui, "LevelUpPopup"); // "level up!": level, points, a button Levelup locks
@@ -56,7 +56,7 @@ public static partial class Scenes
 		gui.settingsContainer = settings;
 		Button(settings.gameObject, "HackAddExp", () => MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer.Hack_Add_100Exp());
 		Button(settings.gameObject, "HackAddChest", bp.Hack_AddChestToSlot);
-		settings.immortalToggle = Child<UIToggle>(Part(settings.gameObject, "ButtonsContainer").transform, "ToggleImmortal");
+		settings.immortalToggle = Child<UIToggle>(Child(settings.transform, "ButtonsContainer").transform, "ToggleImmortal");
 		settings.immortalToggle.gameObject.AddComponent<BoxCollider>();
 		settings.immortalToggle.onChange.Add(new EventDelegate(settings.OnImmortal));
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
@@ -81,7 +81,7 @@ public static partial class Scenes
 		play.btnBackpack = btnBackpack; play.btnCloseBackpack = btnClose; play.btnQuests = btnQuests;
 		play.btnStatistics = btnStatistics; play.btnLevelUp = btnLevelUp;
 		var crystals = Engine.NewPrefab("CrystalsWindow"); crystals.AddComponent<UIWidget>(); // "where health comes from", closed by its button
-		Child<UIButton>(Part(crystals, "frame").transform, "btnClose").gameObject.AddComponent<BoxCollider>();
+		Child<UIButton>(Child(crystals.transform, "frame").transform, "btnClose").gameObject.AddComponent<BoxCollider>();
 		play.prefabCrustalsWindow = crystals;
 		play.inventoryContainer = bp.InventorySlotsContainer; play.packContainer = bp.backpackRowsItemsContainer; play.chestContainer = bp.ChestSlotsContainer;
 	}
@@ -97,7 +97,7 @@ public static partial class Scenes
 		hud.SprPlayer = portrait.AddComponent<UI2DSprite>();
 		hud.ChestSprArry = Enumerable.Range(0, 4).Select(i => Sprite.Blank("chest" + i)).ToArray();
 		hud.NewChestIcon = Child<UI2DSprite>(hud, "NewChestIcon").gameObject; hud.NewChestIcon.SetActive(false);
-		hud.iconLevelUp = Part(gui.playerHUD, "iconLevelUp"); hud.iconLevelUp.SetActive(false);
+		hud.iconLevelUp = Child(gui.playerHUD.transform, "iconLevelUp"); hud.iconLevelUp.SetActive(false);
 		foreach (var n in new[] { "healthBarDanger", "dangerFullScreenLoop" })
 		{
 			var t = Child<TweenAlpha>(hud, n); t.enabled = false; t.gameObject.SetActive(false);
@@ -110,18 +110,18 @@ public static partial class Scenes
 	{
 		SceneManager.sceneLoaded -= AfterBoardTutorialsLoaded;
 		var popup = MonoBehaviourSingleton<Holder>.Instance.openChestPopup;
-		var black = Part(popup.gameObject, "BLACK").AddComponent<OnClickNGUI>();
+		var black = Child(popup.transform, "BLACK").AddComponent<OnClickNGUI>();
 		black.gameObject.AddComponent<BoxCollider>();
 		black.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
-		var close = Child<UIButton>(Part(popup.gameObject, "Frame").transform, "btnClose");
+		var close = Child<UIButton>(Child(popup.transform, "Frame").transform, "btnClose");
 		close.gameObject.AddComponent<BoxCollider>();
 		close.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
 		if (!popup.labelDiamonds) popup.labelDiamonds = Child<UILabel>(popup, "LabelDiamonds");
 		// the level-up window's labels and bars, its black backdrop, the orb dragged (as a copy) onto a stat (B132)
 		var lu = MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer;
 		foreach (var f in typeof(LevelUpContainer).GetFields().Where(f => f.FieldType == typeof(UILabel) || f.FieldType == typeof(UI2DSprite)))
-			f.SetValue(lu, Part(lu.gameObject, f.Name).AddComponent(f.FieldType));
-		Part(lu.gameObject, "BLACK").AddComponent<OnClickNGUI>();
+			f.SetValue(lu, Child(lu.transform, f.Name).AddComponent(f.FieldType));
+		Child(lu.transform, "BLACK").AddComponent<OnClickNGUI>();
 		lu.dragLevelItem.AddComponent<UIDragDropItem>().cloneOnDrag = true;
 		(lu.DropAttack.onDropAction, lu.DropHealth.onDropAction, lu.DropMana.onDropAction) = (new EventDelegate(lu.OnAddAttack), new EventDelegate(lu.OnAddHealth), new EventDelegate(lu.OnAddMana));
 	}
@@ -132,12 +132,12 @@ public static partial class Scenes
 		var stats = holder.enemyStatsContainer = Child<EnemyStatsContainer>(holder, "EnemyStatsContainer");
 		stats.gameObject.AddComponent<AspectPosition>();
 		foreach (var f in typeof(EnemyStatsContainer).GetFields().Where(f => f.FieldType == typeof(UILabel) || f.FieldType == typeof(UI2DSprite)))
-			f.SetValue(stats, Part(stats.gameObject, f.Name).AddComponent(f.FieldType));
+			f.SetValue(stats, Child(stats.transform, f.Name).AddComponent(f.FieldType));
 		stats.scrollView = Child<UIScrollView>(stats, "ScrollView");
 		stats.enemySlider = Child<UISlider>(stats, "EnemySlider");
 		stats.skillsGrid = Child<UIGrid>(stats, "SkillsGrid");
-		stats.lineSkills = Part(stats.gameObject, "LineSkills");
-		stats.descGo = Part(stats.gameObject, "Desc");
+		stats.lineSkills = Child(stats.transform, "LineSkills");
+		stats.descGo = Child(stats.transform, "Desc");
 		stats.labelEnemyDescInfo.transform.SetParent(stats.descGo.transform, false);
 		var skill = Child<UIWidget>(stats, "SkillElem");
 		Child<UI2DSprite>(skill, "Icon"); Child<UILabel>(skill, "LabelName"); Child<UILabel>(skill, "LabelInfo");
@@ -152,7 +152,7 @@ public static partial class Scenes
 	static void ItemPopup(MainGUI gui)
 	{
 		var popup = Child<PopupItem>(gui, "PopupItem");
-		var frame = Part(popup.gameObject, "frame");
+		var frame = Child(popup.transform, "frame");
 		var close = Child<UIButton>(frame.transform, "btnClose");
 		close.gameObject.AddComponent<BoxCollider>();
 		close.onClick.Add(new EventDelegate(() => popup.SetOpen(false)));
@@ -169,7 +169,7 @@ public static partial class Scenes
 			b.onClick.Add(new EventDelegate(handler));
 			typeof(PopupItem).GetField(f).SetValue(popup, b.gameObject);
 		}
-		popup.nextItemArrows = new[] { Part(frame, "ArrowPrev"), Part(frame, "ArrowNext") };
+		popup.nextItemArrows = new[] { Child(frame.transform, "ArrowPrev"), Child(frame.transform, "ArrowNext") };
 		popup.itemFrame = Child<UI2DSprite>(frame.transform, "itemFrame").gameObject;
 		popup.apMp = Child<UIGrid>(frame.transform, "apMp").gameObject;
 		gui.PopupItem = popup;
