@@ -50,8 +50,8 @@ public static partial class Scenes
 		Child(holder.transform, "HAX_DisableTutorial");
 		var menu = Child<ContainerMapMenuLogic>(holder.transform, "MapMenuContainer");
 		HolderPrefabs(holder);
-		holder.tutorials = new TutorialBase[] { TownTutorial<Tutorial_EnterMap>(holder, 0), TownTutorial<Tutorial_Map>(holder, 1),
-			TownTutorial<Tutorial_Equipment>(holder, 4), TownTutorial<Tutorial_Tavern>(holder, 5), TownTutorial<Tutorial_Mage>(holder, 6) };
+		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
+			Tutorial<Tutorial_Equipment>(holder, 4), Tutorial<Tutorial_Tavern>(holder, 5), Tutorial<Tutorial_Mage>(holder, 6) };
 		var m = menu.transform;
 		menu.dungeonManager = gm.dungeonsManager;
 		menu.containerTown = Child(m, "TownContainer");
@@ -292,14 +292,6 @@ public static partial class Scenes
 		overlay.gameObject.AddComponent<OnClickNGUI>();
 		overlay.gameObject.SetActive(false);
 		holder.blackOverlay = overlay.gameObject;
-	}
-
-	static TutorialBase TownTutorial<T>(Holder holder, int id) where T : TutorialBase
-	{
-		var t = Child<T>(holder.transform, typeof(T).Name);
-		t.id = id;
-		t.tuturialName = typeof(T).Name;
-		return t;
 	}
 
 	/// The mage's spell list: one research slot per magic preset (as the editor's "REBUILD ITEMS" lays them out).
