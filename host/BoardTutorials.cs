@@ -15,20 +15,13 @@ public static partial class Scenes
 		var bp = holder.backpackLogic;
 		// the HUD's backpack button and the backpack's own buttons
 		var hud = Child(holder.transform, "TutorialButtons");
-		UIButton Button(GameObject parent, string name, EventDelegate.Callback onClick = null)
-		{
-			var b = Child<UIButton>(parent.transform, name);
-			b.gameObject.AddComponent<BoxCollider>();
-			if (onClick != null) b.onClick.Add(new EventDelegate(onClick));
-			return b;
-		}
 		var gui = MonoBehaviourSingleton<MainGUI>.Instance;
-		var btnBackpack = Button(gui.playerHUD, "btnBackpack", () => bp.ToggleBackpack()).gameObject; // the hero's portrait
+		var btnBackpack = FlowButton(gui.playerHUD.transform, "btnBackpack", () => bp.ToggleBackpack()).gameObject; // the hero's portrait
 		PlayerHud(gui, btnBackpack);
-		var btnClose = Button(bp.gameObject, "btnCloseBackpack", bp.OnClose).gameObject;
-		var btnQuests = Button(bp.gameObject, "btnQuests").gameObject;
-		var btnStatistics = Button(bp.gameObject, "btnStatistics").gameObject;
-		var btnLevelUp = Button(hud, "btnLevelUp").gameObject;
+		var btnClose = FlowButton(bp, "btnCloseBackpack", bp.OnClose).gameObject;
+		var btnQuests = FlowButton(bp, "btnQuests", null).gameObject;
+		var btnStatistics = FlowButton(bp, "btnStatistics", null).gameObject;
+		var btnLevelUp = FlowButton(hud.transform, "btnLevelUp", null).gameObject;
 		var dragArea = Child(bp.transform, "DragItemsArea"); dragArea.AddComponent<BoxCollider>();
 		// the equipment slots as in the town's backpack: typed, with colliders, the named ones the code asks for
 		var inv = bp.InventorySlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true);
@@ -54,8 +47,8 @@ public static partial class Scenes
 		// the settings (under the Holder, where GameManager.SetCheats looks) with the cheat buttons it shows only when cheats are on (B136)
 		var settings = Child<SettingsContainer>(holder, "SettingsContainer");
 		gui.settingsContainer = settings;
-		Button(settings.gameObject, "HackAddExp", () => MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer.Hack_Add_100Exp());
-		Button(settings.gameObject, "HackAddChest", bp.Hack_AddChestToSlot);
+		FlowButton(settings, "HackAddExp", () => MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer.Hack_Add_100Exp());
+		FlowButton(settings, "HackAddChest", bp.Hack_AddChestToSlot);
 		settings.immortalToggle = Child<UIToggle>(Child(settings.transform, "ButtonsContainer").transform, "ToggleImmortal");
 		settings.immortalToggle.gameObject.AddComponent<BoxCollider>();
 		settings.immortalToggle.onChange.Add(new EventDelegate(settings.OnImmortal));
@@ -81,7 +74,7 @@ public static partial class Scenes
 		play.btnBackpack = btnBackpack; play.btnCloseBackpack = btnClose; play.btnQuests = btnQuests;
 		play.btnStatistics = btnStatistics; play.btnLevelUp = btnLevelUp;
 		var crystals = Engine.NewPrefab("CrystalsWindow"); crystals.AddComponent<UIWidget>(); // "where health comes from", closed by its button
-		Child<UIButton>(Child(crystals.transform, "frame").transform, "btnClose").gameObject.AddComponent<BoxCollider>();
+		FlowButton(Child(crystals.transform, "frame").transform, "btnClose", null);
 		play.prefabCrustalsWindow = crystals;
 		play.inventoryContainer = bp.InventorySlotsContainer; play.packContainer = bp.backpackRowsItemsContainer; play.chestContainer = bp.ChestSlotsContainer;
 	}
@@ -113,9 +106,7 @@ public static partial class Scenes
 		var black = Child(popup.transform, "BLACK").AddComponent<OnClickNGUI>();
 		black.gameObject.AddComponent<BoxCollider>();
 		black.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
-		var close = Child<UIButton>(Child(popup.transform, "Frame").transform, "btnClose");
-		close.gameObject.AddComponent<BoxCollider>();
-		close.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
+		FlowButton(Child(popup.transform, "Frame").transform, "btnClose", () => popup.ClosePopup());
 		if (!popup.labelDiamonds) popup.labelDiamonds = Child<UILabel>(popup, "LabelDiamonds");
 		// the level-up window's labels and bars, its black backdrop, the orb dragged (as a copy) onto a stat (B132)
 		var lu = MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer;
@@ -142,10 +133,7 @@ public static partial class Scenes
 		var skill = Child<UIWidget>(stats, "SkillElem");
 		Child<UI2DSprite>(skill, "Icon"); Child<UILabel>(skill, "LabelName"); Child<UILabel>(skill, "LabelInfo");
 		stats.prefabSkillElem = skill.gameObject;
-		var close = Child<UIButton>(stats, "btnClose");
-		close.gameObject.AddComponent<BoxCollider>();
-		close.onClick.Add(new EventDelegate(stats.Close));
-		stats.btnClose = close.gameObject;
+		stats.btnClose = FlowButton(stats, "btnClose", stats.Close).gameObject;
 	}
 
 	/// The item popup (a backpack item's tap): its close button under "frame", the black backdrop, action buttons, arrows.
@@ -153,10 +141,7 @@ public static partial class Scenes
 	{
 		var popup = Child<PopupItem>(gui, "PopupItem");
 		var frame = Child(popup.transform, "frame");
-		var close = Child<UIButton>(frame.transform, "btnClose");
-		close.gameObject.AddComponent<BoxCollider>();
-		close.onClick.Add(new EventDelegate(() => popup.SetOpen(false)));
-		popup.btnCloseGo = close.gameObject;
+		popup.btnCloseGo = FlowButton(frame.transform, "btnClose", () => popup.SetOpen(false)).gameObject;
 		var black = Child<OnClickNGUI>(popup, "BLACK");
 		black.gameObject.AddComponent<BoxCollider>();
 		black.onClick.Add(new EventDelegate(() => popup.SetOpen(false)));
@@ -164,10 +149,7 @@ public static partial class Scenes
 		foreach (var (f, handler) in new (string, EventDelegate.Callback)[] { ("btnRank", popup.OnRankUp), ("btnSell", popup.OnSell), ("btnSellConfirm", popup.OnSellConfirm),
 			("btnSellCancel", popup.OnSellCancel), ("btnEquip", popup.OnEquip), ("btnUnEquip", popup.OnUnEquip) })
 		{
-			var b = Child<UIButton>(frame.transform, f);
-			b.gameObject.AddComponent<BoxCollider>();
-			b.onClick.Add(new EventDelegate(handler));
-			typeof(PopupItem).GetField(f).SetValue(popup, b.gameObject);
+			typeof(PopupItem).GetField(f).SetValue(popup, FlowButton(frame.transform, f, handler).gameObject);
 		}
 		popup.nextItemArrows = new[] { Child(frame.transform, "ArrowPrev"), Child(frame.transform, "ArrowNext") };
 		popup.itemFrame = Child<UI2DSprite>(frame.transform, "itemFrame").gameObject;
