@@ -20,12 +20,7 @@ public static partial class Scenes
 	static void BuildTown()
 	{
 		var gm = new GameObject("GameManager").AddComponent<GameManager>();
-		gm.playerSkillsPresets = Resources.Load<PlayerSkillsPresets>("PlayerSkillsPresets");
-		gm.enemySkillsPresets = Resources.Load<EnemySkillsPresets>("EnemySkillsPresets");
-		gm.bossSkillsPresets = Resources.Load<BossSkillsPresets>("BossSkillsPresets");
-		gm.itemsPresetsManager = Resources.Load<ItemsPresetsManager>("ItemsPresetsManager");
-		gm.chestRewardLogic = Resources.Load<ChestRewardLogic>("ChestRewardLogic");
-		gm.dungeonsManager = Resources.Load<DungeonsManager>("DungeonsManager");
+		FillFromResources(gm);
 		new GameObject("PersistenceData").AddComponent<PersistenceData>();
 		var snd = new GameObject("SndManager");
 		Child(snd.transform, "SfxAnchor");
