@@ -36,16 +36,7 @@ public static partial class Scenes
 		monsters.EnemyPrefab = monster;
 
 		// the hero screen's level-up points
-		var levelUp = Child<LevelUpContainer>(menu.containerHero.transform, "LevelUpContainer");
-		Labels(levelUp);
-		levelUp.dragLevelItem = Child<BoxCollider>(levelUp.transform, "DragLevelItem").gameObject;
-		foreach (var f in new[] { "DropAttack", "DropHealth", "DropMana" })
-		{
-			var drop = Child<OnDropLevelSurface>(levelUp.transform, f);
-			drop.levelup = levelUp;
-			drop.glow = Child(drop.transform, "Glow");
-			typeof(LevelUpContainer).GetField(f).SetValue(levelUp, drop);
-		}
+		Labels(LevelUp(menu.containerHero.transform));
 
 		// the credits, scrolling up by themselves
 		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
