@@ -80,7 +80,7 @@ public static partial class Scenes
 		Add<CellEffectManager>("CellEffectManager"); Add<HealthbarManager>("HealthbarManager"); Add<GemSpriteManager>("GemSpriteManager");
 		Add<ScoreEffectManager>("ScoreEffectManager"); Add<AStar>("AStar"); Add<TeleportManager>("TeleportManager");
 		Add<TorchManager>("TorchManager"); Add<DiabloManager>("DiabloManager"); Add<WeatherManager>("WeatherManager");
-		Add<BoardArry>("BoardArry"); Add<Radar>("Radar"); // Radar.prefabRadarItem: the radar markers' scene item
+		Add<BoardArry>("BoardArry"); Add<Radar>("Radar"); // Radar.prefabRadarItem: the radar markers' scene item (a CellEffectManager prefab, AfterBoardLoaded)
 		Add<PlayerLogic>("PlayerLogic");
 		var quests = Add<QuestCompleteContainer>("QuestCompleteContainer"); // "quest complete" popups stack in its container
 		quests.container = new GameObject("Popups"); quests.container.transform.SetParent(quests.transform, false);
@@ -192,6 +192,8 @@ public static partial class Scenes
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
 		MonoBehaviourSingleton<GameLogic>.Instance.CellBg = CellBgPrefab();
+		// the radar markers (RadarEffect) are copies of the Radar's scene item
+		MonoBehaviourSingleton<CellEffectManager>.Instance.effectPrefabs.Add(MonoBehaviourSingleton<Radar>.Instance.prefabRadarItem);
 		// ParticleManager.Awake switches its template fireBoss1Prefab off; the skills' shot (FireBoss1) needs an active one
 		var shot = Engine.NewPrefab("FireBoss1Shot"); shot.AddComponent<ParticleSystem>();
 		UnityEngine.Object.FindObjectOfType<ParticleManager>().fireBoss1Prefab = shot;

@@ -38,7 +38,7 @@ public class CellEffectManager : MonoBehaviourSingleton<CellEffectManager>
 		Type component = GetEffectClass(type);
 		if (component == null)
 			return null;
-		CellEffect prefab = component == typeof(RadarEffect) ? MonoBehaviourSingleton<Radar>.Instance.prefabRadarItem : effectPrefabs.Find(p => p != null && p.GetType() == component);
+		CellEffect prefab = effectPrefabs.Find(p => p != null && p.GetType() == component);
 		if (prefab != null)
 			return Instantiate(prefab);
 		GameObject go = new GameObject(type.ToString());
