@@ -44,8 +44,8 @@ public static partial class Scenes
 	{
 		gui.gameObject.AddComponent<BoardHud>();
 		// the settings panel opened by the HUD's settings button; its map button shows the board preview (B11, B21)
-		var settings = Child<SettingsContainer>(gui, "SettingsContainer");
-		gui.settingsContainer = input.settingsContainer = settings;
+		var settings = gui.settingsContainer; // the one under the Holder (BuildBoardTutorials)
+		input.settingsContainer = settings;
 		settings.centerCamToggle = Child<UIToggle>(settings, "centerCamToggle");
 		FlowButton(gui, "btnSettings", settings.ToggleContainer);
 		// the hero statistics window (backpack's statistics button) and its buff icons, each opening the buff popup (B25)

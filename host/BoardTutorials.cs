@@ -44,7 +44,8 @@ public static partial class Scenes
 		gui.winGameScreen.levelSelectContainer = gui.containerLevelSelect;
 		Buttons(gui.winGameScreen, "btnAdGo", "btnContinueGo", "btnDiamondsGo");
 		Buttons(gui.containerLevelSelect, "RestartBtn", "SummaryToTownBtn");
-		// the settings (under the Holder, where GameManager.SetCheats looks) with the cheat buttons it shows only when cheats are on (B136)
+		// the settings (under the Holder, where GameManager.SetCheats looks; MainGUI's and InputController's too) with the cheat
+		// buttons it shows only when cheats are on (B136)
 		var settings = Child<SettingsContainer>(holder, "SettingsContainer");
 		gui.settingsContainer = settings;
 		FlowButton(settings, "HackAddExp", () => MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer.Hack_Add_100Exp());
