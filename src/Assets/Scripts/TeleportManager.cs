@@ -15,17 +15,7 @@ public class TeleportManager : MonoBehaviour
 	{
 		gameLogic = MonoBehaviourSingleton<GameLogic>.Instance;
 		teleports.Clear();
-		for (int x = 0; x < gameLogic.BoardArr.GetLength(0); x++)
-		{
-			for (int y = 0; y < gameLogic.BoardArr.GetLength(1); y++)
-			{
-				Cell cell = gameLogic.BoardArr[x, y];
-				if (cell != null && cell.Type == Cell.TYPE.T_TELEPORT)
-				{
-					teleports.Add(cell);
-				}
-			}
-		}
+		teleports.AddRange(gameLogic.GetAllGemsOnBoardByTypes(new List<Cell.TYPE> { Cell.TYPE.T_TELEPORT }));
 	}
 
 	public Cell GetPair(Cell teleport)

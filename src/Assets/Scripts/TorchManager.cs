@@ -13,23 +13,15 @@ public class TorchManager : MonoBehaviour
 	{
 		GameLogic gameLogic = MonoBehaviourSingleton<GameLogic>.Instance;
 		torches.Clear();
-		for (int x = 0; x < gameLogic.BoardArr.GetLength(0); x++)
+		foreach (Cell cell in gameLogic.GetAllGemsOnBoardByTypes(new List<Cell.TYPE> { Cell.TYPE.T_TORCH }))
 		{
-			for (int y = 0; y < gameLogic.BoardArr.GetLength(1); y++)
-			{
-				Cell cell = gameLogic.BoardArr[x, y];
-				if (cell == null || cell.Type != Cell.TYPE.T_TORCH)
-				{
-					continue;
-				}
-				TorchObject torch = Instantiate(torchPrefab) as TorchObject;
-				torch.transform.parent = cell.transform;
-				torch.transform.localPosition = Vector3.zero;
-				torch.gameObject.SetActive(true);
-				TorchBeh beh = torch.gameObject.AddComponent<TorchBeh>();
-				beh.Init(cell, torch, cell.customId > 0);
-				torches.Add(beh);
-			}
+			TorchObject torch = Instantiate(torchPrefab) as TorchObject;
+			torch.transform.parent = cell.transform;
+			torch.transform.localPosition = Vector3.zero;
+			torch.gameObject.SetActive(true);
+			TorchBeh beh = torch.gameObject.AddComponent<TorchBeh>();
+			beh.Init(cell, torch, cell.customId > 0);
+			torches.Add(beh);
 		}
 	}
 
