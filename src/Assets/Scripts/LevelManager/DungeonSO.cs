@@ -310,15 +310,25 @@ public class DungeonSO : ScriptableObject
 
         starsCount = GetCompletedQuestsCount(questsPresets);
 
-        if (starsCount >= questCount)
+        return StarsFor(starsCount, questCount);
+    }
+
+    // Stars (0-3) for completedQuests of questCount quests.
+    public static int StarsFor(int completedQuests, int questCount)
+    {
+        if (questCount <= 0)
+        {
+            return 0;
+        }
+        if (completedQuests >= questCount)
         {
             return 3;
         }
-        else if ((float)starsCount / (float)questCount >= 0.66f)
+        else if ((float)completedQuests / (float)questCount >= 0.66f)
         {
             return 2;
         }
-        else if ((float)starsCount / (float)questCount >= 0.33f)
+        else if ((float)completedQuests / (float)questCount >= 0.33f)
         {
             return 1;
         }

@@ -33,22 +33,7 @@ public class LevelSelect : MonoBehaviour
 
 	public void SetStarsCount(int completedQuests, int questsCount)
 	{
-		starsCount = 0;
-		if (questsCount > 0)
-		{
-			if (completedQuests >= questsCount)
-			{
-				starsCount = 3;
-			}
-			else if ((float)completedQuests / questsCount >= 0.66f)
-			{
-				starsCount = 2;
-			}
-			else if ((float)completedQuests / questsCount >= 0.33f)
-			{
-				starsCount = 1;
-			}
-		}
+		starsCount = DungeonSO.StarsFor(completedQuests, questsCount);
 
 		for (int i = 0; i < stars.Length; i++)
 		{
