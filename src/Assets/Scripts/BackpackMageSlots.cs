@@ -14,12 +14,7 @@ public class BackpackMageSlots : MonoBehaviour
 
 		BackpackLogic backpackLogic = MonoBehaviourSingleton<Holder>.Instance.backpackLogic;
 		BackpackDragAndDropContainer[] mageSlots = { backpackLogic.GetInventoryMagicSlot_1(), backpackLogic.GetInventoryMagicSlot_2(), backpackLogic.GetInventoryMagicSlot_3() };
-		for (int i = 0; i < mageSlots.Length && i < slotsParents.Length; i++)
-		{
-			mageSlots[i].transform.parent = slotsParents[i];
-			mageSlots[i].transform.localPosition = Vector3.zero;
-			mageSlots[i].UpdateFrame();
-		}
+		HeroContainer.PlaceMageSlots(mageSlots, slotsParents);
 	}
 
 	public void OnClose()

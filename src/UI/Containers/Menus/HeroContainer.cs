@@ -32,11 +32,17 @@ public class HeroContainer : TownRoomBaseContainer
 			wasInit = true;
 		}
 
-		for (int i = 0; i < mageSlots.Length; i++)
+		PlaceMageSlots(mageSlots, mageSlotsHomes);
+	}
+
+	/// <summary>Puts each magic slot at the origin of its parent (as many as both arrays hold) and refreshes its frame.</summary>
+	public static void PlaceMageSlots(BackpackDragAndDropContainer[] slots, Transform[] parents)
+	{
+		for (int i = 0; i < slots.Length && i < parents.Length; i++)
 		{
-			mageSlots[i].transform.parent = mageSlotsHomes[i];
-			mageSlots[i].transform.localPosition = Vector3.zero;
-			mageSlots[i].UpdateFrame();
+			slots[i].transform.parent = parents[i];
+			slots[i].transform.localPosition = Vector3.zero;
+			slots[i].UpdateFrame();
 		}
 	}
 }
