@@ -10,11 +10,6 @@ public class PowerIndicator : MonoBehaviourSingleton<PowerIndicator>
 	public Sprite[] specialSprites = new Sprite[0];		// by Cell.SPECIALTYPE
 	public Vector3 offset = new Vector3(0f, 0.5f, 0f);
 
-	[HideInInspector]
-	public Cell.SPECIALTYPE specialType;
-	[HideInInspector]
-	public DamageType damageType = DamageType.None;
-
 	void Awake()
 	{
 		if (sprRen == null)
@@ -25,9 +20,6 @@ public class PowerIndicator : MonoBehaviourSingleton<PowerIndicator>
 
 	public void ShowPower(Cell.SPECIALTYPE specialType, DamageType damageType, Vector3 position)
 	{
-		this.specialType = specialType;
-		this.damageType = damageType;
-
 		transform.position = position + offset;
 		sprRen.enabled = true;
 		if ((int)specialType < specialSprites.Length)
@@ -39,7 +31,6 @@ public class PowerIndicator : MonoBehaviourSingleton<PowerIndicator>
 
 	public void HidePower()
 	{
-		damageType = DamageType.None;
 		sprRen.enabled = false;
 	}
 
