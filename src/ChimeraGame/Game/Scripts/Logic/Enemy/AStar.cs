@@ -12,14 +12,12 @@ public class AStar : MonoBehaviourSingleton<AStar>
 	public ANode[,] Board;
 
 	private GameLogic gameLogic;
-	private int width;
-	private int height;
 
 	public void Init(GameLogic logic)
 	{
 		gameLogic = logic;
-		width = logic.BoardArr.GetLength(0);
-		height = logic.BoardArr.GetLength(1);
+		int width = logic.BoardArr.GetLength(0);
+		int height = logic.BoardArr.GetLength(1);
 		Board = new ANode[width, height];
 		for (int x = 0; x < width; x++)
 		{
@@ -122,7 +120,7 @@ public class AStar : MonoBehaviourSingleton<AStar>
 
 	private bool InBoard(int x, int y)
 	{
-		return x >= 0 && y >= 0 && x < width && y < height;
+		return x >= 0 && y >= 0 && x < Board.GetLength(0) && y < Board.GetLength(1);
 	}
 
 	private int Heuristic(int x, int y, int endX, int endY)
