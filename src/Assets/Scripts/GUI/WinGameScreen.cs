@@ -24,12 +24,13 @@ public class WinGameScreen : MonoBehaviour
 		gameObject.SetActive(true);
 		ASingleton<GameManager>.Instance.lastDungeonState = (int)Declarations.DungeonState.Victory;
 
-		DungeonSO dungeon = MonoBehaviourSingleton<GameLogic>.Instance.dungeon;
-		QuestPresetsSO questPresets = Resources.Load<QuestPresetsSO>("QuestPresetsSO");
-		int starsCount = dungeon.GetStarsCount(null, questPresets);
+		GameLogic gameLogic = MonoBehaviourSingleton<GameLogic>.Instance;
+		DungeonSO dungeon = gameLogic.dungeon;
 
 		labelLevel.text = Localization.Get("stats_lvl") + " " + ASingleton<GameManager>.Instance.currentDungeonLevelNumber;
-		labelQuests.text = dungeon.GetCompletedQuestsCount(questPresets) + "/" + dungeon.GetQuestCount();
+		int completedQuests = dungeon.GetCompletedQuestsCount(gameLogic.questsPresetManager);
+		labelQuests.text = completedQuests + "/" + dungeon.GetQuestCount();
+		int starsCount = DungeonSO.StarsFor(completedQuests, dungeon.GetQuestCount());
 		for (int i = 0; i < stars.Length; i++)
 		{
 			stars[i].SetActive(i < starsCount);
