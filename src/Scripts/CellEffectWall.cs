@@ -14,6 +14,12 @@ public class CellEffectWall : CellEffect {
 		GetComponentInChildren<SpriteRenderer>(true).sprite = sprite;
 	}
 
+	// the wall's strength (1 or 2) picks its sprite
+	public override void SetValue(int value)
+	{
+		SetSprite(MonoBehaviourSingleton<GemSpriteManager>.Instance.sprGemSet.GetSprite("stone_lock_v" + value));
+	}
+
 	public override void Remove()
 	{
 		base.Remove();

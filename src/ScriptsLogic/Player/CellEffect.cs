@@ -42,5 +42,7 @@ public class CellEffect : MonoBehaviour
 
     public virtual void Use() { }
 
+    public virtual void SetValue(int value) { }
+
     public virtual void OnEndTurn() { }
 }

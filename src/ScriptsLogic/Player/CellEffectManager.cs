@@ -15,8 +15,8 @@ public class CellEffectManager : MonoBehaviourSingleton<CellEffectManager>
 			return;
 		effect.effectType = type;
 		cell.AddEffect(effect);
-		if (value > 0 && effect is CellEffectWall)
-			(effect as CellEffectWall).SetSprite(MonoBehaviourSingleton<GemSpriteManager>.Instance.sprGemSet.GetSprite("stone_lock_v" + value));
+		if (value > 0)
+			effect.SetValue(value);
 		if (playAnim)
 			effect.PlaAddEffect();
 	}
