@@ -78,9 +78,11 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		/// Calls the named method on every MonoBehaviour of this object that has it (Unity's SendMessage).
+		/// Calls the named method on every MonoBehaviour of this object that has it (Unity's SendMessage); an inactive
+		/// object gets nothing.
 		public void SendMessage(string methodName, object value = null)
 		{
+			if (!activeInHierarchy) return;
 			foreach (var c in Live.OfType<MonoBehaviour>().ToList()) Engine.Send(c, methodName, value);
 		}
 
