@@ -49,18 +49,21 @@ namespace UnityEngine
 		public void Clear(bool withChildren) { }
 	}
 
-	/// Playing state only: isPlaying is true from Play until Stop or Pause (no clip ever ends by itself).
+	/// Playing state only: isPlaying is true from Play until Stop or Pause, or until the clip's length (at its pitch, in
+	/// unscaled time) has passed, unless it loops; a source without a clip plays until stopped.
 	public class AudioSource : Behaviour
 	{
+		bool playing;
+		double startedAt, pausedAfter;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
-		public void Pause() => isPlaying = false;
-		public void UnPause() => isPlaying = clip != null;
+		public bool isPlaying => playing && (clip == null || loop || Time.unscaledD - startedAt < clip.length / Mathf.Abs(pitch));
+		public void Play() { playing = true; startedAt = Time.unscaledD; }
+		public void Stop() => playing = false;
+		public void Pause() { pausedAfter = Time.unscaledD - startedAt; playing = false; }
+		public void UnPause() { playing = clip != null; startedAt = Time.unscaledD - pausedAfter; }
 	}
 
 	public class AudioListener : Behaviour
