@@ -11,7 +11,7 @@ public static class Localization
 	static string mLanguage;
 	static int mColumn = 1;
 
-	/// The current language, by its column name; an unknown one reads the first language's column.
+	/// The current language, by its column name (kept in PlayerPrefs "Language"); an unknown one reads the first language's column.
 	public static string language
 	{
 		get { Load(); return mLanguage; }
@@ -19,6 +19,7 @@ public static class Localization
 		{
 			Load();
 			mLanguage = value;
+			PlayerPrefs.SetString("Language", value);
 			int i = mLanguages.IndexOf(value);
 			mColumn = i > 0 ? i : 1;
 		}
