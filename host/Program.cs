@@ -18,6 +18,7 @@ public static class Program
 		string line;
 		while ((line = Console.ReadLine()) != null)
 			if (!commands.Run(line)) break;
+		Engine.Quit(); // `quit` or the end of the input: the application quits
 		return 0;
 	}
 

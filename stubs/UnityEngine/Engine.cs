@@ -8,6 +8,7 @@
 //                             Invokes; coroutines (null, WaitForSeconds, nested, ...); LateUpdate; WaitForEndOfFrame
 //                             coroutines; due Destroy()s; pending scene loads; the simulated input of the frame is cleared.
 //   Engine.RunFrames(n), Engine.RunSeconds(s)   several frames (RunSeconds: ceil(s / FrameTime) frames).
+//   Engine.Quit()             the application quits: OnApplicationQuit to every MonoBehaviour of the active objects.
 //   Engine.FrameTime          seconds of game time per frame (default 1/30).
 //   Engine.AllObjects, Engine.RootObjects(), Engine.Components<T>(includeInactive)   the live objects.
 //   Engine.NewPrefab(name), Engine.MakePrefab(go)   prefabs for the start's builders (see NewPrefab; register them with
@@ -65,6 +66,7 @@ namespace UnityEngine
 		}
 
 		public static void RunFrames(int n) { for (int i = 0; i < n; i++) Step(); }
+		public static void Quit() { foreach (var mb in Components<MonoBehaviour>()) Send(mb, "OnApplicationQuit"); }
 		public static void RunSeconds(float s) => RunFrames((int)Math.Ceiling(s / FrameTime - 1e-4));
 
 		public static void Step()
