@@ -296,7 +296,10 @@ public static partial class Scenes
 		menu.containerMageItems = mage.containerMageItems = items.gameObject;
 		var logic = items.gameObject.AddComponent<MageLogic>();
 		logic.container = Child(items.transform, "Grid");
-		Child<UISlider>(items.transform, "Slider");
+		items.gameObject.AddComponent<UIScrollView>().verticalScrollBar = Child<UISlider>(items.transform, "Slider");
+		// the hero's three magic slots move under these while the list is open
+		mage.backpackMageSlots = Child<BackpackMageSlots>(mage.transform, "BackpackMageSlots");
+		mage.backpackMageSlots.slotsParents = Enumerable.Range(0, 3).Select(i => Child(mage.backpackMageSlots.transform, "MagicSlot" + i).transform).ToArray();
 		var slots = new System.Collections.Generic.List<BackpackDragAndDropContainer>();
 		foreach (var preset in Resources.Load<ItemsPresetsManager>("ItemsPresetsManager").magicPresets)
 		{
@@ -306,7 +309,7 @@ public static partial class Scenes
 			var icon = Child<UIButton>(slot.transform, "BackpackItem_Spell").gameObject;
 			icon.AddComponent<UI2DSprite>();
 			icon.AddComponent<BoxCollider>();
-			icon.AddComponent<BackpackDragAndDropItem>();
+			icon.AddComponent<BackpackDragAndDropItem>().cloneOnDrag = true;
 			icon.AddComponent<GameItem>().ItemID = preset.id;
 			slots.Add(slot);
 		}
