@@ -1,4 +1,4 @@
-// What `show` prints: the scene, the open panels, the labels' texts, and what each scene view adds (the board, the hero).
+// What `show` prints: the scene and language, the open panels, the main camera, the sounds playing, the labels' texts, and what each scene view adds (the board, the hero).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,10 +14,13 @@ public static class Show
 
 	public static void Print(TextWriter o)
 	{
-		o.WriteLine("scene: " + SceneManager.GetActiveScene().name + "   time: " + Time.time.ToString("0.00") + "s");
+		o.WriteLine("scene: " + SceneManager.GetActiveScene().name + "   time: " + Time.time.ToString("0.00") + "s   language: " + Localization.language);
 		var panels = Engine.Components<MonoBehaviour>().Select(c => c.GetType().Name)
 			.Where(n => panelSuffixes.Any(n.EndsWith)).Distinct().OrderBy(n => n);
 		o.WriteLine("open: " + string.Join(", ", panels));
+		var cam = Camera.main;
+		if (cam != null) o.WriteLine($"camera: ({cam.transform.position.x:0.00}, {cam.transform.position.y:0.00})  size {cam.orthographicSize:0.00}");
+		o.WriteLine("sounds: " + string.Join(", ", Engine.Components<AudioSource>().Where(a => a.isPlaying).Select(a => a.name)));
 		foreach (var label in Engine.Components<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)))
 			o.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " | "));
 		foreach (var view in Views) view(o);
