@@ -1,4 +1,4 @@
-// The start's commands: tap, drag, wait, show, quit (see README).
+// The start's commands: tap, drag, hold, key, tilt, wait, show, quit (see README).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,8 +25,11 @@ public class Commands
 			case "wait": Engine.RunSeconds(float.Parse(parts[1], CultureInfo.InvariantCulture)); break;
 			case "show": Show.Print(output); break;
 			case "tap": output.WriteLine(Tap(parts[1], parts.Length > 2 ? string.Join(" ", parts.Skip(2)) : null)); break;
-			case "hold": output.WriteLine(BoardHud.Hold(ParseCell(parts[1]), parts.Length > 2 ? float.Parse(parts[2], CultureInfo.InvariantCulture) : 1.2f)); break;
-			case "drag": output.WriteLine(Drag(parts.Skip(1).Select(ParseCell).ToList())); break;
+			case "hold": output.WriteLine(OffBoard(new[] { ParseCell(parts[1]) }) ?? BoardHud.Hold(ParseCell(parts[1]), parts.Length > 2 ? float.Parse(parts[2], CultureInfo.InvariantCulture) : 1.2f)); break;
+			case "drag" when parts.Skip(1).All(p => p.Contains(',')): output.WriteLine(Drag(parts.Skip(1).Select(ParseCell).ToList())); break;
+			case "drag": output.WriteLine(DragOnto(parts[1], parts[2])); break;
+			case "key": Input.SimulateKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true)); Engine.Step(); output.WriteLine("pressed " + parts[1]); break;
+			case "tilt": output.WriteLine(Tilt(ParseVector(parts[1]))); break;
 			default: output.WriteLine("unknown command: " + parts[0]); break;
 		}
 		return true;
@@ -36,6 +39,12 @@ public class Commands
 	{
 		var xy = s.Split(',');
 		return (int.Parse(xy[0]), int.Parse(xy[1]));
+	}
+
+	static Vector3 ParseVector(string s)
+	{
+		var v = s.Split(',').Select(f => float.Parse(f, CultureInfo.InvariantCulture)).Concat(new[] { 0f, 0f }).ToArray();
+		return new Vector3(v[0], v[1], v[2]);
 	}
 
 	/// A button wired to Component.Method, as an NGUI EventDelegate calls it: the first active component of that type
@@ -53,6 +62,7 @@ public class Commands
 		if (m == null) return "no such handler: " + target;
 		var ps = m.GetParameters();
 		object[] values = ps.Length == 0 ? new object[0] : new[] { Convert(arg, ps[0].ParameterType) };
+		if (ps.Length == 1 && values[0] == null) return "nothing on screen named " + arg;
 		try { m.Invoke(comp, values); }
 		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return "tap " + target + " failed: " + e.InnerException.Message; }
 		Engine.Step();
@@ -70,7 +80,7 @@ public class Commands
 		if (t == typeof(string)) return arg;
 		if (t.IsEnum) return Enum.Parse(t, arg);
 		if (typeof(Component).IsAssignableFrom(t)) return Engine.Components<Component>().FirstOrDefault(c => t.IsInstanceOfType(c) && c.name == arg);
-		if (t == typeof(GameObject)) return Engine.AllObjects.FirstOrDefault(g => g.name == arg);
+		if (t == typeof(GameObject)) return GameObject.Find(arg);
 		return System.Convert.ChangeType(arg, t, CultureInfo.InvariantCulture);
 	}
 
@@ -78,17 +88,52 @@ public class Commands
 		AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name is "Game" or "Stubs" or "Host")
 			.Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
 
-	/// A touch drag over board cells: each cell's world position through the camera to the screen, fed to Input.
+	/// A cell that is not on the board on screen, said so (null when all are on it).
+	static string OffBoard(IEnumerable<(int x, int y)> cells)
+	{
+		var board = MonoBehaviourSingleton<GameLogic>.Instance?.BoardArr;
+		if (Board.CellToScreen == null || board == null) return "no board on screen";
+		foreach (var (x, y) in cells)
+			if (x < 0 || y < 0 || x >= board.GetLength(0) || y >= board.GetLength(1)) return "no cell " + x + "," + y + " on this board";
+		return null;
+	}
+
+	/// A touch drag over board cells: each cell's world position through the camera to the screen, fed to Input
+	/// (all taken before the touch, as a finger stays where it was when a spell destroys the cell under it).
 	public static string Drag(List<(int x, int y)> cells)
 	{
-		if (Board.CellToScreen == null) return "no board on screen";
-		for (int i = 0; i < cells.Count; i++)
+		string off = OffBoard(cells);
+		if (off != null) return off;
+		var points = cells.Select(Board.CellToScreen).ToList();
+		for (int i = 0; i < points.Count; i++)
 		{
-			Input.SimulateTouch(Board.CellToScreen(cells[i]), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
+			Input.SimulateTouch(points[i], i == 0 ? TouchPhase.Began : TouchPhase.Moved);
 			Engine.Step();
 		}
-		Input.SimulateTouch(Board.CellToScreen(cells[cells.Count - 1]), TouchPhase.Ended);
+		Input.SimulateTouch(points[points.Count - 1], TouchPhase.Ended);
 		Engine.Step();
 		return "dragged " + string.Join(" ", cells.Select(c => c.x + "," + c.y));
+	}
+
+	/// Drag and drop in the UI, as NGUI's UICamera feeds it: the draggable on or under the object of that name (or the
+	/// item of that id) is picked up and let go over the named surface.
+	public static string DragOnto(string item, string surface)
+	{
+		var go = Engine.Components<UIDragDropItem>().FirstOrDefault(d => Under(d.transform, item) || d.GetComponent<GameItem>()?.item?.Id.ToString() == item);
+		var target = GameObject.Find(surface);
+		if (go == null || target == null) return "nothing on screen named " + (go == null ? item : surface);
+		UICamera.Drag(go.gameObject, target, target.transform.position - go.transform.position);
+		Engine.Step();
+		var held = target.GetComponentInChildren<UIDragDropItem>();
+		return "dragged " + item + " onto " + surface + ", which holds " + (held == null ? "nothing" : held.GetComponent<GameItem>()?.item?.Id.ToString() ?? held.name);
+	}
+
+	/// Tilts the device: Input.acceleration, kept until the next tilt; a second of frames lets the town's layers follow.
+	static string Tilt(Vector3 acceleration)
+	{
+		Input.acceleration = acceleration;
+		Engine.RunSeconds(1f);
+		var town = UnityEngine.Object.FindObjectOfType<TownLogic>();
+		return "tilted " + acceleration + (town ? $", parallax layer 6 at ({town.Layer6.position.x:0.00}, {town.Layer6.position.y:0.00})" : "");
 	}
 }
