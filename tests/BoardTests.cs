@@ -37,6 +37,8 @@ public class BoardTests
 		EnterRoom();
 		Floor.Hero.StatsAttack = 10;
 		Gem(2, 1, Cell.TYPE.T_ATTACK); Gem(3, 1, Cell.TYPE.T_ATTACK); Gem(3, 2, Cell.TYPE.T_HEALTH);
+		Assert.Contains("no cell 5,1 on this board", Play.Run("drag 1,1 2,1 5,1")); // the start refuses cells off the board
+		Assert.Contains("no cell 0,-1 on this board", Play.Run("hold 0,-1"));
 		Commands.Drag(new() { (1, 1), (2, 1), (3, 1) });
 		Floor.Settle();
 		Assert.Equal(GameLogic.STATE.ST_DONOTHING, Floor.Logic.State);

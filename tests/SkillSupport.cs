@@ -9,18 +9,18 @@ public static class Skills
 	/// A 5x4 room: the hero at 1,1, gems elsewhere, the door at 4,3; "20:1" cells take the enemies given to Enter.
 	public const string Room = "0,0,0,0,0\n0,10,0,0,0\n0,0,0,0,0\n0,0,0,0,90\n";
 
-	/// Starts the game, puts the magic items into the new hero's magic slots 2.. of the saved backpack (as equipping
-	/// them in town does), enters a one-floor dungeon made of the CSV with game enemy presets (id at x,y) and waits
-	/// for MagicManager to pick the skills.
+	/// Starts the game; in town, the magic items, researched (a research takes minutes of the clock: TownTests' T24_B4
+	/// goes the whole way), are dragged from the mage's list onto the new hero's magic slots 2..; then enters a one-floor
+	/// dungeon made of the CSV with game enemy presets (id at x,y) and waits for MagicManager to pick the skills.
 	public static void Enter(string csv, int[] magicIds, params (int x, int y, int id)[] enemies)
 	{
 		Play.Start();
-		var pack = MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyPack;
-		var kit = Resources.Load<PlayerStatsSO>("PlayerStatsSO"); // the new hero's starting kit, as BackpackLogic gives it
-		pack.InitBackpackItemsTEMPChest(kit.chest_slotId_ItemId); pack.InitBackpackItemsTEMPBackpack(kit.backpack_slotId_ItemId);
-		pack.InitBackpackItemsTEMPInventory(kit.inventory_slotId_ItemId);
-		for (int i = 0; i < magicIds.Length; i++) pack.InventorySlots[2 + i] = magicIds[i];
-		MonoBehaviourSingleton<PersistenceData>.Instance.Save();
+		Engine.RunSeconds(3.5f); // the loading scene, then the town
+		foreach (var id in magicIds) MonoBehaviourSingleton<PersistenceData>.Instance.SetMagicUnlocked(id, true, false);
+		TownTests.Go("OnTownMageBtnClick");
+		Play.Tap("MageContainer.MageShowShop");
+		for (int i = 0; i < magicIds.Length; i++)
+			Assert.Contains("holds " + magicIds[i], Play.Run("drag Spell" + magicIds[i] + " InventorySlot" + (2 + i)));
 		var dungeon = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, csv);
 		var presets = Resources.Load<EnemyPresetsManager>("EnemyPresetsManager");
 		foreach (var e in enemies) dungeon.levels[0].enemies.Add(new EnemyInstance(e.x, e.y, presets.GetPreset(e.id), 0));

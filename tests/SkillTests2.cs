@@ -70,6 +70,10 @@ public class SkillTargetTests
 		Commands.Drag(new() { (3, 2) }); Engine.RunSeconds(0.5f);
 		Assert.Null(Floor.At(3, 2).freezeEffect);
 		Assert.Equal(mana - 4, Hero.StatsMana);
+		Gem(3, 3, Cell.TYPE.T_MONEY);
+		Assert.Contains("dragged 3,3", Play.Run("drag 3,3")); // a plain gem: smashed before the touch lets go over it
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(mana - 8, Hero.StatsMana);
 		Play.Tap("SkillBar.Select", "2");
 		Floor.Settle();
 		Assert.Null(HeroCell.telekinesisHeroEffect);

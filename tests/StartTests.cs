@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +14,19 @@ public class StartTests
 		Assert.Equal("LoadingScene", Play.Scene);
 		Engine.RunSeconds(1f);
 		Assert.Equal("Town", Play.Scene);
+	}
+
+	[Fact] // the start's quit, or the end of its input, quits the application: GameManager ends the session (FlurryLogic)
+	public void QuitEndsTheSession()
+	{
+		var (input, output, log) = (Console.In, Console.Out, Console.Error);
+		var err = new StringWriter();
+		Console.SetIn(new StringReader("wait 3.5\nquit\nwait 1\n"));
+		Console.SetOut(TextWriter.Null);
+		Console.SetError(err);
+		try { Program.Main(new[] { "--data", Path.Combine(Path.GetTempPath(), "dh-test-" + Guid.NewGuid().ToString("N")) }); }
+		finally { Console.SetIn(input); Console.SetOut(output); Console.SetError(log); }
+		Assert.Contains("FLURRY BreadEndSession", err.ToString());
 	}
 
 	[Fact]

@@ -32,6 +32,14 @@ public static class Play
 	/// The start's `tap`, which must reach its handler.
 	public static void Tap(string target, string arg = null) => Assert.Equal("tapped " + target, Commands.Tap(target, arg));
 
+	/// A command line as the start reads it (`key escape`, `tilt x,y`, `drag ITEM SURFACE`, ...): what it printed.
+	public static string Run(string line)
+	{
+		var o = new StringWriter();
+		new Commands(o).Run(line);
+		return o.ToString();
+	}
+
 	/// The start's `drag` over board cells, then frames until the board waits for input.
 	public static void Drag(params (int x, int y)[] cells) { Commands.Drag(cells.ToList()); Floor.Settle(); }
 }

@@ -10,11 +10,11 @@ public partial class TownTests
 
 	static GameObject SlotOf(BlacksmithSlotsLogic logic, int i) => logic.slotsContainer.transform.GetChild(i).gameObject;
 
-	/// A drag as NGUI feeds it: the item is picked up, moved, and let go over the surface.
+	/// The start's `drag ITEM SURFACE`: the item is picked up, moved, and let go over the surface (the first on screen by its name).
 	static void DragTo(GameItem item, GameObject surface)
 	{
-		UICamera.Drag(item.gameObject, surface, new Vector2(5, 5));
-		Engine.Step();
+		Assert.Same(surface, GameObject.Find(surface.name));
+		Assert.Contains("dragged " + item.item.Id + " onto " + surface.name, Run("drag " + item.item.Id + " " + surface.name));
 	}
 
 	[Fact]

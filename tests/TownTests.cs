@@ -221,9 +221,12 @@ public partial class TownTests
 		Assert.False(Save.SaveData.Music);
 		settings.soundToggle.value = false; // the toggle flips, then calls OnSound
 		Tap("SettingsContainer.OnSound");
+		Tap("SettingsContainer.OnLanguages");
+		Tap("SettingsContainer.ClickPolish");
 		Program.Start(dir);
 		Assert.False(Save.SaveData.Sfx);
 		ThroughIntro();
+		Assert.Equal("Polish [PL]", Localization.language); // kept for the next start
 		Stats.StatsMoney = 500;
 		Save.Save();
 		Go("OnTownSettingsBtnClick");
@@ -233,6 +236,21 @@ public partial class TownTests
 		Assert.Equal("Town", Play.Scene);
 		Assert.Equal(0, Stats.StatsMoney);
 		Assert.True(Engine.Components<IntroScenesManager>().Single().isIntroOpen);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // T06: a one-shot sound ends after its clip, and SndManager clears it, so the next tap plays it again
+	public void T06_OneShotSoundsEndAndPlayAgain()
+	{
+		EnterTown(veteran: true);
+		var anchor = SndManager.Instance.transform.Find("SfxAnchor");
+		SndManager.Instance.SfxTapButton.length = 0.5f;
+		Tap("ContainerMapMenuLogic.OnTownBakerBtnClick");
+		Assert.Equal("tapbutton", anchor.GetChild(0).name);
+		Engine.RunSeconds(0.6f);
+		Assert.Equal(0, anchor.childCount);
+		Tap("ContainerMapMenuLogic.OnTownShopBtnClick");
+		Assert.Equal("tapbutton", anchor.GetChild(0).name);
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -332,8 +350,7 @@ public partial class TownTests
 		Tap("TavernContainer.TavernShowShop");
 		var tavern = Engine.Components<TavernContainer>().Single();
 		Assert.True(tavern.containerCharacters.activeSelf);
-		Input.SimulateKey(KeyCode.Escape);
-		Engine.Step();
+		Run("key escape");
 		Engine.RunSeconds(2f);
 		Assert.False(tavern.containerCharacters.activeSelf);
 		Assert.True(tavern.buttonsContainer.activeSelf);
@@ -425,6 +442,51 @@ public partial class TownTests
 		Assert.True(Save.IsMagicUnlocked(30000));
 		Assert.Equal(-1, Save.SaveData.currentMagicUnlockId);
 		Assert.Equal(10 - Helpers.GetDiamondPriceByTime(5 * 60), Stats.StatsDiamonds);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // T24 + B4: a researched spell, dragged from the mage's list onto a magic slot beside it, is the hero's skill on the board
+	public void T24_B4_ASpellDraggedOntoAMagicSlotIsTheHerosSkillOnTheBoard()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnFBClick"); // the like's 50 diamonds
+		Go("OnTownMageBtnClick");
+		Tap("MageContainer.MageShowShop");
+		var pack = Engine.Components<BackpackLogic>(true).Single();
+		var beside = Engine.Components<MageContainer>().Single().backpackMageSlots.slotsParents;
+		Assert.Equal(beside, new[] { pack.inventoryMagicSlot_1, pack.inventoryMagicSlot_2, pack.inventoryMagicSlot_3 }.Select(s => s.transform.parent));
+		Assert.Contains("holds nothing", Run("drag Spell30001 InventorySlot2")); // not researched yet
+		Tap("Spell30001/GameItem.GameItemOnClick");
+		Tap("PopupItemMagic.InventClick");
+		Tap("PushQuestionPopup.OnClickNo");
+		Tap("PopupItemMagic.SpeedUpClick");
+		Assert.Contains("holds 30001", Run("drag Spell30001 InventorySlot2"));
+		Assert.Contains("holds 30001", Run("drag Spell30001 InventorySlot3")); // a spell takes one slot: it leaves the first
+		Assert.Null(pack.GetInventoryItem(2));
+		Tap("MageContainer.MageHideShop");
+		Assert.DoesNotContain(pack.inventoryMagicSlot_1.transform.parent, beside); // back on the hero screen
+		EnterDungeon(0);
+		Assert.Equal(30001, MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[3].gameItem.item.Id);
+		Assert.Null(MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[2].gameItem);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // T42: the mage tutorial (after the tavern's) starts at the mage's button; with the spell list open it scrolls it and points at Shuffle
+	public void T42_MageTutorialOpensTheSpellListAndPointsAtTheFirstSpell()
+	{
+		string dir = EnterTown();
+		for (int i = 0; i <= 5; i++) Save.SaveTutorial(i, true);
+		Save.Save();
+		Program.Start(dir);
+		ThroughIntro();
+		Tap("btnTownMage/UIButton.OnClick");
+		Engine.RunSeconds(2f);
+		Assert.Equal(Localization.Get("tutorial_28"), Engine.Components<FrameInfoText>().Single().labelText.text);
+		Tap("MageContainer.MageShowShop");
+		Engine.RunSeconds(1f);
+		Assert.Equal(Localization.Get("tutorial_29"), Engine.Components<FrameInfoText>().Single().labelText.text);
+		Assert.False(Engine.Components<MageContainer>().Single().containerMageItems.GetComponent<UIScrollView>().enabled); // held still
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -61,8 +61,8 @@ public class TownTests2
 	{
 		TownTests.EnterTown(veteran: true);
 		var town = Engine.Components<TownLogic>().Single();
-		Input.acceleration = new Vector3(0.5f, -0.5f, 0f); // tilted right, held level
-		Engine.RunSeconds(3f);
+		Run("tilt 0.5,-0.5"); // tilted right, held level
+		Engine.RunSeconds(2f);
 		Assert.InRange(town.Layer0.position.x, 0.07f, 0.076f); // 0.05 x 1.5 at full tilt
 		Assert.InRange(town.Layer6.position.x, 0.5f, 0.526f); // 0.35 x 1.5
 		Assert.True(town.Layer6.position.x > town.Layer3.position.x && town.Layer3.position.x > town.Layer0.position.x);
@@ -72,7 +72,6 @@ public class TownTests2
 		var before = walking.Select(p => p.transform.localPosition).ToList();
 		Engine.RunSeconds(0.5f);
 		Assert.All(walking.Zip(before), w => Assert.NotEqual(w.Second, w.First.transform.localPosition));
-		Input.acceleration = Vector3.zero;
 		Assert.Empty(Engine.Exceptions);
 	}
 

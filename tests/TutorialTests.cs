@@ -42,7 +42,7 @@ public class TutorialTests
 		Click(Frame.btnAccept.gameObject);
 		Click(popup.btnCloseGo); // "close it"
 		Assert.False(popup.gameObject.activeSelf);
-		UICamera.Drag(weapon.gameObject, bp.GetInventoryWeaponCloseSlot().gameObject, new Vector2(-200, 300)); // "drag it to your hand"
+		Run("drag " + weapon.item.Id + " " + bp.GetInventoryWeaponCloseSlot().name); // "drag it to your hand"
 		Engine.RunSeconds(0.3f);
 		Assert.Equal(weapon.item, bp.GetInventoryItem(0)?.item);
 		Assert.Empty(Engine.Exceptions);
@@ -139,7 +139,7 @@ public class TutorialTests
 		var lu = MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer;
 		Assert.True(lu.gameObject.activeSelf);
 		Assert.Equal(3, lu.pointsToSpend);
-		while (lu.pointsToSpend > 0) { UICamera.Drag(lu.dragLevelItem, lu.DropAttack.gameObject, new Vector2(100, 100)); Engine.Step(); } // "tutorial_25"
+		while (lu.pointsToSpend > 0) Run("drag DragLevelItem DropAttack"); // "tutorial_25"
 		Engine.RunSeconds(2);
 		Assert.True(Save.GetTutorial(tut.id));
 		Commands.Tap("LevelUpContainer.OnAccept", null);
@@ -185,6 +185,10 @@ public class TutorialTests
 		GameObject Hax(string path) => Holder.transform.Find("SettingsContainer/" + path).gameObject;
 		Assert.False(Hax("HackAddExp").activeSelf);
 		Assert.False(Hax("ButtonsContainer/ToggleImmortal").activeSelf);
+		Tap("BoardHud.Press", "btnSettings"); // the settings open: the hidden button can't be pressed
+		Assert.Equal("nothing on screen named ToggleImmortal", Commands.Tap("BoardHud.Press", "ToggleImmortal"));
+		Click(Hax("ButtonsContainer/ToggleImmortal"));
+		Assert.False(MonoBehaviourSingleton<PlayerLogic>.Instance.autoRefillLife);
 		ASingleton<GameManager>.Instance.cheatsEnabled = true;
 		Floor.Enter(d);
 		var settings = MonoBehaviourSingleton<MainGUI>.Instance.settingsContainer;
