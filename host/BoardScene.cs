@@ -187,7 +187,8 @@ public static partial class Scenes
 		gui.winGameScreen.stars = Enumerable.Range(1, 3).Select(i => { var g = new GameObject("Star" + i); g.transform.SetParent(gui.winGameScreen.transform, false); return g; }).ToArray();
 		var questItem = Engine.NewPrefab("QuestPopupItem").AddComponent<QuestCompletePopupItem>();
 		questItem.iconQuest = Child<UI2DSprite>(questItem, "Icon"); questItem.iconQuestFrame = Child<UI2DSprite>(questItem, "Frame");
-		questItem.labelInfo = Child<UILabel>(questItem, "Info"); questItem.gameObject.AddComponent<TweenPosition>();
+		questItem.labelInfo = Child<UILabel>(questItem, "Info");
+		questItem.gameObject.AddComponent<TweenPosition>().onFinished.Add(new EventDelegate(questItem.OnFinishMoveDown)); // down, a wait, back up and gone
 		MonoBehaviourSingleton<QuestCompleteContainer>.Instance.prefabQuestPopupItem = questItem.gameObject;
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
