@@ -1,5 +1,6 @@
 // The Board's flow UI (B10-B25): the HUD's settings button and the settings panel (restart, exit, map preview), the
-// level-up button, the hero statistics window with its buff icons, the enemy card; and holds (long presses):
+// map button and its level window (quests, continue, restart, exit), the level-up button, the hero statistics window
+// with its rows and buff icons, the enemy card; and holds (long presses):
 //   tap BoardHud.Press btnSettings     clicks the named button (its UIButton's onClick), as a tap on it
 //   tap BoardHud.HoldSkill 1           holds skill button 1 (NGUI OnPress) for a second: its item's popup
 //   hold x,y [seconds]                 keeps a touch on a board cell (default 1.2 s), then lifts it
@@ -47,13 +48,23 @@ public static partial class Scenes
 		var settings = gui.settingsContainer; // the one under the Holder (BuildBoardTutorials)
 		input.settingsContainer = settings;
 		settings.centerCamToggle = Child<UIToggle>(settings, "centerCamToggle");
-		FlowButton(gui, "btnSettings", settings.ToggleContainer);
+		gui.btnSettings = FlowButton(gui, "btnSettings", settings.ToggleContainer);
+		// the map button: the level window (BuildBoardTutorials) as the pause overview, its quests' live progress (T12)
+		var level = gui.containerLevelSelect;
+		gui.btnMap = FlowButton(gui, "btnMap", level.ShowLevelSelecContainer);
+		level.RestartBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(level.OnRestartClicked));
+		level.ContinueToGameBtn = FlowButton(level, "ContinueToGameBtn", level.CloseWindow).gameObject;
+		level.CloseButton = FlowButton(level, "CloseButton", level.CloseWindow).gameObject;
+		level.BackToTownBtn = FlowButton(level, "BackToTownBtn", level.OnLevelStartCliked).gameObject;
+		Child<PushQuestionPopup>(holder, "PushQuestionPanel").gameObject.SetActive(false); // asked at the first chest started after its tutorial (T39)
 		// the hero statistics window (backpack's statistics button) and its buff icons, each opening the buff popup (B25)
 		var stats = Child<GameStatisticsContainer>(holder, "GameStatisticsContainer");
 		stats.itemPrefab = Engine.NewPrefab("GameStatsItem"); stats.itemPrefab.AddComponent<GameStatsItem>();
 		stats.parentContainer = Child<UIGrid>(stats, "Grid").gameObject;
 		stats.scrollView = Child<UIScrollView>(stats, "ScrollView");
 		stats.scrollView.verticalScrollBar = Child<UIProgressBar>(stats, "ScrollBar");
+		foreach (GameStatsType t in System.Enum.GetValues(typeof(GameStatsType))) // one row per statistic: its name, the save's count (T28)
+			stats.gameStatsInfos.Add(new GameStatsInfo { name = t.ToString(), statsType = t, infoTxt = t.ToString() });
 		stats.buffsContainer = new GameObject("Buffs"); stats.buffsContainer.transform.SetParent(stats.transform, false);
 		foreach (BuffType t in System.Enum.GetValues(typeof(BuffType)).Cast<BuffType>().Where(t => t != BuffType.None))
 		{
