@@ -261,7 +261,13 @@ public static partial class Scenes
 			o.WriteLine("  enemy " + e.name + " id " + e.id + " at " + e.cell?.X + "," + e.cell?.Y + " hp " + e.live + "/" + e.liveMax + (e.wasKilled ? " (killed)" : ""));
 		foreach (var c in logic.BoardArr)
 			if (c != null && CellChar(c) == "o")
-				o.WriteLine("  object " + c.Type + " at " + c.X + "," + c.Y);
+				o.WriteLine("  object " + c.Type + " at " + c.X + "," + c.Y + (logic.generatorManager.FindGenerator(c) is GeneratorBeh g ? " charge " + g.lightLevel + "/3" : ""));
+		foreach (var gate in logic.gatemanager.GetGateArr())
+			o.WriteLine("  gate " + gate.ID + " at " + gate.FilarA?.X + "," + gate.FilarA?.Y + ".." + gate.FilarB?.X + "," + gate.FilarB?.Y + " " + gate.SType);
+		var diablo = logic.diabloManager;
+		if (diablo.boss != null) // Diablo's arena: the orb that can be collected now, the meteor marks
+			o.WriteLine("  arena: active orb " + (diablo.GreenActive ? "green" : diablo.RedActive ? "red" : diablo.BlueActive ? "blue" : diablo.YellowActive ? "yellow" : "none")
+				+ ", meteor marks " + Engine.AllObjects.Count(m => m && m.activeInHierarchy && m.name == "Mark(Clone)"));
 		foreach (var c in logic.BoardArr)
 			if (c != null)
 				foreach (var e in c.cellEffects.Where(e => e != null))
