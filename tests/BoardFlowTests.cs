@@ -264,4 +264,74 @@ public class BoardFlowTests
 		Assert.Equal(Localization.Get("item_name_30034"), popup.labelTitle.text);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // T12: the HUD's map button opens the level window over the floor: the dungeon's quests with the progress so far,
+	       // drags blocked; continue gives the board back; exit leads to the town
+	public void MapButtonShowsQuestProgressAndContinuesOrExits()
+	{
+		Play.Start();
+		for (int i = 0; i <= 12; i++) Save.SaveTutorial(i, true); // a hero past the first dungeon's tutorials
+		Play.EnterDungeon(0);
+		Skills.Turn(Cell.TYPE.T_ATTACK); // two red gems toward "Red Harvest"
+		Press("btnMap");
+		var quests = Engine.Components<QuestItemContainer>();
+		Assert.Equal(3, quests.Count);
+		Assert.Equal("2 / 20", quests.Single(q => q.questId == 0).QuestProgressCounter.text);
+		Assert.True(InputController.Instance.BlockDrag);
+		Press("ContinueToGameBtn");
+		Assert.False(Open<LevelSelectContainer>());
+		Assert.False(InputController.Instance.BlockDrag);
+		Press("btnMap");
+		Press("BackToTownBtn");
+		Engine.RunSeconds(1f);
+		Assert.Equal("Town", Play.Scene);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // T28: the statistics window lists the game statistics, one row each, with the save's counts (the steps walked)
+	public void StatisticsWindowListsTheGameStatistics()
+	{
+		Skills.Enter();
+		Skills.Turn();
+		Press("btnBackpack");
+		Press("btnStatistics");
+		var rows = Engine.Components<GameStatsItem>().ToDictionary(r => r.statsType);
+		Assert.Equal(System.Enum.GetValues(typeof(GameStatsType)).Length, rows.Count);
+		Assert.Equal(Save.GetStatisticValue(GameStatsType.StepsCount).ToString(), rows[GameStatsType.StepsCount].labelValue.text);
+		Assert.True(Save.GetStatisticValue(GameStatsType.StepsCount) >= 2);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B38 from the start (host/late.txt): the map's developer unlock reaches the last dungeon; the Rock Golem's entrance
+	       // fills the generator of the hero's zone, which blows (80 % of his health); the level-up window's developer button
+	       // gives level 20 and its points
+	public void DeveloperButtonsReachTheGolemWhoseGeneratorBlowsTheHerosZone()
+	{
+		Play.Start();
+		Engine.RunSeconds(3.5f);
+		Tap("IntroScenesManager.TapToPlay");
+		Engine.RunSeconds(2f);
+		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
+		Engine.RunSeconds(2f);
+		Tap("ContainerMapMenuLogic.OnMapBtnClick");
+		Engine.RunSeconds(2f);
+		Tap("Level9/LevelSelectPosition.Hax_Unlock");
+		Tap("Level9/LevelSelect.OnClick");
+		Tap("LevelSelectContainer.OnLevelStartCliked");
+		Engine.RunSeconds(3f);
+		Assert.Same(GameManager.Instance.dungeonsManager.GetDungeon(9), Logic.dungeon);
+		var generator = Logic.generatorManager.FindGenerator(1);
+		Assert.Equal(1, Logic.generatorManager.FindZoneId(Logic.FindPlayer()));
+		Assert.Equal(0, generator.lightLevel);
+		Engine.RunSeconds(5f);
+		Assert.Equal(3, generator.lightLevel);
+		Engine.RunSeconds(5f);
+		Assert.Equal(0, generator.lightLevel);
+		Assert.Equal(Floor.Hero.MaxHealth * 0.2f, Floor.Hero.StatsHealth, 0.01f);
+		Press("btnLevelUp");
+		Tap("LevelUpContainer.Hack_Add_100Exp");
+		Assert.Equal(20, Floor.Hero.Level);
+		Assert.Equal(60, Floor.Hero.PointsToSpend);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

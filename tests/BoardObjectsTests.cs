@@ -115,6 +115,34 @@ public class BoardFloorObjectsTests
 		NoErrors();
 	}
 
+	[Fact] // B24: the chest completes Dungeon2's quest "Collect a chest": its popup slides in, waits and leaves, so a next one can show
+	public void QuestCompletePopupShowsAndLeaves()
+	{
+		EnterEastRoom();
+		Chain((13, 2));
+		var popups = MonoBehaviourSingleton<QuestCompleteContainer>.Instance.container.transform;
+		Engine.RunSeconds(0.5f);
+		var popup = Assert.Single(popups.GetComponentsInChildren<QuestCompletePopupItem>());
+		Assert.Equal(Localization.Get("quest_desc_5"), popup.labelInfo.text);
+		Engine.RunSeconds(4f);
+		Assert.Equal(0, popups.childCount);
+		NoErrors();
+	}
+
+	[Fact] // T39: past the chest tutorial, starting a chest asks once for notifications (the Holder's PushQuestionPanel); yes schedules them
+	public void ChestStartedAfterItsTutorialAsksForNotifications()
+	{
+		EnterEastRoom();
+		Chain((13, 2));
+		Play.Tap("ChestSlot0/GameItem.GameItemOnClick");
+		Assert.True(MonoBehaviourSingleton<Holder>.Instance.transform.Find("PushQuestionPanel").gameObject.activeSelf);
+		DeviceNotifications.Pending.Clear();
+		Play.Tap("PushQuestionPopup.OnClickYes");
+		Assert.Equal(1, MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyStats.PushQuestion);
+		Assert.NotEmpty(DeviceNotifications.Pending);
+		NoErrors();
+	}
+
 	[Fact] // B26: with every chest slot taken, a chain onto a chest asks; opening it now costs its diamonds and shows its rewards
 	public void FullBackpackChestIsOpenedNowForDiamonds()
 	{
