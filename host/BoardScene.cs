@@ -187,7 +187,8 @@ public static partial class Scenes
 		gui.winGameScreen.stars = Enumerable.Range(1, 3).Select(i => { var g = new GameObject("Star" + i); g.transform.SetParent(gui.winGameScreen.transform, false); return g; }).ToArray();
 		var questItem = Engine.NewPrefab("QuestPopupItem").AddComponent<QuestCompletePopupItem>();
 		questItem.iconQuest = Child<UI2DSprite>(questItem, "Icon"); questItem.iconQuestFrame = Child<UI2DSprite>(questItem, "Frame");
-		questItem.labelInfo = Child<UILabel>(questItem, "Info"); questItem.gameObject.AddComponent<TweenPosition>();
+		questItem.labelInfo = Child<UILabel>(questItem, "Info");
+		questItem.gameObject.AddComponent<TweenPosition>().onFinished.Add(new EventDelegate(questItem.OnFinishMoveDown)); // down, a wait, back up and gone
 		MonoBehaviourSingleton<QuestCompleteContainer>.Instance.prefabQuestPopupItem = questItem.gameObject;
 		MonoBehaviourSingleton<CellManager>.Instance.CellPrefab = CellPrefab();
 		MonoBehaviourSingleton<FillUpManager>.Instance.Gem = GemPrefab();
@@ -260,7 +261,13 @@ public static partial class Scenes
 			o.WriteLine("  enemy " + e.name + " id " + e.id + " at " + e.cell?.X + "," + e.cell?.Y + " hp " + e.live + "/" + e.liveMax + (e.wasKilled ? " (killed)" : ""));
 		foreach (var c in logic.BoardArr)
 			if (c != null && CellChar(c) == "o")
-				o.WriteLine("  object " + c.Type + " at " + c.X + "," + c.Y);
+				o.WriteLine("  object " + c.Type + " at " + c.X + "," + c.Y + (logic.generatorManager.FindGenerator(c) is GeneratorBeh g ? " charge " + g.lightLevel + "/3" : ""));
+		foreach (var gate in logic.gatemanager.GetGateArr())
+			o.WriteLine("  gate " + gate.ID + " at " + gate.FilarA?.X + "," + gate.FilarA?.Y + ".." + gate.FilarB?.X + "," + gate.FilarB?.Y + " " + gate.SType);
+		var diablo = logic.diabloManager;
+		if (diablo.boss != null) // Diablo's arena: the orb that can be collected now, the meteor marks
+			o.WriteLine("  arena: active orb " + (diablo.GreenActive ? "green" : diablo.RedActive ? "red" : diablo.BlueActive ? "blue" : diablo.YellowActive ? "yellow" : "none")
+				+ ", meteor marks " + Engine.AllObjects.Count(m => m && m.activeInHierarchy && m.name == "Mark(Clone)"));
 		foreach (var c in logic.BoardArr)
 			if (c != null)
 				foreach (var e in c.cellEffects.Where(e => e != null))
