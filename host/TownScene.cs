@@ -135,6 +135,14 @@ public static partial class Scenes
 		settings.RestartGameQuestion.gameObject.SetActive(false);
 
 		ChestPopups(holder, menu, m);
+		// the Holder's popups start closed; the code that needs one opens it
+		foreach (var f in new[] { "noMoneyPopup", "shopDiamondsPopup", "buffPopup", "noLoafsPopup", "vipPackPopup" })
+		{
+			var field = typeof(Holder).GetField(f);
+			var popup = Child(holder.transform, f);
+			field.SetValue(holder, popup.AddComponent(field.FieldType));
+			popup.SetActive(false);
+		}
 		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
 		TavernNotes(holder, menu);
 		var trophy = menu.containerTrophy.GetComponent<TrophyContainer>();

@@ -54,6 +54,7 @@ public partial class TownTests
 		Assert.Equal(Declarations.MAX_BREAD_COUNT, Save.GetBreadCount());
 		Assert.False(GameManager.Instance.isFirstTimeTownScene);
 		Assert.Contains(Engine.Components<UILabel>(), l => l.text == Localization.Get("tutorial_0") || l.name == "labelText");
+		Assert.False(Open<NoMoneyPopup>() || Open<ShopDiamondsPopup>() || Open<BuffPopup>() || Open<NoLoafsPopup>() || Open<VipPackPopup>());
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -175,8 +176,12 @@ public partial class TownTests
 		UM_InAppPurchaseManager.TestSetPurchased(DeclarationsIAP.IAP_MEDIUMPACK); // the store says paid; the receipt never validates
 		Go("OnDiamondsShopClick");
 		Tap("BuyDiamonds.OnClickBuy");
-		Tap("ContainerMapMenuLogic.OpenShopDiamonds");
+		Go("OnChestsShopClick");
+		Tap("BuyChest.OnClickChest");
+		Tap("OpenChestPopup.OnBuy"); // no diamonds: the diamond shop's popup
 		Tap("ShopDiamondsPopup.OnClickBuy_1");
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnVipPack");
 		Tap("VipPackPopup.BuyClick");
 		Engine.RunSeconds(1f);
 		Assert.Equal(0, Stats.StatsDiamonds);
