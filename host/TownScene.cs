@@ -60,6 +60,7 @@ public static partial class Scenes
 		var baker = Child<BakerContainer>(m, "BakerContainer");
 		menu.containerBaker = baker.gameObject;
 		baker.loafContainer = Child<LoafsContainer>(baker.transform, "LoafsContainer");
+		baker.fbTxt = Child<UILabel>(Child(baker.transform, "BtnFacebook").transform, "fbTxt"); // refreshFB hides the like button once liked
 		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo");
 		var tavern = Child<TavernContainer>(m, "TavernContainer");
 		menu.containerTawern = tavern.gameObject;

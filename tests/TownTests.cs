@@ -89,6 +89,22 @@ public partial class TownTests
 	}
 
 	[Fact]
+	public void T15_AFacebookLikeGivesDiamondsOnceAndTheBakerStillOpens()
+	{
+		string dir = EnterTown(veteran: true);
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnFBClick");
+		Tap("BakerContainer.OnFBClick"); // liked already: nothing more
+		Assert.Equal(Declarations.FB_PRICE, Stats.StatsDiamonds);
+		Assert.False(Engine.Components<BakerContainer>().Single().fbTxt.gameObject.activeInHierarchy);
+		Program.Start(dir);
+		ThroughIntro();
+		Go("OnTownBakerBtnClick");
+		Assert.True(Open<BakerContainer>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void T15_BakerSellsBreadForDiamondsAndForAWatchedAdOnly()
 	{
 		EnterTown();
