@@ -28,7 +28,6 @@ public static partial class Scenes
 		var pun = new GameObject("PUN");
 		pun.AddComponent<NetworkManager>().networkGame = pun.AddComponent<NetworkGameLogic>();
 		pun.GetComponent<NetworkGameLogic>().pvpDungeon = Resources.Load<DungeonSO>("Dungeons/DungeonPvP");
-		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
 		new GameObject("HardwareButtonService").AddComponent<HardwareButtonService>();
 		var player = new GameObject("PlayerLogic").AddComponent<PlayerLogic>();
 		player.prefabDropItemEffect = Engine.NewPrefab("DropItemEffect");
@@ -36,6 +35,12 @@ public static partial class Scenes
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		cam.orthographic = true;
 		cam.transform.position = new Vector3(0, 0, -10);
+		// TownCameraControl flies the camera it sits on, kept inside the town's corners
+		var camControl = cam.gameObject.AddComponent<TownCameraControl>();
+		camControl.pointLeftBottom = Child(null, "PointLeftBottom").transform;
+		camControl.pointLeftBottom.position = new Vector3(-4, -3, 0);
+		camControl.pointRightTop = Child(null, "PointRightTop").transform;
+		camControl.pointRightTop.position = new Vector3(4, 3, 0);
 
 		var root = Child<UIPanel>(null, "UI Root").transform;
 		var holder = Child<Holder>(root, "Holder");
@@ -97,8 +102,14 @@ public static partial class Scenes
 				b.onClick.Add(new EventDelegate(menu, handlers[f.Name]));
 				f.SetValue(menu, b);
 			}
-		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
-			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = Child(null, "TownElem_" + place).transform });
+		// the buildings the camera flies to (x, y in the town's world units)
+		foreach (var (place, x, y) in new[] { ("map", 0f, 0.8f), ("statue", -2f, 0.3f), ("blacksmith", -2.6f, -0.6f), ("shop", -1.2f, -0.9f),
+			("mage", 1f, 0.9f), ("baker", 1.6f, -0.7f), ("tawern", 2.6f, 0.2f), ("king", 0f, 1.1f), ("town", 0f, 0f) })
+		{
+			var elem = Child(null, "TownElem_" + place).transform;
+			elem.position = new Vector3(x, y, 0);
+			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = elem });
+		}
 		MageSpells(menu, menu.containerMage.GetComponent<MageContainer>());
 		menu.containerShopItems = shop.containerShopItems = Panel(shop.transform, "ShopItems");
 		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "blacksmithUpgrade",
@@ -182,6 +193,7 @@ public static partial class Scenes
 		new GameObject("WWWLoader").AddComponent<WWWLoader>();
 		Show.Views.Clear();
 		Show.Views.Add(PrintPurse);
+		Show.Views.Add(o => o.WriteLine("camera: " + cam.transform.position.x.ToString("0.00") + "," + cam.transform.position.y.ToString("0.00") + " size " + cam.orthographicSize.ToString("0.00")));
 		TownRooms(holder, menu);
 		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
 		Ambience();

@@ -74,17 +74,25 @@ public partial class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	static Vector2 Camera2D => Camera.main.transform.position;
+
+	static Vector2 Building(string name) => ContainerMapMenuLogic.Instance.townElemsPosZooms.Single(e => e.name == name).transf.position;
+
 	[Fact]
-	public void T07_BottomButtonsOpenTheRooms()
+	public void T07_BottomButtonsFlyTheCameraAndOpenTheRooms()
 	{
 		EnterTown();
+		Assert.Equal(Vector2.zero, Camera2D);
 		Go("OnTownBakerBtnClick");
 		Assert.True(Open<BakerContainer>());
+		Assert.Equal(Building("baker"), Camera2D);
 		Go("OnMapBtnClick");
 		Assert.False(Open<BakerContainer>());
 		Assert.True(Open<MapSelectorsContainer>());
+		Assert.Equal(Building("map"), Camera2D);
 		Go("OnTownBtnClick");
 		Assert.False(Open<MapSelectorsContainer>());
+		Assert.Equal(Vector2.zero, Camera2D);
 		Assert.Empty(Engine.Exceptions);
 	}
 
