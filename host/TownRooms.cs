@@ -1,5 +1,6 @@
 // The Town rooms' inner panels: the blacksmith's storage and upgrade slots, the bestiary, the hero's level-up points,
 // the credits and the rate-us popup (T20, T27, T28, T31, T38); called once from BuildTown.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -77,12 +78,15 @@ public static partial class Scenes
 				f.SetValue(owner, Child(owner.transform, f.Name).AddComponent(f.FieldType));
 	}
 
-	/// `show` in Town: the blacksmith's slots and the hero's stat points.
+	/// `show` in Town: the blacksmith's slots, the hero's stat points, the backpack's filter.
 	static void PrintRooms(System.IO.TextWriter o)
 	{
 		var pack = PersistenceData.Instance.SaveData.PlyPack;
 		var s = PersistenceData.Instance.SaveData.PlyStats;
 		o.WriteLine("blacksmith: storage " + string.Join(" ", System.Array.FindAll(pack.Blacksmith, id => id > 0)) + "  upgrade " + pack.BlacksmithUpgrade[0]);
 		o.WriteLine("hero: points " + s.PointsToSpend + "  attack " + s.MaxAttack + "  health " + s.MaxHealth + "  mana " + s.MaxMana);
+		var backpack = Holder.Instance.backpackLogic;
+		if (backpack.gameObject.activeInHierarchy)
+			o.WriteLine("backpack filter " + backpack.TxtGroupItem.text + ": " + string.Join(" ", backpack.backpackSlotsGrid.GetComponentsInChildren<GameItem>().Where(g => g.ActiveSort).Select(g => g.item.Id)));
 	}
 }

@@ -487,6 +487,7 @@ public static partial class Scenes
 		var rows = Child<UIGrid>(p, "BackpackRowsItems");
 		rows.gameObject.AddComponent<UIScrollView>();
 		pack.backpackRowsItemsContainer = pack.BackpackSlotsContainer = rows.gameObject;
+		pack.backpackSlotsGrid = rows; // the category filter and the item popup's arrows go through it
 		pack.InventorySlotsContainer = Child(p, "InventoryElementsContainer");
 		var inv = new BackpackDragAndDropContainer[9];
 		for (int i = 0; i < 9; i++)

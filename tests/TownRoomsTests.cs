@@ -183,4 +183,24 @@ public partial class TownTests
 		iOSBasicPlugin.Internet = false;
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T21_T22_FilterKeepsOneCategoryAndTheItemPopupsArrowsStepThroughTheBackpack()
+	{
+		EnterTown(veteran: true);
+		Go("OnHeroBtnClick");
+		var pack = Engine.Components<BackpackLogic>().Single();
+		int armour = pack.GetInventoryItem(7).item.Id; // worn: taken off, the backpack holds a weapon and an armour
+		TapItem(armour);
+		Tap("PopupItem.OnUnEquip");
+		Tap("BackpackLogic.ClickGroupType");
+		Assert.Equal(Localization.Get("weapon"), pack.TxtGroupItem.text);
+		Assert.Equal(new[] { 10047 }, pack.backpackSlotsGrid.GetComponentsInChildren<GameItem>().Where(g => g.ActiveSort).Select(g => g.item.Id));
+		TapItem(10047);
+		Tap("PopupItem.OnNextItemClicked");
+		Assert.Equal(Localization.Get("item_name_" + armour), Engine.Components<PopupItem>().Single().labelName.text);
+		Tap("PopupItem.OnNextItemClicked"); // round again
+		Assert.Equal(Localization.Get("item_name_10047"), Engine.Components<PopupItem>().Single().labelName.text);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
