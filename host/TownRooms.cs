@@ -1,5 +1,5 @@
-// The Town rooms' inner panels: the blacksmith's storage and upgrade slots, the bestiary, the hero's level-up points,
-// the credits and the rate-us popup (T20, T27, T28, T31, T38); called once from BuildTown.
+// The Town rooms' inner panels: the blacksmith's storage and upgrade slots, the bestiary, the hero's level-up points, stats
+// panel and statistics window, the credits and the rate-us popup (T19, T20, T27, T28, T31, T38); called once from BuildTown.
 using System.Linq;
 using UnityEngine;
 
@@ -38,6 +38,19 @@ public static partial class Scenes
 
 		// the hero screen's level-up points
 		Labels(LevelUp(menu.containerHero.transform));
+		// its stats panel (ContainerPlayer, the player HUD that chests and the equipment tutorial update) and the statistics window
+		var gui = holder.GetComponent<MainGUI>();
+		gui.playerHUD = Child(menu.containerHero.transform, "ContainerPlayer");
+		PlayerHud(gui, Child(gui.playerHUD.transform, "Portrait"));
+		var statistics = Child<GameStatisticsContainer>(holder.transform, "GameStatisticsContainer");
+		statistics.itemPrefab = Engine.NewPrefab("GameStatsItem");
+		statistics.itemPrefab.AddComponent<GameStatsItem>();
+		statistics.parentContainer = Child<UIGrid>(statistics.transform, "Grid").gameObject;
+		statistics.scrollView = ScrollWithBar(statistics.transform, "ScrollView");
+		foreach (GameStatsType t in System.Enum.GetValues(typeof(GameStatsType)))
+			statistics.gameStatsInfos.Add(new GameStatsInfo { name = t.ToString(), statsType = t, infoTxt = t.ToString() });
+		statistics.gameObject.SetActive(false);
+		Child<UIButton>(gui.playerHUD.transform, "BtnGameStatistics").onClick.Add(new EventDelegate(statistics.OnOpen));
 
 		// the credits, scrolling up by themselves
 		var settings = menu.containerSettings.GetComponent<SettingsContainer>();

@@ -97,6 +97,7 @@ public static partial class Scenes
 			if (f.FieldType == typeof(UIButton))
 			{
 				var b = Child<UIButton>(menu.menuHudBottom.transform, f.Name);
+				b.gameObject.AddComponent<UIWidget>(); // its sprite (the tutorials draw their pointers above its depth)
 				b.gameObject.AddComponent<UIToggle>();
 				b.gameObject.AddComponent<BoxCollider>();
 				b.onClick.Add(new EventDelegate(menu, handlers[f.Name]));
@@ -126,7 +127,8 @@ public static partial class Scenes
 		tutMap.containerLevelSelect = window.gameObject;
 		tutMap.fightButton = window.StartBtn;
 
-		// MainGUI is the Board's HUD: in Town only its input blocker and fade are used; its Board panels stay asleep
+		// MainGUI is the Board's HUD: in Town only its input blocker, fade and player HUD (the hero screen's stats panel, TownRooms)
+		// are used; its Board panels stay asleep
 		var asleep = Child(gui.transform, "BoardPanels");
 		asleep.SetActive(false);
 		gui.levelupContainer = Child<LevelUpContainer>(asleep.transform, "LevelUpContainer");
@@ -135,7 +137,6 @@ public static partial class Scenes
 		gui.gameOverScreen = Child<GameOverScreen>(asleep.transform, "GameOverScreen");
 		gui.settingsContainer = menu.containerSettings.GetComponent<SettingsContainer>();
 		gui.containerLevelSelect = menu.containerLevelSelect.GetComponent<LevelSelectContainer>();
-		gui.playerHUD = Child(asleep.transform, "PlayerHUD");
 
 		menu.menuHudTop = Child(m, "MenuHudTop");
 		Child<UILabel>(menu.menuHudTop.transform, "Gold").gameObject.AddComponent<DisplayGold>();
@@ -232,7 +233,8 @@ public static partial class Scenes
 		var s = save.PlyStats;
 		o.WriteLine("player: gold " + s.StatsMoney + "  diamonds " + s.StatsDiamonds + "  bread " + save.breadCount + "  stars "
 			+ PersistenceData.Instance.GetCompletedQuestsCount() + "  level " + s.Level + "  hero " + save.PlayerPortraitId + (s.IsSubscribe ? "  VIP" : ""));
-		o.WriteLine("backpack: " + string.Join(" ", save.PlyPack.itemsData.Select(d => d.itemId + (d.itemCount > 1 ? "x" + d.itemCount : ""))));
+		o.WriteLine("backpack: " + string.Join(" ", save.PlyPack.itemsData.Select(d => d.itemId + (d.itemCount > 1 ? "x" + d.itemCount : "")))
+			+ "  chests: " + string.Join(" ", save.PlyPack.chestsData.Select(c => c.itemId)));
 	}
 
 	/// A prefab/child that carries labels and icons found by name (transform.Find).

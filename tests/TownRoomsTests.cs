@@ -203,4 +203,42 @@ public partial class TownTests
 		Assert.Equal(Localization.Get("item_name_10047"), Engine.Components<PopupItem>().Single().labelName.text);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T19_T28_AChestSpedUpInTownGrantsItsRewardsAndTheHeroScreenShowsStatistics()
+	{
+		EnterTown(veteran: true);
+		Stats.StatsDiamonds = 10;
+		Go("OnHeroBtnClick");
+		var chest = Engine.Components<BackpackLogic>().Single().GetChestItem(0); // the new player's old chest (5 minutes)
+		chest.GameItemOnClick(); // its timer starts
+		chest.GameItemOnClick();
+		Tap("OpenChestPopup.OnOpenChest"); // sped up
+		Engine.RunSeconds(5f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.Equal(10 - Helpers.GetDiamondPriceByTime(300), Stats.StatsDiamonds);
+		Assert.True(Stats.StatsMoney > 0);
+		Assert.Empty(Save.SaveData.PlyPack.chestsData);
+		Tap("ChestRewardWindow.CloseWindow");
+		Tap("BtnGameStatistics/UIButton.OnClick");
+		var statistics = Engine.Components<GameStatisticsContainer>().Single();
+		Assert.Equal(Localization.Get("hero_name_1"), statistics.labelHeroName.text);
+		Assert.Equal(System.Enum.GetValues(typeof(GameStatsType)).Length, statistics.parentContainer.GetComponentsInChildren<GameStatsItem>().Length);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T42_EquipmentTutorialHidesTheStatisticsButtonAndWaitsForTheHeroScreen()
+	{
+		string dir = EnterTown();
+		for (int i = 0; i <= 2; i++) Save.SaveTutorial(i, true); // the first dungeon won (as Victory saves it)
+		Save.Save();
+		Program.Start(dir);
+		ThroughIntro();
+		Assert.True(Engine.Components<Holder>().Single().tutorials.OfType<Tutorial_Equipment>().Single().IsWorking());
+		Assert.False(Engine.Components<Holder>().Single().transform.Find("MapMenuContainer/HeroContainer/ContainerPlayer/BtnGameStatistics").gameObject.activeSelf);
+		Go("OnHeroBtnClick");
+		Assert.Equal(Localization.Get("tutorial_21"), Engine.Components<FrameInfoText>().Single().labelText.text);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
