@@ -91,7 +91,7 @@ public static partial class Scenes
 				f.SetValue(owner, Child(owner.transform, f.Name).AddComponent(f.FieldType));
 	}
 
-	/// `show` in Town: the blacksmith's slots, the hero's stat points, the backpack's filter.
+	/// `show` in Town: the blacksmith's slots, the hero's stat points, the backpack's filter, the trophy room's open panels.
 	static void PrintRooms(System.IO.TextWriter o)
 	{
 		var pack = PersistenceData.Instance.SaveData.PlyPack;
@@ -101,5 +101,8 @@ public static partial class Scenes
 		var backpack = Holder.Instance.backpackLogic;
 		if (backpack.gameObject.activeInHierarchy)
 			o.WriteLine("backpack filter " + backpack.TxtGroupItem.text + ": " + string.Join(" ", backpack.backpackSlotsGrid.GetComponentsInChildren<GameItem>().Where(g => g.ActiveSort).Select(g => g.item.Id)));
+		var trophy = ContainerMapMenuLogic.Instance.containerTrophy.GetComponent<TrophyContainer>();
+		if (trophy.gameObject.activeInHierarchy)
+			o.WriteLine("trophy panels: " + string.Join(", ", new[] { trophy.containerFriends, trophy.containerAchivs, trophy.containerQuests }.Where(p => p.activeSelf).Select(p => p.name)));
 	}
 }

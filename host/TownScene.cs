@@ -160,6 +160,7 @@ public static partial class Scenes
 		TavernNotes(holder, menu);
 		var trophy = menu.containerTrophy.GetComponent<TrophyContainer>();
 		trophy.containerMultiplayer = Panel(trophy.transform, "ContainerMultiplayer");
+		(trophy.containerFriends, trophy.containerAchivs, trophy.containerQuests) = (menu.containerTrophyFriends, menu.containerTrophyAchiev, menu.containerTrophyQuests);
 		var daily = Child<PushChestPopup>(holder.transform, "OpenChestPushPopup");
 		daily.ChestAnimator = daily.gameObject.AddComponent<Animator>();
 		daily.gameObject.SetActive(false);

@@ -241,4 +241,21 @@ public partial class TownTests
 		Assert.Equal(Localization.Get("tutorial_21"), Engine.Components<FrameInfoText>().Single().labelText.text);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T32_TrophyRoomOpensItsFriendsAchievementsAndQuestsPanels()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownTrophyBtnClick");
+		var trophy = Engine.Components<TrophyContainer>().Single();
+		foreach (var (panel, open, close) in new[] { (trophy.containerFriends, "ShowFriends", "HideFriends"),
+			(trophy.containerAchivs, "ShowAchiev", "HideAchiev"), (trophy.containerQuests, "ShowQuests", "HideQuests") })
+		{
+			Tap("TrophyContainer." + open);
+			Assert.True(panel.activeSelf && !trophy.buttonsContainer.activeSelf);
+			Tap("TrophyContainer." + close);
+			Assert.True(!panel.activeSelf && trophy.buttonsContainer.activeSelf);
+		}
+		Assert.Empty(Engine.Exceptions);
+	}
 }
