@@ -19,7 +19,7 @@ public static partial class Scenes
 		var btnBackpack = FlowButton(gui.playerHUD.transform, "btnBackpack", () => bp.ToggleBackpack()).gameObject; // the hero's portrait
 		PlayerHud(gui, btnBackpack);
 		var btnClose = FlowButton(bp, "btnCloseBackpack", bp.OnClose).gameObject;
-		var btnQuests = FlowButton(bp, "btnQuests", null).gameObject;
+		var btnQuests = FlowButton(bp, "btnQuests", QuestList(holder).OnOpen).gameObject;
 		var btnStatistics = FlowButton(bp, "btnStatistics", null).gameObject;
 		var btnLevelUp = FlowButton(hud.transform, "btnLevelUp", null).gameObject;
 		var dragArea = Child(bp.transform, "DragItemsArea"); dragArea.AddComponent<BoxCollider>();

@@ -1,5 +1,6 @@
 // The Town rooms' inner panels: the blacksmith's storage and upgrade slots, the bestiary, the hero's level-up points, stats
-// panel and statistics window, the credits and the rate-us popup (T19, T20, T27, T28, T31, T38); called once from BuildTown.
+// panel and statistics window, the backpack's quests list, the credits and the rate-us popup (T14, T19, T20, T27, T28, T31,
+// T38); called once from BuildTown.
 using System.Linq;
 using UnityEngine;
 
@@ -51,6 +52,8 @@ public static partial class Scenes
 			statistics.gameStatsInfos.Add(new GameStatsInfo { name = t.ToString(), statsType = t, infoTxt = t.ToString() });
 		statistics.gameObject.SetActive(false);
 		Child<UIButton>(gui.playerHUD.transform, "BtnGameStatistics").onClick.Add(new EventDelegate(statistics.OnOpen));
+		// the backpack's quests button: the current dungeon's quests
+		Child<UIButton>(holder.backpackLogic.transform, "btnQuests").onClick.Add(new EventDelegate(QuestList(holder).OnOpen));
 
 		// the credits, scrolling up by themselves
 		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
@@ -79,6 +82,16 @@ public static partial class Scenes
 		for (int i = 0; i < count; i++)
 			Slot(logic.slotsContainer.transform, type + "Slot" + i, type, i, Item.TYPE.INVALID);
 		return logic;
+	}
+
+	/// The quests list that the backpack's quests button opens (the town's and the board's): a row a quest of the current dungeon.
+	static QuestListContainer QuestList(Component parent)
+	{
+		var list = Child<QuestListContainer>(parent.transform, "QuestListContainer");
+		list.QuestItemPrefab = Child<QuestItemContainer>(list.transform, "QuestItem").gameObject;
+		list.QuestsParent = Child<UITable>(list.transform, "Quests").gameObject;
+		list.gameObject.SetActive(false);
+		return list;
 	}
 
 	static GameObject MonsterGrid(MonstersListContainer list, int n) => Child<UIGrid>(list.transform, "Grid" + n).gameObject;

@@ -258,4 +258,34 @@ public partial class TownTests
 		}
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static int[] QuestsListed() => Engine.Components<QuestListContainer>().Single().QuestsParent.GetComponentsInChildren<QuestItemContainer>().Select(q => q.questId).ToArray();
+
+	[Fact]
+	public void T14_QuestsListShowsTheCurrentDungeonsQuestsInTownAndOnTheBoard()
+	{
+		EnterTown(veteran: true);
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick"); // the first dungeon becomes the current one
+		Tap("LevelSelectContainer.CloseWindow");
+		var quests = GameManager.Instance.currentDungeon.questIds;
+		Go("OnHeroBtnClick");
+		Tap("btnQuests/UIButton.OnClick");
+		Assert.Equal(quests, QuestsListed());
+		Assert.False(Open<BackpackLogic>());
+		Tap("QuestListContainer.OnBack");
+		Assert.True(Open<BackpackLogic>() && !Open<QuestListContainer>());
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick");
+		Tap("LevelSelectContainer.OnLevelStartCliked");
+		Engine.RunSeconds(3f);
+		Assert.True(Floor.Settle());
+		Tap("BoardHud.Press", "btnBackpack");
+		Tap("btnQuests/UIButton.OnClick");
+		Assert.Equal(quests, QuestsListed());
+		Assert.False(InputController.Instance.enabled);
+		Tap("QuestListContainer.OnClose");
+		Assert.True(InputController.Instance.enabled);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
