@@ -198,7 +198,20 @@ public static partial class Scenes
 		Show.Views.Add(o => o.WriteLine("camera: " + cam.transform.position.x.ToString("0.00") + "," + cam.transform.position.y.ToString("0.00") + " size " + cam.orthographicSize.ToString("0.00")));
 		TownRooms(holder, menu);
 		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
+		Intro(root);
 		Ambience();
+	}
+
+	/// T43: the intro's scenes (blank placeholders: the art is not in src), played one after another unless held to skip.
+	static void Intro(Transform root)
+	{
+		var intro = Child<IntroScenesManager>(root, "IntroScenesManager");
+		for (int i = 1; i <= 3; i++)
+		{
+			intro.introScenes.Add(Child(intro.transform, "IntroScene" + i));
+			intro.introScenes[i - 1].SetActive(false);
+		}
+		Show.Views.Add(o => { if (intro.isIntroOpen) o.WriteLine("intro: " + (intro.introScenes.Find(s => s.activeSelf)?.name ?? "tap to play")); });
 	}
 
 	/// T08: the parallax layers and the people who walk their paths (one person prefab stands for the 16 kinds).

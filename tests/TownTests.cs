@@ -32,8 +32,19 @@ public partial class TownTests
 	internal static void ThroughIntro()
 	{
 		Engine.RunSeconds(3.5f);
+		HoldScreen(1.2f); // the intro's scenes, held to skip
 		Tap("IntroScenesManager.TapToPlay");
 		Engine.RunSeconds(2f);
+	}
+
+	/// A finger held on the middle of the screen for that long, as the start feeds a touch (finger 0 holds the mouse button).
+	internal static void HoldScreen(float seconds)
+	{
+		var middle = new Vector2(Screen.width / 2, Screen.height / 2);
+		Input.SimulateTouch(middle, TouchPhase.Began);
+		Engine.RunSeconds(seconds);
+		Input.SimulateTouch(middle, TouchPhase.Ended);
+		Engine.Step();
 	}
 
 	/// A bottom-menu button: the camera flies to the building, then its room opens.

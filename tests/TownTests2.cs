@@ -104,10 +104,17 @@ public class TownTests2
 		TownTests.Go("OnTownSettingsBtnClick");
 		Tap("SettingsContainer.OnPlayIntro");
 		Engine.RunSeconds(2f);
-		Assert.True(Engine.Components<IntroScenesManager>().Single().isIntroOpen);
+		var intro = Engine.Components<IntroScenesManager>().Single();
+		Assert.True(intro.isIntroOpen);
+		Assert.Equal(new[] { true, false, false }, intro.introScenes.Select(s => s.activeSelf)); // one after another
+		Engine.RunSeconds(4f);
+		Assert.Equal(new[] { false, true, false }, intro.introScenes.Select(s => s.activeSelf));
+		TownTests.HoldScreen(1.2f); // held: the rest are skipped
+		Assert.DoesNotContain(intro.introScenes, s => s.activeSelf);
+		Assert.True(ContainerMapMenuLogic.Instance.tapToPlay.activeSelf);
 		Tap("IntroScenesManager.TapToPlay");
 		Engine.RunSeconds(2f);
-		Assert.False(Engine.Components<IntroScenesManager>().Single().isIntroOpen);
+		Assert.False(intro.isIntroOpen);
 
 		var d = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, "0,0,0,0\n0,10,90,0\n0,0,0,0\n");
 		Floor.Enter(d);
