@@ -25,6 +25,7 @@ public class Commands
 			case "wait": Engine.RunSeconds(float.Parse(parts[1], CultureInfo.InvariantCulture)); break;
 			case "show": Show.Print(output); break;
 			case "tap": output.WriteLine(Tap(parts[1], parts.Length > 2 ? string.Join(" ", parts.Skip(2)) : null)); break;
+			case "hold" when parts.Length < 2 || !parts[1].Contains(','): output.WriteLine(HoldScreen(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1.2f)); break;
 			case "hold": output.WriteLine(OffBoard(new[] { ParseCell(parts[1]) }) ?? BoardHud.Hold(ParseCell(parts[1]), parts.Length > 2 ? float.Parse(parts[2], CultureInfo.InvariantCulture) : 1.2f)); break;
 			case "drag" when parts.Skip(1).All(p => p.Contains(',')): output.WriteLine(Drag(parts.Skip(1).Select(ParseCell).ToList())); break;
 			case "drag": output.WriteLine(DragOnto(parts[1], parts[2])); break;
@@ -126,6 +127,17 @@ public class Commands
 		Engine.Step();
 		var held = target.GetComponentInChildren<UIDragDropItem>();
 		return "dragged " + item + " onto " + surface + ", which holds " + (held == null ? "nothing" : held.GetComponent<GameItem>()?.item?.Id.ToString() ?? held.name);
+	}
+
+	/// A finger held on the middle of the screen for that long, then lifted (the intro's scenes are skipped so).
+	public static string HoldScreen(float seconds)
+	{
+		var middle = new Vector2(Screen.width / 2, Screen.height / 2);
+		Input.SimulateTouch(middle, TouchPhase.Began);
+		Engine.RunSeconds(seconds);
+		Input.SimulateTouch(middle, TouchPhase.Ended);
+		Engine.Step();
+		return "held the screen " + seconds.ToString(CultureInfo.InvariantCulture) + " s";
 	}
 
 	/// Tilts the device: Input.acceleration, kept until the next tilt; a second of frames lets the town's layers follow.

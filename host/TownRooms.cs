@@ -1,5 +1,7 @@
-// The Town rooms' inner panels: the blacksmith's storage and upgrade slots, the bestiary, the hero's level-up points,
-// the credits and the rate-us popup (T20, T27, T28, T31, T38); called once from BuildTown.
+// The Town rooms' inner panels: the blacksmith's storage and upgrade slots, the bestiary, the hero's level-up points, stats
+// panel and statistics window, the backpack's quests list, the credits and the rate-us popup (T14, T19, T20, T27, T28, T31,
+// T38); called once from BuildTown.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -37,6 +39,21 @@ public static partial class Scenes
 
 		// the hero screen's level-up points
 		Labels(LevelUp(menu.containerHero.transform));
+		// its stats panel (ContainerPlayer, the player HUD that chests and the equipment tutorial update) and the statistics window
+		var gui = holder.GetComponent<MainGUI>();
+		gui.playerHUD = Child(menu.containerHero.transform, "ContainerPlayer");
+		PlayerHud(gui, Child(gui.playerHUD.transform, "Portrait"));
+		var statistics = Child<GameStatisticsContainer>(holder.transform, "GameStatisticsContainer");
+		statistics.itemPrefab = Engine.NewPrefab("GameStatsItem");
+		statistics.itemPrefab.AddComponent<GameStatsItem>();
+		statistics.parentContainer = Child<UIGrid>(statistics.transform, "Grid").gameObject;
+		statistics.scrollView = ScrollWithBar(statistics.transform, "ScrollView");
+		foreach (GameStatsType t in System.Enum.GetValues(typeof(GameStatsType)))
+			statistics.gameStatsInfos.Add(new GameStatsInfo { name = t.ToString(), statsType = t, infoTxt = t.ToString() });
+		statistics.gameObject.SetActive(false);
+		Child<UIButton>(gui.playerHUD.transform, "BtnGameStatistics").onClick.Add(new EventDelegate(statistics.OnOpen));
+		// the backpack's quests button: the current dungeon's quests
+		Child<UIButton>(holder.backpackLogic.transform, "btnQuests").onClick.Add(new EventDelegate(QuestList(holder).OnOpen));
 
 		// the credits, scrolling up by themselves
 		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
@@ -67,6 +84,16 @@ public static partial class Scenes
 		return logic;
 	}
 
+	/// The quests list that the backpack's quests button opens (the town's and the board's): a row a quest of the current dungeon.
+	static QuestListContainer QuestList(Component parent)
+	{
+		var list = Child<QuestListContainer>(parent.transform, "QuestListContainer");
+		list.QuestItemPrefab = Child<QuestItemContainer>(list.transform, "QuestItem").gameObject;
+		list.QuestsParent = Child<UITable>(list.transform, "Quests").gameObject;
+		list.gameObject.SetActive(false);
+		return list;
+	}
+
 	static GameObject MonsterGrid(MonstersListContainer list, int n) => Child<UIGrid>(list.transform, "Grid" + n).gameObject;
 
 	/// The NGUI labels and sprites a panel's fields name (the scene fill leaves stand-in types empty).
@@ -77,12 +104,18 @@ public static partial class Scenes
 				f.SetValue(owner, Child(owner.transform, f.Name).AddComponent(f.FieldType));
 	}
 
-	/// `show` in Town: the blacksmith's slots and the hero's stat points.
+	/// `show` in Town: the blacksmith's slots, the hero's stat points, the backpack's filter, the trophy room's open panels.
 	static void PrintRooms(System.IO.TextWriter o)
 	{
 		var pack = PersistenceData.Instance.SaveData.PlyPack;
 		var s = PersistenceData.Instance.SaveData.PlyStats;
 		o.WriteLine("blacksmith: storage " + string.Join(" ", System.Array.FindAll(pack.Blacksmith, id => id > 0)) + "  upgrade " + pack.BlacksmithUpgrade[0]);
 		o.WriteLine("hero: points " + s.PointsToSpend + "  attack " + s.MaxAttack + "  health " + s.MaxHealth + "  mana " + s.MaxMana);
+		var backpack = Holder.Instance.backpackLogic;
+		if (backpack.gameObject.activeInHierarchy)
+			o.WriteLine("backpack filter " + backpack.TxtGroupItem.text + ": " + string.Join(" ", backpack.backpackSlotsGrid.GetComponentsInChildren<GameItem>().Where(g => g.ActiveSort).Select(g => g.item.Id)));
+		var trophy = ContainerMapMenuLogic.Instance.containerTrophy.GetComponent<TrophyContainer>();
+		if (trophy.gameObject.activeInHierarchy)
+			o.WriteLine("trophy panels: " + string.Join(", ", new[] { trophy.containerFriends, trophy.containerAchivs, trophy.containerQuests }.Where(p => p.activeSelf).Select(p => p.name)));
 	}
 }

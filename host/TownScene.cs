@@ -28,7 +28,6 @@ public static partial class Scenes
 		var pun = new GameObject("PUN");
 		pun.AddComponent<NetworkManager>().networkGame = pun.AddComponent<NetworkGameLogic>();
 		pun.GetComponent<NetworkGameLogic>().pvpDungeon = Resources.Load<DungeonSO>("Dungeons/DungeonPvP");
-		new GameObject("TownCameraControl").AddComponent<TownCameraControl>();
 		new GameObject("HardwareButtonService").AddComponent<HardwareButtonService>();
 		var player = new GameObject("PlayerLogic").AddComponent<PlayerLogic>();
 		player.prefabDropItemEffect = Engine.NewPrefab("DropItemEffect");
@@ -36,6 +35,12 @@ public static partial class Scenes
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		cam.orthographic = true;
 		cam.transform.position = new Vector3(0, 0, -10);
+		// TownCameraControl flies the camera it sits on, kept inside the town's corners
+		var camControl = cam.gameObject.AddComponent<TownCameraControl>();
+		camControl.pointLeftBottom = Child(null, "PointLeftBottom").transform;
+		camControl.pointLeftBottom.position = new Vector3(-4, -3, 0);
+		camControl.pointRightTop = Child(null, "PointRightTop").transform;
+		camControl.pointRightTop.position = new Vector3(4, 3, 0);
 
 		var root = Child<UIPanel>(null, "UI Root").transform;
 		var holder = Child<Holder>(root, "Holder");
@@ -60,6 +65,7 @@ public static partial class Scenes
 		var baker = Child<BakerContainer>(m, "BakerContainer");
 		menu.containerBaker = baker.gameObject;
 		baker.loafContainer = Child<LoafsContainer>(baker.transform, "LoafsContainer");
+		baker.fbTxt = Child<UILabel>(Child(baker.transform, "BtnFacebook").transform, "fbTxt"); // refreshFB hides the like button once liked
 		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo");
 		var tavern = Child<TavernContainer>(m, "TavernContainer");
 		menu.containerTawern = tavern.gameObject;
@@ -91,13 +97,20 @@ public static partial class Scenes
 			if (f.FieldType == typeof(UIButton))
 			{
 				var b = Child<UIButton>(menu.menuHudBottom.transform, f.Name);
+				b.gameObject.AddComponent<UIWidget>(); // its sprite (the tutorials draw their pointers above its depth)
 				b.gameObject.AddComponent<UIToggle>();
 				b.gameObject.AddComponent<BoxCollider>();
 				b.onClick.Add(new EventDelegate(menu, handlers[f.Name]));
 				f.SetValue(menu, b);
 			}
-		foreach (var place in new[] { "map", "statue", "blacksmith", "shop", "mage", "baker", "tawern", "king", "town" })
-			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = Child(null, "TownElem_" + place).transform });
+		// the buildings the camera flies to (x, y in the town's world units)
+		foreach (var (place, x, y) in new[] { ("map", 0f, 0.8f), ("statue", -2f, 0.3f), ("blacksmith", -2.6f, -0.6f), ("shop", -1.2f, -0.9f),
+			("mage", 1f, 0.9f), ("baker", 1.6f, -0.7f), ("tawern", 2.6f, 0.2f), ("king", 0f, 1.1f), ("town", 0f, 0f) })
+		{
+			var elem = Child(null, "TownElem_" + place).transform;
+			elem.position = new Vector3(x, y, 0);
+			menu.townElemsPosZooms.Add(new TownElemPosZoom { name = place, transf = elem });
+		}
 		MageSpells(menu, menu.containerMage.GetComponent<MageContainer>());
 		menu.containerShopItems = shop.containerShopItems = Panel(shop.transform, "ShopItems");
 		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "blacksmithUpgrade",
@@ -114,7 +127,8 @@ public static partial class Scenes
 		tutMap.containerLevelSelect = window.gameObject;
 		tutMap.fightButton = window.StartBtn;
 
-		// MainGUI is the Board's HUD: in Town only its input blocker and fade are used; its Board panels stay asleep
+		// MainGUI is the Board's HUD: in Town only its input blocker, fade and player HUD (the hero screen's stats panel, TownRooms)
+		// are used; its Board panels stay asleep
 		var asleep = Child(gui.transform, "BoardPanels");
 		asleep.SetActive(false);
 		gui.levelupContainer = Child<LevelUpContainer>(asleep.transform, "LevelUpContainer");
@@ -123,7 +137,6 @@ public static partial class Scenes
 		gui.gameOverScreen = Child<GameOverScreen>(asleep.transform, "GameOverScreen");
 		gui.settingsContainer = menu.containerSettings.GetComponent<SettingsContainer>();
 		gui.containerLevelSelect = menu.containerLevelSelect.GetComponent<LevelSelectContainer>();
-		gui.playerHUD = Child(asleep.transform, "PlayerHUD");
 
 		menu.menuHudTop = Child(m, "MenuHudTop");
 		Child<UILabel>(menu.menuHudTop.transform, "Gold").gameObject.AddComponent<DisplayGold>();
@@ -135,10 +148,19 @@ public static partial class Scenes
 		settings.RestartGameQuestion.gameObject.SetActive(false);
 
 		ChestPopups(holder, menu, m);
+		// the Holder's popups start closed; the code that needs one opens it
+		foreach (var f in new[] { "noMoneyPopup", "shopDiamondsPopup", "buffPopup", "noLoafsPopup", "vipPackPopup" })
+		{
+			var field = typeof(Holder).GetField(f);
+			var popup = Child(holder.transform, f);
+			field.SetValue(holder, popup.AddComponent(field.FieldType));
+			popup.SetActive(false);
+		}
 		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
 		TavernNotes(holder, menu);
 		var trophy = menu.containerTrophy.GetComponent<TrophyContainer>();
 		trophy.containerMultiplayer = Panel(trophy.transform, "ContainerMultiplayer");
+		(trophy.containerFriends, trophy.containerAchivs, trophy.containerQuests) = (menu.containerTrophyFriends, menu.containerTrophyAchiev, menu.containerTrophyQuests);
 		var daily = Child<PushChestPopup>(holder.transform, "OpenChestPushPopup");
 		daily.ChestAnimator = daily.gameObject.AddComponent<Animator>();
 		daily.gameObject.SetActive(false);
@@ -175,7 +197,20 @@ public static partial class Scenes
 		Show.Views.Add(PrintPurse);
 		TownRooms(holder, menu);
 		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
+		Intro(root);
 		Ambience();
+	}
+
+	/// T43: the intro's scenes (blank placeholders: the art is not in src), played one after another unless held to skip.
+	static void Intro(Transform root)
+	{
+		var intro = Child<IntroScenesManager>(root, "IntroScenesManager");
+		for (int i = 1; i <= 3; i++)
+		{
+			intro.introScenes.Add(Child(intro.transform, "IntroScene" + i));
+			intro.introScenes[i - 1].SetActive(false);
+		}
+		Show.Views.Add(o => { if (intro.isIntroOpen) o.WriteLine("intro: " + (intro.introScenes.Find(s => s.activeSelf)?.name ?? "tap to play")); });
 	}
 
 	/// T08: the parallax layers and the people who walk their paths (one person prefab stands for the 16 kinds).
@@ -211,7 +246,8 @@ public static partial class Scenes
 		var s = save.PlyStats;
 		o.WriteLine("player: gold " + s.StatsMoney + "  diamonds " + s.StatsDiamonds + "  bread " + save.breadCount + "  stars "
 			+ PersistenceData.Instance.GetCompletedQuestsCount() + "  level " + s.Level + "  hero " + save.PlayerPortraitId + (s.IsSubscribe ? "  VIP" : ""));
-		o.WriteLine("backpack: " + string.Join(" ", save.PlyPack.itemsData.Select(d => d.itemId + (d.itemCount > 1 ? "x" + d.itemCount : ""))));
+		o.WriteLine("backpack: " + string.Join(" ", save.PlyPack.itemsData.Select(d => d.itemId + (d.itemCount > 1 ? "x" + d.itemCount : "")))
+			+ "  chests: " + string.Join(" ", save.PlyPack.chestsData.Select(c => c.itemId)));
 	}
 
 	/// A prefab/child that carries labels and icons found by name (transform.Find).
@@ -469,6 +505,7 @@ public static partial class Scenes
 		var rows = Child<UIGrid>(p, "BackpackRowsItems");
 		rows.gameObject.AddComponent<UIScrollView>();
 		pack.backpackRowsItemsContainer = pack.BackpackSlotsContainer = rows.gameObject;
+		pack.backpackSlotsGrid = rows; // the category filter and the item popup's arrows go through it
 		pack.InventorySlotsContainer = Child(p, "InventoryElementsContainer");
 		var inv = new BackpackDragAndDropContainer[9];
 		for (int i = 0; i < 9; i++)

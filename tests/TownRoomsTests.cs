@@ -183,4 +183,109 @@ public partial class TownTests
 		iOSBasicPlugin.Internet = false;
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void T21_T22_FilterKeepsOneCategoryAndTheItemPopupsArrowsStepThroughTheBackpack()
+	{
+		EnterTown(veteran: true);
+		Go("OnHeroBtnClick");
+		var pack = Engine.Components<BackpackLogic>().Single();
+		int armour = pack.GetInventoryItem(7).item.Id; // worn: taken off, the backpack holds a weapon and an armour
+		TapItem(armour);
+		Tap("PopupItem.OnUnEquip");
+		Tap("BackpackLogic.ClickGroupType");
+		Assert.Equal(Localization.Get("weapon"), pack.TxtGroupItem.text);
+		Assert.Equal(new[] { 10047 }, pack.backpackSlotsGrid.GetComponentsInChildren<GameItem>().Where(g => g.ActiveSort).Select(g => g.item.Id));
+		TapItem(10047);
+		Tap("PopupItem.OnNextItemClicked");
+		Assert.Equal(Localization.Get("item_name_" + armour), Engine.Components<PopupItem>().Single().labelName.text);
+		Tap("PopupItem.OnNextItemClicked"); // round again
+		Assert.Equal(Localization.Get("item_name_10047"), Engine.Components<PopupItem>().Single().labelName.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T19_T28_AChestSpedUpInTownGrantsItsRewardsAndTheHeroScreenShowsStatistics()
+	{
+		EnterTown(veteran: true);
+		Stats.StatsDiamonds = 10;
+		Go("OnHeroBtnClick");
+		var chest = Engine.Components<BackpackLogic>().Single().GetChestItem(0); // the new player's old chest (5 minutes)
+		chest.GameItemOnClick(); // its timer starts
+		chest.GameItemOnClick();
+		Tap("OpenChestPopup.OnOpenChest"); // sped up
+		Engine.RunSeconds(5f);
+		Assert.True(Open<ChestRewardWindow>());
+		Assert.Equal(10 - Helpers.GetDiamondPriceByTime(300), Stats.StatsDiamonds);
+		Assert.True(Stats.StatsMoney > 0);
+		Assert.Empty(Save.SaveData.PlyPack.chestsData);
+		Tap("ChestRewardWindow.CloseWindow");
+		Tap("BtnGameStatistics/UIButton.OnClick");
+		var statistics = Engine.Components<GameStatisticsContainer>().Single();
+		Assert.Equal(Localization.Get("hero_name_1"), statistics.labelHeroName.text);
+		Assert.Equal(System.Enum.GetValues(typeof(GameStatsType)).Length, statistics.parentContainer.GetComponentsInChildren<GameStatsItem>().Length);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T42_EquipmentTutorialHidesTheStatisticsButtonAndWaitsForTheHeroScreen()
+	{
+		string dir = EnterTown();
+		for (int i = 0; i <= 2; i++) Save.SaveTutorial(i, true); // the first dungeon won (as Victory saves it)
+		Save.Save();
+		Program.Start(dir);
+		ThroughIntro();
+		Assert.True(Engine.Components<Holder>().Single().tutorials.OfType<Tutorial_Equipment>().Single().IsWorking());
+		Assert.False(Engine.Components<Holder>().Single().transform.Find("MapMenuContainer/HeroContainer/ContainerPlayer/BtnGameStatistics").gameObject.activeSelf);
+		Go("OnHeroBtnClick");
+		Assert.Equal(Localization.Get("tutorial_21"), Engine.Components<FrameInfoText>().Single().labelText.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T32_TrophyRoomOpensItsFriendsAchievementsAndQuestsPanels()
+	{
+		EnterTown(veteran: true);
+		Go("OnTownTrophyBtnClick");
+		var trophy = Engine.Components<TrophyContainer>().Single();
+		foreach (var (panel, open, close) in new[] { (trophy.containerFriends, "ShowFriends", "HideFriends"),
+			(trophy.containerAchivs, "ShowAchiev", "HideAchiev"), (trophy.containerQuests, "ShowQuests", "HideQuests") })
+		{
+			Tap("TrophyContainer." + open);
+			Assert.True(panel.activeSelf && !trophy.buttonsContainer.activeSelf);
+			Tap("TrophyContainer." + close);
+			Assert.True(!panel.activeSelf && trophy.buttonsContainer.activeSelf);
+		}
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static int[] QuestsListed() => Engine.Components<QuestListContainer>().Single().QuestsParent.GetComponentsInChildren<QuestItemContainer>().Select(q => q.questId).ToArray();
+
+	[Fact]
+	public void T14_QuestsListShowsTheCurrentDungeonsQuestsInTownAndOnTheBoard()
+	{
+		EnterTown(veteran: true);
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick"); // the first dungeon becomes the current one
+		Tap("LevelSelectContainer.CloseWindow");
+		var quests = GameManager.Instance.currentDungeon.questIds;
+		Go("OnHeroBtnClick");
+		Tap("btnQuests/UIButton.OnClick");
+		Assert.Equal(quests, QuestsListed());
+		Assert.False(Open<BackpackLogic>());
+		Tap("QuestListContainer.OnBack");
+		Assert.True(Open<BackpackLogic>() && !Open<QuestListContainer>());
+		Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick");
+		Tap("LevelSelectContainer.OnLevelStartCliked");
+		Engine.RunSeconds(3f);
+		Assert.True(Floor.Settle());
+		Tap("BoardHud.Press", "btnBackpack");
+		Tap("btnQuests/UIButton.OnClick");
+		Assert.Equal(quests, QuestsListed());
+		Assert.False(InputController.Instance.enabled);
+		Tap("QuestListContainer.OnClose");
+		Assert.True(InputController.Instance.enabled);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

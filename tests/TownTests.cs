@@ -32,6 +32,7 @@ public partial class TownTests
 	internal static void ThroughIntro()
 	{
 		Engine.RunSeconds(3.5f);
+		Play.Run("hold 1.2"); // the intro's scenes, held to skip
 		Tap("IntroScenesManager.TapToPlay");
 		Engine.RunSeconds(2f);
 	}
@@ -54,6 +55,7 @@ public partial class TownTests
 		Assert.Equal(Declarations.MAX_BREAD_COUNT, Save.GetBreadCount());
 		Assert.False(GameManager.Instance.isFirstTimeTownScene);
 		Assert.Contains(Engine.Components<UILabel>(), l => l.text == Localization.Get("tutorial_0") || l.name == "labelText");
+		Assert.False(Open<NoMoneyPopup>() || Open<ShopDiamondsPopup>() || Open<BuffPopup>() || Open<NoLoafsPopup>() || Open<VipPackPopup>());
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -73,17 +75,41 @@ public partial class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	static Vector2 Camera2D => Camera.main.transform.position;
+
+	static Vector2 Building(string name) => ContainerMapMenuLogic.Instance.townElemsPosZooms.Single(e => e.name == name).transf.position;
+
 	[Fact]
-	public void T07_BottomButtonsOpenTheRooms()
+	public void T07_BottomButtonsFlyTheCameraAndOpenTheRooms()
 	{
 		EnterTown();
+		Assert.Equal(Vector2.zero, Camera2D);
 		Go("OnTownBakerBtnClick");
 		Assert.True(Open<BakerContainer>());
+		Assert.Equal(Building("baker"), Camera2D);
 		Go("OnMapBtnClick");
 		Assert.False(Open<BakerContainer>());
 		Assert.True(Open<MapSelectorsContainer>());
+		Assert.Equal(Building("map"), Camera2D);
 		Go("OnTownBtnClick");
 		Assert.False(Open<MapSelectorsContainer>());
+		Assert.Equal(Vector2.zero, Camera2D);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void T15_AFacebookLikeGivesDiamondsOnceAndTheBakerStillOpens()
+	{
+		string dir = EnterTown(veteran: true);
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnFBClick");
+		Tap("BakerContainer.OnFBClick"); // liked already: nothing more
+		Assert.Equal(Declarations.FB_PRICE, Stats.StatsDiamonds);
+		Assert.False(Engine.Components<BakerContainer>().Single().fbTxt.gameObject.activeInHierarchy);
+		Program.Start(dir);
+		ThroughIntro();
+		Go("OnTownBakerBtnClick");
+		Assert.True(Open<BakerContainer>());
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -175,8 +201,12 @@ public partial class TownTests
 		UM_InAppPurchaseManager.TestSetPurchased(DeclarationsIAP.IAP_MEDIUMPACK); // the store says paid; the receipt never validates
 		Go("OnDiamondsShopClick");
 		Tap("BuyDiamonds.OnClickBuy");
-		Tap("ContainerMapMenuLogic.OpenShopDiamonds");
+		Go("OnChestsShopClick");
+		Tap("BuyChest.OnClickChest");
+		Tap("OpenChestPopup.OnBuy"); // no diamonds: the diamond shop's popup
 		Tap("ShopDiamondsPopup.OnClickBuy_1");
+		Go("OnTownBakerBtnClick");
+		Tap("BakerContainer.OnVipPack");
 		Tap("VipPackPopup.BuyClick");
 		Engine.RunSeconds(1f);
 		Assert.Equal(0, Stats.StatsDiamonds);
