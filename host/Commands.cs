@@ -61,6 +61,7 @@ public class Commands
 		var m = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 			.Where(x => x.Name == method && x.GetParameters().Length <= (arg == null ? 0 : 1)).OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
 		if (m == null) return "no such handler: " + target;
+		if (Developer(m) && !ASingleton<GameManager>.Instance.cheatsEnabled) return "no developer buttons: cheats are off (--cheats)";
 		var ps = m.GetParameters();
 		object[] values = ps.Length == 0 ? new object[0] : new[] { Convert(arg, ps[0].ParameterType) };
 		if (ps.Length == 1 && values[0] == null) return "nothing on screen named " + arg;
@@ -69,6 +70,11 @@ public class Commands
 		Engine.Step();
 		return "tapped " + target;
 	}
+
+	/// A developer button's handler (HAX_/Hax_/Hack_, the settings' diamonds): the game shows those buttons only with
+	/// GameManager.cheatsEnabled (GameManager.SetCheats).
+	static bool Developer(MethodInfo m) =>
+		m.Name.StartsWith("hax_", StringComparison.OrdinalIgnoreCase) || m.Name.StartsWith("Hack_") || m.Name == nameof(SettingsContainer.OnAddMoney);
 
 	static bool Under(Transform t, string name)
 	{

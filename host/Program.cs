@@ -13,7 +13,7 @@ public static class Program
 		string data = Path.Combine(Path.GetTempPath(), "DarkestHunters");
 		for (int i = 0; i < args.Length - 1; i++)
 			if (args[i] == "--data") data = args[i + 1];
-		Start(data);
+		Start(data, args.Contains("--cheats"));
 		var commands = new Commands(Console.Out);
 		string line;
 		while ((line = Console.ReadLine()) != null)
@@ -22,9 +22,11 @@ public static class Program
 		return 0;
 	}
 
-	/// Sets the data folder, registers the scene builders and loads the first scene (as Unity's player does).
-	public static void Start(string dataFolder)
+	/// Sets the data folder, registers the scene builders and loads the first scene (as Unity's player does);
+	/// `cheats`: GameManager.cheatsEnabled, as a developer build's scene sets it (its developer buttons show).
+	public static void Start(string dataFolder, bool cheats = false)
 	{
+		Scenes.Cheats = cheats;
 		Engine.Reset();
 		// the game reseeds Random from the clock in places (DungeonSO.GenerateChests): the start replays a run the same way
 		int reseeds = 0;

@@ -5,6 +5,9 @@ using UnityEngine.SceneManagement;
 
 public static partial class Scenes
 {
+	/// GameManager.cheatsEnabled in the Town scene (the start's --cheats).
+	public static bool Cheats;
+
 	public static void Register()
 	{
 		SceneManager.RegisterSceneBuilder("LoadingScene", BuildLoading);

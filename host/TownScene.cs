@@ -20,6 +20,7 @@ public static partial class Scenes
 	static void BuildTown()
 	{
 		var gm = new GameObject("GameManager").AddComponent<GameManager>();
+		gm.cheatsEnabled = Cheats;
 		FillFromResources(gm);
 		new GameObject("PersistenceData").AddComponent<PersistenceData>();
 		var snd = new GameObject("SndManager");

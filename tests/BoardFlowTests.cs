@@ -23,7 +23,7 @@ public class BoardFlowTests
 	[Fact] // B1: town -> map -> dungeon 0 -> Play: the Board scene builds the dungeon's first floor; a move costs one bread
 	public void PlayFromTheMapEntersTheFirstFloorAndAMoveSpendsBread()
 	{
-		Play.Start();
+		Play.Start(cheats: true);
 		Engine.RunSeconds(3.5f);
 		Tap("IntroScenesManager.TapToPlay");
 		Engine.RunSeconds(2f);
@@ -307,7 +307,7 @@ public class BoardFlowTests
 	       // gives level 20 and its points
 	public void DeveloperButtonsReachTheGolemWhoseGeneratorBlowsTheHerosZone()
 	{
-		Play.Start();
+		Play.Start(cheats: true);
 		Engine.RunSeconds(3.5f);
 		Tap("IntroScenesManager.TapToPlay");
 		Engine.RunSeconds(2f);
@@ -328,8 +328,8 @@ public class BoardFlowTests
 		Engine.RunSeconds(5f);
 		Assert.Equal(0, generator.lightLevel);
 		Assert.Equal(Floor.Hero.MaxHealth * 0.2f, Floor.Hero.StatsHealth, 0.01f);
-		Press("btnLevelUp");
-		Tap("LevelUpContainer.Hack_Add_100Exp");
+		Press("btnSettings");
+		Press("HackAddExp");
 		Assert.Equal(20, Floor.Hero.Level);
 		Assert.Equal(60, Floor.Hero.PointsToSpend);
 		Assert.Empty(Engine.Exceptions);

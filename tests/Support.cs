@@ -7,13 +7,13 @@ using Xunit;
 // The engine stand-in is one process-wide player: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// Starts the game as the host does, in a fresh data folder.
+/// Starts the game as the host does, in a fresh data folder (`cheats`: the start's --cheats).
 public static class Play
 {
-	public static string Start()
+	public static string Start(bool cheats = false)
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "dh-test-" + Guid.NewGuid().ToString("N"));
-		Program.Start(dir);
+		Program.Start(dir, cheats);
 		return dir;
 	}
 

@@ -410,6 +410,8 @@ public partial class TownTests
 		EnterTown();
 		Assert.False(Find("HAX_DisableTutorial").activeSelf);
 		Assert.False(Find("MapMenuContainer/MapContainer/Scroll View/MapPage1/HAX_Unlock").activeSelf);
+		Assert.Equal("no developer buttons: cheats are off (--cheats)", Commands.Tap("ContainerMapMenuLogic.Hax_DisableTutorial", null));
+		Assert.False(GameManager.Instance.disableTutorials);
 		GameManager.Instance.cheatsEnabled = true;
 		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
 		Engine.RunSeconds(3f);
