@@ -72,8 +72,7 @@ public static partial class Scenes
 			Child<ParticleSystem>(p.transform, "ps");
 			f.SetValue(particles, p);
 		}
-		var snd = Add<SndManager>("SndManager");
-		new GameObject("SfxAnchor").transform.SetParent(snd.transform, false);
+		Sounds();
 		Add<CellManager>("CellManager");
 		// the scene's singletons (MonoBehaviourSingleton.Instance would make bare ones, without the scene fill)
 		Add<TileSpriteTexture>("TileSpriteTexture"); Add<SelectLine>("SelectLine"); Add<PowerIndicator>("PowerIndicator");

@@ -1,5 +1,6 @@
 // The scenes' root objects, built in code (the scenes themselves are not in src): only the objects, components
 // and values the jobs need; the engine stand-in fills other serialized fields with blank placeholders.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -14,6 +15,20 @@ public static partial class Scenes
 		SceneManager.RegisterSceneBuilder("Town", BuildTown);
 		SceneManager.RegisterSceneBuilder("Board", BuildBoard);
 		SceneManager.RegisterSceneBuilder("Outro", BuildOutro);
+	}
+
+	/// The sound manager: its SfxAnchor, and its music and ambience sources, which loop as the scenes' do.
+	static void Sounds()
+	{
+		var go = new GameObject("SndManager");
+		Child(go.transform, "SfxAnchor");
+		var snd = go.AddComponent<SndManager>();
+		foreach (var f in typeof(SndManager).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
+		{
+			var source = Child<AudioSource>(go.transform, f.Name);
+			source.loop = true;
+			f.SetValue(snd, source);
+		}
 	}
 
 	static void BuildLoading()

@@ -23,9 +23,7 @@ public static partial class Scenes
 		gm.cheatsEnabled = Cheats;
 		FillFromResources(gm);
 		new GameObject("PersistenceData").AddComponent<PersistenceData>();
-		var snd = new GameObject("SndManager");
-		Child(snd.transform, "SfxAnchor");
-		snd.AddComponent<SndManager>();
+		Sounds();
 		var pun = new GameObject("PUN");
 		pun.AddComponent<NetworkManager>().networkGame = pun.AddComponent<NetworkGameLogic>();
 		pun.GetComponent<NetworkGameLogic>().pvpDungeon = Resources.Load<DungeonSO>("Dungeons/DungeonPvP");
