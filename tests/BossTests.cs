@@ -120,12 +120,26 @@ public class BossTests
 		return done();
 	}
 
-	[Fact] // B85: the Feral Ogre jumps to the back row (FeralOgreJumpBoss, zones of its floor) or throws stones and bombs
-	public void FeralOgreActs()
+	[Fact] // B85: the Feral Ogre waits on its ledge (rows 2-3, FeralOgreJumpBoss's zone 1); shot from the pit below (rows 5-8, zone 2) it
+	// leaps down into the pit, and after its turns there leaps back onto the ledge
+	public void FeralOgreLeapsBetweenLedgeAndPit()
 	{
 		var b = Fight.EnterBoss(8, 0, 63);
-		Assert.True(StrikeUntil(b, () => Fight.Used<FeralOgreJumpBoss>(b) || Fight.Used<StoneBombThrowerBoss>(b)));
+		foreach (var t in new[] { "btnBackpack/UIButton.OnClick", "BackpackRows/GameItem.GameItemOnClick", "btnEquip/UIButton.OnClick", "btnCloseBackpack/UIButton.OnClick" })
+			Play.Tap(t); // the Hunting Bow into the hand, as a player equips it
+		for (int i = 0; i < 6 && Fight.HeroCell.Y > 8; i++) Fight.Turn(new Vector2(4, 6)); // into the pit
+		Assert.InRange(Fight.HeroCell.Y, 5, 8);
+		Assert.True(ShootUntil(b, () => b.cell.Y >= 5)); // hit, it leaps down beside the hero
+		Assert.True(Fight.Used<FeralOgreJumpBoss>(b));
+		Assert.True(ShootUntil(b, () => b.cell.Y == 2)); // and back up
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	/// Rounds in which the hero hits `b` (the bow from afar, the sword beside it) until `done`.
+	static bool ShootUntil(EnemyBeh b, System.Func<bool> done, int max = 12)
+	{
+		for (int i = 0; i < max && !done(); i++) { Commands.Drag(new() { (b.cell.X, b.cell.Y) }); Fight.Settle(); }
+		return done();
 	}
 
 	[Fact] // B86: a hit on the Vessel of the Wicked (at 55 % health) forces its telekinesis: it leaves, spikes strike, it returns
@@ -147,14 +161,16 @@ public class BossTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact] // B89: with at most two of its orbs alive, the Dark Lord spins fire around itself (FireSpinBoss)
+	[Fact] // B89: with at most two of its orbs alive, the Dark Lord spins fire around itself (FireSpinBoss): the cells around it burn
 	public void DarkLordFireSpin()
 	{
 		var b = Fight.EnterBoss(7, 0, 51);
 		foreach (var orb in Fight.Logic.EnemyMan.GetEnemies().Where(e => e.EnemyType == Cell.ENEMYTYPE.E_ORB).Take(2).ToList())
 			Fight.Logic.EnemyMan.KillSilently(orb);
 		Assert.True(StrikeUntil(b, () => Fight.Used<FireSpinBoss>(b)));
-		Assert.True(Fight.Effects(CellEffectType.FireBurn) > 0 || Fight.Hero.StatsHealth < 500);
+		Engine.RunSeconds(0.5f);
+		var around = Fight.Logic.GetCellsAroundEnemy(b.cell.X, b.cell.Y, 2, (int)b.size.x);
+		Assert.Contains(around, c => c.fireBurnEffect != null);
 		Assert.Empty(Engine.Exceptions);
 	}
 
