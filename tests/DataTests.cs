@@ -27,4 +27,15 @@ public class DataTests
 			}
 		}
 	}
+
+	[Fact] // B63: Bite, which EnemyBeh.DoHurtPlayer uses on a melee hit only, is given to melee presets only
+	public void BiteIsGivenToMeleePresetsOnly()
+	{
+		Engine.Reset();
+		int bite = Resources.Load<EnemySkillsPresets>("EnemySkillsPresets").bite.id;
+		var biters = Resources.Load<EnemyPresetsManager>("EnemyPresetsManager").enemyPresets
+			.Where(p => p.attackType != EnemyBeh.E_TYPE.BOSS && p.skillsPicks.Any(k => k.id == bite)).ToList();
+		Assert.NotEmpty(biters);
+		Assert.All(biters, p => Assert.Equal(EnemyBeh.E_TYPE.CLOSE, p.attackType));
+	}
 }
