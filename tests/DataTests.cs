@@ -28,6 +28,17 @@ public class DataTests
 		}
 	}
 
+	[Fact] // T26: the notes on the floors are the tavern's (NotesListContainer lists ids 1-15), each placed once, each with its title and text
+	public void FloorNotesAreTheTavernsWithTheirTexts()
+	{
+		Engine.Reset();
+		var dungeons = Resources.Load<DungeonsManager>("DungeonsManager");
+		var notes = Enumerable.Range(0, dungeons.dungeons.Count).SelectMany(d => dungeons.GetDungeon(d).levels)
+			.SelectMany(l => l.levelInfo.board).Where(b => b.Type == (int)Cell.TYPE.T_NOTE).Select(b => b.Id).OrderBy(id => id).ToList();
+		Assert.Equal(Enumerable.Range(1, 15), notes);
+		Assert.All(notes, id => Assert.True(Localization.Exists("note_" + id) && Localization.Exists("note_title_" + id)));
+	}
+
 	[Fact] // B63: Bite, which EnemyBeh.DoHurtPlayer uses on a melee hit only, is given to melee presets only
 	public void BiteIsGivenToMeleePresetsOnly()
 	{
