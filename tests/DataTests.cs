@@ -39,6 +39,18 @@ public class DataTests
 		Assert.All(notes, id => Assert.True(Localization.Exists("note_" + id) && Localization.Exists("note_title_" + id)));
 	}
 
+	[Fact] // T10 + T29: the map's two pages have place names (MapSelectorsContainer reads location_N); Polish (ClickPolish) has its own texts
+	public void MapPlaceNamesAndPolishTexts()
+	{
+		Engine.Reset();
+		var keys = new[] { "location_0", "location_1", "quest_name_0", "note_1" };
+		var english = keys.Select(Localization.Get).ToList();
+		Assert.DoesNotContain(english, t => t.StartsWith("location_"));
+		Localization.language = "Polish [PL]";
+		try { Assert.All(keys.Zip(english), k => Assert.NotEqual(k.Second, Localization.Get(k.First))); }
+		finally { Localization.language = "English [EN]"; }
+	}
+
 	[Fact] // B63: Bite, which EnemyBeh.DoHurtPlayer uses on a melee hit only, is given to melee presets only
 	public void BiteIsGivenToMeleePresetsOnly()
 	{
