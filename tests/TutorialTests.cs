@@ -147,27 +147,28 @@ public class TutorialTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact] // B134: winning the first dungeon starts Victory: the summary's three star chests in turn, then the way to town; the intro tutorials are saved done
+	[Fact] // B134: winning the first dungeon as host/win.txt plays it (dungeon 0 from a fresh save: its tutorials, floors and
+	// Giant Spider) starts Victory: the summary's three star chests in turn, then the way to town; the intro tutorials are saved done
 	public void VictoryLeadsThroughTheStarChests()
 	{
 		Play.Start();
-		var d = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, "0,0,0,0\n0,10,90,0\n0,0,0,0\n");
-		d.questIds = new[] { 0, 1, 2 };
-		Resources.Load<DungeonsManager>("DungeonsManager").dungeons[0] = d; // the floor stands as the first dungeon
-		foreach (var q in d.questIds) { Save.SetQuestValue(q, 100); Save.SetQuestStatus(q, true, true); } // three stars
-		Floor.Enter(d);
-		Commands.Drag(new() { (1, 1), (2, 1) }); Engine.RunSeconds(1); // the door: the dungeon is won
-		var tut = Tut<Tutorial_Victory>();
+		var win = System.IO.File.ReadAllLines(System.IO.Path.Combine(Resources.Root, "..", "..", "host", "win.txt"));
+		var commands = new Commands(System.IO.TextWriter.Null);
+		foreach (var line in win.TakeWhile(l => !l.StartsWith("tap LevelSelectContainer.OnCollectReward"))) commands.Run(line);
+		var tut = Tut<Tutorial_Victory>(); // the door the spider left: the dungeon is won
 		Assert.True(tut.IsWorking());
 		Assert.False(MonoBehaviourSingleton<MainGUI>.Instance.winGameScreen.btnAdGo.GetComponent<UIButton>().enabled);
-		Engine.RunSeconds(4); // the summary opens
 		var summary = MonoBehaviourSingleton<MainGUI>.Instance.containerLevelSelect;
+		Assert.True(summary.gameObject.activeSelf); // the summary is open
+		Assert.Equal(3, Floor.Logic.dungeon.GetStarsCount()); // the dungeon's three quests done on the way
 		Assert.Equal(Localization.Get("tutorial_19"), Frame.labelText.text);
 		Assert.False(summary.SummaryToTownBtn.activeSelf);
+		var noIcon = Resources.Load<SprItemsSet>("SpriteSets/Items/SprItemsSet").invalid;
 		foreach (var n in new[] { "OnCollectReward1", "OnCollectReward2", "OnCollectReward3" }) // the chests in turn, as the hand points
 		{
 			Commands.Tap("LevelSelectContainer." + n, null); Engine.RunSeconds(1);
 			Assert.True(Holder.chestRewardWindow.IsOpen());
+			Assert.DoesNotContain(Holder.chestRewardWindow.GetComponentsInChildren<UI2DSprite>(true), s => s.sprite2D == noIcon); // each reward with its icon (the biggest coin and diamond piles too)
 			Holder.chestRewardWindow.CloseWindow(); Engine.RunSeconds(1);
 		}
 		Assert.True(summary.SummaryToTownBtn.activeSelf);
