@@ -27,4 +27,38 @@ public class DataTests
 			}
 		}
 	}
+
+	[Fact] // T26: the notes on the floors are the tavern's (NotesListContainer lists ids 1-15), each placed once, each with its title and text
+	public void FloorNotesAreTheTavernsWithTheirTexts()
+	{
+		Engine.Reset();
+		var dungeons = Resources.Load<DungeonsManager>("DungeonsManager");
+		var notes = Enumerable.Range(0, dungeons.dungeons.Count).SelectMany(d => dungeons.GetDungeon(d).levels)
+			.SelectMany(l => l.levelInfo.board).Where(b => b.Type == (int)Cell.TYPE.T_NOTE).Select(b => b.Id).OrderBy(id => id).ToList();
+		Assert.Equal(Enumerable.Range(1, 15), notes);
+		Assert.All(notes, id => Assert.True(Localization.Exists("note_" + id) && Localization.Exists("note_title_" + id)));
+	}
+
+	[Fact] // T10 + T29: the map's two pages have place names (MapSelectorsContainer reads location_N); Polish (ClickPolish) has its own texts
+	public void MapPlaceNamesAndPolishTexts()
+	{
+		Engine.Reset();
+		var keys = new[] { "location_0", "location_1", "quest_name_0", "note_1" };
+		var english = keys.Select(Localization.Get).ToList();
+		Assert.DoesNotContain(english, t => t.StartsWith("location_"));
+		Localization.language = "Polish [PL]";
+		try { Assert.All(keys.Zip(english), k => Assert.NotEqual(k.Second, Localization.Get(k.First))); }
+		finally { Localization.language = "English [EN]"; }
+	}
+
+	[Fact] // B63: Bite, which EnemyBeh.DoHurtPlayer uses on a melee hit only, is given to melee presets only
+	public void BiteIsGivenToMeleePresetsOnly()
+	{
+		Engine.Reset();
+		int bite = Resources.Load<EnemySkillsPresets>("EnemySkillsPresets").bite.id;
+		var biters = Resources.Load<EnemyPresetsManager>("EnemyPresetsManager").enemyPresets
+			.Where(p => p.attackType != EnemyBeh.E_TYPE.BOSS && p.skillsPicks.Any(k => k.id == bite)).ToList();
+		Assert.NotEmpty(biters);
+		Assert.All(biters, p => Assert.Equal(EnemyBeh.E_TYPE.CLOSE, p.attackType));
+	}
 }
