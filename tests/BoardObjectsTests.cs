@@ -140,6 +140,30 @@ public class BoardFloorObjectsTests
 		NoErrors();
 	}
 
+	[Fact] // B26: a chain of three onto a chest with every chest slot taken walks, then asks (ST_CHEST_QUESTION); once the chest
+	// is opened now, closing its reward window ends the chest event: the round goes on and the next chain plays
+	public void PaidChestsRewardWindowEndsTheChestEvent()
+	{
+		var game = EnterEastRoom();
+		while (game.backpackLogic.GetBackbackFreeSlotId_Chest() > -1) Assert.True(game.backpackLogic.AddItemToBackpack(70000, 1));
+		int id = Floor.At(13, 2).customId;
+		Chain((12, 2), (13, 2));
+		Engine.RunSeconds(2f);
+		Assert.Equal(GameLogic.STATE.ST_CHEST_QUESTION, game.State);
+		MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyStats.StatsDiamonds =
+			Helpers.GetDiamondPriceByTime(ASingleton<GameManager>.Instance.itemsPresetsManager.GetPreset(id).value);
+		Commands.Tap("OpenChestPopup.OnOpenChest", null);
+		Engine.RunSeconds(2f);
+		Assert.Equal(GameLogic.STATE.ST_CHEST_QUESTION, game.State); // the reward window is open
+		Commands.Tap("ChestRewardWindow.CloseWindow", null);
+		Assert.True(Floor.Settle());
+		Assert.False(game.IsChestEvent());
+		Assert.True(Floor.At(13, 2).IsRegularType());
+		Chain((13, 2));
+		Assert.Equal(new Vector2(13, 2), Hero.GetPos());
+		NoErrors();
+	}
+
 	[Fact] // B27: a diamond is put on a gem at the floor's start (Dungeon1's first floor); collecting it gives 2-5 diamonds
 	public void DiamondOnBoardGivesDiamonds()
 	{

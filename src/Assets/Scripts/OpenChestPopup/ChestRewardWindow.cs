@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public class ChestRewardWindow : MonoBehaviour
 {
@@ -101,5 +102,11 @@ public class ChestRewardWindow : MonoBehaviour
 		MonoBehaviourSingleton<SndManager>.Instance.PlayTapButton();
 		isOpen = false;
 		gameObject.SetActive(false);
+
+		// a chest opened now from the board's question ends the chest event, so the round goes on
+		if (SceneManager.GetActiveScene().name == "Board" && GameLogic.Instance.IsChestEvent())
+		{
+			GameLogic.Instance.EndChestEvent(false);
+		}
 	}
 }
