@@ -150,6 +150,7 @@ public class BoardFlowTests
 		AdNetwork.LoadAds(0);
 		iOSBasicPlugin.Internet = false;
 		Play.Start();
+		Save.SaveTutorial(Declarations.TUTORIAL_ID_NOMOVES, true); // the second dungeon's bread tutorial seen
 		var d = Play.EnterDungeon(1);
 		var before = Logic;
 		Skills.Turn();

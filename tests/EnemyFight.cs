@@ -14,6 +14,7 @@ public static class Fight
 	public static void Enter(int dungeon = 1, int floor = 0, bool clear = true)
 	{
 		Play.Start();
+		MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(Declarations.TUTORIAL_ID_NOMOVES, true); // the second dungeon's bread tutorial seen
 		Play.EnterDungeon(dungeon, floor);
 		if (clear)
 			foreach (var e in Logic.EnemyMan.GetEnemies().ToList()) Logic.EnemyMan.KillSilently(e);

@@ -147,6 +147,30 @@ public class TutorialTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact] // B131: a new player's first floor of the second dungeon starts LittleMoves: its frame tells what bread is for
+	// (tutorial_36) and holds the board until accepted; then a chain plays and the save keeps it done for the next start
+	public void LittleMovesHoldsTheSecondDungeonUntilAccepted()
+	{
+		Play.Start();
+		Play.EnterDungeon(1);
+		Engine.RunSeconds(1);
+		var tut = Tut<Tutorial_LittleMoves>();
+		Assert.True(tut.IsWorking());
+		Assert.Equal(Localization.Get("tutorial_36"), Frame.labelText.text);
+		Assert.Contains("bread", Frame.labelText.text);
+		var hero = Floor.Logic.GetPlayerPos();
+		Skills.Gem((int)hero.x + 1, (int)hero.y, Cell.TYPE.T_MONEY);
+		Skills.Chain(((int)hero.x + 1, (int)hero.y));
+		Assert.Equal(hero, Floor.Logic.GetPlayerPos()); // the board waits for the frame
+		Click(Frame.btnAccept.gameObject);
+		Assert.True(Save.GetTutorial(Declarations.TUTORIAL_ID_NOMOVES));
+		Skills.Chain(((int)hero.x + 1, (int)hero.y));
+		Assert.Equal(hero + new Vector2(1, 0), Floor.Logic.GetPlayerPos());
+		Play.EnterDungeon(1);
+		Assert.False(Tut<Tutorial_LittleMoves>().IsWorking());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact] // B134: winning the first dungeon starts Victory: the summary's three star chests in turn, then the way to town; the intro tutorials are saved done
 	public void VictoryLeadsThroughTheStarChests()
 	{
