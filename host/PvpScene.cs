@@ -1,5 +1,5 @@
-// The Board scene's PvP parts (B135/T33): the turn HUD (MenuPvP) and the surrender window the map button opens in an
-// online game. Called by BuildBoard; an offline floor keeps them hidden.
+// The Board scene's PvP parts (B135/T33): the turn HUD (MenuPvP), the surrender window the map button opens in an
+// online game and the duel's summary. Called by BuildBoard; an offline floor keeps them hidden.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -17,6 +17,8 @@ public static partial class Scenes
 		game.menuPvP = menu;
 		surrender = Child<ContainerPvPSurrender>(gui, "ContainerPvPSurrender");
 		surrender.gameObject.SetActive(false);
+		// the duel's summary that WinGameScreen/GameOverScreen open at its end (its avatars, marks and scores: blanks)
+		Child<ContainerPvPSummary>(gui, "ContainerPvPSummary").gameObject.SetActive(false);
 		// the duel's logic is the town's persistent PUN object (GameLogic.Awake finds it); no blank one from the fill
 		game.networkGame = GameObject.Find("PUN")?.GetComponentInChildren<NetworkGameLogic>();
 		SceneManager.sceneLoaded -= AfterBoardPvpLoaded;

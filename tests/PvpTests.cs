@@ -6,7 +6,7 @@ using Xunit;
 public class PvpTests
 {
 	// NetworkGameLogic's event codes (its header documents the contents)
-	const byte EV_PLAYER_INFO = 1, EV_START = 2, EV_CLIENT_READY = 3, EV_BEGIN = 4, EV_TURN = 5, EV_SURRENDER = 6;
+	const byte EV_PLAYER_INFO = 1, EV_START = 2, EV_CLIENT_READY = 3, EV_BEGIN = 4, EV_TURN = 5, EV_SURRENDER = 6, EV_PLAY_AGAIN = 7;
 
 	/// The town's "PUN" object (NetworkManager + NetworkGameLogic with the PvP dungeon): this player connects (the test's
 	/// own call), finds no room so creates one as master; the opponent (the test) joins and sends its info; the master
@@ -107,7 +107,7 @@ public class PvpTests
 		Assert.Equal(NetworkGameLogic.STATE_GAME.S_GAMEOVER, game.State);
 		Engine.RunSeconds(4f);
 		Assert.Equal(GameLogic.STATE.ST_GAMEOVER, logic.State);
-		Assert.True(MonoBehaviourSingleton<MainGUI>.Instance.gameOverScreen.gameObject.activeInHierarchy);
+		Assert.True(Summary.gameObject.activeInHierarchy);
 		Assert.False(MonoBehaviourSingleton<InputController>.Instance.enabled);
 		Assert.Empty(Engine.Exceptions);
 	}
@@ -120,8 +120,48 @@ public class PvpTests
 		Assert.Equal(NetworkGameLogic.STATE_GAME.S_GAMEOVER, game.State);
 		Engine.RunSeconds(4f);
 		Assert.Equal(GameLogic.STATE.ST_GAMEOVER, Floor.Logic.State);
-		Assert.True(MonoBehaviourSingleton<MainGUI>.Instance.winGameScreen.gameObject.activeInHierarchy);
-		Assert.False(MonoBehaviourSingleton<MainGUI>.Instance.gameOverScreen.gameObject.activeInHierarchy);
+		Assert.True(Summary.gameObject.activeInHierarchy);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static ContainerPvPSummary Summary => MonoBehaviourSingleton<MainGUI>.Instance.GetComponentInChildren<ContainerPvPSummary>(true);
+
+	[Fact] // T33/B135: a duel's end opens its summary in place of the dungeon's win or defeat screen: the score, play
+	// again (both players: a new duel on a new board), back to town (the room is left)
+	public void DuelSummaryKeepsTheScorePlaysAgainAndGoesBackToTown()
+	{
+		var game = StartDuelAsMaster();
+		PhotonNetwork.TestOpponentSends(EV_SURRENDER, ""); // a won duel
+		Engine.RunSeconds(4f);
+		Assert.True(Summary.gameObject.activeSelf);
+		Assert.False(MonoBehaviourSingleton<MainGUI>.Instance.winGameScreen.gameObject.activeSelf);
+		Assert.True(Summary.LeftWin.activeSelf && Summary.RightLose.activeSelf); // the master's side is the left
+		Assert.Equal(("1", "0"), (Summary.LeftScore.text, Summary.RightScore.text));
+
+		Play.Tap("ContainerPvPSummary.ClickPlayAgain");
+		Assert.Equal(EV_PLAY_AGAIN, PhotonNetwork.SentEvents.Last().Code);
+		Assert.True(Summary.LeftOk.activeSelf);
+		PhotonNetwork.TestOpponentSends(EV_PLAY_AGAIN, "");
+		Assert.Equal(EV_START, PhotonNetwork.SentEvents.Last().Code);
+		Engine.Step();
+		Assert.True(Floor.Settle());
+		PhotonNetwork.TestOpponentSends(EV_CLIENT_READY, "");
+		Assert.Equal(NetworkGameLogic.STATE_GAME.S_MASTER_TURN, game.State);
+		Assert.False(Summary.gameObject.activeSelf);
+
+		MonoBehaviourSingleton<MainGUI>.Instance.containerLevelSelect.ShowLevelSelecContainer(); // a lost duel: surrender
+		Play.Tap("ContainerPvPSurrender.ClickYes");
+		Engine.RunSeconds(4f);
+		Assert.True(Summary.gameObject.activeSelf);
+		Assert.False(MonoBehaviourSingleton<MainGUI>.Instance.gameOverScreen.gameObject.activeSelf);
+		Assert.True(Summary.LeftLose.activeSelf && Summary.RightWin.activeSelf);
+		Assert.Equal(("1", "1"), (Summary.LeftScore.text, Summary.RightScore.text));
+
+		Play.Tap("ContainerPvPSummary.ClickBackToTown");
+		Engine.RunSeconds(1f);
+		Assert.Equal("Town", Play.Scene);
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.Equal(0, game.ScoreMe);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

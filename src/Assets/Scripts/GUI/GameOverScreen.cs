@@ -19,6 +19,12 @@ public class GameOverScreen : MonoBehaviour
 
 	public void Open()
 	{
+		if (MonoBehaviourSingleton<GameLogic>.Instance.IsOnlineGame())
+		{
+			// a lost duel: its summary (score, play again, back to town) instead of the dungeon's
+			MonoBehaviourSingleton<MainGUI>.Instance.GetComponentInChildren<ContainerPvPSummary>(true).OpenWindow(false);
+			return;
+		}
 		gameObject.SetActive(true);
 
 		DungeonSO dungeon = MonoBehaviourSingleton<GameLogic>.Instance.dungeon;
