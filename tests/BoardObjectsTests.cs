@@ -206,6 +206,25 @@ public class BoardFloorObjectsTests
 		NoErrors();
 	}
 
+	[Fact] // B32 + B34: on Dungeon3's ice floor a lit torch (2,9) keeps its light free of the level's ice: with the ice of 4,7
+	// (in the light) and 6,7 (out of it) broken, as a mine's blast breaks it, the round's refill freezes 6,7 again but not 4,7
+	public void LitTorchKeepsTheIceAwayFromItsLight()
+	{
+		var game = Enter(2, 0);
+		Chain(PathTo(2, 9));
+		Assert.True(game.torchManager.FindTorch(Floor.At(2, 9)).IsFired());
+		foreach (var (x, y) in new[] { (4, 7), (6, 7) })
+		{
+			Assert.NotNull(game.GetFrozenPlace(x, y));
+			Floor.At(x, y).freezeEffect.RemoveEffect();
+		}
+		Ready();
+		Fight.Turn(new Vector2(1, 10));
+		Assert.Null(Floor.At(4, 7).freezeEffect);
+		Assert.NotNull(Floor.At(6, 7).freezeEffect);
+		NoErrors();
+	}
+
 	[Fact] // B33 + B50: Dungeon3's active chimera (0,5, "70:241": east, ice) burns 1,5-3,5; an enemy standing there dies at
 	// the enemies' round, giving its XP
 	public void ChimeraBurnsEnemyInItsLine()

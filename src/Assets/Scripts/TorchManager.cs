@@ -36,18 +36,18 @@ public class TorchManager : MonoBehaviour
 
 	public TorchObject FindTorchInPosition(int x, int y)
 	{
-		TorchBeh beh = FindTorchInPosition(x, y, false, true);
+		TorchBeh beh = FindTorchInPosition(x, y, false);
 		return beh ? beh.torch : null;
 	}
 
-	public TorchBeh FindTorchInPosition(int x, int y, bool onlyFired, bool useRange = true)
+	public TorchBeh FindTorchInPosition(int x, int y, bool onlyFired, bool onlyOwnCell = false)
 	{
-		return torches.Find(t => isLighting(t, x, y, onlyFired, useRange));
+		return torches.Find(t => isLighting(t, x, y, onlyFired, !onlyOwnCell));
 	}
 
-	public List<TorchBeh> FindAllTorchesInPosition(int x, int y, bool onlyFired, bool useRange = true)
+	public List<TorchBeh> FindAllTorchesInPosition(int x, int y, bool onlyFired, bool onlyOwnCell = false)
 	{
-		return torches.FindAll(t => isLighting(t, x, y, onlyFired, useRange));
+		return torches.FindAll(t => isLighting(t, x, y, onlyFired, !onlyOwnCell));
 	}
 
 	private bool isLighting(TorchBeh torch, int x, int y, bool onlyFired, bool useRange)
