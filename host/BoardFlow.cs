@@ -53,6 +53,7 @@ public static partial class Scenes
 		var level = gui.containerLevelSelect;
 		gui.btnMap = FlowButton(gui, "btnMap", level.ShowLevelSelecContainer);
 		level.RestartBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(level.OnRestartClicked));
+		level.SummaryToTownBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(level.OnLevelStartCliked)); // the victory summary's way to town
 		level.ContinueToGameBtn = FlowButton(level, "ContinueToGameBtn", level.CloseWindow).gameObject;
 		level.CloseButton = FlowButton(level, "CloseButton", level.CloseWindow).gameObject;
 		level.BackToTownBtn = FlowButton(level, "BackToTownBtn", level.OnLevelStartCliked).gameObject;

@@ -168,6 +168,30 @@ public class BoardFloorObjectsTests
 		NoErrors();
 	}
 
+	[Fact] // B26: a chain of three onto a chest with every chest slot taken walks, then asks (ST_CHEST_QUESTION); once the chest
+	// is opened now, closing its reward window ends the chest event: the round goes on and the next chain plays
+	public void PaidChestsRewardWindowEndsTheChestEvent()
+	{
+		var game = EnterEastRoom();
+		while (game.backpackLogic.GetBackbackFreeSlotId_Chest() > -1) Assert.True(game.backpackLogic.AddItemToBackpack(70000, 1));
+		int id = Floor.At(13, 2).customId;
+		Chain((12, 2), (13, 2));
+		Engine.RunSeconds(2f);
+		Assert.Equal(GameLogic.STATE.ST_CHEST_QUESTION, game.State);
+		MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyStats.StatsDiamonds =
+			Helpers.GetDiamondPriceByTime(ASingleton<GameManager>.Instance.itemsPresetsManager.GetPreset(id).value);
+		Commands.Tap("OpenChestPopup.OnOpenChest", null);
+		Engine.RunSeconds(2f);
+		Assert.Equal(GameLogic.STATE.ST_CHEST_QUESTION, game.State); // the reward window is open
+		Commands.Tap("ChestRewardWindow.CloseWindow", null);
+		Assert.True(Floor.Settle());
+		Assert.False(game.IsChestEvent());
+		Assert.True(Floor.At(13, 2).IsRegularType());
+		Chain((13, 2));
+		Assert.Equal(new Vector2(13, 2), Hero.GetPos());
+		NoErrors();
+	}
+
 	[Fact] // B27: a diamond is put on a gem at the floor's start (Dungeon1's first floor); collecting it gives 2-5 diamonds
 	public void DiamondOnBoardGivesDiamonds()
 	{
@@ -207,6 +231,25 @@ public class BoardFloorObjectsTests
 		Assert.False(torch.IsFired());
 		Chain(PathTo(2, 9));
 		Assert.True(torch.IsFired());
+		NoErrors();
+	}
+
+	[Fact] // B32 + B34: on Dungeon3's ice floor a lit torch (2,9) keeps its light free of the level's ice: with the ice of 4,7
+	// (in the light) and 6,7 (out of it) broken, as a mine's blast breaks it, the round's refill freezes 6,7 again but not 4,7
+	public void LitTorchKeepsTheIceAwayFromItsLight()
+	{
+		var game = Enter(2, 0);
+		Chain(PathTo(2, 9));
+		Assert.True(game.torchManager.FindTorch(Floor.At(2, 9)).IsFired());
+		foreach (var (x, y) in new[] { (4, 7), (6, 7) })
+		{
+			Assert.NotNull(game.GetFrozenPlace(x, y));
+			Floor.At(x, y).freezeEffect.RemoveEffect();
+		}
+		Ready();
+		Fight.Turn(new Vector2(1, 10));
+		Assert.Null(Floor.At(4, 7).freezeEffect);
+		Assert.NotNull(Floor.At(6, 7).freezeEffect);
 		NoErrors();
 	}
 
