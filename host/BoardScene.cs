@@ -260,7 +260,8 @@ public static partial class Scenes
 			o.WriteLine("  enemy " + e.name + " id " + e.id + " at " + e.cell?.X + "," + e.cell?.Y + " hp " + e.live + "/" + e.liveMax + (e.wasKilled ? " (killed)" : ""));
 		foreach (var c in logic.BoardArr)
 			if (c != null && CellChar(c) == "o")
-				o.WriteLine("  object " + c.Type + " at " + c.X + "," + c.Y + (logic.generatorManager.FindGenerator(c) is GeneratorBeh g ? " charge " + g.lightLevel + "/3" : ""));
+				o.WriteLine("  object " + c.Type + " at " + c.X + "," + c.Y + (logic.generatorManager.FindGenerator(c) is GeneratorBeh g ? " charge " + g.lightLevel + "/3" : "")
+					+ (logic.torchManager.FindTorch(c) is TorchBeh t ? (t.IsFired() ? " lit" : " unlit") : ""));
 		foreach (var gate in logic.gatemanager.GetGateArr())
 			o.WriteLine("  gate " + gate.ID + " at " + gate.FilarA?.X + "," + gate.FilarA?.Y + ".." + gate.FilarB?.X + "," + gate.FilarB?.Y + " " + gate.SType);
 		var diablo = logic.diabloManager;

@@ -6,10 +6,12 @@ using Xunit;
 // diamonds, notes, gates, teleports, torches, chimeras, frozen floor, the floors' enemies, secrets, weather and the boss floors' objects.
 public class BoardFloorObjectsTests
 {
-	/// Enters floor `floor` of dungeon `dungeon` from the start and waits out a boss floor's entrance; the hero gets a big purse of health.
-	static GameLogic Enter(int dungeon, int floor)
+	/// Enters floor `floor` of dungeon `dungeon` from the start (the magic items equipped in town) and waits out a boss floor's
+	/// entrance; the hero gets a big purse of health.
+	static GameLogic Enter(int dungeon, int floor, params int[] magicIds)
 	{
 		Play.Start();
+		if (magicIds.Length > 0) Skills.Equip(magicIds);
 		for (int i = 0; i <= 12; i++) MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(i, true); // a hero past the tutorials
 		Play.EnterDungeon(dungeon, floor);
 		Ready();
@@ -234,22 +236,24 @@ public class BoardFloorObjectsTests
 		NoErrors();
 	}
 
-	[Fact] // B32 + B34: on Dungeon3's ice floor a lit torch (2,9) keeps its light free of the level's ice: with the ice of 4,7
-	// (in the light) and 6,7 (out of it) broken, as a mine's blast breaks it, the round's refill freezes 6,7 again but not 4,7
+	[Fact] // B32 + B34: on Dungeon3's ice floor a lit torch (2,9) keeps its light free of the level's ice (host/torch.txt): Shuffle
+	// moves the frozen gems off the kept ice places around the hero, 4,7 (in the light) among them; the round's refill freezes
+	// those out of the light again but not 4,7
 	public void LitTorchKeepsTheIceAwayFromItsLight()
 	{
-		var game = Enter(2, 0);
+		var game = Enter(2, 0, 30003);
+		foreach (var e in game.EnemyMan.GetEnemies().ToList()) game.EnemyMan.KillSilently(e); // none walks onto the ice places
 		Chain(PathTo(2, 9));
 		Assert.True(game.torchManager.FindTorch(Floor.At(2, 9)).IsFired());
-		foreach (var (x, y) in new[] { (4, 7), (6, 7) })
-		{
-			Assert.NotNull(game.GetFrozenPlace(x, y));
-			Floor.At(x, y).freezeEffect.RemoveEffect();
-		}
-		Ready();
+		Random.InitState(1);
+		Skills.Use(2);
+		var bare = game.keepFrozenEffects.Where(p => Floor.At(p.X, p.Y).freezeEffect == null).ToList();
+		Assert.Contains(bare, p => (p.X, p.Y) == (4, 7)); // the only ice place in the light (two cells around 2,9)
+		Assert.True(bare.Count > 1);
+		Engine.RunSeconds(1f); // the shuffled gems move to their places
 		Fight.Turn(new Vector2(1, 10));
-		Assert.Null(Floor.At(4, 7).freezeEffect);
-		Assert.NotNull(Floor.At(6, 7).freezeEffect);
+		foreach (var p in bare)
+			Assert.Equal((p.X, p.Y) != (4, 7), Floor.At(p.X, p.Y).freezeEffect != null);
 		NoErrors();
 	}
 

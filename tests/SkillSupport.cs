@@ -15,12 +15,7 @@ public static class Skills
 	public static void Enter(string csv, int[] magicIds, params (int x, int y, int id)[] enemies)
 	{
 		Play.Start();
-		Engine.RunSeconds(3.5f); // the loading scene, then the town
-		foreach (var id in magicIds) MonoBehaviourSingleton<PersistenceData>.Instance.SetMagicUnlocked(id, true, false);
-		TownTests.Go("OnTownMageBtnClick");
-		Play.Tap("MageContainer.MageShowShop");
-		for (int i = 0; i < magicIds.Length; i++)
-			Assert.Contains("holds " + magicIds[i], Play.Run("drag Spell" + magicIds[i] + " InventorySlot" + (2 + i)));
+		Equip(magicIds);
 		var dungeon = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, csv);
 		var presets = Resources.Load<EnemyPresetsManager>("EnemyPresetsManager");
 		foreach (var e in enemies) dungeon.levels[0].enemies.Add(new EnemyInstance(e.x, e.y, presets.GetPreset(e.id), 0));
@@ -31,6 +26,17 @@ public static class Skills
 	}
 
 	public static void Enter(params int[] magicIds) => Enter(Room, magicIds);
+
+	/// In the started game's town: the magic items, researched, dragged from the mage's list onto magic slots 2...
+	public static void Equip(params int[] magicIds)
+	{
+		Engine.RunSeconds(3.5f); // the loading scene, then the town
+		foreach (var id in magicIds) MonoBehaviourSingleton<PersistenceData>.Instance.SetMagicUnlocked(id, true, false);
+		TownTests.Go("OnTownMageBtnClick");
+		Play.Tap("MageContainer.MageShowShop");
+		for (int i = 0; i < magicIds.Length; i++)
+			Assert.Contains("holds " + magicIds[i], Play.Run("drag Spell" + magicIds[i] + " InventorySlot" + (2 + i)));
+	}
 
 	/// The room with enemy preset `id` on each of the given cells.
 	public static void EnterWithEnemies(int[] magicIds, int id, params (int x, int y)[] at)
