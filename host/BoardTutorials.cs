@@ -9,7 +9,6 @@ public static partial class Scenes
 	static void BuildBoardTutorials(Holder holder)
 	{
 		HolderPrefabs(holder);
-		holder.prefabPointerHand.AddComponent<Animator>(); holder.prefabPointerHand3.AddComponent<Animator>();
 		Child(holder.prefabPointerHand3.transform, "pointer"); Child(holder.prefabPointerHand3.transform, "pointer2"); // Victory's hands on the first two chests
 		holder.overlayLayer = Child(holder.transform, "OverlayLayer");
 		var bp = holder.backpackLogic;
@@ -147,11 +146,7 @@ public static partial class Scenes
 		black.gameObject.AddComponent<BoxCollider>();
 		black.onClick.Add(new EventDelegate(() => popup.SetOpen(false)));
 		popup.blackBg = black.gameObject;
-		foreach (var (f, handler) in new (string, EventDelegate.Callback)[] { ("btnRank", popup.OnRankUp), ("btnSell", popup.OnSell), ("btnSellConfirm", popup.OnSellConfirm),
-			("btnSellCancel", popup.OnSellCancel), ("btnEquip", popup.OnEquip), ("btnUnEquip", popup.OnUnEquip) })
-		{
-			typeof(PopupItem).GetField(f).SetValue(popup, FlowButton(frame.transform, f, handler).gameObject);
-		}
+		ItemPopupButtons(popup, frame.transform);
 		popup.nextItemArrows = new[] { Child(frame.transform, "ArrowPrev"), Child(frame.transform, "ArrowNext") };
 		popup.itemFrame = Child<UI2DSprite>(frame.transform, "itemFrame").gameObject;
 		popup.apMp = Child<UIGrid>(frame.transform, "apMp").gameObject;

@@ -180,9 +180,8 @@ public static partial class Scenes
 		pi.apMp = Child<UIGrid>(pi.transform, "ApMp").gameObject;
 		pi.btnCloseGo = Child<BoxCollider>(pi.transform, "BtnClose").gameObject;
 		pi.blackBg = Child<BoxCollider>(pi.transform, "BlackBg").gameObject;
-		Buttons(menu.popupItem, "btnRank", "btnSell", "btnSellConfirm", "btnSellCancel", "btnEquip", "btnUnEquip");
-		holder.popupItemMagic = menu.popupItemMagic = Child<PopupItemMagic>(m, "PopupItemMagic");
-		menu.popupItemMagic.itemFrame = Child<UIWidget>(menu.popupItemMagic.transform, "ItemFrame").gameObject;
+		ItemPopupButtons(pi, pi.transform); // Tutorial_Equipment points at its rank button
+		holder.popupItemMagic = menu.popupItemMagic = MagicPopup(m);
 		gui.PopupItem = menu.popupItem;
 		// the backpack and equipment live in the hero screen
 		var pack = TownBackpack(menu.containerHero.transform);
@@ -247,6 +246,7 @@ public static partial class Scenes
 			+ PersistenceData.Instance.GetCompletedQuestsCount() + "  level " + s.Level + "  hero " + save.PlayerPortraitId + (s.IsSubscribe ? "  VIP" : ""));
 		o.WriteLine("backpack: " + string.Join(" ", save.PlyPack.itemsData.Select(d => d.itemId + (d.itemCount > 1 ? "x" + d.itemCount : "")))
 			+ "  chests: " + string.Join(" ", save.PlyPack.chestsData.Select(c => c.itemId)));
+		o.WriteLine("tutorials done: " + string.Join(" ", Enumerable.Range(0, save.tutorials?.Length ?? 0).Where(i => save.tutorials[i])));
 	}
 
 	/// A prefab/child that carries labels and icons found by name (transform.Find).
@@ -316,12 +316,37 @@ public static partial class Scenes
 		{
 			var pointer = Engine.NewPrefab(name);
 			pointer.AddComponent<UIWidget>();
+			if (name != "prefabPointerArrow") pointer.AddComponent<Animator>(); // the hands' tap and drag animations
 			typeof(Holder).GetField(name).SetValue(holder, pointer);
 		}
 		var overlay = Child<UI2DSprite>(holder.transform, "BlackOverlay");
 		overlay.gameObject.AddComponent<OnClickNGUI>();
 		overlay.gameObject.SetActive(false);
 		holder.blackOverlay = overlay.gameObject;
+	}
+
+	/// The item popup's action buttons, each wired to its handler (the town's popup and the board's).
+	static void ItemPopupButtons(PopupItem popup, Transform parent)
+	{
+		foreach (var (f, handler) in new (string, EventDelegate.Callback)[] { ("btnRank", popup.OnRankUp), ("btnSell", popup.OnSell), ("btnSellConfirm", popup.OnSellConfirm),
+			("btnSellCancel", popup.OnSellCancel), ("btnEquip", popup.OnEquip), ("btnUnEquip", popup.OnUnEquip) })
+			typeof(PopupItem).GetField(f).SetValue(popup, FlowButton(parent, f, handler).gameObject);
+	}
+
+	/// The mage's spell popup: its black backdrop and frame/btnClose (Tutorial_Mage holds them while it leads), the research and
+	/// speed-up buttons it points at.
+	static PopupItemMagic MagicPopup(Transform m)
+	{
+		var popup = Child<PopupItemMagic>(m, "PopupItemMagic");
+		popup.itemFrame = Child<UIWidget>(popup.transform, "ItemFrame").gameObject;
+		var black = Child<OnClickNGUI>(popup, "BLACK");
+		black.gameObject.AddComponent<BoxCollider>();
+		black.onClick.Add(new EventDelegate(popup.Close));
+		FlowButton(Child(popup.transform, "frame").transform, "btnClose", popup.Close);
+		popup.ShopButtons = Child(popup.transform, "ShopButtons");
+		popup.inventBtn = FlowButton(popup.ShopButtons.transform, "inventBtn", popup.InventClick).gameObject;
+		popup.speedupBtn = FlowButton(popup.ShopButtons.transform, "speedupBtn", popup.SpeedUpClick).gameObject;
+		return popup;
 	}
 
 	/// The mage's spell list: one research slot per magic preset (as the editor's "REBUILD ITEMS" lays them out).
@@ -382,7 +407,8 @@ public static partial class Scenes
 		notes.notePrefab = note;
 	}
 
-	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), selectors and the page scroll.
+	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), a third page with its lock only,
+	/// selectors and the page scroll.
 	static void Map(ContainerMapMenuLogic menu, Transform m)
 	{
 		menu.viewMap = Child(m, "MapContainer");
@@ -402,7 +428,7 @@ public static partial class Scenes
 		for (int i = 0; i < 3; i++) ls.stars[i] = Child<UI2DSprite>(pin.transform, "Star" + i).gameObject;
 		var names = new System.Collections.Generic.List<string>();
 		var sel = new System.Collections.Generic.List<MapSelector>();
-		for (int page = 0; page < 2; page++)
+		for (int page = 0; page < 3; page++) // the third page has no dungeon left in the data: its lock is the one Tutorial_Equipment reads
 		{
 			var mapPage = Child<UI2DSprite>(grid.transform, "MapPage" + (page + 1)).gameObject;
 			Child(mapPage.transform, page == 0 ? "HAX_Unlock" : "HAX_Unlock (" + page + ")");
@@ -416,11 +442,11 @@ public static partial class Scenes
 			if (page > 0)
 			{
 				var mapLock = Child<MapLock>(mapPage.transform, "MapLock");
-				mapLock.starsToUnlock = 3;
+				mapLock.starsToUnlock = page == 1 ? 3 : 30; // the third: all ten dungeons' stars
 				menu.mapLocks.Add(mapLock);
 			}
 			else menu.mapLocks.Add(null);
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < 5 && page * 5 + i < menu.dungeonManager.dungeons.Count; i++)
 			{
 				var pos = Child<LevelSelectPosition>(mapPage.transform, "Level" + (page * 5 + i));
 				pos.levelSelectItem = pin;
