@@ -504,24 +504,6 @@ public partial class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact] // T42: the mage tutorial (after the tavern's) starts at the mage's button; with the spell list open it scrolls it and points at Shuffle
-	public void T42_MageTutorialOpensTheSpellListAndPointsAtTheFirstSpell()
-	{
-		string dir = EnterTown();
-		for (int i = 0; i <= 5; i++) Save.SaveTutorial(i, true);
-		Save.Save();
-		Program.Start(dir);
-		ThroughIntro();
-		Tap("btnTownMage/UIButton.OnClick");
-		Engine.RunSeconds(2f);
-		Assert.Equal(Localization.Get("tutorial_28"), Engine.Components<FrameInfoText>().Single().labelText.text);
-		Tap("MageContainer.MageShowShop");
-		Engine.RunSeconds(1f);
-		Assert.Equal(Localization.Get("tutorial_29"), Engine.Components<FrameInfoText>().Single().labelText.text);
-		Assert.False(Engine.Components<MageContainer>().Single().containerMageItems.GetComponent<UIScrollView>().enabled); // held still
-		Assert.Empty(Engine.Exceptions);
-	}
-
 	static void Click(Component button) { button.SendMessage("OnClick"); Engine.RunSeconds(1f); }
 
 	[Fact]

@@ -176,9 +176,7 @@ public class TutorialTests
 	public void VictoryLeadsThroughTheStarChests()
 	{
 		Play.Start();
-		var win = System.IO.File.ReadAllLines(System.IO.Path.Combine(Resources.Root, "..", "..", "host", "win.txt"));
-		var commands = new Commands(System.IO.TextWriter.Null);
-		foreach (var line in win.TakeWhile(l => !l.StartsWith("tap LevelSelectContainer.OnCollectReward"))) commands.Run(line);
+		ReplayWin(Win, "tap LevelSelectContainer.OnCollectReward");
 		var tut = Tut<Tutorial_Victory>(); // the door the spider left: the dungeon is won
 		Assert.True(tut.IsWorking());
 		Assert.False(MonoBehaviourSingleton<MainGUI>.Instance.winGameScreen.btnAdGo.GetComponent<UIButton>().enabled);
@@ -197,6 +195,42 @@ public class TutorialTests
 		}
 		Assert.True(summary.SummaryToTownBtn.activeSelf);
 		Assert.All(new[] { 0, 1, 2, tut.id }, id => Assert.True(Save.GetTutorial(id)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static string[] Win => System.IO.File.ReadAllLines(System.IO.Path.Combine(Resources.Root, "..", "..", "host", "win.txt"));
+
+	/// Runs host/win.txt's lines through the start's commands up to the first that starts with `until`; returns that line and the rest.
+	static string[] ReplayWin(string[] lines, string until)
+	{
+		var commands = new Commands(System.IO.TextWriter.Null);
+		int i = 0;
+		for (; i < lines.Length && !lines[i].StartsWith(until); i++) commands.Run(lines[i]);
+		return lines.Skip(i).ToArray();
+	}
+
+	[Fact] // T42: back in town after the victory (host/win.txt), Equipment (the hero screen, the sword's free rank-up) and Mage (from
+	// the mage's button: Shuffle researched, sped up, dragged onto the first magic slot, then Fire Ray's card) run to their end
+	// as the player follows them, and the town button's last frame (tutorial 3)
+	public void TownTutorialsAfterTheVictoryRunToTheirEnd()
+	{
+		Play.Start();
+		var rest = ReplayWin(Win, "tap btnHero/");
+		Assert.True(Tut<Tutorial_Equipment>().IsWorking());
+		Assert.Equal(Localization.Get("tutorial_20"), Frame.labelText.text);
+		var statistics = Holder.transform.Find("MapMenuContainer/HeroContainer/ContainerPlayer/BtnGameStatistics").gameObject;
+		Assert.False(statistics.activeSelf);
+		rest = ReplayWin(rest, "tap btnTownMage/");
+		Assert.True(Save.GetTutorial(Tut<Tutorial_Equipment>().id) && statistics.activeSelf);
+		Assert.Equal((10047, 1), (Holder.backpackLogic.GetInventoryItem(0).item.Id, Holder.backpackLogic.GetInventoryItem(0).itemData.level));
+		rest = ReplayWin(rest, "tap Spell30003/");
+		Assert.Equal(Localization.Get("tutorial_29"), Frame.labelText.text); // the spell list held still, the hand on Shuffle
+		Assert.False(ContainerMapMenuLogic.Instance.containerMageItems.GetComponent<UIScrollView>().enabled);
+		ReplayWin(rest, "tap ContainerMapMenuLogic.OnTownTawernBtnClick");
+		Assert.All(new[] { 3, Tut<Tutorial_Mage>().id }, id => Assert.True(Save.GetTutorial(id)));
+		Assert.True(Save.IsMagicUnlocked(30003));
+		Assert.Equal(30003, Holder.backpackLogic.GetInventoryItem(2).item.Id);
+		Assert.Null(Frame);
 		Assert.Empty(Engine.Exceptions);
 	}
 
