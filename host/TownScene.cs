@@ -407,8 +407,7 @@ public static partial class Scenes
 		notes.notePrefab = note;
 	}
 
-	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), a third page with its lock only,
-	/// selectors and the page scroll.
+	/// The world map: 2 pages of 5 dungeon pins (the second page behind a map lock), selectors and the page scroll.
 	static void Map(ContainerMapMenuLogic menu, Transform m)
 	{
 		menu.viewMap = Child(m, "MapContainer");
@@ -428,7 +427,7 @@ public static partial class Scenes
 		for (int i = 0; i < 3; i++) ls.stars[i] = Child<UI2DSprite>(pin.transform, "Star" + i).gameObject;
 		var names = new System.Collections.Generic.List<string>();
 		var sel = new System.Collections.Generic.List<MapSelector>();
-		for (int page = 0; page < 3; page++) // the third page has no dungeon left in the data: its lock is the one Tutorial_Equipment reads
+		for (int page = 0; page < 2; page++)
 		{
 			var mapPage = Child<UI2DSprite>(grid.transform, "MapPage" + (page + 1)).gameObject;
 			Child(mapPage.transform, page == 0 ? "HAX_Unlock" : "HAX_Unlock (" + page + ")");
@@ -442,11 +441,11 @@ public static partial class Scenes
 			if (page > 0)
 			{
 				var mapLock = Child<MapLock>(mapPage.transform, "MapLock");
-				mapLock.starsToUnlock = page == 1 ? 3 : 30; // the third: all ten dungeons' stars
+				mapLock.starsToUnlock = 3;
 				menu.mapLocks.Add(mapLock);
 			}
 			else menu.mapLocks.Add(null);
-			for (int i = 0; i < 5 && page * 5 + i < menu.dungeonManager.dungeons.Count; i++)
+			for (int i = 0; i < 5; i++)
 			{
 				var pos = Child<LevelSelectPosition>(mapPage.transform, "Level" + (page * 5 + i));
 				pos.levelSelectItem = pin;

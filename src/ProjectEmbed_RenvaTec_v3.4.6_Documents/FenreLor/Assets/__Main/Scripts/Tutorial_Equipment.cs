@@ -192,7 +192,7 @@ public class Tutorial_Equipment : TutorialBase
 				if (MonoBehaviourSingleton<PersistenceData>.Instance.GetTutorial(4) && !MonoBehaviourSingleton<PersistenceData>.Instance.GetTutorial(6))
 				{
 						TutorialBase tutorialToStart = MonoBehaviourSingleton<Holder>.Instance.GetTutororial(6);
-						MapLock mapLock = MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.mapLocks[2];
+						MapLock mapLock = MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.mapLocks[1];
 						if (mapLock.CanBeUnlocked())
 						{
 								GameObject pointerr = MonoBehaviourSingleton<Holder>.Instance.AddPointerArrow(MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnTownMage.gameObject, new Vector3(0f, 0f, 0f), -90f);
