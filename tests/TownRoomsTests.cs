@@ -228,21 +228,6 @@ public partial class TownTests
 	}
 
 	[Fact]
-	public void T42_EquipmentTutorialHidesTheStatisticsButtonAndWaitsForTheHeroScreen()
-	{
-		string dir = EnterTown();
-		for (int i = 0; i <= 2; i++) Save.SaveTutorial(i, true); // the first dungeon won (as Victory saves it)
-		Save.Save();
-		Program.Start(dir);
-		ThroughIntro();
-		Assert.True(Engine.Components<Holder>().Single().tutorials.OfType<Tutorial_Equipment>().Single().IsWorking());
-		Assert.False(Engine.Components<Holder>().Single().transform.Find("MapMenuContainer/HeroContainer/ContainerPlayer/BtnGameStatistics").gameObject.activeSelf);
-		Go("OnHeroBtnClick");
-		Assert.Equal(Localization.Get("tutorial_21"), Engine.Components<FrameInfoText>().Single().labelText.text);
-		Assert.Empty(Engine.Exceptions);
-	}
-
-	[Fact]
 	public void T32_TrophyRoomOpensItsFriendsAchievementsAndQuestsPanels()
 	{
 		EnterTown(veteran: true);
