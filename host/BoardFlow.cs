@@ -23,10 +23,7 @@ public class BoardHud : MonoBehaviour
 	public static string Hold((int x, int y) cell, float seconds)
 	{
 		if (Board.CellToScreen == null) return "no board on screen";
-		Input.SimulateTouch(Board.CellToScreen(cell), TouchPhase.Began);
-		Engine.RunSeconds(seconds);
-		Input.SimulateTouch(Board.CellToScreen(cell), TouchPhase.Ended);
-		Engine.Step();
+		Commands.Hold(Board.CellToScreen(cell), seconds);
 		return "held " + cell.x + "," + cell.y;
 	}
 }
@@ -59,13 +56,7 @@ public static partial class Scenes
 		level.BackToTownBtn = FlowButton(level, "BackToTownBtn", level.OnLevelStartCliked).gameObject;
 		Child<PushQuestionPopup>(holder, "PushQuestionPanel").gameObject.SetActive(false); // asked at the first chest started after its tutorial (T39)
 		// the hero statistics window (backpack's statistics button) and its buff icons, each opening the buff popup (B25)
-		var stats = Child<GameStatisticsContainer>(holder, "GameStatisticsContainer");
-		stats.itemPrefab = Engine.NewPrefab("GameStatsItem"); stats.itemPrefab.AddComponent<GameStatsItem>();
-		stats.parentContainer = Child<UIGrid>(stats, "Grid").gameObject;
-		stats.scrollView = Child<UIScrollView>(stats, "ScrollView");
-		stats.scrollView.verticalScrollBar = Child<UIProgressBar>(stats, "ScrollBar");
-		foreach (GameStatsType t in System.Enum.GetValues(typeof(GameStatsType))) // one row per statistic: its name, the save's count (T28)
-			stats.gameStatsInfos.Add(new GameStatsInfo { name = t.ToString(), statsType = t, infoTxt = t.ToString() });
+		var stats = StatisticsWindow(holder);
 		stats.buffsContainer = new GameObject("Buffs"); stats.buffsContainer.transform.SetParent(stats.transform, false);
 		foreach (BuffType t in System.Enum.GetValues(typeof(BuffType)).Cast<BuffType>().Where(t => t != BuffType.None))
 		{

@@ -135,14 +135,19 @@ public class Commands
 		return "dragged " + item + " onto " + surface + ", which holds " + (held == null ? "nothing" : held.GetComponent<GameItem>()?.item?.Id.ToString() ?? held.name);
 	}
 
-	/// A finger held on the middle of the screen for that long, then lifted (the intro's scenes are skipped so).
-	public static string HoldScreen(float seconds)
+	/// A finger held on a screen point for that long, then lifted.
+	public static void Hold(Vector2 point, float seconds)
 	{
-		var middle = new Vector2(Screen.width / 2, Screen.height / 2);
-		Input.SimulateTouch(middle, TouchPhase.Began);
+		Input.SimulateTouch(point, TouchPhase.Began);
 		Engine.RunSeconds(seconds);
-		Input.SimulateTouch(middle, TouchPhase.Ended);
+		Input.SimulateTouch(point, TouchPhase.Ended);
 		Engine.Step();
+	}
+
+	/// A finger held on the middle of the screen (the intro's scenes are skipped so).
+	static string HoldScreen(float seconds)
+	{
+		Hold(new Vector2(Screen.width / 2, Screen.height / 2), seconds);
 		return "held the screen " + seconds.ToString(CultureInfo.InvariantCulture) + " s";
 	}
 

@@ -43,13 +43,7 @@ public static partial class Scenes
 		var gui = holder.GetComponent<MainGUI>();
 		gui.playerHUD = Child(menu.containerHero.transform, "ContainerPlayer");
 		PlayerHud(gui, Child(gui.playerHUD.transform, "Portrait"));
-		var statistics = Child<GameStatisticsContainer>(holder.transform, "GameStatisticsContainer");
-		statistics.itemPrefab = Engine.NewPrefab("GameStatsItem");
-		statistics.itemPrefab.AddComponent<GameStatsItem>();
-		statistics.parentContainer = Child<UIGrid>(statistics.transform, "Grid").gameObject;
-		statistics.scrollView = ScrollWithBar(statistics.transform, "ScrollView");
-		foreach (GameStatsType t in System.Enum.GetValues(typeof(GameStatsType)))
-			statistics.gameStatsInfos.Add(new GameStatsInfo { name = t.ToString(), statsType = t, infoTxt = t.ToString() });
+		var statistics = StatisticsWindow(holder);
 		statistics.gameObject.SetActive(false);
 		Child<UIButton>(gui.playerHUD.transform, "BtnGameStatistics").onClick.Add(new EventDelegate(statistics.OnOpen));
 		// the backpack's quests button: the current dungeon's quests
@@ -82,6 +76,19 @@ public static partial class Scenes
 		for (int i = 0; i < count; i++)
 			Slot(logic.slotsContainer.transform, type + "Slot" + i, type, i, Item.TYPE.INVALID);
 		return logic;
+	}
+
+	/// The hero statistics window (the town's and the board's): one row per statistic, its name and the save's count (T28).
+	static GameStatisticsContainer StatisticsWindow(Component parent)
+	{
+		var stats = Child<GameStatisticsContainer>(parent.transform, "GameStatisticsContainer");
+		stats.itemPrefab = Engine.NewPrefab("GameStatsItem");
+		stats.itemPrefab.AddComponent<GameStatsItem>();
+		stats.parentContainer = Child<UIGrid>(stats.transform, "Grid").gameObject;
+		stats.scrollView = ScrollWithBar(stats.transform, "ScrollView");
+		foreach (GameStatsType t in System.Enum.GetValues(typeof(GameStatsType)))
+			stats.gameStatsInfos.Add(new GameStatsInfo { name = t.ToString(), statsType = t, infoTxt = t.ToString() });
+		return stats;
 	}
 
 	/// The quests list that the backpack's quests button opens (the town's and the board's): a row a quest of the current dungeon.
