@@ -16,6 +16,13 @@ public class ContainerPvPSummary : MonoBehaviour {
 	public UILabel			RightScore;
 	public UILabel			LeftScore;
 
+	/// In an online game the duel's end opens its summary (score, play again, back to town): true when it did.
+	public static bool OpenAtDuelsEnd(bool win) {
+		if (!MonoBehaviourSingleton<GameLogic>.Instance.IsOnlineGame()) return false;
+		MonoBehaviourSingleton<MainGUI>.Instance.GetComponentInChildren<ContainerPvPSummary>(true).OpenWindow(win);
+		return true;
+	}
+
 	public void OpenWindow(bool win) {
 		MonoBehaviourSingleton<GameLogic>.Instance.menuPvP.TourOff();
 		this.gameObject.SetActive(true);

@@ -19,12 +19,7 @@ public class GameOverScreen : MonoBehaviour
 
 	public void Open()
 	{
-		if (MonoBehaviourSingleton<GameLogic>.Instance.IsOnlineGame())
-		{
-			// a lost duel: its summary (score, play again, back to town) instead of the dungeon's
-			MonoBehaviourSingleton<MainGUI>.Instance.GetComponentInChildren<ContainerPvPSummary>(true).OpenWindow(false);
-			return;
-		}
+		if (ContainerPvPSummary.OpenAtDuelsEnd(false)) return; // a lost duel: its summary instead of the dungeon's
 		gameObject.SetActive(true);
 
 		DungeonSO dungeon = MonoBehaviourSingleton<GameLogic>.Instance.dungeon;

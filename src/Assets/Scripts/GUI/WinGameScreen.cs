@@ -21,12 +21,7 @@ public class WinGameScreen : MonoBehaviour
 
 	public void Open()
 	{
-		if (MonoBehaviourSingleton<GameLogic>.Instance.IsOnlineGame())
-		{
-			// a won duel: its summary (score, play again, back to town) instead of the dungeon's
-			MonoBehaviourSingleton<MainGUI>.Instance.GetComponentInChildren<ContainerPvPSummary>(true).OpenWindow(true);
-			return;
-		}
+		if (ContainerPvPSummary.OpenAtDuelsEnd(true)) return; // a won duel: its summary instead of the dungeon's
 		gameObject.SetActive(true);
 		ASingleton<GameManager>.Instance.lastDungeonState = (int)Declarations.DungeonState.Victory;
 
