@@ -183,7 +183,7 @@ public class TutorialTests
 		var summary = MonoBehaviourSingleton<MainGUI>.Instance.containerLevelSelect;
 		Assert.True(summary.gameObject.activeSelf); // the summary is open
 		Assert.Equal(3, Floor.Logic.dungeon.GetStarsCount()); // the dungeon's three quests done on the way
-		Assert.Equal(Localization.Get("tutorial_19"), Frame.labelText.text);
+		Assert.Equal("Each star opens a chest. Take all three rewards.", Frame.labelText.text);
 		Assert.False(summary.SummaryToTownBtn.activeSelf);
 		var noIcon = Resources.Load<SprItemsSet>("SpriteSets/Items/SprItemsSet").invalid;
 		foreach (var n in new[] { "OnCollectReward1", "OnCollectReward2", "OnCollectReward3" }) // the chests in turn, as the hand points
