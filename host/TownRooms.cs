@@ -49,10 +49,12 @@ public static partial class Scenes
 		// the backpack's quests button: the current dungeon's quests
 		Child<UIButton>(holder.backpackLogic.transform, "btnQuests").onClick.Add(new EventDelegate(QuestList(holder).OnOpen));
 
-		// the credits, scrolling up by themselves
+		// the credits (one label, its text the Localization row "credits"), scrolling up by themselves
 		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
 		var credits = Child<ScrollCreditsAnim>(settings.transform, "PopupCredits");
 		credits.scrollView = Child<UIScrollView>(credits.transform, "Scroll");
+		var creditsText = Child<UILabel>(credits.scrollView.transform, "LabelCredits").gameObject.AddComponent<UILocalize>();
+		creditsText.key = "credits";
 		credits.speedVec = new Vector3(0, 40f, 0);
 		credits.gameObject.SetActive(false);
 		settings.PopupCredits = credits.gameObject;

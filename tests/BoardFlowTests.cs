@@ -299,6 +299,7 @@ public class BoardFlowTests
 		var rows = Engine.Components<GameStatsItem>().ToDictionary(r => r.statsType);
 		Assert.Equal(System.Enum.GetValues(typeof(GameStatsType)).Length, rows.Count);
 		Assert.Equal(Save.GetStatisticValue(GameStatsType.StepsCount).ToString(), rows[GameStatsType.StepsCount].labelValue.text);
+		Assert.Equal("Steps taken", rows[GameStatsType.StepsCount].labelInfo.text);
 		Assert.True(Save.GetStatisticValue(GameStatsType.StepsCount) >= 2);
 		Assert.Empty(Engine.Exceptions);
 	}

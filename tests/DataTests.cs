@@ -61,4 +61,33 @@ public class DataTests
 		Assert.NotEmpty(biters);
 		Assert.All(biters, p => Assert.Equal(EnemyBeh.E_TYPE.CLOSE, p.attackType));
 	}
+
+	[Fact] // B73: the Sand Worm's card names its Charge (a skill id of its own; 30 is Silence's, which BuffIconElem reads)
+	public void SandWormsChargeHasItsOwnNameAndText()
+	{
+		Engine.Reset();
+		int charge = Resources.Load<EnemySkillsPresets>("EnemySkillsPresets").charge.id;
+		Assert.Contains(Resources.Load<EnemyPresetsManager>("EnemyPresetsManager").GetPreset(26).skillsPicks, k => k.id == charge);
+		Assert.Equal("Charge", Localization.Get("e_skill_name_" + charge));
+		Assert.Equal("Silence", Localization.Get("e_skill_name_30"));
+	}
+
+	[Fact] // T29, B129-B134: every tutorial frame says what it asks, in each language the settings offer (none falls back to English)
+	public void TutorialFramesHaveTheirTextInEveryLanguage()
+	{
+		Engine.Reset();
+		var keys = Resources.Load<TextAsset>("Localization").text.Split('\n').Select(l => l.Split(',')[0]).Where(k => k.StartsWith("tutorial_")).ToList();
+		var english = keys.ToDictionary(k => k, Localization.Get);
+		Assert.DoesNotContain(english.Values, t => t.StartsWith("Tutorial: step"));
+		var languages = new[] { "Polish [PL]", "German [DE]", "French [FR]", "Spanish [ES]", "Brazilian Portuguese [PT-BR]", "Japanese [JA]", "Korean [KO]", "Chinese Simplified [ZH-HANS]", "Russian [RU]" };
+		try
+		{
+			foreach (var language in languages)
+			{
+				Localization.language = language;
+				Assert.All(keys, k => Assert.NotEqual(english[k], Localization.Get(k)));
+			}
+		}
+		finally { Localization.language = "English [EN]"; }
+	}
 }

@@ -138,6 +138,10 @@ public partial class TownTests
 		Go("OnTownSettingsBtnClick");
 		Tap("SettingsContainer.OnCredits");
 		var scroll = Engine.Components<ScrollCreditsAnim>().Single().scrollView.transform;
+		Assert.StartsWith("Darkest Hunters\n", scroll.GetComponentInChildren<UILabel>().text); // the credits row
+		Tap("SettingsContainer.OnLanguages");
+		Tap("SettingsContainer.ClickPolish");
+		Assert.EndsWith("Dziękujemy za grę, łowco!", scroll.GetComponentInChildren<UILabel>().text);
 		float y = scroll.localPosition.y;
 		Engine.RunSeconds(2f);
 		Assert.True(scroll.localPosition.y > y);

@@ -148,4 +148,24 @@ public class TownTests2
 		Assert.Empty(AchievementsManager.Triggered);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // T29: Japanese, picked in the town's settings, shows in the first dungeon's window and is kept: the next start's first
+	// tutorial frame speaks it (the developer button skips the tutorials that keep a new player's settings locked)
+	public void T29_JapanesePickedInTheSettingsShowsAndIsKeptForTheNextStart()
+	{
+		string dir = Play.Start(cheats: true);
+		TownTests.ThroughIntro();
+		TownTests.Go("Hax_DisableTutorial");
+		TownTests.Go("OnTownSettingsBtnClick");
+		Tap("SettingsContainer.OnLanguages");
+		Tap("SettingsContainer.ClickJapan");
+		Tap("SettingsContainer.OnClose");
+		TownTests.Go("OnMapBtnClick");
+		Tap("LevelSelect.OnClick");
+		Assert.Equal("蜘蛛殺し", Engine.Components<UILabel>().First(l => l.name == "QuestTitle").text);
+		Program.Start(dir);
+		TownTests.ThroughIntro();
+		Assert.Equal("ようこそ、ハンター！この町は狩りの合間に帰ってくる、あなたの家です。", Engine.Components<FrameInfoText>().Single().labelText.text);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

@@ -12,6 +12,7 @@ public static class Localization
 	static int mColumn = 1;
 
 	/// The current language, by its column name (kept in PlayerPrefs "Language"); an unknown one reads the first language's column.
+	/// Setting it relocalizes the scene's UILocalize labels.
 	public static string language
 	{
 		get { Load(); return mLanguage; }
@@ -22,6 +23,7 @@ public static class Localization
 			PlayerPrefs.SetString("Language", value);
 			int i = mLanguages.IndexOf(value);
 			mColumn = i > 0 ? i : 1;
+			foreach (Object l in Object.FindObjectsOfType(typeof(UILocalize))) ((UILocalize)l).SendMessage("OnLocalize");
 		}
 	}
 
