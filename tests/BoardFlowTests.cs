@@ -272,12 +272,12 @@ public class BoardFlowTests
 	{
 		Play.Start();
 		for (int i = 0; i <= 12; i++) Save.SaveTutorial(i, true); // a hero past the first dungeon's tutorials
-		Play.EnterDungeon(0);
-		Skills.Turn(Cell.TYPE.T_ATTACK); // two red gems toward "Red Harvest"
+		Play.EnterDungeon(4);
+		Skills.Turn(Cell.TYPE.T_ATTACK); // two gems walked toward "Wanderer"
 		Press("btnMap");
 		var quests = Engine.Components<QuestItemContainer>();
 		Assert.Equal(3, quests.Count);
-		Assert.Equal("2 / 20", quests.Single(q => q.questId == 0).QuestProgressCounter.text);
+		Assert.Equal("2 / 50", quests.Single(q => q.questId == 13).QuestProgressCounter.text);
 		Assert.True(InputController.Instance.BlockDrag);
 		Press("ContinueToGameBtn");
 		Assert.False(Open<LevelSelectContainer>());
