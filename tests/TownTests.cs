@@ -56,6 +56,8 @@ public partial class TownTests
 		Assert.False(GameManager.Instance.isFirstTimeTownScene);
 		Assert.Contains(Engine.Components<UILabel>(), l => l.text == Localization.Get("tutorial_0") || l.name == "labelText");
 		Assert.False(Open<NoMoneyPopup>() || Open<ShopDiamondsPopup>() || Open<BuffPopup>() || Open<NoLoafsPopup>() || Open<VipPackPopup>());
+		Engine.RunSeconds(30f); // the intro's themes fade out under the menu's
+		Assert.Equal(new[] { "ThemeMenu" }, Engine.Components<AudioSource>().Where(a => a.isPlaying).Select(a => a.name));
 		Assert.Empty(Engine.Exceptions);
 	}
 

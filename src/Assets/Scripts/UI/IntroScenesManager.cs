@@ -72,6 +72,8 @@ public class IntroScenesManager : MonoBehaviourSingleton<IntroScenesManager>
 		menu.menuHudTop.SetActive(true);
 		menu.menuHudBottom.SetActive(true);
 		menu.OnTownBtnClick();
+		MonoBehaviourSingleton<SndManager>.Instance.ThemeSilence(SndManager.THEME_TYPE.INTRO);
+		MonoBehaviourSingleton<SndManager>.Instance.ThemeSilence(SndManager.THEME_TYPE.INTRO_MUSIC);
 		MonoBehaviourSingleton<SndManager>.Instance.PlayTheme(SndManager.THEME_TYPE.MENU, 1f);
 
 		isIntroOpen = false;
