@@ -176,6 +176,7 @@ public class TutorialTests
 	public void VictoryLeadsThroughTheStarChests()
 	{
 		Play.Start();
+		AchievementsManager.Triggered.Clear();
 		ReplayWin(Win, "tap LevelSelectContainer.OnCollectReward");
 		var tut = Tut<Tutorial_Victory>(); // the door the spider left: the dungeon is won
 		Assert.True(tut.IsWorking());
@@ -195,6 +196,10 @@ public class TutorialTests
 		}
 		Assert.True(summary.SummaryToTownBtn.activeSelf);
 		Assert.All(new[] { 0, 1, 2, tut.id }, id => Assert.True(Save.GetTutorial(id)));
+		// one note of the fifteen and three stars of the thirty: neither "all" achievement yet
+		Assert.True(Save.IsNoteUnlocked(1));
+		Assert.DoesNotContain(AchivementType.CollectAllNotes, AchievementsManager.Triggered);
+		Assert.DoesNotContain(AchivementType.CollectAllStars, AchievementsManager.Triggered);
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -702,7 +702,12 @@ public class PersistenceData : MonoBehaviourSingleton<PersistenceData>
 		{
 			Save();
 		}
-		if (value)
+		int allStars = 0;
+		foreach (DungeonSO dungeon in Resources.Load<DungeonsManager>("DungeonsManager").dungeons)
+		{
+			allStars += dungeon.GetQuestCount();
+		}
+		if (value && GetCompletedQuestsCount() >= allStars)
 		{
 			AchievementsManager.TriggerAchievement(AchivementType.CollectAllStars);
 		}

@@ -111,7 +111,8 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
             int id = cellToDestroy.customId;
 
             Holder.Instance.containerPopupNote.OpenPupupNote(id);
-            AchievementsManager.TriggerAchievement(AchivementType.CollectAllNotes);
+            if (MonoBehaviourSingleton<PersistenceData>.Instance.GetNotesUnlockedCount() >= 15)
+                AchievementsManager.TriggerAchievement(AchivementType.CollectAllNotes);
             SndManager.Instance.PlayMapSlide();
         }
         else
