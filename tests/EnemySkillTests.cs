@@ -125,7 +125,14 @@ public class EnemySkillEffectTests
 		var e = Fight.Spawn(26, 2, 0, typeof(ESkill_Charge));
 		Assert.NotNull(Fight.Skill<ESkill_Charge>(e));
 		var start = e.GetPos();
-		Assert.True(Fight.Until(() => Fight.Skill<ESkill_Charge>(e).result == 2 || e.GetPos() != start, 6));
+		var hero = Fight.HeroCell;
+		var was = new Vector2(hero.X, hero.Y);
+		bool pushed = false;
+		bool Pushed() { var now = new Vector2(hero.X, hero.Y); pushed |= (now - was).sqrMagnitude > 1; was = now; return pushed; }
+		Assert.True(Fight.Until(Pushed, 6)); // a round moved the hero further than its own step
+		Assert.NotEqual(start, e.GetPos());
+		Assert.Same(hero, Fight.Logic.BoardArr[hero.X, hero.Y]); // it stands on the board where it was pushed
+		Assert.True(Fight.Turn()); // and walks on from there
 		Assert.Empty(Engine.Exceptions);
 	}
 

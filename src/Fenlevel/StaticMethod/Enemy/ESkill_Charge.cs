@@ -223,10 +223,10 @@ public class ESkill_Charge : EnemySkillBase
         MonoBehaviourSingleton<GameLogic>.Instance.EnemyMan.EndEnemyMove(enemyBeh, x, y);
 
 
-        MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[destPlayerCell.X, destPlayerCell.Y] = playerCell;
         playerCell.ReplacePosition(destPlayerCell.X, destPlayerCell.Y);
         playerCell.transform.position = destPlayerCell.transform.position;
         MonoBehaviourSingleton<GameLogic>.Instance.DestroySilentlyCell(destPlayerCell);
+        MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[playerCell.X, playerCell.Y] = playerCell;
         destPlayerCell = null;
         destEnemyCell = null;
         this.fallowPoints.Clear();
