@@ -257,7 +257,8 @@ public static partial class Scenes
 			o.WriteLine(row.ToString());
 		}
 		foreach (var e in logic.EnemyMan.GetEnemies())
-			o.WriteLine("  enemy " + e.name + " id " + e.id + " at " + e.cell?.X + "," + e.cell?.Y + " hp " + e.live + "/" + e.liveMax + (e.wasKilled ? " (killed)" : ""));
+			o.WriteLine("  enemy " + e.name + " id " + e.id + " at " + e.cell?.X + "," + e.cell?.Y + " hp " + e.live + "/" + e.liveMax + (e.wasKilled ? " (killed)" : "")
+				+ (e.skillsInUse.Count > 0 ? "  skills " + string.Join(", ", e.skillsInUse.Select(s => s?.GetType().Name)) : ""));
 		foreach (var c in logic.BoardArr)
 			if (c != null && CellChar(c) == "o")
 				o.WriteLine("  object " + c.Type + " at " + c.X + "," + c.Y + (logic.generatorManager.FindGenerator(c) is GeneratorBeh g ? " charge " + g.lightLevel + "/3" : "")
