@@ -503,6 +503,27 @@ public class BoardFloorObjectsTests
 		NoErrors();
 	}
 
+	[Fact] // B42, B90: host/late.txt reaches Diablo's arena from the start and collects the orbs in turn; the yellow one blocks
+	// Armageddon, and the marks it had placed go with it (no meteor falls on them any more)
+	public void YellowOrbTakesArmageddonsMarks()
+	{
+		Play.Start(cheats: true);
+		var lines = System.IO.File.ReadAllLines(System.IO.Path.Combine(Resources.Root, "..", "..", "host", "late.txt"));
+		var commands = new Commands(System.IO.TextWriter.Null);
+		int i = 0;
+		for (; !lines[i].StartsWith("drag 30,6 31,6 32,6 33,6"); i++) commands.Run(lines[i]); // up to the chain onto the yellow orb
+		var diablo = Floor.Logic.diabloManager;
+		int Marks() => Engine.AllObjects.Count(o => o && o.activeInHierarchy && o.name == "Mark(Clone)");
+		Assert.True(diablo.YellowActive);
+		Assert.True(Marks() > 0);
+		commands.Run(lines[i]);
+		commands.Run("wait 8");
+		Assert.False(diablo.YellowActive);
+		Assert.True(diablo.boss.bossBeh.GetSkill<ArmagedonBoss>().Block);
+		Assert.Equal(0, Marks());
+		NoErrors();
+	}
+
 	[Fact] // B44: Dungeon1's first floor is dressed: a grass tile under every walkable cell, the background tiled with grass, and
 	// the level's three decorations (two grass ones, one custom) placed, turned and scaled as its DECOR entry says
 	public void FloorIsDressed()

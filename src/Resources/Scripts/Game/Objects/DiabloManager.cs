@@ -76,6 +76,7 @@ public class DiabloManager : MonoBehaviour
 			YellowActive = false;
 			if (boss && boss.bossBeh && boss.bossBeh.GetSkill<ArmagedonBoss>() != null)
 				boss.bossBeh.GetSkill<ArmagedonBoss>().Block = true;
+			ClearMarks();
 		}
 	}
 
