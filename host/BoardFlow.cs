@@ -1,7 +1,7 @@
 // The Board's flow UI (B10-B25): the HUD's settings button and the settings panel (restart, exit, map preview), the
 // map button and its level window (quests, continue, restart, exit), the level-up button, the hero statistics window
 // with its rows and buff icons, the enemy card; and holds (long presses):
-//   tap BoardHud.Press btnSettings     clicks the named button (its UIButton's onClick), as a tap on it
+//   tap BoardHud.Press btnSettings     taps the named button through UICamera (Commands.Press), as a finger on it
 //   tap BoardHud.HoldSkill 1           holds skill button 1 (NGUI OnPress) for a second: its item's popup
 //   hold x,y [seconds]                 keeps a touch on a board cell (default 1.2 s), then lifts it
 using System.Linq;
@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 
 public class BoardHud : MonoBehaviour
 {
-	public void Press(GameObject button) => button.SendMessage("OnClick");
+	public string Press(GameObject button) => Commands.Press(button);
 
 	public void HoldSkill(int slot)
 	{
@@ -49,6 +49,11 @@ public static partial class Scenes
 		// the map button: the level window (BuildBoardTutorials) as the pause overview, its quests' live progress (T12)
 		var level = gui.containerLevelSelect;
 		gui.btnMap = FlowButton(gui, "btnMap", level.ShowLevelSelecContainer);
+		// the HUD's buttons along the screen's top edge and the player's HUD (portrait, skill bar) along its bottom, away from the
+		// popups in the middle
+		gui.btnSettings.transform.localPosition = new Vector3(250, 550, 0);
+		gui.btnMap.transform.localPosition = new Vector3(-250, 550, 0);
+		gui.playerHUD.transform.localPosition = new Vector3(0, -550, 0);
 		level.RestartBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(level.OnRestartClicked));
 		level.SummaryToTownBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(level.OnLevelStartCliked)); // the victory summary's way to town
 		level.ContinueToGameBtn = FlowButton(level, "ContinueToGameBtn", level.CloseWindow).gameObject;

@@ -54,6 +54,12 @@ public static partial class Scenes
 		logic.magicManager = magic;
 
 		var gui = Add<MainGUI>("MainGUI");
+		// the full-screen block InputController raises while a popup is open: over the HUD, under the popups (their panels)
+		var block = Child<UIWidget>(gui, "blockGameplayFullScreen");
+		block.depth = 50;
+		block.gameObject.AddComponent<BoxCollider>().size = new Vector3(10000, 10000, 1);
+		block.gameObject.SetActive(false);
+		input.blockGameplayFullScreen = block.gameObject;
 		BuildBoardSkills(magic, gui);
 		var holder = Add<Holder>("Holder");
 		holder.backpackLogic = Backpack(holder);
@@ -121,6 +127,7 @@ public static partial class Scenes
 		foreach (var n in new[] { "Attack", "Health", "Mana" })
 		{
 			var drop = Child<OnDropLevelSurface>(lu, "Drop" + n);
+			drop.gameObject.AddComponent<BoxCollider>(); // the orb's drop lands on it
 			drop.glow = new GameObject("glow"); drop.glow.transform.SetParent(drop.transform, false);
 			drop.levelup = lu;
 			typeof(LevelUpContainer).GetField("Drop" + n).SetValue(lu, drop);
@@ -173,6 +180,12 @@ public static partial class Scenes
 			holder.containerPopupNote, holder.containerPopupMsg, holder.buffPopup, holder.noLoafsPopup, holder.enemyStatsContainer, holder.popupHelp, holder.vipPackPopup,
 			holder.blacksmithLogic, holder.blacksmithUpgradeLogic, gui.winGameScreen, gui.gameOverScreen, gui.levelupPopup, gui.levelupContainer, gui.containerLevelSelect, gui.settingsContainer })
 			if (c != null) c.gameObject.SetActive(false);
+		// the popups and the tutorials' overlay are drawn in panels above the HUD and its full-screen block
+		foreach (var c in new Component[] { holder.openChestPopup, holder.chestRewardWindow, holder.noMoneyPopup, holder.shopDiamondsPopup, holder.popupItemMagic,
+			holder.containerPopupNote, holder.containerPopupMsg, holder.buffPopup, holder.noLoafsPopup, holder.enemyStatsContainer, holder.popupHelp, holder.vipPackPopup,
+			gui.winGameScreen, gui.gameOverScreen, gui.levelupPopup, gui.levelupContainer, gui.containerLevelSelect, gui.settingsContainer, gui.PopupItem, holder.backpackLogic,
+			holder.overlayLayer.transform }.Concat(Engine.Components<QuestListContainer>(true)).Concat(Engine.Components<GameStatisticsContainer>(true)))
+			if (c != null && c.GetComponent<UIPanel>() == null) c.gameObject.AddComponent<UIPanel>().depth = 1;
 		// runtime references (a cell, an enemy, the PvP link) are empty in the scene: drop the blanks the fill gave them
 		var runtime = new[] { typeof(Cell), typeof(EnemyBeh), typeof(NetworkGameLogic), typeof(MagicSkill) };
 		foreach (var c in Engine.Components<MonoBehaviour>(true).Where(c => c.GetType().Assembly == typeof(GameLogic).Assembly))

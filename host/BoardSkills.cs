@@ -9,13 +9,13 @@ using UnityEngine.SceneManagement;
 
 public class SkillBar : MonoBehaviour
 {
-	public void Select(int slot) => Click(MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[slot].gameObject);
+	public string Select(int slot) => Click(MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[slot].gameObject);
 
-	public void Confirm(int slot) => Click(MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[slot].transform.Find("BtnActive").GetChild(0).gameObject);
+	public string Confirm(int slot) => Click(MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[slot].transform.Find("BtnActive").GetChild(0).gameObject);
 
-	public void Colour(string colour) => Click(MonoBehaviourSingleton<MainGUI>.Instance.uiMagicChangeColor.transform.Find("grid/" + colour).gameObject);
+	public string Colour(string colour) => Click(MonoBehaviourSingleton<MainGUI>.Instance.uiMagicChangeColor.transform.Find("grid/" + colour).gameObject);
 
-	static void Click(GameObject go) => go.SendMessage("OnClick");
+	static string Click(GameObject go) => Commands.Press(go);
 }
 
 public static partial class Scenes

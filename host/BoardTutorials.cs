@@ -14,6 +14,7 @@ public static partial class Scenes
 		var bp = holder.backpackLogic;
 		// the HUD's backpack button and the backpack's own buttons
 		var hud = Child(holder.transform, "TutorialButtons");
+		hud.transform.localPosition = new Vector3(250, -450, 0); // above the player's HUD
 		var gui = MonoBehaviourSingleton<MainGUI>.Instance;
 		var btnBackpack = FlowButton(gui.playerHUD.transform, "btnBackpack", () => bp.ToggleBackpack()).gameObject; // the hero's portrait
 		PlayerHud(gui, btnBackpack);

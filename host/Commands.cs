@@ -48,7 +48,8 @@ public class Commands
 		return new Vector3(v[0], v[1], v[2]);
 	}
 
-	/// A button wired to Component.Method, as an NGUI EventDelegate calls it: the first active component of that type
+	/// A tap on the button wired to Component.Method, through UICamera at that button's place (Press); a handler that no
+	/// scene button calls is called as an NGUI EventDelegate would, on the first active component of that type
 	/// (`Object/Component.Method`: the first one on or under the object of that name, e.g. one dungeon pin of the map).
 	public static string Tap(string target, string arg)
 	{
@@ -56,25 +57,67 @@ public class Commands
 		string typeName = target.Substring(slash + 1, dot - slash - 1), method = target.Substring(dot + 1), scope = slash < 0 ? null : target.Substring(0, slash);
 		var type = FindType(typeName);
 		if (type == null) return "no such component: " + typeName;
+		var button = arg == null ? WiredButton(type, method, scope) : null;
+		if (button != null)
+		{
+			if (Developer(method) && !ASingleton<GameManager>.Instance.cheatsEnabled) return "no developer buttons: cheats are off (--cheats)";
+			string refused = Press(button);
+			return refused ?? "tapped " + target;
+		}
 		var comp = Engine.Components<Component>().FirstOrDefault(c => type.IsInstanceOfType(c) && (scope == null || Under(c.transform, scope)));
 		if (comp == null) return "nothing on screen has " + typeName;
+		if (method == "OnClick" && (comp is UIButton || comp is UIToggle || comp is OnClickNGUI)) return Press(comp.gameObject) ?? "tapped " + target;
 		var m = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 			.Where(x => x.Name == method && x.GetParameters().Length <= (arg == null ? 0 : 1)).OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
 		if (m == null) return "no such handler: " + target;
-		if (Developer(m) && !ASingleton<GameManager>.Instance.cheatsEnabled) return "no developer buttons: cheats are off (--cheats)";
+		if (Developer(m.Name) && !ASingleton<GameManager>.Instance.cheatsEnabled) return "no developer buttons: cheats are off (--cheats)";
 		var ps = m.GetParameters();
 		object[] values = ps.Length == 0 ? new object[0] : new[] { Convert(arg, ps[0].ParameterType) };
 		if (ps.Length == 1 && values[0] == null) return "nothing on screen named " + arg;
-		try { m.Invoke(comp, values); }
+		object said;
+		try { said = m.Invoke(comp, values); }
 		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return "tap " + target + " failed: " + e.InnerException.Message; }
+		if (m.ReturnType == typeof(string)) return (string)said ?? "tapped " + target; // the HUD's and the skill bar's buttons, pressed through Press
 		Engine.Step();
 		return "tapped " + target;
 	}
 
+	/// The scene's button (UIButton, OnClickNGUI, UIToggle, shown or not) whose click calls that handler of a component of
+	/// that type (on or under `scope`); the shown one first.
+	static GameObject WiredButton(Type type, string method, string scope)
+	{
+		bool Calls(List<EventDelegate> list) => list.Any(d => d != null && d.methodName == method && type.IsInstanceOfType(d.target) && (scope == null || Under(d.target.transform, scope)));
+		var buttons = Engine.Components<UIButton>(true).Where(b => Calls(b.onClick)).Select(b => b.gameObject)
+			.Concat(Engine.Components<OnClickNGUI>(true).Where(b => Calls(b.onClick)).Select(b => b.gameObject))
+			.Concat(Engine.Components<UIToggle>(true).Where(t => Calls(t.onChange)).Select(t => t.gameObject)).ToList();
+		return buttons.FirstOrDefault(b => b.activeInHierarchy) ?? buttons.FirstOrDefault();
+	}
+
+	/// A finger's tap on the button, as NGUI's UICamera delivers it: a hidden button or a disabled one (isEnabled off, its
+	/// collider off) does nothing, and what lies on top at its place (a lock, a full-screen block, a popup's backdrop)
+	/// takes the touch; else the button gets its click and a frame runs. Null when it reached the button, else the refusal.
+	public static string Press(GameObject button)
+	{
+		if (!button.activeInHierarchy) return "refused: " + button.name + " is hidden (not on screen)";
+		var b = button.GetComponent<UIButton>();
+		var click = button.GetComponent<OnClickNGUI>();
+		if ((b != null && (!b.isEnabled || !b.enabled)) || (click != null && (!click.isEnabled || !click.enabled)))
+			return "refused: " + button.name + " is disabled";
+		var col = button.GetComponent<Collider>();
+		if (col == null || !col.enabled) return "refused: " + button.name + " is disabled (its collider is off)";
+		var took = UICamera.Touch(button);
+		if (took != button) return "refused: the touch on " + button.name + " went to " + (took == null ? "nothing" : Path(took));
+		button.SendMessage("OnClick");
+		Engine.Step();
+		return null;
+	}
+
+	static string Path(GameObject go) => go.transform.parent == null ? go.name : go.transform.parent.name + "/" + go.name;
+
 	/// A developer button's handler (HAX_/Hax_/Hack_, the settings' diamonds): the game shows those buttons only with
 	/// GameManager.cheatsEnabled (GameManager.SetCheats).
-	static bool Developer(MethodInfo m) =>
-		m.Name.StartsWith("hax_", StringComparison.OrdinalIgnoreCase) || m.Name.StartsWith("Hack_") || m.Name == nameof(SettingsContainer.OnAddMoney);
+	static bool Developer(string m) =>
+		m.StartsWith("hax_", StringComparison.OrdinalIgnoreCase) || m.StartsWith("Hack_") || m == nameof(SettingsContainer.OnAddMoney);
 
 	static bool Under(Transform t, string name)
 	{
@@ -123,14 +166,17 @@ public class Commands
 	}
 
 	/// Drag and drop in the UI, as NGUI's UICamera feeds it: the draggable on or under the object of that name (or the
-	/// item of that id) is picked up and let go over the named surface.
+	/// item of that id) is picked up and let go at the named surface's place, where what takes the touch gets the drop.
 	public static string DragOnto(string item, string surface)
 	{
 		var go = Engine.Components<UIDragDropItem>().FirstOrDefault(d => Under(d.transform, item) || d.GetComponent<GameItem>()?.item?.Id.ToString() == item);
 		var target = GameObject.Find(surface);
 		if (go == null || target == null) return "nothing on screen named " + (go == null ? item : surface);
-		UICamera.Drag(go.gameObject, target, target.transform.position - go.transform.position);
+		var under = UICamera.Drag(go.gameObject, target, target.transform.position - go.transform.position);
 		Engine.Step();
+		if (under != target)
+			return "refused: the drop on " + surface + " went to " + (under == null ? "nothing" : Path(under))
+				+ (target.GetComponent<Collider>()?.enabled == true ? "" : " (" + surface + "'s collider is off)");
 		var held = target.GetComponentInChildren<UIDragDropItem>();
 		return "dragged " + item + " onto " + surface + ", which holds " + (held == null ? "nothing" : held.GetComponent<GameItem>()?.item?.Id.ToString() ?? held.name);
 	}

@@ -15,6 +15,16 @@ public static partial class Scenes
 		SceneManager.RegisterSceneBuilder("Town", BuildTown);
 		SceneManager.RegisterSceneBuilder("Board", BuildBoard);
 		SceneManager.RegisterSceneBuilder("Outro", BuildOutro);
+		SceneManager.sceneLoaded -= ButtonColliders;
+		SceneManager.sceneLoaded += ButtonColliders;
+	}
+
+	/// NGUI's buttons and toggles take touches through their colliders: each one of the scene (and of its prefabs) carries
+	/// one, as the scene's do.
+	static void ButtonColliders(Scene s, LoadSceneMode m)
+	{
+		foreach (var b in Engine.Components<UIButton>(true).Cast<Component>().Concat(Engine.Components<UIToggle>(true)).Concat(Engine.Components<OnClickNGUI>(true)))
+			if (b.GetComponent<Collider>() == null) b.gameObject.AddComponent<BoxCollider>();
 	}
 
 	/// The sound manager: its SfxAnchor, and its music and ambience sources, which loop as the scenes' do.

@@ -61,17 +61,21 @@ public static partial class Scenes
 		for (int i = 0; i < 3; i++)
 			shop.itemsShopTimeSlots.Add(Child<ItemShopTime>(shop.transform, "ItemShopTime" + i));
 		menu.containerMage = Child<MageContainer>(m, "MageContainer").gameObject;
+		menu.containerMage.AddComponent<BoxCollider>(); // the mage's backdrop (a drop beside the magic slots falls on it)
 		var baker = Child<BakerContainer>(m, "BakerContainer");
 		menu.containerBaker = baker.gameObject;
 		baker.loafContainer = Child<LoafsContainer>(baker.transform, "LoafsContainer");
-		baker.fbTxt = Child<UILabel>(Child(baker.transform, "BtnFacebook").transform, "fbTxt"); // refreshFB hides the like button once liked
-		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo");
+		baker.fbTxt = Child<UILabel>(FlowButton(baker, "BtnFacebook", baker.OnFBClick), "fbTxt"); // refreshFB hides the like button once liked
+		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo"); // off while the loaves are full
+		baker.loafContainer.btnWatchAdGo.GetComponent<UIButton>().onClick.Add(new EventDelegate(baker.loafContainer.OnWatchAd));
+		baker.loafContainer.btnDiamondsGo.GetComponent<UIButton>().onClick.Add(new EventDelegate(baker.loafContainer.OnUseDiamonds));
 		var tavern = Child<TavernContainer>(m, "TavernContainer");
 		menu.containerTawern = tavern.gameObject;
 		tavern.characterItemsContainer = Child(tavern.transform, "CharacterItems");
 		for (int i = 0; i < 4; i++)
 			Child<SelectHeroTavern>(tavern.characterItemsContainer.transform, "Hero" + i).heroID = i;
 		menu.containerHero = Child<HeroContainer>(m, "HeroContainer").gameObject;
+		menu.containerHero.AddComponent<BoxCollider>(); // the hero screen's backdrop (a drop beside its slots falls on it)
 		menu.containerSettings = Child<SettingsContainer>(m, "SettingsContainer").gameObject;
 		menu.containerTrophy = Child<TrophyContainer>(m, "TrophyContainer").gameObject;
 		menu.containerTalk = Child<DialogBox>(m, "ContainerTalk").gameObject;
@@ -92,10 +96,12 @@ public static partial class Scenes
 			["btnTrophy"] = "OnTownTrophyBtnClick", ["btnHero"] = "OnHeroBtnClick", ["btnMap"] = "OnMapBtnClick", ["btnTown"] = "OnTownBtnClick",
 			["btnTownBlacksmith"] = "OnTownBlacksmithBtnClick", ["btnTownShop"] = "OnTownShopBtnClick", ["btnTownMage"] = "OnTownMageBtnClick",
 			["btnTownBaker"] = "OnTownBakerBtnClick", ["btnTownTawern"] = "OnTownTawernBtnClick", ["btnTownKing"] = "OnTownKingBtnClick" };
+		int barPlace = 0; // the bar's buttons side by side along the screen's bottom edge (a tutorial's lock covers only its own)
 		foreach (var f in typeof(ContainerMapMenuLogic).GetFields())
 			if (f.FieldType == typeof(UIButton))
 			{
 				var b = Child<UIButton>(menu.menuHudBottom.transform, f.Name);
+				b.transform.localPosition = new Vector3(-600 + 100 * barPlace++, -500, 0);
 				b.gameObject.AddComponent<UIWidget>(); // its sprite (the tutorials draw their pointers above its depth)
 				b.gameObject.AddComponent<UIToggle>();
 				b.gameObject.AddComponent<BoxCollider>();
@@ -195,14 +201,16 @@ public static partial class Scenes
 		Show.Views.Add(PrintPurse);
 		TownRooms(holder, menu);
 		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
-		Intro(root);
+		Intro(root, menu);
 		Ambience();
 	}
 
 	/// T43: the intro's scenes (blank placeholders: the art is not in src), played one after another unless held to skip.
-	static void Intro(Transform root)
+	static void Intro(Transform root, ContainerMapMenuLogic menu)
 	{
 		var intro = Child<IntroScenesManager>(root, "IntroScenesManager");
+		menu.tapToPlay = FlowButton(intro, "TapToPlay", intro.TapToPlay).gameObject; // shown once the scenes are over
+		menu.tapToPlay.SetActive(false);
 		for (int i = 1; i <= 3; i++)
 		{
 			intro.introScenes.Add(Child(intro.transform, "IntroScene" + i));
@@ -308,7 +316,7 @@ public static partial class Scenes
 		frame.AddComponent<FrameInfoText>();
 		holder.prefabFrameInfoText = frame;
 		var lockElem = Engine.NewPrefab("LockElem");
-		lockElem.AddComponent<UIWidget>();
+		lockElem.AddComponent<UIWidget>().depth = 100; // drawn over the button it locks
 		lockElem.AddComponent<BoxCollider>();
 		lockElem.AddComponent<LockItem>();
 		holder.prefabLockElem = lockElem;
@@ -478,7 +486,7 @@ public static partial class Scenes
 		win.chestsClose = new Sprite[3];
 		for (int i = 0; i < 3; i++)
 		{
-			win.chestItems[i] = Child<UI2DSprite>(win.transform, "Chest" + i).gameObject;
+			win.chestItems[i] = Child<UI2DSprite>(Child(win.transform, "ChestFrame" + i).transform, "Chest" + i).gameObject; // a frame each (Tutorial_Victory switches its colliders)
 			win.chestItems[i].AddComponent<Animator>();
 			win.chestRewardIcons[i] = Child(win.chestItems[i].transform, "RewardIcon");
 			win.stars[i] = Child(win.transform, "Star" + i);

@@ -24,9 +24,7 @@ public class BoardFlowTests
 	public void PlayFromTheMapEntersTheFirstFloorAndAMoveSpendsBread()
 	{
 		Play.Start(cheats: true);
-		Engine.RunSeconds(3.5f);
-		Tap("IntroScenesManager.TapToPlay");
-		Engine.RunSeconds(2f);
+		TownTests.ThroughIntro();
 		Tap("ContainerMapMenuLogic.Hax_DisableTutorial"); // as board.txt: the gameplay tutorial is its own job (B128)
 		Engine.RunSeconds(2f);
 		Tap("ContainerMapMenuLogic.OnMapBtnClick");
@@ -309,9 +307,7 @@ public class BoardFlowTests
 	public void DeveloperButtonsReachTheGolemWhoseGeneratorBlowsTheHerosZone()
 	{
 		Play.Start(cheats: true);
-		Engine.RunSeconds(3.5f);
-		Tap("IntroScenesManager.TapToPlay");
-		Engine.RunSeconds(2f);
+		TownTests.ThroughIntro();
 		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
 		Engine.RunSeconds(2f);
 		Tap("ContainerMapMenuLogic.OnMapBtnClick");

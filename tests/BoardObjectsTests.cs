@@ -10,7 +10,7 @@ public class BoardFloorObjectsTests
 	/// entrance; the hero gets a big purse of health.
 	static GameLogic Enter(int dungeon, int floor, params int[] magicIds)
 	{
-		Play.Start();
+		Play.Start(cheats: true);
 		if (magicIds.Length > 0) Skills.Equip(magicIds);
 		for (int i = 0; i <= 12; i++) MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(i, true); // a hero past the tutorials
 		Play.EnterDungeon(dungeon, floor);

@@ -14,7 +14,7 @@ public static class Skills
 	/// dungeon made of the CSV with game enemy presets (id at x,y) and waits for MagicManager to pick the skills.
 	public static void Enter(string csv, int[] magicIds, params (int x, int y, int id)[] enemies)
 	{
-		Play.Start();
+		Play.Start(cheats: true);
 		Equip(magicIds);
 		var dungeon = Floor.Dungeon(Cell.ENVIROTYPE.E_GRASS, csv);
 		var presets = Resources.Load<EnemyPresetsManager>("EnemyPresetsManager");
@@ -27,10 +27,13 @@ public static class Skills
 
 	public static void Enter(params int[] magicIds) => Enter(Room, magicIds);
 
-	/// In the started game's town: the magic items, researched, dragged from the mage's list onto magic slots 2...
+	/// In the started game's town (started with cheats): the tutorials' locks taken off by the developer button, then the
+	/// magic items, researched, dragged from the mage's list onto magic slots 2...
 	public static void Equip(params int[] magicIds)
 	{
-		Engine.RunSeconds(3.5f); // the loading scene, then the town
+		TownTests.ThroughIntro();
+		Play.Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
+		Engine.RunSeconds(2f); // the town reloads, without the intro
 		foreach (var id in magicIds) MonoBehaviourSingleton<PersistenceData>.Instance.SetMagicUnlocked(id, true, false);
 		TownTests.Go("OnTownMageBtnClick");
 		Play.Tap("MageContainer.MageShowShop");

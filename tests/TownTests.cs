@@ -12,12 +12,12 @@ public partial class TownTests
 
 	/// Start, wait out the loading scene, play through the intro (first visit: the first tutorial starts).
 	/// A veteran has done the town tutorials: the town opens with its whole HUD.
-	internal static string EnterTown(bool veteran = false)
+	internal static string EnterTown(bool veteran = false, bool cheats = false)
 	{
 		AdNetwork.LoadAds(0);
 		AchievementsManager.Triggered.Clear();
 		iOSBasicPlugin.Internet = false;
-		string dir = Play.Start();
+		string dir = Play.Start(cheats);
 		ThroughIntro();
 		if (veteran)
 		{
@@ -26,6 +26,16 @@ public partial class TownTests
 			Program.Start(dir);
 			ThroughIntro();
 		}
+		return dir;
+	}
+
+	/// A new player's town whose tutorials (their locks on the town's buttons) the developer button turned off (--cheats),
+	/// as town.txt goes.
+	internal static string EnterTownWithoutTutorials()
+	{
+		string dir = EnterTown(cheats: true);
+		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
+		Engine.RunSeconds(2f); // the town reloads, without the intro
 		return dir;
 	}
 
@@ -45,6 +55,16 @@ public partial class TownTests
 	}
 
 	internal static bool Open<T>() where T : Component => Engine.Components<T>().Any();
+
+	[Fact] // a tap is a touch (UICamera): in Tutorial_EnterMap's first frame the mage's button lies under its lock, which takes it
+	public void ATapOnALockedButtonIsTakenByItsLock()
+	{
+		EnterTown();
+		Assert.Equal("refused: the touch on btnTownMage went to btnTownMage/LockElem(Clone)", Commands.Tap("btnTownMage/UIButton.OnClick", null));
+		Engine.RunSeconds(2f);
+		Assert.False(Open<MageContainer>());
+		Assert.Empty(Engine.Exceptions);
+	}
 
 	[Fact]
 	public void T01_StartReachesTownWithFreshSaveAndFirstTutorial()
@@ -82,7 +102,7 @@ public partial class TownTests
 	[Fact]
 	public void T07_BottomButtonsFlyTheCameraAndOpenTheRooms()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		Assert.Equal(Vector2.zero, Camera2D);
 		Go("OnTownBakerBtnClick");
 		Assert.True(Open<BakerContainer>());
@@ -103,7 +123,7 @@ public partial class TownTests
 		string dir = EnterTown(veteran: true);
 		Go("OnTownBakerBtnClick");
 		Tap("BakerContainer.OnFBClick");
-		Tap("BakerContainer.OnFBClick"); // liked already: nothing more
+		Assert.Equal("refused: BtnFacebook is hidden (not on screen)", Commands.Tap("BakerContainer.OnFBClick", null)); // liked already
 		Assert.Equal(Declarations.FB_PRICE, Stats.StatsDiamonds);
 		Assert.False(Engine.Components<BakerContainer>().Single().fbTxt.gameObject.activeInHierarchy);
 		Program.Start(dir);
@@ -116,7 +136,7 @@ public partial class TownTests
 	[Fact]
 	public void T15_BakerSellsBreadForDiamondsAndForAWatchedAdOnly()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		Save.SaveData.breadCount = 10;
 		Stats.StatsDiamonds = 30;
 		Go("OnTownBakerBtnClick");
@@ -141,7 +161,7 @@ public partial class TownTests
 	[Fact]
 	public void T10_MapUnlocksTheFirstDungeonOnlyUntilTheTutorialLevelIsDone()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		Go("OnMapBtnClick");
 		Assert.False(Pin(0).IsLocked());
 		Assert.True(Pin(1).IsLocked()); // gated by tutorial 2
@@ -153,7 +173,7 @@ public partial class TownTests
 	[Fact]
 	public void T11_T16_DungeonWindowShowsQuestsAndStartLoadsTheBoardOrAsksForBread()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		Go("OnMapBtnClick");
 		Tap("LevelSelect.OnClick");
 		var dungeon = GameManager.Instance.currentDungeon;
@@ -174,7 +194,7 @@ public partial class TownTests
 	[Fact]
 	public void T18_T19_ChestShopSellsASilverChestForDiamondsAndItsRewardsAreGranted()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		Go("OnChestsShopClick");
 		Tap("BuyChest.OnClickChest"); // the silver chest (70002)
 		Tap("OpenChestPopup.OnBuy"); // no diamonds: the diamond shop opens, nothing is given
@@ -196,7 +216,7 @@ public partial class TownTests
 	[Fact]
 	public void T34_T35_UnpaidPurchasesGrantNoDiamondsAndNoVip()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		iOSBasicPlugin.Internet = true;
 		UM_InAppPurchaseManager.TestSetPurchased(DeclarationsIAP.IAP_MEDIUMPACK); // the store says paid; the receipt never validates
 		Go("OnDiamondsShopClick");
@@ -238,7 +258,7 @@ public partial class TownTests
 	[Fact]
 	public void T06_T29_T30_SettingsSilenceMusicSaveSoundAndRestartWipesTheSave()
 	{
-		string dir = EnterTown();
+		string dir = EnterTownWithoutTutorials();
 		var menuTheme = SndManager.Instance.ThemeMenu;
 		Assert.True(menuTheme.isPlaying);
 		Assert.Equal(1f, menuTheme.volume);
@@ -253,10 +273,12 @@ public partial class TownTests
 		Tap("SettingsContainer.OnSound");
 		Tap("SettingsContainer.OnLanguages");
 		Tap("SettingsContainer.ClickPolish");
-		Program.Start(dir);
+		Program.Start(dir, cheats: true);
 		Assert.False(Save.SaveData.Sfx);
 		ThroughIntro();
 		Assert.Equal("Polish [PL]", Localization.language); // kept for the next start
+		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
+		Engine.RunSeconds(2f);
 		Stats.StatsMoney = 500;
 		Save.Save();
 		Go("OnTownSettingsBtnClick");
@@ -287,7 +309,7 @@ public partial class TownTests
 	[Fact]
 	public void T25_TavernSellsAHeroForDiamondsAndPicksIt()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		Go("OnTownTawernBtnClick");
 		Tap("TavernContainer.TavernShowShop");
 		Engine.Components<SelectHeroTavern>().Single(h => h.heroID == 1).OnSelectHeroClicked(); // the Huntress, 100 diamonds
@@ -307,7 +329,7 @@ public partial class TownTests
 	[Fact]
 	public void T17_ShopOffersTimedItemsAndSellsOneForGold()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		Go("OnTownShopBtnClick");
 		Tap("ShopContainer.ShopShowShop");
 		var offers = Save.SaveData.itemsShopTimeDatas;
@@ -329,7 +351,7 @@ public partial class TownTests
 	[Fact]
 	public void T13_T14_CompletedQuestsGiveExpStarsAndAStarChestOnce()
 	{
-		EnterTown();
+		EnterTownWithoutTutorials();
 		Go("OnMapBtnClick");
 		Tap("LevelSelect.OnClick");
 		var presets = Resources.Load<QuestPresetsSO>("QuestPresetsSO");

@@ -133,10 +133,10 @@ public class TownTests2
 	{
 		TownTests.EnterTown(veteran: true);
 		TownTests.Go("OnHeroBtnClick");
-		TownTests.TapItem(10047);
 		var data = TownTests.Data(10047);
 		(data.level, data.itemCount) = (1, 100);
 		Stats.StatsMoney = 100000;
+		TownTests.TapItem(10047); // its popup's rank button is on: the rank-up can be paid
 		Tap("PopupItem.OnRankUp");
 		Assert.Equal(2, data.level);
 		Assert.Equal(new[] { AchivementType.UpgradeItemToLvl3 }, AchievementsManager.Triggered);

@@ -1,4 +1,5 @@
-// Stands in for NGUI's UICamera: the UI camera, the object under the pointer, and the drag-and-drop input (driven by the start or a test).
+// Stands in for NGUI's UICamera: the UI camera, the object under the pointer (a raycast against the colliders that are on,
+// the one drawn on top taking the touch), and the drag-and-drop input (driven by the start or a test).
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -18,17 +19,52 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
-	/// Drags go by delta and drops it on surface, sending the messages NGUI's input sends:
-	/// OnDragStart and OnDrag to the dragged object, OnDrop(dragged) to the surface, then OnDragEnd.
-	public static void Drag(GameObject go, GameObject surface, Vector2 delta)
+	/// The depth NGUI sorts touches by: the object's widget depth, above those of lower panels (its panel's depth * 1000).
+	public static int RaycastDepth(GameObject go)
+	{
+		UIWidget w = go.GetComponent<UIWidget>();
+		UIPanel p = go.GetComponentInParent<UIPanel>();
+		return (p != null ? p.depth * 1000 : 0) + (w != null ? w.depth : 0);
+	}
+
+	/// A touch at target's place, through the UI camera: of the colliders there that are on (on active objects), one of a
+	/// higher depth lies on top and takes it (a lock on a button, a full-screen block, a popup's backdrop); else target
+	/// takes it if its own collider is on, else what lies beneath it (the nearest of its parents hit: its panel's backdrop),
+	/// else nothing. The start lays out only the places that matter, so colliders of one depth at one place stand side by
+	/// side. Sets hoveredObject.
+	public static GameObject Touch(GameObject target)
+	{
+		Camera cam = mainCamera;
+		Ray ray = cam.ScreenPointToRay(cam.WorldToScreenPoint(target.transform.position));
+		int own = RaycastDepth(target), topDepth = int.MinValue;
+		GameObject top = null;
+		var hits = new System.Collections.Generic.HashSet<GameObject>();
+		foreach (RaycastHit hit in Physics.RaycastAll(ray))
+		{
+			GameObject go = hit.collider.gameObject;
+			hits.Add(go);
+			int d = RaycastDepth(go);
+			if (go != target && d > topDepth) { top = go; topDepth = d; }
+		}
+		Transform under = target.transform;
+		while (under != null && !hits.Contains(under.gameObject)) under = under.parent;
+		hoveredObject = topDepth > own ? top : under != null ? under.gameObject : null;
+		return hoveredObject;
+	}
+
+	/// Drags go by delta and drops it at surface's place, sending the messages NGUI's input sends:
+	/// OnDragStart and OnDrag to the dragged object, OnDrop(dragged) to what takes the touch there (Touch), then OnDragEnd.
+	/// Returns what took the drop.
+	public static GameObject Drag(GameObject go, GameObject surface, Vector2 delta)
 	{
 		draggedObject = go;
 		go.SendMessage("OnDragStart");
-		hoveredObject = surface;
 		GameObject dragged = draggedObject;
 		dragged.SendMessage("OnDrag", delta);
-		if (surface != null) surface.SendMessage("OnDrop", dragged);
+		GameObject under = surface != null ? Touch(surface) : null;
+		if (under != null) under.SendMessage("OnDrop", dragged);
 		dragged.SendMessage("OnDragEnd");
 		draggedObject = null;
+		return under;
 	}
 }
