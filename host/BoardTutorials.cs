@@ -53,6 +53,7 @@ public static partial class Scenes
 		settings.immortalToggle = Child<UIToggle>(Child(settings.transform, "ButtonsContainer").transform, "ToggleImmortal");
 		settings.immortalToggle.gameObject.AddComponent<BoxCollider>();
 		settings.immortalToggle.onChange.Add(new EventDelegate(settings.OnImmortal));
+		SettingsToggles(settings);
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
 		foreach (var t in holder.tutorials)
 		{

@@ -151,6 +151,7 @@ public static partial class Scenes
 		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
 		settings.RestartGameQuestion = Child<RestartGameQuestion>(settings.transform, "RestartGameQuestion");
 		settings.RestartGameQuestion.gameObject.SetActive(false);
+		SettingsToggles(settings);
 
 		ChestPopups(holder, menu, m);
 		// the Holder's popups start closed; the code that needs one opens it
@@ -264,6 +265,15 @@ public static partial class Scenes
 			if (n.StartsWith("icon") || n == "Icon" || n == "ItemIcon") Child<UI2DSprite>(go.transform, n);
 			else Child<UILabel>(go.transform, n);
 		return go;
+	}
+
+	/// The settings' sound and music toggles (the town's and the board's), each calling its handler when a tap flips it (T06).
+	static void SettingsToggles(SettingsContainer settings)
+	{
+		settings.soundToggle = Child<UIToggle>(settings.transform, "ToggleSound");
+		settings.soundToggle.onChange.Add(new EventDelegate(settings.OnSound));
+		settings.musicToggle = Child<UIToggle>(settings.transform, "ToggleMusic");
+		settings.musicToggle.onChange.Add(new EventDelegate(settings.OnMusic));
 	}
 
 	/// The chest shop (silver, gold, amethyst), the chest popup and the reward window.

@@ -263,13 +263,10 @@ public partial class TownTests
 		Assert.True(menuTheme.isPlaying);
 		Assert.Equal(1f, menuTheme.volume);
 		Go("OnTownSettingsBtnClick");
-		var settings = Engine.Components<SettingsContainer>().Single();
-		settings.musicToggle.value = false;
-		Tap("SettingsContainer.OnMusic");
+		Tap("SettingsContainer.OnMusic"); // its toggle flips off, then calls OnMusic
 		Engine.RunSeconds(1f);
 		Assert.Equal(0f, menuTheme.volume);
 		Assert.False(Save.SaveData.Music);
-		settings.soundToggle.value = false; // the toggle flips, then calls OnSound
 		Tap("SettingsContainer.OnSound");
 		Tap("SettingsContainer.OnLanguages");
 		Tap("SettingsContainer.ClickPolish");
