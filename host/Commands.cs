@@ -141,7 +141,7 @@ public class Commands
 	/// A cell that is not on the board on screen, said so (null when all are on it).
 	static string OffBoard(IEnumerable<(int x, int y)> cells)
 	{
-		var board = MonoBehaviourSingleton<GameLogic>.Instance?.BoardArr;
+		var board = UnityEngine.Object.FindObjectOfType<GameLogic>()?.BoardArr; // not the singleton's Instance: it would make one in the Town
 		if (Board.CellToScreen == null || board == null) return "no board on screen";
 		foreach (var (x, y) in cells)
 			if (x < 0 || y < 0 || x >= board.GetLength(0) || y >= board.GetLength(1)) return "no cell " + x + "," + y + " on this board";
