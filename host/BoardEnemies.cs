@@ -36,6 +36,11 @@ public static partial class Scenes
 		logic.diabloManager = diablo; diablo.gameLogic = logic;
 		diablo.prefabMeteor = Engine.NewPrefab("Meteor"); diablo.prefabMeteor.AddComponent<MeteorBeh>();
 		diablo.prefabMark = Engine.NewPrefab("Mark"); diablo.prefabMark.AddComponent<SpriteRenderer>();
+		// B61 the slime over the hero (ESkill_Slime): closed until Open; its close clip's event (CloseEvent) hides it
+		logic.slime = Add<Slime>("Slime");
+		logic.slime.anim = logic.slime.gameObject.AddComponent<Animator>();
+		var closed = logic.slime.gameObject.AddComponent<ClipEvent>(); closed.state = "Anim_SlimeClose"; closed.method = "CloseEvent";
+		logic.slime.gameObject.SetActive(false);
 		// rock floors' rain (a ParticleSystem with a splash child) and thunder
 		logic.rain = Add<RainEffect>("RainEffect");
 		logic.rain.RainPrefab = Engine.NewPrefab("Rain");

@@ -281,6 +281,8 @@ public static partial class Scenes
 		if (diablo.boss != null) // Diablo's arena: the orb that can be collected now, the meteor marks
 			o.WriteLine("  arena: active orb " + (diablo.GreenActive ? "green" : diablo.RedActive ? "red" : diablo.BlueActive ? "blue" : diablo.YellowActive ? "yellow" : "none")
 				+ ", meteor marks " + Engine.AllObjects.Count(m => m && m.activeInHierarchy && m.name == "Mark(Clone)"));
+		if (logic.slime != null && logic.slime.gameObject.activeInHierarchy) // B61 the slime over the board
+			o.WriteLine("  slime over the board: " + (logic.slime.IsOpen() ? "open, " + logic.slime.turnsDuration + " more turns" : "closing"));
 		foreach (var c in logic.BoardArr)
 			if (c != null)
 				foreach (var e in c.cellEffects.Where(e => e != null))
