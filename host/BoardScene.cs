@@ -230,6 +230,8 @@ public static partial class Scenes
 		cell.Mark = Child<SpriteRenderer>(cell, "Mark").gameObject;
 		cell.Level = Child<SpriteRenderer>(cell, "Level").gameObject; // the level badge (sorted above a boss as it lands)
 		Child<TextMesh>(cell.Level.transform, "LevelText"); // an enemy's level
+		var embers = Child<ParticleSystem>(cell, "Particles"); // the cell's own particles, kept on while a chimera statue's breath is off
+		embers.gameObject.AddComponent<ParticleSystemRenderer>(); // (ChimeraBeh.ChangeLayer re-sorts them)
 		return go;
 	}
 
