@@ -23,6 +23,7 @@ public static partial class Scenes
 		var btnStatistics = FlowButton(bp, "btnStatistics", null).gameObject;
 		var btnLevelUp = FlowButton(hud.transform, "btnLevelUp", null).gameObject;
 		var dragArea = Child(bp.transform, "DragItemsArea"); dragArea.AddComponent<BoxCollider>();
+		bp.gameObject.AddComponent<BoxCollider>(); // the backpack's backdrop: a drop on a slot switched off falls on it
 		// the equipment slots as in the town's backpack: typed, with colliders, the named ones the code asks for
 		var inv = bp.InventorySlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true);
 		for (int i = 0; i < inv.Length; i++) { inv[i].gameObject.AddComponent<BoxCollider>(); inv[i].ValidItemType = inventorySlotTypes[i]; }
