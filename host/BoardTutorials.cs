@@ -14,6 +14,7 @@ public static partial class Scenes
 		var bp = holder.backpackLogic;
 		// the HUD's backpack button and the backpack's own buttons
 		var hud = Child(holder.transform, "TutorialButtons");
+		hud.transform.localPosition = new Vector3(250, -450, 0); // above the player's HUD
 		var gui = MonoBehaviourSingleton<MainGUI>.Instance;
 		var btnBackpack = FlowButton(gui.playerHUD.transform, "btnBackpack", () => bp.ToggleBackpack()).gameObject; // the hero's portrait
 		PlayerHud(gui, btnBackpack);
@@ -22,6 +23,7 @@ public static partial class Scenes
 		var btnStatistics = FlowButton(bp, "btnStatistics", null).gameObject;
 		var btnLevelUp = FlowButton(hud.transform, "btnLevelUp", null).gameObject;
 		var dragArea = Child(bp.transform, "DragItemsArea"); dragArea.AddComponent<BoxCollider>();
+		bp.gameObject.AddComponent<BoxCollider>(); // the backpack's backdrop: a drop on a slot switched off falls on it
 		// the equipment slots as in the town's backpack: typed, with colliders, the named ones the code asks for
 		var inv = bp.InventorySlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true);
 		for (int i = 0; i < inv.Length; i++) { inv[i].gameObject.AddComponent<BoxCollider>(); inv[i].ValidItemType = inventorySlotTypes[i]; }
@@ -52,6 +54,7 @@ public static partial class Scenes
 		settings.immortalToggle = Child<UIToggle>(Child(settings.transform, "ButtonsContainer").transform, "ToggleImmortal");
 		settings.immortalToggle.gameObject.AddComponent<BoxCollider>();
 		settings.immortalToggle.onChange.Add(new EventDelegate(settings.OnImmortal));
+		SettingsToggles(settings);
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
 		foreach (var t in holder.tutorials)
 		{
