@@ -176,15 +176,14 @@ public static partial class Scenes
 		// popups, windows and screens start closed, as in the scene
 		var holder = MonoBehaviourSingleton<Holder>.Instance;
 		var gui = MonoBehaviourSingleton<MainGUI>.Instance;
-		foreach (var c in new Component[] { holder.openChestPopup, holder.chestRewardWindow, holder.noMoneyPopup, holder.shopDiamondsPopup, holder.popupItemMagic,
+		var popups = new Component[] { holder.openChestPopup, holder.chestRewardWindow, holder.noMoneyPopup, holder.shopDiamondsPopup, holder.popupItemMagic,
 			holder.containerPopupNote, holder.containerPopupMsg, holder.buffPopup, holder.noLoafsPopup, holder.enemyStatsContainer, holder.popupHelp, holder.vipPackPopup,
-			holder.blacksmithLogic, holder.blacksmithUpgradeLogic, gui.winGameScreen, gui.gameOverScreen, gui.levelupPopup, gui.levelupContainer, gui.containerLevelSelect, gui.settingsContainer })
+			gui.winGameScreen, gui.gameOverScreen, gui.levelupPopup, gui.levelupContainer, gui.containerLevelSelect, gui.settingsContainer };
+		foreach (var c in popups.Concat(new Component[] { holder.blacksmithLogic, holder.blacksmithUpgradeLogic }))
 			if (c != null) c.gameObject.SetActive(false);
 		// the popups and the tutorials' overlay are drawn in panels above the HUD and its full-screen block
-		foreach (var c in new Component[] { holder.openChestPopup, holder.chestRewardWindow, holder.noMoneyPopup, holder.shopDiamondsPopup, holder.popupItemMagic,
-			holder.containerPopupNote, holder.containerPopupMsg, holder.buffPopup, holder.noLoafsPopup, holder.enemyStatsContainer, holder.popupHelp, holder.vipPackPopup,
-			gui.winGameScreen, gui.gameOverScreen, gui.levelupPopup, gui.levelupContainer, gui.containerLevelSelect, gui.settingsContainer, gui.PopupItem, holder.backpackLogic,
-			holder.overlayLayer.transform }.Concat(Engine.Components<QuestListContainer>(true)).Concat(Engine.Components<GameStatisticsContainer>(true)))
+		foreach (var c in popups.Concat(new Component[] { gui.PopupItem, holder.backpackLogic, holder.overlayLayer.transform })
+			.Concat(Engine.Components<QuestListContainer>(true)).Concat(Engine.Components<GameStatisticsContainer>(true)))
 			if (c != null && c.GetComponent<UIPanel>() == null) c.gameObject.AddComponent<UIPanel>().depth = 1;
 		// runtime references (a cell, an enemy, the PvP link) are empty in the scene: drop the blanks the fill gave them
 		var runtime = new[] { typeof(Cell), typeof(EnemyBeh), typeof(NetworkGameLogic), typeof(MagicSkill) };

@@ -66,9 +66,9 @@ public static partial class Scenes
 		menu.containerBaker = baker.gameObject;
 		baker.loafContainer = Child<LoafsContainer>(baker.transform, "LoafsContainer");
 		baker.fbTxt = Child<UILabel>(FlowButton(baker, "BtnFacebook", baker.OnFBClick), "fbTxt"); // refreshFB hides the like button once liked
-		Buttons(baker.loafContainer, "btnWatchAdGo", "btnDiamondsGo"); // off while the loaves are full
-		baker.loafContainer.btnWatchAdGo.GetComponent<UIButton>().onClick.Add(new EventDelegate(baker.loafContainer.OnWatchAd));
-		baker.loafContainer.btnDiamondsGo.GetComponent<UIButton>().onClick.Add(new EventDelegate(baker.loafContainer.OnUseDiamonds));
+		var loafs = baker.loafContainer; // its buttons are off while the loaves are full
+		loafs.btnWatchAdGo = FlowButton(loafs, "btnWatchAdGo", loafs.OnWatchAd).gameObject;
+		loafs.btnDiamondsGo = FlowButton(loafs, "btnDiamondsGo", loafs.OnUseDiamonds).gameObject;
 		var tavern = Child<TavernContainer>(m, "TavernContainer");
 		menu.containerTawern = tavern.gameObject;
 		tavern.characterItemsContainer = Child(tavern.transform, "CharacterItems");
