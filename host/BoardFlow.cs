@@ -12,12 +12,13 @@ public class BoardHud : MonoBehaviour
 {
 	public string Press(GameObject button) => Commands.Press(button);
 
-	public void HoldSkill(int slot)
+	public string HoldSkill(int slot)
 	{
 		var go = MonoBehaviourSingleton<MagicManager>.Instance.skillButtons[slot].gameObject;
 		go.SendMessage("OnPress", true);
 		Engine.RunSeconds(1f);
 		go.SendMessage("OnPress", false);
+		return null;
 	}
 
 	public static string Hold((int x, int y) cell, float seconds)

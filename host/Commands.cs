@@ -28,7 +28,7 @@ public class Commands
 			case "hold" when parts.Length < 2 || !parts[1].Contains(','): output.WriteLine(HoldScreen(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1.2f)); break;
 			case "hold": output.WriteLine(OffBoard(new[] { ParseCell(parts[1]) }) ?? BoardHud.Hold(ParseCell(parts[1]), parts.Length > 2 ? float.Parse(parts[2], CultureInfo.InvariantCulture) : 1.2f)); break;
 			case "drag" when parts.Skip(1).All(p => p.Contains(',')): output.WriteLine(Drag(parts.Skip(1).Select(ParseCell).ToList())); break;
-			case "drag": output.WriteLine(DragOnto(parts[1], parts[2])); break;
+			case "drag" when parts.Length == 3: output.WriteLine(DragOnto(parts[1], parts[2])); break;
 			case "key": Input.SimulateKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true)); Engine.Step(); output.WriteLine("pressed " + parts[1]); break;
 			case "tilt": output.WriteLine(Tilt(ParseVector(parts[1]))); break;
 			default: output.WriteLine("unknown command: " + parts[0]); break;
@@ -50,7 +50,8 @@ public class Commands
 
 	/// A tap on the button wired to Component.Method, through UICamera at that button's place (Press); a handler that no
 	/// scene button calls is called as an NGUI EventDelegate would, on the first active component of that type
-	/// (`Object/Component.Method`: the first one on or under the object of that name, e.g. one dungeon pin of the map).
+	/// (`Object/Component.Method`: the first one on or under the object of that name, e.g. one dungeon pin of the map), and
+	/// said so: only a handler that the game calls itself, or the host's own (BoardHud, SkillBar), is reached that way.
 	public static string Tap(string target, string arg)
 	{
 		int dot = target.LastIndexOf('.'), slash = target.IndexOf('/');
@@ -58,15 +59,12 @@ public class Commands
 		var type = FindType(typeName);
 		if (type == null) return "no such component: " + typeName;
 		var button = arg == null ? WiredButton(type, method, scope) : null;
-		if (button != null)
-		{
-			if (Developer(method) && !ASingleton<GameManager>.Instance.cheatsEnabled) return "no developer buttons: cheats are off (--cheats)";
-			string refused = Press(button);
-			return refused ?? "tapped " + target;
-		}
+		if (button != null) return Press(button) ?? "tapped " + target;
 		var comp = Engine.Components<Component>().FirstOrDefault(c => type.IsInstanceOfType(c) && (scope == null || Under(c.transform, scope)));
 		if (comp == null) return "nothing on screen has " + typeName;
-		if (method == "OnClick" && (comp is UIButton || comp is UIToggle || comp is OnClickNGUI)) return Press(comp.gameObject) ?? "tapped " + target;
+		// NGUI sends OnClick to the object whose collider the touch hits (a button, a map pin's LevelSelect)
+		if (method == "OnClick" && (comp is UIButton || comp is UIToggle || comp is OnClickNGUI || comp.GetComponent<Collider>() != null))
+			return Press(comp.gameObject) ?? "tapped " + target;
 		var m = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 			.Where(x => x.Name == method && x.GetParameters().Length <= (arg == null ? 0 : 1)).OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
 		if (m == null) return "no such handler: " + target;
@@ -79,7 +77,7 @@ public class Commands
 		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return "tap " + target + " failed: " + e.InnerException.Message; }
 		if (m.ReturnType == typeof(string)) return (string)said ?? "tapped " + target; // the HUD's and the skill bar's buttons, pressed through Press
 		Engine.Step();
-		return "tapped " + target;
+		return "called " + target + " (no button on screen calls it)";
 	}
 
 	/// The scene's button (UIButton, OnClickNGUI, UIToggle, shown or not) whose click calls that handler of a component of
@@ -114,8 +112,8 @@ public class Commands
 
 	static string Path(GameObject go) => go.transform.parent == null ? go.name : go.transform.parent.name + "/" + go.name;
 
-	/// A developer button's handler (HAX_/Hax_/Hack_, the settings' diamonds): the game shows those buttons only with
-	/// GameManager.cheatsEnabled (GameManager.SetCheats).
+	/// A developer handler (HAX_/Hax_/Hack_, the settings' diamonds) that no button calls: refused without cheats, as the
+	/// game shows its developer buttons only with GameManager.cheatsEnabled (GameManager.SetCheats).
 	static bool Developer(string m) =>
 		m.StartsWith("hax_", StringComparison.OrdinalIgnoreCase) || m.StartsWith("Hack_") || m == nameof(SettingsContainer.OnAddMoney);
 
