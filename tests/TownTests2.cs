@@ -128,6 +128,24 @@ public class TownTests2
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact] // T28: the hero screen's bread is the player's: a new save's 250, and after a dungeon's rounds what is left
+	public void T28_TheHeroScreenShowsTheBreadThePlayerHas()
+	{
+		TownTests.EnterTown(veteran: true);
+		TownTests.Go("OnHeroBtnClick");
+		Assert.Equal("250", Engine.Components<ContainerPlayer>().Single().TxtBread.text);
+		Play.EnterDungeon(0);
+		Skills.Turn();
+		Skills.Turn();
+		Tap("BoardHud.Press", "btnMap"); // the level window's exit
+		Tap("BoardHud.Press", "BackToTownBtn");
+		Engine.RunSeconds(1f);
+		TownTests.Go("OnHeroBtnClick");
+		Assert.InRange(Save.GetBreadCount(), 1, 249);
+		Assert.Equal(Save.GetBreadCount().ToString(), Engine.Components<ContainerPlayer>().Single().TxtBread.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void T44_RankingAnItemUpTriggersAnAchievementAndSettingsResetIt()
 	{

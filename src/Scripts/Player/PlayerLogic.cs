@@ -50,7 +50,13 @@ public class PlayerLogic : MonoBehaviourSingleton<PlayerLogic>
 
 	public PlayerStats PlayerStats
 	{
-		get { return MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyStats; }
+		get
+		{
+			// the stats from the save, their bread the save's count (the board's rounds, the town's baker and refill change it)
+			PersistenceData data = MonoBehaviourSingleton<PersistenceData>.Instance;
+			data.SaveData.PlyStats.StatsBread = data.GetBreadCount();
+			return data.SaveData.PlyStats;
+		}
 	}
 
 	public Cell playerCell
