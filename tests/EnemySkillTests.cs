@@ -31,7 +31,7 @@ public class EnemySkillEffectTests
 	[Theory] // B53 berserk, B54 armour up, B55 elemental armour, B56 fifth element, B57 block, B58 web, B59 mines, B60 traps:
 	// each skill puts its effect on the enemy's cell or on cells near the hero
 	[InlineData(17, typeof(ESkill_Berserk), CellEffectType.Berserk)]
-	[InlineData(1, typeof(ESkill_ArmorUp), CellEffectType.ArmorUp)]
+	[InlineData(7, typeof(ESkill_ArmorUp), CellEffectType.ArmorUp)]
 	[InlineData(46, typeof(ESkill_ElementalArmor), CellEffectType.ArmorElemental)]
 	[InlineData(30, typeof(ESkill_FifthElement), CellEffectType.Negative)]
 	[InlineData(2, typeof(ESkill_BlockCells), CellEffectType.Block)]
@@ -52,6 +52,18 @@ public class EnemySkillEffectTests
 		Fight.Enter();
 		Fight.Spawn(54, 2, 1, typeof(ESkill_Slime));
 		Assert.True(Fight.Until(() => Fight.Logic.slime.IsOpen()));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact] // B54: Armor Up, carried by an ice enemy with armour (7: 4), raises it by half, rounded up
+	public void ArmorUpRaisesTheArmour()
+	{
+		Fight.Enter();
+		var e = Fight.Spawn(7, 2, 1, typeof(ESkill_ArmorUp));
+		int armor = e.enemyData.Info.Armor;
+		Assert.True(armor > 0);
+		Assert.True(Fight.Until(() => e.enemyData.Info.Armor > armor));
+		Assert.Equal(armor + (armor + 1) / 2, e.enemyData.Info.Armor);
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -151,7 +163,7 @@ public class EnemySkillEffectTests
 	public void ResurrectionRevives()
 	{
 		Fight.Enter();
-		var e = Fight.Spawn(7, 1, 0, typeof(ESkill_Ressurection));
+		var e = Fight.Spawn(1, 1, 0, typeof(ESkill_Ressurection));
 		e.live = 1;
 		Assert.True(Fight.Strike(e));
 		Assert.False(e.IsDeath());
