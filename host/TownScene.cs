@@ -201,6 +201,7 @@ public static partial class Scenes
 		Show.Views.Clear();
 		Show.Views.Add(PrintPurse);
 		TownRooms(holder, menu);
+		TownDialogs(menu);
 		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
 		Intro(root, menu);
 		Ambience();

@@ -414,9 +414,9 @@ public partial class TownTests
 		EnterTown(veteran: true);
 		Go("OnTownBakerBtnClick");
 		Tap("BakerContainer.OnShowTalk");
-		Assert.Equal(Localization.Get("dialog_1_1"), Engine.Components<DialogBox>().Single().labelText.text);
+		Assert.Equal(Localization.Get("dialog_baker_1_1"), Engine.Components<DialogBox>().Single().labelText.text);
 		Tap("DialogBox.OnNext");
-		Assert.Equal(Localization.Get("dialog_1_2"), Engine.Components<DialogBox>().Single().labelText.text);
+		Assert.Equal(Localization.Get("dialog_baker_1_2"), Engine.Components<DialogBox>().Single().labelText.text);
 		Tap("DialogBox.OnNext");
 		Assert.False(Open<DialogBox>());
 		Assert.True(Engine.Components<BakerContainer>().Single().buttonsContainer.activeSelf);
