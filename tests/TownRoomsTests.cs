@@ -277,4 +277,22 @@ public partial class TownTests
 		Assert.True(InputController.Instance.enabled);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact] // each town character talks its own lines (its room's CharacterDialogs), not one set shared by every room
+	public void TwoRoomsTalksSayTheirOwnCharactersLines()
+	{
+		EnterTown(veteran: true);
+		string Talk(string button, string room)
+		{
+			Go(button);
+			Tap(room + ".OnShowTalk");
+			var line = Engine.Components<DialogBox>().Single().labelText.text;
+			Tap("DialogBox.OnNext");
+			Tap("DialogBox.OnNext");
+			return line;
+		}
+		Assert.Equal(Localization.Get("dialog_baker_1_1"), Talk("OnTownBakerBtnClick", "BakerContainer"));
+		Assert.Equal(Localization.Get("dialog_blacksmith_1_1"), Talk("OnTownBlacksmithBtnClick", "BlacksmithContainer"));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
