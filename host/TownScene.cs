@@ -46,8 +46,9 @@ public static partial class Scenes
 		// Holder and MainGUI are one object: code finds "MapMenuContainer/..." paths under both (cheats, tutorials)
 		var gui = holder.gameObject.AddComponent<MainGUI>();
 		gui.BoxBlocker = gui.gameObject.AddComponent<BoxCollider>();
-		Child(holder.transform, "HAX_DisableTutorial");
 		var menu = Child<ContainerMapMenuLogic>(holder.transform, "MapMenuContainer");
+		// the developer button: GameManager.SetCheats shows it only with cheats on, the menu hides it once the tutorials are off
+		menu.btnDisableTut = FlowButton(holder, "HAX_DisableTutorial", menu.Hax_DisableTutorial).gameObject;
 		HolderPrefabs(holder);
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
 			Tutorial<Tutorial_Equipment>(holder, 4), Tutorial<Tutorial_Tavern>(holder, 5), Tutorial<Tutorial_Mage>(holder, 6) };
@@ -441,6 +442,7 @@ public static partial class Scenes
 		selectors.arrow_R = Child<UIButton>(selectors.transform, "Arrow_R").gameObject;
 		var pin = Engine.NewPrefab("LevelSelectItem");
 		var ls = pin.AddComponent<LevelSelect>();
+		pin.AddComponent<BoxCollider>(); // NGUI sends OnClick to the pin it touches
 		pin.AddComponent<UIDragScrollView>();
 		ls.stars = new GameObject[3];
 		for (int i = 0; i < 3; i++) ls.stars[i] = Child<UI2DSprite>(pin.transform, "Star" + i).gameObject;
@@ -449,7 +451,8 @@ public static partial class Scenes
 		for (int page = 0; page < 2; page++)
 		{
 			var mapPage = Child<UI2DSprite>(grid.transform, "MapPage" + (page + 1)).gameObject;
-			Child(mapPage.transform, page == 0 ? "HAX_Unlock" : "HAX_Unlock (" + page + ")");
+			// the page's developer unlock (GameManager.SetCheats shows it only with cheats on): a button per pin
+			var unlock = Child(mapPage.transform, page == 0 ? "HAX_Unlock" : "HAX_Unlock (" + page + ")").transform;
 			selectors.maps.Add(mapPage);
 			names.Add("location_" + page);
 			var selector = Child<MapSelector>(selectors.transform, "MapSelector" + page);
@@ -471,6 +474,7 @@ public static partial class Scenes
 				pos.LevelNumber = page * 5 + i;
 				pos.WorldIndex = page;
 				pos.IsBoss = i == 4;
+				FlowButton(unlock, "Unlock" + pos.LevelNumber, pos.Hax_Unlock);
 			}
 		}
 		selectors.locationNames = names.ToArray();

@@ -428,16 +428,17 @@ public partial class TownTests
 	[Fact]
 	public void T45_CheatButtonsShowOnlyWithCheatsOnAndSkipTheTutorial()
 	{
-		EnterTown();
+		string dir = EnterTown();
 		Assert.False(Find("HAX_DisableTutorial").activeSelf);
 		Assert.False(Find("MapMenuContainer/MapContainer/Scroll View/MapPage1/HAX_Unlock").activeSelf);
-		Assert.Equal("no developer buttons: cheats are off (--cheats)", Commands.Tap("ContainerMapMenuLogic.Hax_DisableTutorial", null));
+		Assert.Equal("refused: HAX_DisableTutorial is hidden (not on screen)", Commands.Tap("ContainerMapMenuLogic.Hax_DisableTutorial", null));
 		Assert.False(GameManager.Instance.disableTutorials);
-		GameManager.Instance.cheatsEnabled = true;
+		Program.Start(dir, cheats: true);
+		ThroughIntro();
+		Assert.True(Find("MapMenuContainer/MapContainer/Scroll View/MapPage2/HAX_Unlock (1)").activeSelf);
 		Tap("ContainerMapMenuLogic.Hax_DisableTutorial");
 		Engine.RunSeconds(3f);
-		Assert.True(Find("HAX_DisableTutorial").activeSelf);
-		Assert.True(Find("MapMenuContainer/MapContainer/Scroll View/MapPage2/HAX_Unlock (1)").activeSelf);
+		Assert.False(Find("HAX_DisableTutorial").activeSelf); // used: the menu hides it once the tutorials are off
 		Assert.True(GameManager.Instance.disableTutorials);
 		Assert.DoesNotContain(Engine.Components<FrameInfoText>(), f => f.labelText.text.StartsWith("Tutorial"));
 		Assert.Empty(Engine.Exceptions);
