@@ -69,6 +69,7 @@ public static partial class Scenes
 			Tutorial<Tutorial_Victory>(holder, 7), Tutorial<Tutorial_Levelup>(holder, 8), Tutorial<Tutorial_LittleMoves>(holder, 10),
 			Tutorial<Tutorial_ChestFoundBackpack>(holder, 9) };
 		BuildBoardTutorials(holder);
+		holder.noLoafsPopup = NoLoafsButtons(Child<NoLoafsPopup>(holder, "noLoafsPopup")); // out of bread mid-floor (B12)
 		gui.levelupContainer = LevelUp(gui);
 		var fill = Add<FillUpManager>("FillUpManager");
 		var particles = Add<ParticleManager>("ParticleManager");

@@ -72,7 +72,8 @@ public static partial class Scenes
 		loafs.btnDiamondsGo = FlowButton(loafs, "btnDiamondsGo", loafs.OnUseDiamonds).gameObject;
 		var tavern = Child<TavernContainer>(m, "TavernContainer");
 		menu.containerTawern = tavern.gameObject;
-		tavern.characterItemsContainer = Child(tavern.transform, "CharacterItems");
+		tavern.containerCharacters = Child(tavern.transform, "ContainerCharacters"); // the heroes' list (Tutorial_Tavern holds its scroll)
+		tavern.characterItemsContainer = Child<UIScrollView>(tavern.containerCharacters.transform, "CharacterItems").gameObject;
 		for (int i = 0; i < 4; i++)
 			Child<SelectHeroTavern>(tavern.characterItemsContainer.transform, "Hero" + i).heroID = i;
 		menu.containerHero = Child<HeroContainer>(m, "HeroContainer").gameObject;
@@ -119,9 +120,11 @@ public static partial class Scenes
 		}
 		MageSpells(menu, menu.containerMage.GetComponent<MageContainer>());
 		menu.containerShopItems = shop.containerShopItems = Panel(shop.transform, "ShopItems");
-		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "blacksmithUpgrade",
-			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
-			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
+		// the rooms' panels, each in its room
+		foreach (var (f, room) in new[] { ("containerTavernItems", m), ("blacksmithItems", menu.containerBlacksmith.transform),
+			("blacksmithUpgrade", menu.containerBlacksmith.transform), ("containerTrophyFriends", menu.containerTrophy.transform),
+			("containerTrophyAchiev", menu.containerTrophy.transform), ("containerTrophyQuests", menu.containerTrophy.transform) })
+			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(room, f));
 		Map(menu, m);
 		var window = LevelSelectWindow(m);
 		menu.containerLevelSelect = window.gameObject;
@@ -163,6 +166,7 @@ public static partial class Scenes
 			field.SetValue(holder, popup.AddComponent(field.FieldType));
 			popup.SetActive(false);
 		}
+		NoLoafsButtons(holder.noLoafsPopup);
 		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
 		TavernNotes(holder, menu);
 		var trophy = menu.containerTrophy.GetComponent<TrophyContainer>();
@@ -202,6 +206,7 @@ public static partial class Scenes
 		Show.Views.Clear();
 		Show.Views.Add(PrintPurse);
 		TownRooms(holder, menu);
+		TownButtons(menu);
 		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
 		Intro(root, menu);
 		Ambience();

@@ -248,6 +248,22 @@ public partial class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact]
+	public void T33_MultiplayerIsRefusedBelowItsLevel()
+	{
+		EnterTown(veteran: true);
+		Stats.Level = Declarations.MULTI_MIN_LVL - 1;
+		Go("OnTownTrophyBtnClick");
+		var trophy = Engine.Components<TrophyContainer>().Single();
+		Assert.Equal("refused: BtnMulti is disabled (its collider is off)", Commands.Tap("TrophyContainer.ShowMultiPlayer", null));
+		Assert.True(trophy.BtnBlock.activeSelf);
+		Assert.False(Open<PopupMsg>() || trophy.containerPvPInfo.activeSelf || trophy.containerMultiplayer.activeSelf);
+		Stats.Level = Declarations.MULTI_MIN_LVL;
+		Go("OnTownTrophyBtnClick");
+		Tap("TrophyContainer.ShowMultiPlayer");
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	static int[] QuestsListed() => Engine.Components<QuestListContainer>().Single().QuestsParent.GetComponentsInChildren<QuestItemContainer>().Select(q => q.questId).ToArray();
 
 	[Fact]

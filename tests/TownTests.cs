@@ -571,6 +571,7 @@ public partial class TownTests
 	{
 		PhotonNetwork.TestSetConnected(false, false); // offline, whatever an earlier test set
 		EnterTown(veteran: true);
+		Stats.Level = Declarations.MULTI_MIN_LVL; // multiplayer opens at this level
 		Go("OnTownTrophyBtnClick");
 		Assert.True(Open<TrophyContainer>());
 		Tap("TrophyContainer.ShowMultiPlayer"); // no spell that PvP forbids: the PvP menu, but offline no room is found
