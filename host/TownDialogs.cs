@@ -18,8 +18,5 @@ public static partial class Scenes
 				field.SetValue(room, cloud);
 			}
 		}
-		// the talk's box: a tap on it shows the next line; after the last it closes
-		var box = menu.containerTalk.GetComponent<DialogBox>();
-		FlowButton(box, "BtnNext", box.OnNext);
 	}
 }

@@ -46,8 +46,9 @@ public static partial class Scenes
 		// Holder and MainGUI are one object: code finds "MapMenuContainer/..." paths under both (cheats, tutorials)
 		var gui = holder.gameObject.AddComponent<MainGUI>();
 		gui.BoxBlocker = gui.gameObject.AddComponent<BoxCollider>();
-		Child(holder.transform, "HAX_DisableTutorial");
 		var menu = Child<ContainerMapMenuLogic>(holder.transform, "MapMenuContainer");
+		// the developer button: GameManager.SetCheats shows it only with cheats on, the menu hides it once the tutorials are off
+		menu.btnDisableTut = FlowButton(holder, "HAX_DisableTutorial", menu.Hax_DisableTutorial).gameObject;
 		HolderPrefabs(holder);
 		holder.tutorials = new TutorialBase[] { Tutorial<Tutorial_EnterMap>(holder, 0), Tutorial<Tutorial_Map>(holder, 1),
 			Tutorial<Tutorial_Equipment>(holder, 4), Tutorial<Tutorial_Tavern>(holder, 5), Tutorial<Tutorial_Mage>(holder, 6) };
@@ -71,7 +72,8 @@ public static partial class Scenes
 		loafs.btnDiamondsGo = FlowButton(loafs, "btnDiamondsGo", loafs.OnUseDiamonds).gameObject;
 		var tavern = Child<TavernContainer>(m, "TavernContainer");
 		menu.containerTawern = tavern.gameObject;
-		tavern.characterItemsContainer = Child(tavern.transform, "CharacterItems");
+		tavern.containerCharacters = Child(tavern.transform, "ContainerCharacters"); // the heroes' list (Tutorial_Tavern holds its scroll)
+		tavern.characterItemsContainer = Child<UIScrollView>(tavern.containerCharacters.transform, "CharacterItems").gameObject;
 		for (int i = 0; i < 4; i++)
 			Child<SelectHeroTavern>(tavern.characterItemsContainer.transform, "Hero" + i).heroID = i;
 		menu.containerHero = Child<HeroContainer>(m, "HeroContainer").gameObject;
@@ -118,9 +120,11 @@ public static partial class Scenes
 		}
 		MageSpells(menu, menu.containerMage.GetComponent<MageContainer>());
 		menu.containerShopItems = shop.containerShopItems = Panel(shop.transform, "ShopItems");
-		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "blacksmithUpgrade",
-			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
-			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
+		// the rooms' panels, each in its room
+		foreach (var (f, room) in new[] { ("containerTavernItems", m), ("blacksmithItems", menu.containerBlacksmith.transform),
+			("blacksmithUpgrade", menu.containerBlacksmith.transform), ("containerTrophyFriends", menu.containerTrophy.transform),
+			("containerTrophyAchiev", menu.containerTrophy.transform), ("containerTrophyQuests", menu.containerTrophy.transform) })
+			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(room, f));
 		Map(menu, m);
 		var window = LevelSelectWindow(m);
 		menu.containerLevelSelect = window.gameObject;
@@ -162,6 +166,7 @@ public static partial class Scenes
 			field.SetValue(holder, popup.AddComponent(field.FieldType));
 			popup.SetActive(false);
 		}
+		NoLoafsButtons(holder.noLoafsPopup);
 		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
 		TavernNotes(holder, menu);
 		var trophy = menu.containerTrophy.GetComponent<TrophyContainer>();
@@ -201,6 +206,7 @@ public static partial class Scenes
 		Show.Views.Clear();
 		Show.Views.Add(PrintPurse);
 		TownRooms(holder, menu);
+		TownButtons(menu);
 		TownDialogs(menu);
 		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
 		Intro(root, menu);
@@ -442,6 +448,7 @@ public static partial class Scenes
 		selectors.arrow_R = Child<UIButton>(selectors.transform, "Arrow_R").gameObject;
 		var pin = Engine.NewPrefab("LevelSelectItem");
 		var ls = pin.AddComponent<LevelSelect>();
+		pin.AddComponent<BoxCollider>(); // NGUI sends OnClick to the pin it touches
 		pin.AddComponent<UIDragScrollView>();
 		ls.stars = new GameObject[3];
 		for (int i = 0; i < 3; i++) ls.stars[i] = Child<UI2DSprite>(pin.transform, "Star" + i).gameObject;
@@ -450,7 +457,8 @@ public static partial class Scenes
 		for (int page = 0; page < 2; page++)
 		{
 			var mapPage = Child<UI2DSprite>(grid.transform, "MapPage" + (page + 1)).gameObject;
-			Child(mapPage.transform, page == 0 ? "HAX_Unlock" : "HAX_Unlock (" + page + ")");
+			// the page's developer unlock (GameManager.SetCheats shows it only with cheats on): a button per pin
+			var unlock = Child(mapPage.transform, page == 0 ? "HAX_Unlock" : "HAX_Unlock (" + page + ")").transform;
 			selectors.maps.Add(mapPage);
 			names.Add("location_" + page);
 			var selector = Child<MapSelector>(selectors.transform, "MapSelector" + page);
@@ -472,6 +480,7 @@ public static partial class Scenes
 				pos.LevelNumber = page * 5 + i;
 				pos.WorldIndex = page;
 				pos.IsBoss = i == 4;
+				FlowButton(unlock, "Unlock" + pos.LevelNumber, pos.Hax_Unlock);
 			}
 		}
 		selectors.locationNames = names.ToArray();
