@@ -60,7 +60,7 @@ public static partial class Scenes
 		level.ContinueToGameBtn = FlowButton(level, "ContinueToGameBtn", level.CloseWindow).gameObject;
 		level.CloseButton = FlowButton(level, "CloseButton", level.CloseWindow).gameObject;
 		level.BackToTownBtn = FlowButton(level, "BackToTownBtn", level.OnLevelStartCliked).gameObject;
-		Child<PushQuestionPopup>(holder, "PushQuestionPanel").gameObject.SetActive(false); // asked at the first chest started after its tutorial (T39)
+		PushQuestion(holder); // asked at the first chest started after its tutorial (T39)
 		// the hero statistics window (backpack's statistics button) and its buff icons, each opening the buff popup (B25)
 		var stats = StatisticsWindow(holder);
 		stats.buffsContainer = new GameObject("Buffs"); stats.buffsContainer.transform.SetParent(stats.transform, false);

@@ -62,6 +62,7 @@ public static partial class Scenes
 		note.gameObject.AddComponent<AspectPosition>();
 		note.gameObject.AddComponent<AspectScale>();
 		note.scrollView.verticalScrollBar = Child(note.scrollView.transform, "ScrollBar").AddComponent<UIProgressBar>();
+		NoteButtons(note); // its close button and backdrop, shown on the Board
 
 		var gates = game.gatemanager;
 		var gate = Engine.NewPrefab("Gate");

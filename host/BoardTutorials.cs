@@ -101,15 +101,11 @@ public static partial class Scenes
 		}
 	}
 
-	/// The chest popup's pieces ChestFoundBackpack locks (its black backdrop, Frame/btnClose) and the diamond price it zeroes.
+	/// The chest popup's diamond price that ChestFoundBackpack zeroes (its backdrop and Frame/btnClose, which it locks: ChestWindows).
 	static void AfterBoardTutorialsLoaded(Scene s, LoadSceneMode m)
 	{
 		SceneManager.sceneLoaded -= AfterBoardTutorialsLoaded;
 		var popup = MonoBehaviourSingleton<Holder>.Instance.openChestPopup;
-		var black = Child(popup.transform, "BLACK").AddComponent<OnClickNGUI>();
-		black.gameObject.AddComponent<BoxCollider>();
-		black.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
-		FlowButton(Child(popup.transform, "Frame").transform, "btnClose", () => popup.ClosePopup());
 		if (!popup.labelDiamonds) popup.labelDiamonds = Child<UILabel>(popup, "LabelDiamonds");
 		// the level-up window's labels and bars, its black backdrop, the orb dragged (as a copy) onto a stat (B132)
 		var lu = MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer;

@@ -62,7 +62,12 @@ public static partial class Scenes
 		// rate us / like us on Facebook
 		var rate = Child<RateFacebookPopup>(holder.transform, "RateFacebookPopup");
 		rate.MenuRateus = Child(rate.transform, "MenuRateus");
+		FlowButton(rate.MenuRateus.transform, "btnYes", rate.ClickYes);
+		FlowButton(rate.MenuRateus.transform, "btnLater", rate.ClickLater);
+		FlowButton(rate.MenuRateus.transform, "btnNo", rate.ClickNo);
 		rate.MenuFacebook = Child(rate.transform, "MenuFacebook");
+		FlowButton(rate.MenuFacebook.transform, "btnFacebook", rate.ClickFacebook);
+		FlowButton(rate.MenuFacebook.transform, "btnClose", rate.ClickClose);
 		rate.TxtFacebookPrize = Child<UILabel>(rate.MenuFacebook.transform, "TxtFacebookPrize");
 		rate.MenuRateus.SetActive(false);
 		rate.MenuFacebook.SetActive(false);

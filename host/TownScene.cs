@@ -58,8 +58,6 @@ public static partial class Scenes
 		var shop = Child<ShopContainer>(m, "ShopContainer");
 		menu.containerShop = shop.gameObject;
 		shop.ShopItemsTimeSeconds = 4 * 3600;
-		for (int i = 0; i < 3; i++)
-			shop.itemsShopTimeSlots.Add(Child<ItemShopTime>(shop.transform, "ItemShopTime" + i));
 		menu.containerMage = Child<MageContainer>(m, "MageContainer").gameObject;
 		menu.containerMage.AddComponent<BoxCollider>(); // the mage's backdrop (a drop beside the magic slots falls on it)
 		var baker = Child<BakerContainer>(m, "BakerContainer");
@@ -118,6 +116,7 @@ public static partial class Scenes
 		}
 		MageSpells(menu, menu.containerMage.GetComponent<MageContainer>());
 		menu.containerShopItems = shop.containerShopItems = Panel(shop.transform, "ShopItems");
+		ShopOffers(shop);
 		foreach (var f in new[] { "containerTavernItems", "blacksmithItems", "blacksmithUpgrade",
 			"containerTrophyFriends", "containerTrophyAchiev", "containerTrophyQuests" })
 			typeof(ContainerMapMenuLogic).GetField(f).SetValue(menu, Panel(m, f));
@@ -160,15 +159,18 @@ public static partial class Scenes
 			var field = typeof(Holder).GetField(f);
 			var popup = Child(holder.transform, f);
 			field.SetValue(holder, popup.AddComponent(field.FieldType));
+			HolderPopup(popup.GetComponent(field.FieldType));
 			popup.SetActive(false);
 		}
-		Child<PushQuestionPopup>(holder.transform, "PushQuestionPanel").gameObject.SetActive(false);
+		PushQuestion(holder);
 		TavernNotes(holder, menu);
 		var trophy = menu.containerTrophy.GetComponent<TrophyContainer>();
 		trophy.containerMultiplayer = Panel(trophy.transform, "ContainerMultiplayer");
 		(trophy.containerFriends, trophy.containerAchivs, trophy.containerQuests) = (menu.containerTrophyFriends, menu.containerTrophyAchiev, menu.containerTrophyQuests);
 		var daily = Child<PushChestPopup>(holder.transform, "OpenChestPushPopup");
 		daily.ChestAnimator = daily.gameObject.AddComponent<Animator>();
+		daily.BtnOpen = FlowButton(daily, "BtnOpen", daily.OnClickOpen).gameObject;
+		daily.BtnUpgrade = FlowButton(daily, "BtnUpgrade", daily.OnClickUgrade).gameObject; // an ad upgrades it: shown when one is ready (no VIP)
 		daily.gameObject.SetActive(false);
 		menu.containerDiamondsShop = Child(m, "DiamondsShopContainer");
 		menu.shopDiamondContainer = menu.containerDiamondsShop.AddComponent<ShopDiamondContainer>();
@@ -179,6 +181,7 @@ public static partial class Scenes
 		{
 			var buy = menu.shopDiamondContainer.BuyTab[i] = Child<BuyDiamonds>(menu.containerDiamondsShop.transform, "BuyDiamonds" + i);
 			(buy.ProductType, buy.diamondsType, buy.DiamondContainer) = (packs[i].Item1, packs[i].Item2, menu.shopDiamondContainer);
+			FlowButton(buy, "btnBuy", buy.OnClickBuy);
 		}
 
 		menu.popupItem = Child<PopupItem>(m, "ContainerPopItem");
@@ -193,10 +196,7 @@ public static partial class Scenes
 		// the backpack and equipment live in the hero screen
 		var pack = TownBackpack(menu.containerHero.transform);
 		menu.BackpackLogic = holder.backpackLogic = pack;
-		var msg = Child<PopupMsg>(holder.transform, "PopupMsg");
-		msg.TxtMsg = Child<UILabel>(msg.transform, "TxtMsg");
-		msg.gameObject.SetActive(false);
-		holder.containerPopupMsg = msg;
+		holder.containerPopupMsg = MessagePopup(holder);
 		new GameObject("WWWLoader").AddComponent<WWWLoader>();
 		Show.Views.Clear();
 		Show.Views.Add(PrintPurse);
@@ -281,19 +281,31 @@ public static partial class Scenes
 	{
 		menu.containerChestsShop = Child(m, "ChestsShopContainer");
 		foreach (var id in new[] { 70002, 70003, 70006 })
-			Child<BuyChest>(menu.containerChestsShop.transform, "BuyChest" + id).chestId = id;
+		{
+			var chest = Child<BuyChest>(menu.containerChestsShop.transform, "BuyChest" + id);
+			chest.chestId = id;
+			FlowButton(chest, "btnBuy", chest.OnClickChest);
+		}
 		ChestWindows(holder);
 	}
 
-	/// The chest popup (its rewards table, buy button, labels) and the reward window; the town's and the board's.
+	/// The chest popup (its backdrop and close button, rewards table, buy and open buttons, labels) and the reward window; the
+	/// town's and the board's.
 	static void ChestWindows(Holder holder)
 	{
 		var popup = Child<OpenChestPopup>(holder.transform, "OpenChestPopup");
+		var black = Child<OnClickNGUI>(popup, "BLACK"); // ChestFoundBackpack switches the backdrop and Frame/btnClose off while it leads
+		black.gameObject.AddComponent<BoxCollider>();
+		black.onClick.Add(new EventDelegate(popup.ClosePopupWithoutMoves));
+		FlowButton(Child(popup.transform, "Frame").transform, "btnClose", popup.ClosePopupWithoutMoves);
 		popup.spriteList = new Sprite[7];
 		for (int i = 0; i < popup.spriteList.Length; i++) popup.spriteList[i] = Sprite.Blank("chest" + i);
 		popup.rewardsContainer = Child<UITable>(popup.transform, "Rewards").gameObject;
 		popup.rewardPrefab = Named(Engine.NewPrefab("ChestRewardRow"), "iconReward", "LabelReward", "LabelRewardValue");
-		popup.btnBuyGo = Named(Child<UIButton>(popup.transform, "BtnBuy").gameObject, "Price");
+		popup.btnBuyGo = Named(FlowButton(popup, "BtnBuy", popup.OnBuy).gameObject, "Price"); // in the chest shop
+		popup.btnOpenGo = Child(popup.transform, "BtnOpen"); // for a chest of the backpack or the board: open now, or by an ad
+		popup.BtnOpenNow = FlowButton(popup.btnOpenGo.transform, "BtnOpenNow", popup.OnOpenChest).gameObject;
+		popup.BtnOpenNowByAd = FlowButton(popup.btnOpenGo.transform, "BtnOpenNowByAd", popup.OnClickByAd).gameObject;
 		popup.gameObject.SetActive(false);
 		holder.openChestPopup = popup;
 
@@ -409,6 +421,7 @@ public static partial class Scenes
 		popup.gameObject.AddComponent<AspectPosition>();
 		popup.gameObject.AddComponent<AspectScale>();
 		popup.scrollView = ScrollWithBar(popup.transform, "Scroll");
+		NoteButtons(popup);
 		popup.gameObject.SetActive(false);
 		holder.containerPopupNote = popup;
 		menu.notesContainer = Child(menu.containerTawern.transform, "NotesContainer");

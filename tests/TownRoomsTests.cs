@@ -215,7 +215,8 @@ public partial class TownTests
 		Stats.StatsDiamonds = 10;
 		Go("OnHeroBtnClick");
 		var chest = Engine.Components<BackpackLogic>().Single().GetChestItem(0); // the new player's old chest (5 minutes)
-		chest.GameItemOnClick(); // its timer starts
+		chest.GameItemOnClick(); // its timer starts; the first chest started after the tutorials asks for notifications
+		Tap("PushQuestionPopup.OnClickNo");
 		chest.GameItemOnClick();
 		Tap("OpenChestPopup.OnOpenChest"); // sped up
 		Engine.RunSeconds(5f);

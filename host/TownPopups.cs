@@ -1,0 +1,73 @@
+// The popups' buttons: the Holder's popups that the town builds (gold for diamonds, the diamond shop, the VIP
+// pack), the shop's offers, the message, the push question and the note popup (the town's and the Board's); called from
+// the scene builders beside the popups they finish.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	/// The buttons of a Holder popup built bare: gold for diamonds (T17), the diamond shop and the VIP pack (T35).
+	static void HolderPopup(Component popup)
+	{
+		switch (popup)
+		{
+			case NoMoneyPopup noMoney:
+				noMoney.btnRank = FlowButton(noMoney, "btnRank", noMoney.OnClickRank).gameObject;
+				FlowButton(noMoney, "btnClose", noMoney.OnClose);
+				break;
+			case ShopDiamondsPopup shop:
+				FlowButton(shop, "btnBuy_1", shop.OnClickBuy_1);
+				FlowButton(shop, "btnBuy_2", shop.OnClickBuy_2);
+				FlowButton(shop, "btnBuy_3", shop.OnClickBuy_3);
+				FlowButton(shop, "btnClose", shop.OnClose);
+				break;
+			case VipPackPopup vip:
+				FlowButton(vip, "btnBuy", vip.BuyClick);
+				FlowButton(vip, "btnClose", vip.Close);
+				break;
+		}
+	}
+
+	/// The shop's three timed offers (T17), in its items panel that ShopShowShop opens: each one's buy button (RefreshBought
+	/// hides it once bought).
+	static void ShopOffers(ShopContainer shop)
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			var offer = Child<ItemShopTime>(shop.containerShopItems.transform, "ItemShopTime" + i);
+			offer.btnBuyGo = FlowButton(offer, "btnBuyGo", offer.OnBuy).gameObject;
+			shop.itemsShopTimeSlots.Add(offer);
+		}
+	}
+
+	/// The message popup (T41).
+	static PopupMsg MessagePopup(Component holder)
+	{
+		var msg = Child<PopupMsg>(holder, "PopupMsg");
+		msg.TxtMsg = Child<UILabel>(msg, "TxtMsg");
+		FlowButton(msg, "btnClose", msg.Close);
+		msg.gameObject.SetActive(false);
+		return msg;
+	}
+
+	/// The push question (T39), the town's and the Board's: yes or no, above the mage's popup and the backpack that ask it.
+	static void PushQuestion(Component holder)
+	{
+		var popup = Child<PushQuestionPopup>(holder, "PushQuestionPanel");
+		popup.gameObject.AddComponent<UIPanel>().depth = 2;
+		FlowButton(popup, "btnYes", popup.OnClickYes);
+		FlowButton(popup, "btnNo", popup.OnClickNo);
+		popup.gameObject.SetActive(false);
+	}
+
+	/// The note popup's close button and black backdrop (its scene blanks on the Board): OpenPupupNote shows them on the Board
+	/// only; in the town the tavern's notes list closes it.
+	static void NoteButtons(PopupNote popup)
+	{
+		if (!popup.close) popup.close = Child(popup.transform, "close");
+		popup.close.AddComponent<BoxCollider>();
+		popup.close.AddComponent<UIButton>().onClick.Add(new EventDelegate(popup.ClosePopup));
+		if (!popup.bg) popup.bg = Child(popup.transform, "bg");
+		popup.bg.AddComponent<BoxCollider>().size = new Vector3(10000, 10000, 1);
+		popup.bg.AddComponent<OnClickNGUI>().onClick.Add(new EventDelegate(popup.ClosePopup));
+	}
+}
