@@ -1,20 +1,33 @@
-// The popups' buttons: the Holder's popups that the town builds (gold for diamonds, the diamond shop, the VIP
+// The popups' buttons and backdrops: the Holder's popups that the town builds (gold for diamonds, the diamond shop, the VIP
 // pack), the shop's offers, the message, the push question and the note popup (the town's and the Board's); called from
 // the scene builders beside the popups they finish.
 using UnityEngine;
 
 public static partial class Scenes
 {
-	/// The buttons of a Holder popup built bare: gold for diamonds (T17), the diamond shop and the VIP pack (T35).
+	/// A popup in its own panel above the town (depth: above the popups that open it) with a full-screen black backdrop: a tap
+	/// beside its buttons falls on the backdrop, which closes it as its close button does.
+	static void Backdrop(Component popup, int depth, EventDelegate.Callback close)
+	{
+		popup.gameObject.AddComponent<UIPanel>().depth = depth;
+		var black = Child<OnClickNGUI>(popup, "BLACK");
+		black.gameObject.AddComponent<BoxCollider>().size = new Vector3(10000, 10000, 1);
+		black.onClick.Add(new EventDelegate(close));
+	}
+
+	/// The buttons of a Holder popup built bare: gold for diamonds (T17), the diamond shop (above the popups that open it) and
+	/// the VIP pack (T35).
 	static void HolderPopup(Component popup)
 	{
 		switch (popup)
 		{
 			case NoMoneyPopup noMoney:
+				Backdrop(noMoney, 1, noMoney.OnClose);
 				noMoney.btnRank = FlowButton(noMoney, "btnRank", noMoney.OnClickRank).gameObject;
 				FlowButton(noMoney, "btnClose", noMoney.OnClose);
 				break;
 			case ShopDiamondsPopup shop:
+				Backdrop(shop, 2, shop.OnClose);
 				FlowButton(shop, "btnBuy_1", shop.OnClickBuy_1);
 				FlowButton(shop, "btnBuy_2", shop.OnClickBuy_2);
 				FlowButton(shop, "btnBuy_3", shop.OnClickBuy_3);
@@ -39,11 +52,12 @@ public static partial class Scenes
 		}
 	}
 
-	/// The message popup (T41).
+	/// The message popup (T41), above the diamond shop that says "no internet" through it.
 	static PopupMsg MessagePopup(Component holder)
 	{
 		var msg = Child<PopupMsg>(holder, "PopupMsg");
 		msg.TxtMsg = Child<UILabel>(msg, "TxtMsg");
+		Backdrop(msg, 3, msg.Close);
 		FlowButton(msg, "btnClose", msg.Close);
 		msg.gameObject.SetActive(false);
 		return msg;

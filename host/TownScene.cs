@@ -294,9 +294,7 @@ public static partial class Scenes
 	static void ChestWindows(Holder holder)
 	{
 		var popup = Child<OpenChestPopup>(holder.transform, "OpenChestPopup");
-		var black = Child<OnClickNGUI>(popup, "BLACK"); // ChestFoundBackpack switches the backdrop and Frame/btnClose off while it leads
-		black.gameObject.AddComponent<BoxCollider>();
-		black.onClick.Add(new EventDelegate(popup.ClosePopupWithoutMoves));
+		Backdrop(popup, 1, popup.ClosePopupWithoutMoves); // ChestFoundBackpack switches the backdrop and Frame/btnClose off while it leads
 		FlowButton(Child(popup.transform, "Frame").transform, "btnClose", popup.ClosePopupWithoutMoves);
 		popup.spriteList = new Sprite[7];
 		for (int i = 0; i < popup.spriteList.Length; i++) popup.spriteList[i] = Sprite.Blank("chest" + i);

@@ -146,11 +146,13 @@ public partial class TownTests
 		Tap("LoafsContainer.OnUseDiamonds");
 		Assert.Equal(10 + Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
 		Assert.Equal(30 - Declarations.BREAD_DIAMOND_COST, Stats.StatsDiamonds);
-		Tap("LoafsContainer.OnUseDiamonds"); // 5 diamonds left: nothing bought
+		Tap("LoafsContainer.OnUseDiamonds"); // 5 diamonds left: nothing bought, the diamond shop opens
 		Assert.Equal(10 + Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
+		Tap("ShopDiamondsPopup.OnClose");
 		iOSBasicPlugin.Internet = true;
-		Tap("LoafsContainer.OnWatchAd"); // no ad ready
+		Tap("LoafsContainer.OnWatchAd"); // no ad ready: a message says so
 		Assert.Equal(10 + Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
+		Tap("PopupMsg.Close");
 		AdNetwork.LoadAds(1);
 		Tap("LoafsContainer.OnWatchAd");
 		Assert.Equal(10 + 2 * Declarations.BREAD_ADD_INTOWN_COUNT, Save.GetBreadCount());
@@ -202,10 +204,9 @@ public partial class TownTests
 		Tap("OpenChestPopup.OnBuy"); // no diamonds: the diamond shop opens, nothing is given
 		Assert.True(Open<ShopDiamondsPopup>());
 		Assert.False(Open<ChestRewardWindow>());
-		Tap("ShopDiamondsPopup.OnClose");
+		Tap("ShopDiamondsPopup.OnClose"); // back on the chest popup
 		Stats.StatsDiamonds = Declarations.CHEST_SILVER_DIAM_COST;
 		int items = Save.SaveData.PlyPack.itemsData.Sum(d => d.itemCount); // new items, or more of ones already owned
-		Tap("BuyChest.OnClickChest");
 		Tap("OpenChestPopup.OnBuy");
 		Engine.RunSeconds(5f);
 		Assert.True(Open<ChestRewardWindow>());
@@ -213,6 +214,22 @@ public partial class TownTests
 		Assert.InRange(Stats.StatsDiamonds, 2, 5);
 		Assert.True(Save.SaveData.PlyPack.itemsData.Sum(d => d.itemCount) > items);
 		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+	}
+
+	[Fact] // a town popup's backdrop covers the town's buttons: a tap meant for one falls on it, until the popup is closed
+	public void ATownPopupsBackdropTakesATapMeantForAButtonUnderIt()
+	{
+		EnterTownWithoutTutorials();
+		Go("OnChestsShopClick");
+		Tap("BuyChest.OnClickChest");
+		Tap("OpenChestPopup.OnBuy"); // no diamonds: the diamond shop opens over the chest popup
+		Assert.Equal("refused: the touch on btnSettings went to shopDiamondsPopup/BLACK", Commands.Tap("ContainerMapMenuLogic.OnTownSettingsBtnClick", null));
+		Tap("ShopDiamondsPopup.OnClose");
+		Assert.Equal("refused: the touch on btnTownBaker went to OpenChestPopup/BLACK", Commands.Tap("ContainerMapMenuLogic.OnTownBakerBtnClick", null));
+		Assert.False(Open<BakerContainer>());
+		Tap("OpenChestPopup.ClosePopupWithoutMoves");
+		Go("OnTownBakerBtnClick");
+		Assert.True(Open<BakerContainer>());
 	}
 
 	[Fact]
@@ -227,6 +244,8 @@ public partial class TownTests
 		Tap("BuyChest.OnClickChest");
 		Tap("OpenChestPopup.OnBuy"); // no diamonds: the diamond shop's popup
 		Tap("ShopDiamondsPopup.OnClickBuy_1");
+		Tap("ShopDiamondsPopup.OnClose");
+		Tap("OpenChestPopup.ClosePopupWithoutMoves");
 		Go("OnTownBakerBtnClick");
 		Tap("BakerContainer.OnVipPack");
 		Tap("VipPackPopup.BuyClick");
@@ -338,6 +357,7 @@ public partial class TownTests
 		Tap("ItemShopTime.OnBuy"); // no gold: the gold-for-diamonds popup opens
 		Assert.True(Open<NoMoneyPopup>());
 		Assert.False(offers[0].bought);
+		Tap("NoMoneyPopup.OnClose");
 		Stats.StatsMoney = price + 10;
 		int owned = Owned(offers[0].itemId);
 		Tap("ItemShopTime.OnBuy");
@@ -488,8 +508,9 @@ public partial class TownTests
 		Tap("PushQuestionPopup.OnClickYes");
 		Assert.Equal(1, Stats.PushQuestion);
 		Assert.NotEmpty(DeviceNotifications.Pending);
-		Tap("PopupItemMagic.SpeedUpClick"); // no diamonds: still researching
+		Tap("PopupItemMagic.SpeedUpClick"); // no diamonds: still researching, the diamond shop opens
 		Assert.False(Save.IsMagicUnlocked(30000));
+		Tap("ShopDiamondsPopup.OnClose");
 		Stats.StatsDiamonds = 10;
 		Tap("PopupItemMagic.SpeedUpClick");
 		Assert.True(Save.IsMagicUnlocked(30000));
