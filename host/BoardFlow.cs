@@ -45,7 +45,6 @@ public static partial class Scenes
 		// the settings panel opened by the HUD's settings button; its map button shows the board preview (B11, B21)
 		var settings = gui.settingsContainer; // the one under the Holder (BuildBoardTutorials)
 		input.settingsContainer = settings;
-		settings.centerCamToggle = Child<UIToggle>(settings, "centerCamToggle");
 		gui.btnSettings = FlowButton(gui, "btnSettings", settings.ToggleContainer);
 		// the map button: the level window (BuildBoardTutorials) as the pause overview, its quests' live progress (T12)
 		var level = gui.containerLevelSelect;

@@ -163,6 +163,7 @@ public static partial class Scenes
 		var itemPrefab = Engine.NewPrefab("GameItem");
 		itemPrefab.AddComponent<UI2DSprite>(); itemPrefab.AddComponent<BoxCollider>();
 		itemPrefab.AddComponent<GameItem>(); itemPrefab.AddComponent<BackpackDragAndDropItem>();
+		ItemButton(itemPrefab);
 		bp.BackpackPrefab = itemPrefab;
 		bp.chestSliderPrefab = Engine.NewPrefab("ChestSlider"); bp.chestSliderPrefab.AddComponent<UISlider>();
 		bp.chestLabelOpenPrefab = Engine.NewPrefab("ChestLabelOpen").AddComponent<UILabel>();

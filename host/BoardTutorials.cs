@@ -51,10 +51,10 @@ public static partial class Scenes
 		gui.settingsContainer = settings;
 		FlowButton(settings, "HackAddExp", () => MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer.Hack_Add_100Exp());
 		FlowButton(settings, "HackAddChest", bp.Hack_AddChestToSlot);
-		settings.immortalToggle = Child<UIToggle>(Child(settings.transform, "ButtonsContainer").transform, "ToggleImmortal");
+		SettingsButtons(settings, board: true);
+		settings.immortalToggle = Child<UIToggle>(settings.buttonsContainer.transform, "ToggleImmortal");
 		settings.immortalToggle.gameObject.AddComponent<BoxCollider>();
 		settings.immortalToggle.onChange.Add(new EventDelegate(settings.OnImmortal));
-		SettingsToggles(settings);
 		var chestSlots = bp.ChestSlotsContainer.GetComponentsInChildren<BackpackDragAndDropContainer>(true).Select(s => s.gameObject).ToArray();
 		foreach (var t in holder.tutorials)
 		{
@@ -139,20 +139,6 @@ public static partial class Scenes
 		stats.btnClose = FlowButton(stats, "btnClose", stats.Close).gameObject;
 	}
 
-	/// The item popup (a backpack item's tap): its close button under "frame", the black backdrop, action buttons, arrows.
-	static void ItemPopup(MainGUI gui)
-	{
-		var popup = Child<PopupItem>(gui, "PopupItem");
-		var frame = Child(popup.transform, "frame");
-		popup.btnCloseGo = FlowButton(frame.transform, "btnClose", () => popup.SetOpen(false)).gameObject;
-		var black = Child<OnClickNGUI>(popup, "BLACK");
-		black.gameObject.AddComponent<BoxCollider>();
-		black.onClick.Add(new EventDelegate(() => popup.SetOpen(false)));
-		popup.blackBg = black.gameObject;
-		ItemPopupButtons(popup, frame.transform);
-		popup.nextItemArrows = new[] { Child(frame.transform, "ArrowPrev"), Child(frame.transform, "ArrowNext") };
-		popup.itemFrame = Child<UI2DSprite>(frame.transform, "itemFrame").gameObject;
-		popup.apMp = Child<UIGrid>(frame.transform, "apMp").gameObject;
-		gui.PopupItem = popup;
-	}
+	/// The item popup (a backpack item's tap): the item card above the HUD.
+	static void ItemPopup(MainGUI gui) => gui.PopupItem = ItemCard(gui.transform, "PopupItem");
 }

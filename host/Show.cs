@@ -23,6 +23,8 @@ public static class Show
 		o.WriteLine("sounds: " + string.Join(", ", Engine.Components<AudioSource>().Where(a => a.isPlaying).Select(a => a.name)));
 		foreach (var label in Engine.Components<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)))
 			o.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " | "));
+		if (Engine.Components<SettingsContainer>().Count > 0) // the settings' camera toggle, kept in PlayerPrefs
+			o.WriteLine("settings: centercam " + (PlayerPrefs.HasKey("centercam") ? PlayerPrefs.GetInt("centercam").ToString() : "not saved"));
 		foreach (var view in Views) view(o);
 	}
 }

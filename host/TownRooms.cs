@@ -49,9 +49,12 @@ public static partial class Scenes
 		// the backpack's quests button: the current dungeon's quests
 		Child<UIButton>(holder.backpackLogic.transform, "btnQuests").onClick.Add(new EventDelegate(QuestList(holder).OnOpen));
 
-		// the credits (one label, its text the Localization row "credits"), scrolling up by themselves
+		// the credits (one label, its text the Localization row "credits"), scrolling up by themselves, held still by a finger on them
+		// (their backdrop takes the press), over the settings until their close button
 		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
 		var credits = Child<ScrollCreditsAnim>(settings.transform, "PopupCredits");
+		OverSettings(credits);
+		FlowButton(credits, "btnClose", settings.OnHideCredits);
 		credits.scrollView = Child<UIScrollView>(credits.transform, "Scroll");
 		var creditsText = Child<UILabel>(credits.scrollView.transform, "LabelCredits").gameObject.AddComponent<UILocalize>();
 		creditsText.key = "credits";
@@ -88,6 +91,7 @@ public static partial class Scenes
 		stats.itemPrefab.AddComponent<GameStatsItem>();
 		stats.parentContainer = Child<UIGrid>(stats.transform, "Grid").gameObject;
 		stats.scrollView = ScrollWithBar(stats.transform, "ScrollView");
+		FlowButton(stats, "btnClose", stats.OnClose);
 		foreach (GameStatsType t in System.Enum.GetValues(typeof(GameStatsType)))
 			stats.gameStatsInfos.Add(new GameStatsInfo { name = t.ToString(), statsType = t, infoTxt = t.ToString() });
 		return stats;
@@ -99,6 +103,8 @@ public static partial class Scenes
 		var list = Child<QuestListContainer>(parent.transform, "QuestListContainer");
 		list.QuestItemPrefab = Child<QuestItemContainer>(list.transform, "QuestItem").gameObject;
 		list.QuestsParent = Child<UITable>(list.transform, "Quests").gameObject;
+		FlowButton(list, "btnClose", list.OnClose);
+		FlowButton(list, "btnBack", list.OnBack); // back to the backpack
 		list.gameObject.SetActive(false);
 		return list;
 	}

@@ -148,10 +148,7 @@ public static partial class Scenes
 		Child<UILabel>(menu.menuHudTop.transform, "Diamonds").gameObject.AddComponent<DisplayDiamonds>();
 		Child<UILabel>(menu.menuHudTop.transform, "Bread").gameObject.AddComponent<DisplayBread>();
 		Child<UILabel>(menu.menuHudTop.transform, "Stars").gameObject.AddComponent<DisplayStars>();
-		var settings = menu.containerSettings.GetComponent<SettingsContainer>();
-		settings.RestartGameQuestion = Child<RestartGameQuestion>(settings.transform, "RestartGameQuestion");
-		settings.RestartGameQuestion.gameObject.SetActive(false);
-		SettingsToggles(settings);
+		SettingsButtons(menu.containerSettings.GetComponent<SettingsContainer>(), board: false);
 
 		ChestPopups(holder, menu, m);
 		// the Holder's popups start closed; the code that needs one opens it
@@ -181,13 +178,7 @@ public static partial class Scenes
 			(buy.ProductType, buy.diamondsType, buy.DiamondContainer) = (packs[i].Item1, packs[i].Item2, menu.shopDiamondContainer);
 		}
 
-		menu.popupItem = Child<PopupItem>(m, "ContainerPopItem");
-		menu.popupItem.itemFrame = Child<UI2DSprite>(menu.popupItem.transform, "ItemFrame").gameObject;
-		var pi = menu.popupItem;
-		pi.apMp = Child<UIGrid>(pi.transform, "ApMp").gameObject;
-		pi.btnCloseGo = Child<BoxCollider>(pi.transform, "BtnClose").gameObject;
-		pi.blackBg = Child<BoxCollider>(pi.transform, "BlackBg").gameObject;
-		ItemPopupButtons(pi, pi.transform); // Tutorial_Equipment points at its rank button
+		menu.popupItem = ItemCard(m, "ContainerPopItem");
 		holder.popupItemMagic = menu.popupItemMagic = MagicPopup(m);
 		gui.PopupItem = menu.popupItem;
 		// the backpack and equipment live in the hero screen
@@ -265,15 +256,6 @@ public static partial class Scenes
 			if (n.StartsWith("icon") || n == "Icon" || n == "ItemIcon") Child<UI2DSprite>(go.transform, n);
 			else Child<UILabel>(go.transform, n);
 		return go;
-	}
-
-	/// The settings' sound and music toggles (the town's and the board's), each calling its handler when a tap flips it (T06).
-	static void SettingsToggles(SettingsContainer settings)
-	{
-		settings.soundToggle = Child<UIToggle>(settings.transform, "ToggleSound");
-		settings.soundToggle.onChange.Add(new EventDelegate(settings.OnSound));
-		settings.musicToggle = Child<UIToggle>(settings.transform, "ToggleMusic");
-		settings.musicToggle.onChange.Add(new EventDelegate(settings.OnMusic));
 	}
 
 	/// The chest shop (silver, gold, amethyst), the chest popup and the reward window.
@@ -390,6 +372,7 @@ public static partial class Scenes
 			icon.AddComponent<BoxCollider>();
 			icon.AddComponent<BackpackDragAndDropItem>().cloneOnDrag = true;
 			icon.AddComponent<GameItem>().ItemID = preset.id;
+			ItemButton(icon);
 			slots.Add(slot);
 		}
 		logic.ItemSlots = slots.ToArray();
@@ -532,6 +515,7 @@ public static partial class Scenes
 		item.AddComponent<BoxCollider>();
 		item.AddComponent<BackpackDragAndDropItem>();
 		item.AddComponent<GameItem>();
+		ItemButton(item);
 		pack.BackpackPrefab = item;
 		var slot = Slot(Engine.NewPrefab("FrameItemSlot").transform, "Slot", BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK, -1, Item.TYPE.INVALID);
 		pack.prefabFrameItemSlot = Engine.MakePrefab(slot.gameObject);
@@ -549,6 +533,7 @@ public static partial class Scenes
 		rows.gameObject.AddComponent<UIScrollView>();
 		pack.backpackRowsItemsContainer = pack.BackpackSlotsContainer = rows.gameObject;
 		pack.backpackSlotsGrid = rows; // the category filter and the item popup's arrows go through it
+		pack.TxtGroupItem = Child<UILabel>(FlowButton(pack, "btnGroupType", pack.ClickGroupType).transform, "TxtGroupItem"); // the category filter
 		pack.InventorySlotsContainer = Child(p, "InventoryElementsContainer");
 		var inv = new BackpackDragAndDropContainer[9];
 		for (int i = 0; i < 9; i++)

@@ -175,6 +175,18 @@ public class BoardFlowTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact] // B3: the settings' camera toggle turns the camera's centring on the hero off, kept in PlayerPrefs "centercam"
+	public void CameraToggleInTheSettingsSavesCenterCam()
+	{
+		EnterCsv("0,0,0,0\n0,10,0,0\n0,0,0,0\n");
+		Assert.True(MainGUI.Instance.settingsContainer.GetCenterCam());
+		Press("btnSettings");
+		Tap("SettingsContainer.OnCenterCamToggle"); // its toggle flips off, then calls OnCenterCamToggle
+		Assert.Equal(0, PlayerPrefs.GetInt("centercam", 1));
+		Assert.False(MainGUI.Instance.settingsContainer.GetCenterCam());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact] // B21: the pause menu's map button zooms the camera out to the whole floor, hiding the cells not yet seen;
 	       // a second press zooms back and shows them again
 	public void MapPreviewZoomsOutAndBack()

@@ -139,13 +139,18 @@ public partial class TownTests
 		Tap("SettingsContainer.OnCredits");
 		var scroll = Engine.Components<ScrollCreditsAnim>().Single().scrollView.transform;
 		Assert.StartsWith("Darkest Hunters\n", scroll.GetComponentInChildren<UILabel>().text); // the credits row
+		Assert.StartsWith("refused: the touch on btnLanguages went to", Commands.Tap("SettingsContainer.OnLanguages", null)); // the credits cover the settings
+		Tap("SettingsContainer.OnHideCredits");
 		Tap("SettingsContainer.OnLanguages");
 		Tap("SettingsContainer.ClickPolish");
+		Tap("SettingsContainer.OnCredits");
 		Assert.EndsWith("Dziękujemy za grę, łowco!", scroll.GetComponentInChildren<UILabel>().text);
 		float y = scroll.localPosition.y;
 		Engine.RunSeconds(2f);
 		Assert.True(scroll.localPosition.y > y);
-		Tap("ScrollCreditsAnim.OnPress", "true");
+		var credits = Engine.Components<ScrollCreditsAnim>().Single().gameObject;
+		Assert.Same(credits, UICamera.Touch(credits)); // a finger on the credits: they take the touch (NGUI's OnPress)
+		credits.SendMessage("OnPress", true);
 		y = scroll.localPosition.y;
 		Engine.RunSeconds(1f);
 		Assert.Equal(y, scroll.localPosition.y);
@@ -208,6 +213,22 @@ public partial class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact] // T21: the item card shows only its item's rows (PopupItem.Show hides the others, their values with them)
+	public void T21_TheItemCardShowsASwordsDamageWithoutArmourAndAnArmoursArmourWithoutDamage()
+	{
+		EnterTown(veteran: true);
+		Go("OnHeroBtnClick");
+		var card = Engine.Components<ContainerMapMenuLogic>().Single().popupItem;
+		TapItem(10047);
+		Assert.True(card.labelDamageValue.gameObject.activeInHierarchy);
+		Assert.False(card.labelArmorValue.gameObject.activeInHierarchy);
+		Tap("PopupItem.ClickBtn");
+		TapItem(Engine.Components<BackpackLogic>().Single().GetInventoryItem(7)); // the worn armour
+		Assert.True(card.labelArmorValue.gameObject.activeInHierarchy);
+		Assert.False(card.labelDamageValue.gameObject.activeInHierarchy);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void T19_T28_AChestSpedUpInTownGrantsItsRewardsAndTheHeroScreenShowsStatistics()
 	{
@@ -215,8 +236,8 @@ public partial class TownTests
 		Stats.StatsDiamonds = 10;
 		Go("OnHeroBtnClick");
 		var chest = Engine.Components<BackpackLogic>().Single().GetChestItem(0); // the new player's old chest (5 minutes)
-		chest.GameItemOnClick(); // its timer starts
-		chest.GameItemOnClick();
+		TapItem(chest); // its timer starts
+		TapItem(chest);
 		Tap("OpenChestPopup.OnOpenChest"); // sped up
 		Engine.RunSeconds(5f);
 		Assert.True(Open<ChestRewardWindow>());

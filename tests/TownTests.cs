@@ -443,7 +443,9 @@ public partial class TownTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	internal static void TapItem(int itemId) => Engine.Components<GameItem>().First(g => g.item != null && g.item.Id == itemId).GameItemOnClick();
+	/// A finger on the item's icon (its button calls GameItem.GameItemOnClick).
+	internal static void TapItem(GameItem item) => Assert.Null(Commands.Press(item.gameObject));
+	internal static void TapItem(int itemId) => TapItem(Engine.Components<GameItem>().First(g => g.item != null && g.item.Id == itemId));
 
 	internal static ItemData Data(int itemId) => Save.SaveData.PlyPack.itemsData.SingleOrDefault(d => d.itemId == itemId);
 
@@ -480,7 +482,7 @@ public partial class TownTests
 		Tap("MageContainer.MageShowShop");
 		Engine.RunSeconds(1f);
 		var spell = Engine.Components<GameItem>().First(g => g.ItemID == 30000);
-		spell.GameItemOnClick();
+		TapItem(spell);
 		Tap("PopupItemMagic.InventClick");
 		Assert.Equal(30000, Save.SaveData.currentMagicUnlockId);
 		Assert.True(Open<PushQuestionPopup>()); // asked once, after the mage tutorial

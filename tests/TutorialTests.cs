@@ -36,7 +36,7 @@ public class TutorialTests
 		Click(tut.btnBackpack);
 		Assert.True(bp.gameObject.activeSelf);
 		var weapon = bp.GetBackpackItem(0);
-		weapon.GameItemOnClick(); Engine.RunSeconds(0.3f); // "look at your weapon"
+		Click(weapon.gameObject); // "look at your weapon"
 		var popup = MonoBehaviourSingleton<MainGUI>.Instance.PopupItem;
 		Assert.True(popup.gameObject.activeSelf);
 		Click(Frame.btnAccept.gameObject);
@@ -75,7 +75,7 @@ public class TutorialTests
 		Click(tut.btnBackpack); Engine.RunSeconds(1); // "tutorial_6": the portrait opens the backpack
 		var bp = Holder.backpackLogic;
 		Assert.True(bp.gameObject.activeSelf);
-		bp.GetBackpackItemById(10009).GameItemOnClick(); Engine.RunSeconds(1); // "tutorial_7": the bow
+		Click(bp.GetBackpackItemById(10009).gameObject); Engine.RunSeconds(1); // "tutorial_7": the bow
 		Click(MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.btnEquip); Engine.RunSeconds(1); // "tutorial_8": equip it
 		Assert.Equal(10009, bp.GetInventoryItem(1).item.Id);
 		Click(tut.btnCloseBackpack); Engine.RunSeconds(1);
@@ -110,9 +110,9 @@ public class TutorialTests
 		var chestTut = Tut<Tutorial_ChestFoundBackpack>(); // B133: the chest collected starts it, the backpack open
 		Assert.True(chestTut.IsWorking());
 		var chest = Holder.backpackLogic.GetChestsGameItems()[0];
-		chest.GameItemOnClick(); Engine.RunSeconds(1); // "tutorial_26": start the chest
+		Click(chest.gameObject); Engine.RunSeconds(1); // "tutorial_26": start the chest
 		Assert.True(chest.IsCountDownStarted());
-		chest.GameItemOnClick(); Engine.RunSeconds(1); // "tutorial_27": open it, for free
+		Click(chest.gameObject); Engine.RunSeconds(1); // "tutorial_27": open it, for free
 		Commands.Tap("OpenChestPopup.OnOpenChest", null); Engine.RunSeconds(2);
 		Assert.True(Holder.chestRewardWindow.IsOpen());
 		Holder.chestRewardWindow.CloseWindow(); Engine.RunSeconds(2);
