@@ -60,6 +60,11 @@ public static partial class Scenes
 		block.gameObject.AddComponent<BoxCollider>().size = new Vector3(10000, 10000, 1);
 		block.gameObject.SetActive(false);
 		input.blockGameplayFullScreen = block.gameObject;
+		// MainGUI.BlockInput's blocker (a boss's entrance, a camera tour): over the HUD, under the popups; its collider on only while blocked
+		var blocker = Child<UIWidget>(gui, "BoxBlocker");
+		blocker.depth = 50;
+		gui.BoxBlocker = blocker.gameObject.AddComponent<BoxCollider>();
+		gui.BoxBlocker.size = new Vector3(10000, 10000, 1);
 		BuildBoardSkills(magic, gui);
 		var holder = Add<Holder>("Holder");
 		holder.backpackLogic = Backpack(holder);

@@ -14,6 +14,19 @@ public class BossTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact] // B74: during a boss's entrance (GameLogic: the portal opens, the boss lands) MainGUI.BlockInput's blocker covers the HUD
+	public void EntranceRefusesHudTaps()
+	{
+		Play.Start();
+		for (int i = 0; i <= 12; i++) MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(i, true); // a hero past the tutorials
+		Play.EnterDungeon(0, 2); // the Giant Spider's floor: the portal is open, the boss not landed yet
+		Assert.False(InputController.Instance.enabled);
+		Assert.Equal("refused: the touch on btnSettings went to MainGUI/BoxBlocker", Commands.Tap("BoardHud.Press", "btnSettings"));
+		for (int i = 0; i < 20 && !InputController.Instance.enabled; i++) Engine.RunSeconds(0.5f); // landed: the HUD is the player's again
+		Assert.Equal("tapped BoardHud.Press", Commands.Tap("BoardHud.Press", "btnSettings"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact] // B75: the Giant Spider webs cells near the hero
 	public void GiantSpiderWebsCells()
 	{
