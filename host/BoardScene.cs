@@ -123,20 +123,30 @@ public static partial class Scenes
 			if (f.GetValue(c) as UnityEngine.Object == null) f.SetValue(c, Resources.Load(f.FieldType.Name, f.FieldType));
 	}
 
-	/// The level-up window (B23): three drop surfaces with glows, the draggable orb with a collider.
+	/// The level-up window (B23, T28; the Board's and the town's hero screen's): three drop surfaces with glows, each adding a
+	/// point to its stat when the orb is dropped on it; the draggable orb (a copy is dragged); its buttons: a stat's + and -,
+	/// accept, the diamond-paid reset, back.
 	static LevelUpContainer LevelUp(Component parent)
 	{
 		var lu = Child<LevelUpContainer>(parent, "LevelUpContainer");
 		lu.dragLevelItem = new GameObject("DragLevelItem"); lu.dragLevelItem.transform.SetParent(lu.transform, false);
 		lu.dragLevelItem.AddComponent<BoxCollider>();
-		foreach (var n in new[] { "Attack", "Health", "Mana" })
+		lu.dragLevelItem.AddComponent<UIDragDropItem>().cloneOnDrag = true;
+		foreach (var (n, add, minus) in new (string, EventDelegate.Callback, EventDelegate.Callback)[] {
+			("Attack", lu.OnAddAttack, lu.OnMinusAttack), ("Health", lu.OnAddHealth, lu.OnMinusHealth), ("Mana", lu.OnAddMana, lu.OnMinusMana) })
 		{
 			var drop = Child<OnDropLevelSurface>(lu, "Drop" + n);
 			drop.gameObject.AddComponent<BoxCollider>(); // the orb's drop lands on it
 			drop.glow = new GameObject("glow"); drop.glow.transform.SetParent(drop.transform, false);
 			drop.levelup = lu;
+			drop.onDropAction = new EventDelegate(add);
 			typeof(LevelUpContainer).GetField("Drop" + n).SetValue(lu, drop);
+			FlowButton(lu, "btnAdd" + n, add);
+			FlowButton(lu, "btnMinus" + n, minus);
 		}
+		FlowButton(lu, "btnAcceptPoints", lu.OnAccept);
+		lu.btnReset = FlowButton(lu, "btnReset", lu.OnNoAccept).gameObject;
+		lu.btnBack = FlowButton(lu, "btnBack", lu.OnClose).gameObject;
 		return lu;
 	}
 

@@ -111,13 +111,11 @@ public static partial class Scenes
 		black.onClick.Add(new EventDelegate(() => popup.ClosePopup()));
 		FlowButton(Child(popup.transform, "Frame").transform, "btnClose", () => popup.ClosePopup());
 		if (!popup.labelDiamonds) popup.labelDiamonds = Child<UILabel>(popup, "LabelDiamonds");
-		// the level-up window's labels and bars, its black backdrop, the orb dragged (as a copy) onto a stat (B132)
+		// the level-up window's labels and bars, its black backdrop (B132)
 		var lu = MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer;
 		foreach (var f in typeof(LevelUpContainer).GetFields().Where(f => f.FieldType == typeof(UILabel) || f.FieldType == typeof(UI2DSprite)))
 			f.SetValue(lu, Child(lu.transform, f.Name).AddComponent(f.FieldType));
 		Child(lu.transform, "BLACK").AddComponent<OnClickNGUI>();
-		lu.dragLevelItem.AddComponent<UIDragDropItem>().cloneOnDrag = true;
-		(lu.DropAttack.onDropAction, lu.DropHealth.onDropAction, lu.DropMana.onDropAction) = (new EventDelegate(lu.OnAddAttack), new EventDelegate(lu.OnAddHealth), new EventDelegate(lu.OnAddMana));
 	}
 
 	/// The enemy stats window (a long press on an enemy; GameplayPlay's step 10): its labels, icons, skill list and close button.

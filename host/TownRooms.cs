@@ -37,8 +37,10 @@ public static partial class Scenes
 		monster.AddComponent<MonsterSelectMenu>().enemyStatsContainer = stats;
 		monsters.EnemyPrefab = monster;
 
-		// the hero screen's level-up points
-		Labels(LevelUp(menu.containerHero.transform));
+		// the hero screen's level-up points, opened again by its level-up button once closed
+		var levelUp = LevelUp(menu.containerHero.transform);
+		Labels(levelUp);
+		FlowButton(menu.containerHero.transform, "btnLevelUp", levelUp.OnOpen);
 		// its stats panel (ContainerPlayer, the player HUD that chests and the equipment tutorial update) and the statistics window
 		var gui = holder.GetComponent<MainGUI>();
 		gui.playerHUD = Child(menu.containerHero.transform, "ContainerPlayer");

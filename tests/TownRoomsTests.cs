@@ -116,8 +116,9 @@ public partial class TownTests
 		float attack = Stats.MaxAttack, health = Stats.MaxHealth;
 		Go("OnHeroBtnClick");
 		Tap("LevelUpContainer.OnOpen");
-		foreach (var b in new[] { "OnAddAttack", "OnAddAttack", "OnAddAttack", "OnMinusAttack", "OnAddHealth" })
+		foreach (var b in new[] { "OnAddAttack", "OnAddAttack", "OnAddAttack", "OnMinusAttack" })
 			Tap("LevelUpContainer." + b); // the third point isn't there
+		Assert.Contains("dragged DragLevelItem onto DropHealth", Run("drag DragLevelItem DropHealth")); // the orb dropped on health
 		Assert.Equal(attack, Stats.MaxAttack); // nothing is kept before Accept
 		Tap("LevelUpContainer.OnAccept");
 		Assert.Equal((attack + 1, health + 1, 0), (Stats.MaxAttack, Stats.MaxHealth, Stats.PointsToSpend));
