@@ -58,7 +58,6 @@ public static partial class Scenes
 		level.RestartBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(level.OnRestartClicked));
 		level.SummaryToTownBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(level.OnLevelStartCliked)); // the victory summary's way to town
 		level.ContinueToGameBtn = FlowButton(level, "ContinueToGameBtn", level.CloseWindow).gameObject;
-		level.CloseButton = FlowButton(level, "CloseButton", level.CloseWindow).gameObject;
 		level.BackToTownBtn = FlowButton(level, "BackToTownBtn", level.OnLevelStartCliked).gameObject;
 		Child<PushQuestionPopup>(holder, "PushQuestionPanel").gameObject.SetActive(false); // asked at the first chest started after its tutorial (T39)
 		// the hero statistics window (backpack's statistics button) and its buff icons, each opening the buff popup (B25)

@@ -299,6 +299,7 @@ public static partial class Scenes
 
 		var window = Child<ChestRewardWindow>(holder.transform, "ChestRewardWindow");
 		window.rewardsContainer = Child<UIGrid>(window.transform, "Rewards").gameObject;
+		window.btnCloseGo = FlowButton(window, "btnCloseGo", window.CloseWindow).gameObject; // shown once the rewards are out
 		var reward = Engine.NewPrefab("FrameRewardItem");
 		var item = reward.AddComponent<FrameRewardItem>();
 		item.itemMoney = Named(Child(reward.transform, "ItemMoney"), "Icon", "Label");
@@ -477,13 +478,14 @@ public static partial class Scenes
 		selectors.mapSelectors = sel.ToArray();
 	}
 
-	/// The dungeon window: quests, stars, the three star chests, the start button.
+	/// The dungeon window (the town's, the Board's pause overview and victory summary): quests, stars, the three star chests
+	/// (each a button collecting its reward), the start and close buttons.
 	static LevelSelectContainer LevelSelectWindow(Transform m)
 	{
 		var win = Child<LevelSelectContainer>(m, "LevelSelectContainer");
 		win.gameObject.AddComponent<AspectScale>();
 		var quest = Child<QuestItemContainer>(win.transform, "QuestItem");
-		Child<BoxCollider>(win.transform, "Close");
+		win.CloseButton = FlowButton(win, "Close", win.CloseWindow).gameObject; // "Close": Tutorial_Map switches its collider off
 		Child<BoxCollider>(win.transform, "Background");
 		win.StartBtn = Child<UIButton>(win.transform, "StartBtn").gameObject;
 		win.StartBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(win, "OnLevelStartCliked"));
@@ -495,9 +497,12 @@ public static partial class Scenes
 		win.chestsOpen = new Sprite[3];
 		win.chestsGet = new Sprite[3];
 		win.chestsClose = new Sprite[3];
+		var collect = new EventDelegate.Callback[] { win.OnCollectReward1, win.OnCollectReward2, win.OnCollectReward3 };
 		for (int i = 0; i < 3; i++)
 		{
-			win.chestItems[i] = Child<UI2DSprite>(Child(win.transform, "ChestFrame" + i).transform, "Chest" + i).gameObject; // a frame each (Tutorial_Victory switches its colliders)
+			// a frame each (Tutorial_Victory switches the colliders under it)
+			win.chestItems[i] = FlowButton(Child(win.transform, "ChestFrame" + i).transform, "Chest" + (i + 1), collect[i]).gameObject;
+			win.chestItems[i].AddComponent<UI2DSprite>();
 			win.chestItems[i].AddComponent<Animator>();
 			win.chestRewardIcons[i] = Child(win.chestItems[i].transform, "RewardIcon");
 			win.stars[i] = Child(win.transform, "Star" + i);

@@ -172,7 +172,8 @@ public class TutorialTests
 	}
 
 	[Fact] // B134: winning the first dungeon as host/win.txt plays it (dungeon 0 from a fresh save: its tutorials, floors and
-	// Giant Spider) starts Victory: the summary's three star chests in turn, then the way to town; the intro tutorials are saved done
+	// Giant Spider) starts Victory: the summary's three star chests in turn (chest 2 is refused before chest 1), then the way to
+	// town; the intro tutorials are saved done
 	public void VictoryLeadsThroughTheStarChests()
 	{
 		Play.Start();
@@ -187,12 +188,14 @@ public class TutorialTests
 		Assert.Equal("Each star opens a chest. Take all three rewards.", Frame.labelText.text);
 		Assert.False(summary.SummaryToTownBtn.activeSelf);
 		var noIcon = Resources.Load<SprItemsSet>("SpriteSets/Items/SprItemsSet").invalid;
+		Assert.Equal("refused: Chest2 is disabled (its collider is off)", Commands.Tap("LevelSelectContainer.OnCollectReward2", null)); // Victory switched it off
+		Assert.False(Save.IsRewardCollected(0, 1));
 		foreach (var n in new[] { "OnCollectReward1", "OnCollectReward2", "OnCollectReward3" }) // the chests in turn, as the hand points
 		{
-			Commands.Tap("LevelSelectContainer." + n, null); Engine.RunSeconds(1);
+			Tap("LevelSelectContainer." + n); Engine.RunSeconds(1);
 			Assert.True(Holder.chestRewardWindow.IsOpen());
 			Assert.DoesNotContain(Holder.chestRewardWindow.GetComponentsInChildren<UI2DSprite>(true), s => s.sprite2D == noIcon); // each reward with its icon (the biggest coin and diamond piles too)
-			Holder.chestRewardWindow.CloseWindow(); Engine.RunSeconds(1);
+			Tap("ChestRewardWindow.CloseWindow"); Engine.RunSeconds(1);
 		}
 		Assert.True(summary.SummaryToTownBtn.activeSelf);
 		Assert.All(new[] { 0, 1, 2, tut.id }, id => Assert.True(Save.GetTutorial(id)));
