@@ -39,8 +39,18 @@ public static partial class Scenes
 		return b;
 	}
 
+	/// The game over screen (the Board's; the town's sleeps): its restart and town buttons, which GameOverScreen.SetButtons shows or hides.
+	static GameOverScreen GameOverWindow(Component parent)
+	{
+		var screen = Child<GameOverScreen>(parent, "GameOverScreen");
+		screen.btnRestartGo = FlowButton(screen, "btnRestartGo", screen.OnRestart).gameObject;
+		screen.btnTownGo = FlowButton(screen, "btnTownGo", screen.OnTown).gameObject;
+		return screen;
+	}
+
 	static void BuildBoardFlow(GameLogic logic, InputController input, MainGUI gui, Holder holder)
 	{
+		gui.gameOverScreen = GameOverWindow(gui);
 		gui.gameObject.AddComponent<BoardHud>();
 		// the settings panel opened by the HUD's settings button; its map button shows the board preview (B11, B21)
 		var settings = gui.settingsContainer; // the one under the Holder (BuildBoardTutorials)

@@ -16,9 +16,14 @@ public static partial class Scenes
 		menu.gameObject.SetActive(false);
 		game.menuPvP = menu;
 		surrender = Child<ContainerPvPSurrender>(gui, "ContainerPvPSurrender");
+		FlowButton(surrender, "btnYes", surrender.ClickYes);
+		FlowButton(surrender, "btnNo", surrender.ClickNo);
 		surrender.gameObject.SetActive(false);
-		// the duel's summary that WinGameScreen/GameOverScreen open at its end (its avatars, marks and scores: blanks)
-		Child<ContainerPvPSummary>(gui, "ContainerPvPSummary").gameObject.SetActive(false);
+		// the duel's summary that WinGameScreen/GameOverScreen open at its end (its avatars, marks and scores: blanks), its two buttons
+		var summary = Child<ContainerPvPSummary>(gui, "ContainerPvPSummary");
+		FlowButton(summary, "btnBackToTown", summary.ClickBackToTown);
+		FlowButton(summary, "btnPlayAgain", summary.ClickPlayAgain);
+		summary.gameObject.SetActive(false);
 		// the duel's logic is the town's persistent PUN object (GameLogic.Awake finds it); no blank one from the fill
 		game.networkGame = GameObject.Find("PUN")?.GetComponentInChildren<NetworkGameLogic>();
 		SceneManager.sceneLoaded -= AfterBoardPvpLoaded;

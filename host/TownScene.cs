@@ -139,7 +139,7 @@ public static partial class Scenes
 		gui.levelupContainer = Child<LevelUpContainer>(asleep.transform, "LevelUpContainer");
 		gui.levelupPopup = Child<LevelUpPopup>(asleep.transform, "LevelUpPopup");
 		gui.winGameScreen = Child<WinGameScreen>(asleep.transform, "WinGameScreen");
-		gui.gameOverScreen = Child<GameOverScreen>(asleep.transform, "GameOverScreen");
+		gui.gameOverScreen = GameOverWindow(asleep.transform);
 		gui.settingsContainer = menu.containerSettings.GetComponent<SettingsContainer>();
 		gui.containerLevelSelect = menu.containerLevelSelect.GetComponent<LevelSelectContainer>();
 

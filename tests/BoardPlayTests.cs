@@ -47,6 +47,9 @@ public class BoardPlayTests
 		Assert.Equal(GameLogic.STATE.ST_GAMEOVER, Logic.State);
 		Engine.RunSeconds(3);
 		Assert.True(MonoBehaviourSingleton<MainGUI>.Instance.gameOverScreen.gameObject.activeSelf);
+		Play.Tap("GameOverScreen.OnTown"); // its town button
+		Engine.RunSeconds(3);
+		Assert.Equal("Town", Play.Scene);
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -101,7 +101,7 @@ public class PvpTests
 		Assert.True(logic.IsMyTurn());
 
 		// surrender: the map button opens the surrender window; yes ends the duel (lost) and tells the opponent
-		MonoBehaviourSingleton<MainGUI>.Instance.containerLevelSelect.ShowLevelSelecContainer(); // the map button's handler
+		Play.Tap("LevelSelectContainer.ShowLevelSelecContainer"); // the map button
 		Play.Tap("ContainerPvPSurrender.ClickYes");
 		Assert.Equal(EV_SURRENDER, PhotonNetwork.SentEvents.Last().Code);
 		Assert.Equal(NetworkGameLogic.STATE_GAME.S_GAMEOVER, game.State);
@@ -149,7 +149,7 @@ public class PvpTests
 		Assert.Equal(NetworkGameLogic.STATE_GAME.S_MASTER_TURN, game.State);
 		Assert.False(Summary.gameObject.activeSelf);
 
-		MonoBehaviourSingleton<MainGUI>.Instance.containerLevelSelect.ShowLevelSelecContainer(); // a lost duel: surrender
+		Play.Tap("LevelSelectContainer.ShowLevelSelecContainer"); // the map button: a lost duel, surrender
 		Play.Tap("ContainerPvPSurrender.ClickYes");
 		Engine.RunSeconds(4f);
 		Assert.True(Summary.gameObject.activeSelf);
