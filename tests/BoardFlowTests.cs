@@ -326,6 +326,7 @@ public class BoardFlowTests
 		Engine.RunSeconds(5f);
 		Assert.Equal(0, generator.lightLevel);
 		Assert.Equal(Floor.Hero.MaxHealth * 0.2f, Floor.Hero.StatsHealth, 0.01f);
+		Engine.RunSeconds(5f); // the Golem lands: the HUD, blocked through its entrance (MainGUI.BlockInput), is the player's again
 		Press("btnSettings");
 		Press("HackAddExp");
 		Assert.Equal(20, Floor.Hero.Level);
