@@ -60,6 +60,11 @@ public static partial class Scenes
 		block.gameObject.AddComponent<BoxCollider>().size = new Vector3(10000, 10000, 1);
 		block.gameObject.SetActive(false);
 		input.blockGameplayFullScreen = block.gameObject;
+		// MainGUI.BlockInput's blocker (a boss's entrance, a camera tour): over the HUD, under the popups; its collider on only while blocked
+		var blocker = Child<UIWidget>(gui, "BoxBlocker");
+		blocker.depth = 50;
+		gui.BoxBlocker = blocker.gameObject.AddComponent<BoxCollider>();
+		gui.BoxBlocker.size = new Vector3(10000, 10000, 1);
 		BuildBoardSkills(magic, gui);
 		var holder = Add<Holder>("Holder");
 		holder.backpackLogic = Backpack(holder);
@@ -119,20 +124,30 @@ public static partial class Scenes
 			if (f.GetValue(c) as UnityEngine.Object == null) f.SetValue(c, Resources.Load(f.FieldType.Name, f.FieldType));
 	}
 
-	/// The level-up window (B23): three drop surfaces with glows, the draggable orb with a collider.
+	/// The level-up window (B23, T28; the Board's and the town's hero screen's): three drop surfaces with glows, each adding a
+	/// point to its stat when the orb is dropped on it; the draggable orb (a copy is dragged); its buttons: a stat's + and -,
+	/// accept, the diamond-paid reset, back.
 	static LevelUpContainer LevelUp(Component parent)
 	{
 		var lu = Child<LevelUpContainer>(parent, "LevelUpContainer");
 		lu.dragLevelItem = new GameObject("DragLevelItem"); lu.dragLevelItem.transform.SetParent(lu.transform, false);
 		lu.dragLevelItem.AddComponent<BoxCollider>();
-		foreach (var n in new[] { "Attack", "Health", "Mana" })
+		lu.dragLevelItem.AddComponent<UIDragDropItem>().cloneOnDrag = true;
+		foreach (var (n, add, minus) in new (string, EventDelegate.Callback, EventDelegate.Callback)[] {
+			("Attack", lu.OnAddAttack, lu.OnMinusAttack), ("Health", lu.OnAddHealth, lu.OnMinusHealth), ("Mana", lu.OnAddMana, lu.OnMinusMana) })
 		{
 			var drop = Child<OnDropLevelSurface>(lu, "Drop" + n);
 			drop.gameObject.AddComponent<BoxCollider>(); // the orb's drop lands on it
 			drop.glow = new GameObject("glow"); drop.glow.transform.SetParent(drop.transform, false);
 			drop.levelup = lu;
+			drop.onDropAction = new EventDelegate(add);
 			typeof(LevelUpContainer).GetField("Drop" + n).SetValue(lu, drop);
+			FlowButton(lu, "btnAdd" + n, add);
+			FlowButton(lu, "btnMinus" + n, minus);
 		}
+		FlowButton(lu, "btnAcceptPoints", lu.OnAccept);
+		lu.btnReset = FlowButton(lu, "btnReset", lu.OnNoAccept).gameObject;
+		lu.btnBack = FlowButton(lu, "btnBack", lu.OnClose).gameObject;
 		return lu;
 	}
 
