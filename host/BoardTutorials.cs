@@ -43,7 +43,8 @@ public static partial class Scenes
 		gui.containerLevelSelect = LevelSelectWindow(gui.transform);
 		gui.winGameScreen = Child<WinGameScreen>(gui, "WinGameScreen");
 		gui.winGameScreen.levelSelectContainer = gui.containerLevelSelect;
-		Buttons(gui.winGameScreen, "btnAdGo", "btnContinueGo", "btnDiamondsGo");
+		Buttons(gui.winGameScreen, "btnAdGo", "btnDiamondsGo");
+		gui.winGameScreen.btnContinueGo = FlowButton(gui.winGameScreen, "btnContinueGo", gui.winGameScreen.OnContinue).gameObject; // the win screen's way to the summary
 		Buttons(gui.containerLevelSelect, "RestartBtn", "SummaryToTownBtn");
 		// the settings (under the Holder, where GameManager.SetCheats looks; MainGUI's and InputController's too) with the cheat
 		// buttons it shows only when cheats are on (B136)
