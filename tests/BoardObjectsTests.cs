@@ -161,7 +161,7 @@ public class BoardFloorObjectsTests
 		int price = Helpers.GetDiamondPriceByTime(ASingleton<GameManager>.Instance.itemsPresetsManager.GetPreset(id).value);
 		stats.StatsDiamonds = price;
 		int spent = stats.DiamondsSpentTotal;
-		Commands.Tap("OpenChestPopup.OnOpenChest", null);
+		Play.Tap("OpenChestPopup.OnOpenChest");
 		Assert.True(Floor.Settle());
 		Assert.Equal(spent + price, stats.DiamondsSpentTotal);
 		Assert.True(MonoBehaviourSingleton<Holder>.Instance.chestRewardWindow.IsOpen());
@@ -182,10 +182,10 @@ public class BoardFloorObjectsTests
 		Assert.Equal(GameLogic.STATE.ST_CHEST_QUESTION, game.State);
 		MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.PlyStats.StatsDiamonds =
 			Helpers.GetDiamondPriceByTime(ASingleton<GameManager>.Instance.itemsPresetsManager.GetPreset(id).value);
-		Commands.Tap("OpenChestPopup.OnOpenChest", null);
+		Play.Tap("OpenChestPopup.OnOpenChest");
 		Engine.RunSeconds(2f);
 		Assert.Equal(GameLogic.STATE.ST_CHEST_QUESTION, game.State); // the reward window is open
-		Commands.Tap("ChestRewardWindow.CloseWindow", null);
+		Play.Tap("ChestRewardWindow.CloseWindow");
 		Assert.True(Floor.Settle());
 		Assert.False(game.IsChestEvent());
 		Assert.True(Floor.At(13, 2).IsRegularType());
@@ -219,7 +219,7 @@ public class BoardFloorObjectsTests
 		Engine.RunSeconds(2f);
 		Assert.True(popup.gameObject.activeSelf);
 		Assert.True(MonoBehaviourSingleton<PersistenceData>.Instance.IsNoteUnlocked(id));
-		Commands.Tap("PopupNote.ClosePopup", null);
+		Play.Tap("PopupNote.ClosePopup");
 		Assert.True(Floor.Settle());
 		Assert.False(popup.gameObject.activeSelf);
 		NoErrors();

@@ -113,7 +113,7 @@ public class TutorialTests
 		Click(chest.gameObject); Engine.RunSeconds(1); // "tutorial_26": start the chest
 		Assert.True(chest.IsCountDownStarted());
 		Click(chest.gameObject); Engine.RunSeconds(1); // "tutorial_27": open it, for free
-		Commands.Tap("OpenChestPopup.OnOpenChest", null); Engine.RunSeconds(2);
+		Tap("OpenChestPopup.OnOpenChest"); Engine.RunSeconds(2);
 		Assert.True(Holder.chestRewardWindow.IsOpen());
 		Holder.chestRewardWindow.CloseWindow(); Engine.RunSeconds(2);
 		Assert.True(Save.GetTutorial(chestTut.id));
@@ -142,7 +142,7 @@ public class TutorialTests
 		while (lu.pointsToSpend > 0) Run("drag DragLevelItem DropAttack"); // "tutorial_25"
 		Engine.RunSeconds(2);
 		Assert.True(Save.GetTutorial(tut.id));
-		Commands.Tap("LevelUpContainer.OnAccept", null);
+		Tap("LevelUpContainer.OnAccept");
 		Assert.Equal(attack + 3, Floor.Hero.MaxAttack);
 		Assert.Empty(Engine.Exceptions);
 	}
