@@ -30,7 +30,7 @@ public static partial class Scenes
 		(bp.inventoryWeaponCloseSlot, bp.inventoryWeaponRangeSlot) = (inv[0], inv[1]);
 		(bp.inventoryMagicSlot_1, bp.inventoryMagicSlot_2, bp.inventoryMagicSlot_3) = (inv[2], inv[3], inv[4]);
 		bp.prefabFrameItemSlot.AddComponent<BoxCollider>();
-		ItemPopup(MonoBehaviourSingleton<MainGUI>.Instance);
+		gui.PopupItem = ItemCard(gui.transform, "PopupItem"); // a backpack item's tap
 		EnemyStats(holder);
 		bp.chestTimerPrefab = Engine.NewPrefab("ChestTimer"); Child(bp.chestTimerPrefab.transform, "Label").AddComponent<UILabel>(); // a started chest's countdown (B133)
 		SceneManager.sceneLoaded -= AfterBoardTutorialsLoaded;
@@ -133,7 +133,4 @@ public static partial class Scenes
 		stats.prefabSkillElem = skill.gameObject;
 		stats.btnClose = FlowButton(stats, "btnClose", stats.Close).gameObject;
 	}
-
-	/// The item popup (a backpack item's tap): the item card above the HUD.
-	static void ItemPopup(MainGUI gui) => gui.PopupItem = ItemCard(gui.transform, "PopupItem");
 }

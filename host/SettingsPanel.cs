@@ -71,11 +71,7 @@ public static partial class Scenes
 	static PopupItem ItemCard(Transform parent, string name)
 	{
 		var card = Child<PopupItem>(parent, name);
-		card.gameObject.AddComponent<UIPanel>().depth = 1;
-		var black = Child<OnClickNGUI>(card.transform, "BLACK");
-		black.gameObject.AddComponent<BoxCollider>().size = new Vector3(10000, 10000, 1);
-		black.onClick.Add(new EventDelegate(card.ClickBtn));
-		card.blackBg = black.gameObject;
+		card.blackBg = Backdrop(card, 1, card.ClickBtn);
 		var frame = Child(card.transform, "frame").transform;
 		card.btnCloseGo = FlowButton(frame, "btnClose", card.ClickBtn).gameObject;
 		ItemPopupButtons(card, frame); // Tutorial_Equipment points at its rank button

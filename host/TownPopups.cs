@@ -5,14 +5,15 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	/// A popup in its own panel above the town (depth: above the popups that open it) with a full-screen black backdrop: a tap
+	/// A popup in its own panel above the screen (depth: above the popups that open it) with a full-screen black backdrop: a tap
 	/// beside its buttons falls on the backdrop, which closes it as its close button does.
-	static void Backdrop(Component popup, int depth, EventDelegate.Callback close)
+	static GameObject Backdrop(Component popup, int depth, EventDelegate.Callback close)
 	{
 		popup.gameObject.AddComponent<UIPanel>().depth = depth;
 		var black = Child<OnClickNGUI>(popup, "BLACK");
 		black.gameObject.AddComponent<BoxCollider>().size = new Vector3(10000, 10000, 1);
 		black.onClick.Add(new EventDelegate(close));
+		return black.gameObject;
 	}
 
 	/// The buttons of a Holder popup built bare: gold for diamonds (T17), the diamond shop (above the popups that open it) and

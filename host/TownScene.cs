@@ -356,11 +356,8 @@ public static partial class Scenes
 	static PopupItemMagic MagicPopup(Transform m)
 	{
 		var popup = Child<PopupItemMagic>(m, "PopupItemMagic");
-		popup.gameObject.AddComponent<UIPanel>().depth = 1; // drawn above the town and the mage's list
 		popup.itemFrame = Child<UIWidget>(popup.transform, "ItemFrame").gameObject;
-		var black = Child<OnClickNGUI>(popup, "BLACK");
-		black.gameObject.AddComponent<BoxCollider>().size = new Vector3(10000, 10000, 1); // over the whole screen: it takes taps beside the popup
-		black.onClick.Add(new EventDelegate(popup.Close));
+		Backdrop(popup, 1, popup.Close); // drawn above the town and the mage's list; its backdrop takes taps beside the popup
 		FlowButton(Child(popup.transform, "frame").transform, "btnClose", popup.Close);
 		popup.ShopButtons = Child(popup.transform, "ShopButtons");
 		popup.inventBtn = FlowButton(popup.ShopButtons.transform, "inventBtn", popup.InventClick).gameObject;

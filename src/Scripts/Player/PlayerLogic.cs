@@ -110,7 +110,6 @@ public class PlayerLogic : MonoBehaviourSingleton<PlayerLogic>
 		stats.StatsAttack = Mathf.Clamp(stats.StatsAttack, 0, stats.MaxAttack);
 		stats.StatsHealth = Mathf.Clamp(stats.StatsHealth, 0, stats.MaxHealth);
 		stats.StatsMana = Mathf.Clamp(stats.StatsMana, 0, stats.MaxMana);
-		stats.StatsBread = MonoBehaviourSingleton<PersistenceData>.Instance.GetBreadCount();
 
 		HasKey = false;
 		IsAttackingOver = false;
