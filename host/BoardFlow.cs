@@ -79,6 +79,13 @@ public static partial class Scenes
 			icon.GetComponent<UIButton>().onClick.Add(new EventDelegate(icon.OnClickBuff));
 		}
 		holder.buffPopup = Child<BuffPopup>(holder, "BuffPopup");
+		FlowButton(holder.buffPopup, "btnClose", holder.buffPopup.Close);
+		// a long press's cell help (B22, under the full-screen block it raises) and its close
+		holder.popupHelp = Child<PopupHelp>(holder, "PopupHelp");
+		FlowButton(holder.popupHelp, "btnClose", holder.popupHelp.ClosePopup);
+		// the Holder's popups, as the town's: gold for diamonds, the diamond shop, the VIP pack, the message
+		HolderPopups(holder, "noMoneyPopup", "shopDiamondsPopup", "vipPackPopup");
+		holder.containerPopupMsg = MessagePopup(holder);
 		// the level-up window's button (B23) and the statistics button in the backpack
 		SceneManager.sceneLoaded -= WireFlowButtons;
 		SceneManager.sceneLoaded += WireFlowButtons;

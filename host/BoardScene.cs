@@ -104,7 +104,9 @@ public static partial class Scenes
 		BuildBoardEnemies();
 		BuildBoardPvp(logic, gui);
 		BuildBoardFlow(logic, input, gui, holder);
-		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y].transform.position);
+		// a cell's object's place, or the board grid's place of a cell that holds none (a door's, a hole's)
+		Board.CellToScreen = c => (Vector2)Camera.main.WorldToScreenPoint(MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[c.x, c.y]?.transform.position
+			?? Helpers.BoardToWorldPos(new Vector2(c.x, c.y)));
 		Show.Views.Clear();
 		Show.Views.Add(PrintBoard);
 	}
@@ -147,6 +149,7 @@ public static partial class Scenes
 		}
 		FlowButton(lu, "btnAcceptPoints", lu.OnAccept);
 		lu.btnReset = FlowButton(lu, "btnReset", lu.OnNoAccept).gameObject;
+		lu.resetLabel = Child<UILabel>(lu.btnReset.transform, "resetLabel"); // its diamond price, hidden with it
 		lu.btnBack = FlowButton(lu, "btnBack", lu.OnClose).gameObject;
 		return lu;
 	}

@@ -110,7 +110,7 @@ public static partial class Scenes
 		if (!popup.labelDiamonds) popup.labelDiamonds = Child<UILabel>(popup, "LabelDiamonds");
 		// the level-up window's labels and bars, its black backdrop (B132)
 		var lu = MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer;
-		foreach (var f in typeof(LevelUpContainer).GetFields().Where(f => f.FieldType == typeof(UILabel) || f.FieldType == typeof(UI2DSprite)))
+		foreach (var f in typeof(LevelUpContainer).GetFields().Where(f => (f.FieldType == typeof(UILabel) || f.FieldType == typeof(UI2DSprite)) && f.Name != nameof(lu.resetLabel)))
 			f.SetValue(lu, Child(lu.transform, f.Name).AddComponent(f.FieldType));
 		Child(lu.transform, "BLACK").AddComponent<OnClickNGUI>();
 	}

@@ -179,20 +179,26 @@ public class Commands
 		return "dragged " + item + " onto " + surface + ", which holds " + (held == null ? "nothing" : held.GetComponent<GameItem>()?.item?.Id.ToString() ?? held.name);
 	}
 
-	/// A finger held on a screen point for that long, then lifted.
-	public static void Hold(Vector2 point, float seconds)
+	/// A finger held on a screen point for that long, then lifted; what takes the touch there in the UI (pressed) gets
+	/// NGUI's OnPress(true), then OnPress(false) when it is lifted.
+	public static void Hold(Vector2 point, float seconds, GameObject pressed = null)
 	{
+		pressed?.SendMessage("OnPress", true);
 		Input.SimulateTouch(point, TouchPhase.Began);
 		Engine.RunSeconds(seconds);
+		pressed?.SendMessage("OnPress", false);
 		Input.SimulateTouch(point, TouchPhase.Ended);
 		Engine.Step();
 	}
 
-	/// A finger held on the middle of the screen (the intro's scenes are skipped so).
+	/// A finger held on the middle of the screen (the intro's scenes are skipped so; the credits held still), through
+	/// UICamera to what takes the touch there.
 	static string HoldScreen(float seconds)
 	{
-		Hold(new Vector2(Screen.width / 2, Screen.height / 2), seconds);
-		return "held the screen " + seconds.ToString(CultureInfo.InvariantCulture) + " s";
+		var point = new Vector2(Screen.width / 2, Screen.height / 2);
+		var pressed = UICamera.TouchAt(point);
+		Hold(point, seconds, pressed);
+		return "held the screen " + seconds.ToString(CultureInfo.InvariantCulture) + " s" + (pressed == null ? "" : ", pressing " + Path(pressed));
 	}
 
 	/// Tilts the device: Input.acceleration, kept until the next tilt; a second of frames lets the town's layers follow.

@@ -25,6 +25,8 @@ public static class Show
 			o.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " | "));
 		if (Engine.Components<SettingsContainer>().Count > 0) // the settings' camera toggle, kept in PlayerPrefs
 			o.WriteLine("settings: centercam " + (PlayerPrefs.HasKey("centercam") ? PlayerPrefs.GetInt("centercam").ToString() : "not saved"));
+		foreach (var credits in Engine.Components<ScrollCreditsAnim>()) // the credits' scroll, up by itself unless a finger holds it
+			o.WriteLine($"credits: scrolled {credits.scrollView.transform.localPosition.y:0}");
 		foreach (var view in Views) view(o);
 	}
 }

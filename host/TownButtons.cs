@@ -17,6 +17,8 @@ public static partial class Scenes
 		var shop = menu.containerShop.GetComponent<ShopContainer>();
 		menu.shopButtonsContainer = RoomButtons(shop, ("BtnShop", shop.ShopShowShop));
 		FlowButton(shop.containerShopItems.transform, "BtnClose", shop.ShopHideShop);
+		FlowButton(shop.containerShopItems.transform, "BtnRefresh", shop.RefreshShopItems); // new offers now: for diamonds, or for an ad
+		FlowButton(shop.containerShopItems.transform, "BtnRefreshAd", shop.OnRefreshAd);
 
 		var mage = menu.containerMage.GetComponent<MageContainer>();
 		menu.mageButtonsContainer = RoomButtons(mage, ("btnShopGo", mage.MageShowShop));

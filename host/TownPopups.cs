@@ -16,6 +16,20 @@ public static partial class Scenes
 		return black.gameObject;
 	}
 
+	/// The Holder's popups of those fields (the town's and the Board's), each with its buttons; they start closed, the code
+	/// that needs one opens it.
+	static void HolderPopups(Holder holder, params string[] fields)
+	{
+		foreach (var f in fields)
+		{
+			var field = typeof(Holder).GetField(f);
+			var popup = Child(holder.transform, f);
+			field.SetValue(holder, popup.AddComponent(field.FieldType));
+			HolderPopup(popup.GetComponent(field.FieldType));
+			popup.SetActive(false);
+		}
+	}
+
 	/// The buttons of a Holder popup built bare: gold for diamonds (T17), the diamond shop (above the popups that open it) and
 	/// the VIP pack (T35).
 	static void HolderPopup(Component popup)

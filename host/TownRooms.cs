@@ -31,10 +31,12 @@ public static partial class Scenes
 			MonsterGrid(monsters, 3), MonsterGrid(monsters, 4), MonsterGrid(monsters, 5));
 		monsters.scrollViewMonsters = ScrollWithBar(monsters.transform, "Scroll");
 		var monster = Engine.NewPrefab("MonsterItem");
-		monster.AddComponent<UIButton>();
+		var monsterButton = monster.AddComponent<UIButton>();
 		monster.AddComponent<UIToggle>();
 		monster.AddComponent<BoxCollider>();
-		monster.AddComponent<MonsterSelectMenu>().enemyStatsContainer = stats;
+		var select = monster.AddComponent<MonsterSelectMenu>();
+		select.enemyStatsContainer = stats;
+		monsterButton.onClick.Add(new EventDelegate(select.MonstrerClick)); // a tap shows a met monster's card
 		monsters.EnemyPrefab = monster;
 
 		// the hero screen's level-up points, opened again by its level-up button once closed
@@ -104,11 +106,19 @@ public static partial class Scenes
 		return stats;
 	}
 
+	/// A quest's row (the dungeon window's and the quests list's): its reward button takes a done quest's experience.
+	static GameObject QuestItem(Component parent)
+	{
+		var quest = Child<QuestItemContainer>(parent.transform, "QuestItem");
+		FlowButton(quest, "RewardButton", quest.RewardButtonCicked);
+		return quest.gameObject;
+	}
+
 	/// The quests list that the backpack's quests button opens (the town's and the board's): a row a quest of the current dungeon.
 	static QuestListContainer QuestList(Component parent)
 	{
 		var list = Child<QuestListContainer>(parent.transform, "QuestListContainer");
-		list.QuestItemPrefab = Child<QuestItemContainer>(list.transform, "QuestItem").gameObject;
+		list.QuestItemPrefab = QuestItem(list);
 		list.QuestsParent = Child<UITable>(list.transform, "Quests").gameObject;
 		FlowButton(list, "btnClose", list.OnClose);
 		FlowButton(list, "btnBack", list.OnBack); // back to the backpack

@@ -72,8 +72,12 @@ public static partial class Scenes
 		menu.containerTawern = tavern.gameObject;
 		tavern.containerCharacters = Child(tavern.transform, "ContainerCharacters"); // the heroes' list (Tutorial_Tavern holds its scroll)
 		tavern.characterItemsContainer = Child<UIScrollView>(tavern.containerCharacters.transform, "CharacterItems").gameObject;
-		for (int i = 0; i < 4; i++)
-			Child<SelectHeroTavern>(tavern.characterItemsContainer.transform, "Hero" + i).heroID = i;
+		for (int i = 0; i < 4; i++) // the heroes' cards: a tap selects one (its button off while it can't be picked)
+		{
+			var hero = Child<SelectHeroTavern>(tavern.characterItemsContainer.transform, "Hero" + i);
+			hero.heroID = i;
+			hero.button = FlowButton(hero, "Card", hero.OnSelectHeroClicked);
+		}
 		menu.containerHero = Child<HeroContainer>(m, "HeroContainer").gameObject;
 		menu.containerHero.AddComponent<BoxCollider>(); // the hero screen's backdrop (a drop beside its slots falls on it)
 		menu.containerSettings = Child<SettingsContainer>(m, "SettingsContainer").gameObject;
@@ -108,6 +112,8 @@ public static partial class Scenes
 				b.onClick.Add(new EventDelegate(menu, handlers[f.Name]));
 				f.SetValue(menu, b);
 			}
+		// the Google Play sign-in toggle (T32), at the bar's end
+		FlowButton(menu.menuHudBottom.transform, "btnGooglePlay", menu.OnGooglePlayClick).transform.localPosition = new Vector3(-600 + 100 * barPlace, -500, 0);
 		// the buildings the camera flies to (x, y in the town's world units)
 		foreach (var (place, x, y) in new[] { ("map", 0f, 0.8f), ("statue", -2f, 0.3f), ("blacksmith", -2.6f, -0.6f), ("shop", -1.2f, -0.9f),
 			("mage", 1f, 0.9f), ("baker", 1.6f, -0.7f), ("tawern", 2.6f, 0.2f), ("king", 0f, 1.1f), ("town", 0f, 0f) })
@@ -154,15 +160,7 @@ public static partial class Scenes
 		SettingsButtons(menu.containerSettings.GetComponent<SettingsContainer>(), board: false);
 
 		ChestPopups(holder, menu, m);
-		// the Holder's popups start closed; the code that needs one opens it
-		foreach (var f in new[] { "noMoneyPopup", "shopDiamondsPopup", "buffPopup", "noLoafsPopup", "vipPackPopup" })
-		{
-			var field = typeof(Holder).GetField(f);
-			var popup = Child(holder.transform, f);
-			field.SetValue(holder, popup.AddComponent(field.FieldType));
-			HolderPopup(popup.GetComponent(field.FieldType));
-			popup.SetActive(false);
-		}
+		HolderPopups(holder, "noMoneyPopup", "shopDiamondsPopup", "buffPopup", "noLoafsPopup", "vipPackPopup");
 		NoLoafsButtons(holder.noLoafsPopup);
 		PushQuestion(holder);
 		TavernNotes(holder, menu);
@@ -199,7 +197,7 @@ public static partial class Scenes
 		TownRooms(holder, menu);
 		TownButtons(menu);
 		TownDialogs(menu);
-		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered)));
+		Show.Views.Add(o => o.WriteLine("achievements: " + string.Join(", ", AchievementsManager.Triggered) + "   google play login: " + PlayerPrefs.GetInt("GP_LOGIN", 0)));
 		Intro(root, menu);
 		Ambience();
 	}
@@ -421,6 +419,7 @@ public static partial class Scenes
 		note.AddComponent<BoxCollider>();
 		var menuItem = note.AddComponent<NotesSelectMenu>();
 		menuItem.button = note.AddComponent<UIButton>();
+		menuItem.button.onClick.Add(new EventDelegate(menuItem.NoteClick)); // a tap opens a found note
 		menuItem.popupNote = popup;
 		notes.notePrefab = note;
 	}
@@ -436,8 +435,8 @@ public static partial class Scenes
 		grid.gameObject.AddComponent<UICenterOnChild>();
 		menu.mapGrid = grid;
 		menu.mapSelectorsContainer = selectors;
-		selectors.arrow_L = Child<UIButton>(selectors.transform, "Arrow_L").gameObject;
-		selectors.arrow_R = Child<UIButton>(selectors.transform, "Arrow_R").gameObject;
+		selectors.arrow_L = FlowButton(selectors, "Arrow_L", selectors.OnArrow_L).gameObject; // the page arrows (shown where a page lies beyond)
+		selectors.arrow_R = FlowButton(selectors, "Arrow_R", selectors.OnArrow_R).gameObject;
 		var pin = Engine.NewPrefab("LevelSelectItem");
 		var ls = pin.AddComponent<LevelSelect>();
 		pin.AddComponent<BoxCollider>(); // NGUI sends OnClick to the pin it touches
@@ -485,12 +484,12 @@ public static partial class Scenes
 	{
 		var win = Child<LevelSelectContainer>(m, "LevelSelectContainer");
 		win.gameObject.AddComponent<AspectScale>();
-		var quest = Child<QuestItemContainer>(win.transform, "QuestItem");
+		var quest = QuestItem(win);
 		win.CloseButton = FlowButton(win, "Close", win.CloseWindow).gameObject; // "Close": Tutorial_Map switches its collider off
 		Child<BoxCollider>(win.transform, "Background");
 		win.StartBtn = Child<UIButton>(win.transform, "StartBtn").gameObject;
 		win.StartBtn.GetComponent<UIButton>().onClick.Add(new EventDelegate(win, "OnLevelStartCliked"));
-		win.QuestItemPrefab = quest.gameObject;
+		win.QuestItemPrefab = quest;
 		win.chestItems = new GameObject[3];
 		win.stars = new GameObject[3];
 		win.chestRewardIcons = new GameObject[3];

@@ -63,7 +63,8 @@ public class BoardFlowTests
 
 		iOSBasicPlugin.Internet = true;
 		Tap("NoLoafsPopup.OnWatchAd");
-		Assert.Equal(0, Save.GetBreadCount()); // no ad ready: no bread
+		Assert.Equal(0, Save.GetBreadCount()); // no ad ready: no bread, a message says so; its button closes it
+		Tap("PopupMsg.Close");
 		AdNetwork.LoadAds(1);
 		Tap("NoLoafsPopup.OnWatchAd");
 		Engine.RunSeconds(1f);
@@ -226,8 +227,8 @@ public class BoardFlowTests
 
 		BoardHud.Hold((2, 2), 1.2f);
 		Assert.True(Holder.Instance.popupHelp.gameObject.activeSelf);
-
-		Holder.Instance.popupHelp.gameObject.SetActive(false);
+		Tap("PopupHelp.ClosePopup"); // its close: the board's input again
+		Assert.False(Holder.Instance.popupHelp.gameObject.activeSelf || InputController.Instance.blockGameplayFullScreen.activeSelf);
 		Tap("BoardHud.HoldSkill", "1");
 		var popup = MonoBehaviourSingleton<MainGUI>.Instance.PopupItem;
 		Assert.True(popup.gameObject.activeSelf);
@@ -239,6 +240,9 @@ public class BoardFlowTests
 	public void LevelUpGivesPointsToSpendOnStats()
 	{
 		Skills.Enter();
+		Press("btnLevelUp"); // below the first level no reset: its button hidden, the price on it too
+		Assert.False(MonoBehaviourSingleton<MainGUI>.Instance.levelupContainer.resetLabel.gameObject.activeInHierarchy);
+		Tap("LevelUpContainer.OnClose");
 		var so = MonoBehaviourSingleton<PlayerLogic>.Instance.playerStatsSO;
 		Floor.Hero.Level = 1; Floor.Hero.PointsToSpend = 0;
 		Floor.Hero.StatsExp = so.Levels[1] - 1;
@@ -252,6 +256,14 @@ public class BoardFlowTests
 		Assert.True(Open<LevelUpContainer>());
 		for (int i = 0; i <= so.PointsPerLevel; i++) Tap("LevelUpContainer.OnAddAttack"); // one more than the points: ignored
 		Tap("LevelUpContainer.OnAccept");
+		Tap("LevelUpContainer.OnNoAccept"); // the reset with no diamonds: the diamond shop, its backdrop over the HUD
+		Assert.True(Open<ShopDiamondsPopup>());
+		Assert.Equal("refused: the touch on btnSettings went to shopDiamondsPopup/BLACK", Commands.Tap("BoardHud.Press", "btnSettings"));
+		Tap("ShopDiamondsPopup.OnClickBuy_1"); // billing answers unpaid, and with no internet a message says so
+		Assert.True(Open<PopupMsg>());
+		Tap("PopupMsg.Close");
+		Tap("ShopDiamondsPopup.OnClose");
+		Assert.False(Open<ShopDiamondsPopup>() || Open<PopupMsg>());
 		Tap("LevelUpContainer.OnClose");
 		Assert.Equal(attack + so.PointsPerLevel, Floor.Hero.MaxAttack);
 		Assert.Equal(0, Floor.Hero.PointsToSpend);
@@ -273,6 +285,8 @@ public class BoardFlowTests
 		var popup = Holder.Instance.buffPopup;
 		Assert.True(popup.gameObject.activeSelf);
 		Assert.Equal(Localization.Get("item_name_30034"), popup.labelTitle.text);
+		Tap("BuffPopup.Close");
+		Assert.False(popup.gameObject.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
 

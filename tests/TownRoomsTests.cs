@@ -103,7 +103,7 @@ public partial class TownTests
 		var card = Engine.Components<EnemyStatsContainer>().Single(); // the first met grass monster is selected
 		Assert.Equal(Localization.Get("enemy_name_14"), card.labelName.text);
 		Assert.Equal("55", card.labelHealthValue.text);
-		monsters.First(m => !m.GetUnlocked()).MonstrerClick();
+		Assert.Null(Commands.Press(monsters.First(m => !m.GetUnlocked()).gameObject)); // an unmet one: no card
 		Assert.False(Open<EnemyStatsContainer>());
 		Assert.Empty(Engine.Exceptions);
 	}
@@ -149,12 +149,10 @@ public partial class TownTests
 		float y = scroll.localPosition.y;
 		Engine.RunSeconds(2f);
 		Assert.True(scroll.localPosition.y > y);
-		var credits = Engine.Components<ScrollCreditsAnim>().Single().gameObject;
-		Assert.Same(credits, UICamera.Touch(credits)); // a finger on the credits: they take the touch (NGUI's OnPress)
-		credits.SendMessage("OnPress", true);
+		float free = scroll.localPosition.y - y;
 		y = scroll.localPosition.y;
-		Engine.RunSeconds(1f);
-		Assert.Equal(y, scroll.localPosition.y);
+		Assert.Contains("pressing SettingsContainer/PopupCredits", Play.Run("hold 2")); // a finger on them (NGUI's OnPress)
+		Assert.True(scroll.localPosition.y - y < free / 4); // still while held (one frame's move once lifted)
 		Tap("SettingsContainer.OnHideCredits");
 		Assert.False(Open<ScrollCreditsAnim>());
 		Assert.Empty(Engine.Exceptions);
@@ -268,6 +266,9 @@ public partial class TownTests
 			Tap("TrophyContainer." + close);
 			Assert.True(!panel.activeSelf && trophy.buttonsContainer.activeSelf);
 		}
+		int login = PlayerPrefs.GetInt("GP_LOGIN", 0);
+		Tap("ContainerMapMenuLogic.OnGooglePlayClick"); // the sign-in toggle flips
+		Assert.Equal(1 - login, PlayerPrefs.GetInt("GP_LOGIN"));
 		Assert.Empty(Engine.Exceptions);
 	}
 

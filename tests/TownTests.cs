@@ -171,6 +171,12 @@ public partial class TownTests
 		Assert.True(Pin(1).IsLocked()); // gated by tutorial 2
 		Assert.True(Pin(5).IsLocked()); // behind the second map's lock (3 stars)
 		Assert.Equal("0", Engine.Components<LevelSelect>().First().labelLevelNumber.text);
+		var map = Engine.Components<MapSelectorsContainer>().Single();
+		Assert.StartsWith("refused: Arrow_L is hidden", Commands.Tap("MapSelectorsContainer.OnArrow_L", null)); // no page before the first
+		Tap("MapSelectorsContainer.OnArrow_R");
+		Assert.Same(map.maps[1], map.scrollView.centerOnChild.centeredObject);
+		Tap("MapSelectorsContainer.OnArrow_L");
+		Assert.Same(map.maps[0], map.scrollView.centerOnChild.centeredObject);
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -330,7 +336,7 @@ public partial class TownTests
 		EnterTownWithoutTutorials();
 		Go("OnTownTawernBtnClick");
 		Tap("TavernContainer.TavernShowShop");
-		Engine.Components<SelectHeroTavern>().Single(h => h.heroID == 1).OnSelectHeroClicked(); // the Huntress, 100 diamonds
+		Tap("Hero1/SelectHeroTavern.OnSelectHeroClicked"); // the Huntress's card, 100 diamonds
 		Tap("TavernContainer.OnClickBuy");
 		Assert.True(Open<ShopDiamondsPopup>());
 		Assert.False(Save.IsHeroUnlocked(1));
@@ -358,12 +364,20 @@ public partial class TownTests
 		Assert.True(Open<NoMoneyPopup>());
 		Assert.False(offers[0].bought);
 		Tap("NoMoneyPopup.OnClose");
+		Tap("ShopContainer.RefreshShopItems"); // new offers for diamonds: too few, the diamond shop
+		Assert.True(Open<ShopDiamondsPopup>());
+		Tap("ShopDiamondsPopup.OnClose");
 		Stats.StatsMoney = price + 10;
 		int owned = Owned(offers[0].itemId);
 		Tap("ItemShopTime.OnBuy");
 		Assert.True(offers[0].bought);
 		Assert.Equal(10, Stats.StatsMoney);
 		Assert.Equal(owned + 1, Owned(offers[0].itemId));
+		AdNetwork.LoadAds(1);
+		Tap("ShopContainer.OnRefreshAd"); // new offers for an ad: none bought
+		Engine.RunSeconds(1f);
+		Assert.Equal(3, offers.Count);
+		Assert.DoesNotContain(offers, o => o.bought);
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -377,7 +391,7 @@ public partial class TownTests
 		foreach (int id in GameManager.Instance.currentDungeon.questIds)
 			Save.SetQuestValue(id, presets.GetPreset(id).reqValue); // as the Board records them
 		Tap("LevelSelect.OnClick");
-		foreach (var quest in Engine.Components<QuestItemContainer>()) quest.RewardButtonCicked();
+		foreach (var quest in Engine.Components<QuestItemContainer>()) Assert.Null(Commands.Press(quest.transform.Find("RewardButton").gameObject));
 		Assert.Equal(3, Save.GetCompletedQuestsCount());
 		Assert.Equal(5 + 10 + 15, Stats.StatsExp);
 		Tap("LevelSelect.OnClick");
@@ -577,15 +591,17 @@ public partial class TownTests
 	{
 		EnterTown(veteran: true);
 		Save.SetNoteUnlocked(2, true, true); // found in a dungeon
+		Save.SetNoteUnlocked(3, true, true);
 		Go("OnTownTawernBtnClick");
 		Tap("TavernContainer.TavernShowNotes");
 		Engine.Step();
 		var notes = Engine.Components<NotesSelectMenu>();
 		Assert.Equal(15, notes.Count);
 		Assert.True(Open<PopupNote>()); // the last found note opens
+		Assert.Equal(Localization.Get("note_3"), Engine.Components<PopupNote>().Single().noteText.text);
+		Assert.Equal("refused: NoteItem(Clone) is disabled", Commands.Press(notes.First(n => n.noteId == 1).gameObject)); // not found: its button is off
+		Assert.Null(Commands.Press(notes.First(n => n.noteId == 2).gameObject)); // a found one opens
 		Assert.Equal(Localization.Get("note_2"), Engine.Components<PopupNote>().Single().noteText.text);
-		notes.First(n => n.noteId == 1).NoteClick(); // not found: the popup closes
-		Assert.False(Open<PopupNote>());
 		Assert.Empty(Engine.Exceptions);
 	}
 

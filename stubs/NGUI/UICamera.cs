@@ -52,6 +52,21 @@ public class UICamera : MonoBehaviour
 		return hoveredObject;
 	}
 
+	/// What takes a touch at that screen point: of the colliders there that are on, the one drawn on top; else nothing.
+	/// Sets hoveredObject.
+	public static GameObject TouchAt(Vector2 point)
+	{
+		GameObject top = null;
+		int topDepth = int.MinValue;
+		foreach (RaycastHit hit in Physics.RaycastAll(mainCamera.ScreenPointToRay(point)))
+		{
+			int d = RaycastDepth(hit.collider.gameObject);
+			if (d > topDepth) { top = hit.collider.gameObject; topDepth = d; }
+		}
+		hoveredObject = top;
+		return top;
+	}
+
 	/// Drags go by delta and drops it at surface's place, sending the messages NGUI's input sends:
 	/// OnDragStart and OnDrag to the dragged object, OnDrop(dragged) to what takes the touch there (Touch), then OnDragEnd.
 	/// Returns what took the drop.
