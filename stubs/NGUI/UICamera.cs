@@ -1,5 +1,6 @@
 // Stands in for NGUI's UICamera: the UI camera, the object under the pointer (a raycast against the colliders that are on,
 // the one drawn on top taking the touch), and the drag-and-drop input (driven by the start or a test).
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -34,21 +35,11 @@ public class UICamera : MonoBehaviour
 	/// side. Sets hoveredObject.
 	public static GameObject Touch(GameObject target)
 	{
-		Camera cam = mainCamera;
-		Ray ray = cam.ScreenPointToRay(cam.WorldToScreenPoint(target.transform.position));
-		int own = RaycastDepth(target), topDepth = int.MinValue;
-		GameObject top = null;
-		var hits = new System.Collections.Generic.HashSet<GameObject>();
-		foreach (RaycastHit hit in Physics.RaycastAll(ray))
-		{
-			GameObject go = hit.collider.gameObject;
-			hits.Add(go);
-			int d = RaycastDepth(go);
-			if (go != target && d > topDepth) { top = go; topDepth = d; }
-		}
+		var hits = Hits(mainCamera.WorldToScreenPoint(target.transform.position));
+		GameObject top = Top(hits, target);
 		Transform under = target.transform;
 		while (under != null && !hits.Contains(under.gameObject)) under = under.parent;
-		hoveredObject = topDepth > own ? top : under != null ? under.gameObject : null;
+		hoveredObject = top != null && RaycastDepth(top) > RaycastDepth(target) ? top : under != null ? under.gameObject : null;
 		return hoveredObject;
 	}
 
@@ -56,14 +47,28 @@ public class UICamera : MonoBehaviour
 	/// Sets hoveredObject.
 	public static GameObject TouchAt(Vector2 point)
 	{
+		hoveredObject = Top(Hits(point), null);
+		return hoveredObject;
+	}
+
+	/// The objects whose colliders (on, on active objects) lie at that screen point, through the UI camera.
+	static List<GameObject> Hits(Vector2 point)
+	{
+		var hits = new List<GameObject>();
+		foreach (RaycastHit hit in Physics.RaycastAll(mainCamera.ScreenPointToRay(point))) hits.Add(hit.collider.gameObject);
+		return hits;
+	}
+
+	/// Of those objects but one, the one drawn on top (the first of the highest depth); null when there is none.
+	static GameObject Top(List<GameObject> hits, GameObject except)
+	{
 		GameObject top = null;
 		int topDepth = int.MinValue;
-		foreach (RaycastHit hit in Physics.RaycastAll(mainCamera.ScreenPointToRay(point)))
+		foreach (GameObject go in hits)
 		{
-			int d = RaycastDepth(hit.collider.gameObject);
-			if (d > topDepth) { top = hit.collider.gameObject; topDepth = d; }
+			int d = RaycastDepth(go);
+			if (go != except && d > topDepth) { top = go; topDepth = d; }
 		}
-		hoveredObject = top;
 		return top;
 	}
 
