@@ -41,7 +41,7 @@ public class WWWLoader : MonoBehaviourSingleton<WWWLoader>
         yield return www;
 		
 		EnemyData = string.Empty;
-		EnemyData = www.text;
+		EnemyData = string.IsNullOrEmpty (www.error) ? www.text : string.Empty;
 		if (EnemyData != string.Empty) {
 			EnemyPresets.LoadEnemiesFromCSV (true);
 		}
@@ -52,7 +52,7 @@ public class WWWLoader : MonoBehaviourSingleton<WWWLoader>
         yield return www;
 		
 		ItemsData = string.Empty;
-		ItemsData = www.text;
+		ItemsData = string.IsNullOrEmpty (www.error) ? www.text : string.Empty;
 		if (ItemsData != string.Empty) {
 			ItemsPresets.LoadItemsFromCSV (true);
 		}
@@ -63,7 +63,7 @@ public class WWWLoader : MonoBehaviourSingleton<WWWLoader>
         yield return www;
 		
 		PlayerData = string.Empty;
-		PlayerData = www.text;
+		PlayerData = string.IsNullOrEmpty (www.error) ? www.text : string.Empty;
 		if (PlayerData != string.Empty) {
 			PlayerStatsPresets.LoadItemsFromCSV(true);
 			MonoBehaviourSingleton<PlayerLogic>.Instance.ReloadPlayerStats();
@@ -75,7 +75,7 @@ public class WWWLoader : MonoBehaviourSingleton<WWWLoader>
         yield return www;
 		
 		MainData = string.Empty;
-		MainData = www.text;
+		MainData = string.IsNullOrEmpty (www.error) ? www.text : string.Empty;
 		if (MainData != string.Empty) {
 			MainDataPresets.LoadItemsFromCSV(true);
 			Declarations.MoneyToDiam 						= MainDataPresets.MoneyToDiam;
