@@ -118,7 +118,7 @@ public class JumpToPlayerBoss : BossLogicBase
                 {
                     return false;
                 }
-                int cellZoneId = gameLogic.generatorManager.FindZoneId(c);
+                int cellZoneId = gameLogic.generatorManager.FindZoneId(cell);
                 if (playerZoneId != cellZoneId)
                 {
                     return false;
