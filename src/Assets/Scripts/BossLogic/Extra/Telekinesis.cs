@@ -48,8 +48,10 @@ public class Telekinesis : BossLogicBase
             enemyBeh.Sleeping = true;
             enemyBeh.SetGhosts(false);
             if (enemyBeh.ghost != null)
+            {
                 enemyBeh.ghost.SetGhost(false);
-            gameLogic.BoardArr[enemyBeh.ghost.X, enemyBeh.ghost.Y] = enemyBeh.ghost;
+                gameLogic.BoardArr[enemyBeh.ghost.X, enemyBeh.ghost.Y] = enemyBeh.ghost;
+            }
             enemyBeh.ghost = null;
 
             enemyBeh.gameObject.SetActive(false);
