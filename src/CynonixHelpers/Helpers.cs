@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Helpers 
@@ -440,5 +441,16 @@ public class Helpers
 			result [i] = Convert.ToInt32 (resultString [i]);
 		}
 		return result;
+	}
+
+	public static void Shuffle<T> (List<T> list)
+	{
+		for (int i = list.Count - 1; i > 0; i--)
+		{
+			int r = UnityEngine.Random.Range (0, i + 1);
+			T tmp = list [i];
+			list [i] = list [r];
+			list [r] = tmp;
+		}
 	}
 }

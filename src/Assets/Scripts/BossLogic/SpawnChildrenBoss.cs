@@ -93,7 +93,7 @@ public class SpawnChildrenBoss : BossLogicBase
             return;
         }
 
-        cellsInRange.Sort((a, b) => UnityEngine.Random.value.CompareTo(0.5f));
+        Helpers.Shuffle(cellsInRange);
         int spawnCount = UnityEngine.Random.Range(minVal, maxVal + 1);
         spawnCount = Mathf.Min(spawnCount, Mathf.Max(0, this.limit - bossBeh.spawnedChildren.Count));
         while (cellsInRange.Count > spawnCount && cellsInRange.Count > 0)
