@@ -389,7 +389,7 @@ public class FeralOgreJumpBoss : BossLogicBase {
 							landCells.RemoveAll(c => c == null || c.X < 0 || c.Y < 0);
 
 							//dist minimum mergem
-							Cell cell = landCells[0];
+							Cell cell = landCells.Count > 0 ? landCells[0] : null;
 
 							if (cell) {
 								enemyBeh.cell.SpriteRen.sortingOrder = 100;
@@ -720,8 +720,8 @@ public class Incirenate : BossLogicBase {
 		enemyBeh.SetGhosts(false);
 		if (enemyBeh.ghost != null) {
 			enemyBeh.ghost.SetGhost(false, null);
+			gameLogic.BoardArr[enemyBeh.ghost.X, enemyBeh.ghost.Y] = enemyBeh.ghost;
 		}
-		gameLogic.BoardArr[enemyBeh.ghost.X, enemyBeh.ghost.Y] = enemyBeh.ghost;
 		enemyBeh.ghost = null;
 		enemyBeh.gameObject.SetActive(false);
 	}
