@@ -81,6 +81,7 @@ public class StoneBombBeh : MonoBehaviour
                     info.hitBy = bombCell;
                     info.itemId = 90001;
 					cell.enemyBeh.DoHurt(info, true);
+					stonedEnemies.Add(cell.enemyBeh);
                 }                
                 else if (cell.ghost && !stonedEnemies.Contains(cell.ghost))
                 {
@@ -89,6 +90,7 @@ public class StoneBombBeh : MonoBehaviour
                     info.hitBy = bombCell;
                     info.itemId = 90001;
 					cell.ghost.DoHurt(info, true);
+					stonedEnemies.Add(cell.ghost);
 				}
             }
         }
