@@ -144,9 +144,9 @@ public class BackpackDragAndDropItem : UIDragDropItem
 
     protected override void OnDragDropRelease(GameObject surface)
     {
-        UIDragDropItem component = surface.GetComponent<UIDragDropItem>();
-        BackpackDragAndDropContainer component2 = surface.GetComponent<BackpackDragAndDropContainer>();
-        if (component2 == null && (bool)surface.GetComponent<BackpackDragAndDropItem>())
+        UIDragDropItem component = surface != null ? surface.GetComponent<UIDragDropItem>() : null;
+        BackpackDragAndDropContainer component2 = surface != null ? surface.GetComponent<BackpackDragAndDropContainer>() : null;
+        if (component2 == null && surface != null && (bool)surface.GetComponent<BackpackDragAndDropItem>())
         {
             component2 = surface.transform.parent.GetComponent<BackpackDragAndDropContainer>();
             Debug.Log("otherContainer " + component2);
