@@ -250,8 +250,8 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
                                 {
                                     networkGame.AddAnimToSpawn(enemyBeh.transform.position, 0, "Mine", ((int)specialDamageType.type).ToString() + "^0");
                                 }
-                                specialTypeAtEnd = Cell.SPECIALTYPE.NONE;
                                 UpdateQuestDestroySpecial(specialTypeAtEnd, specialDamageType.type);
+                                specialTypeAtEnd = Cell.SPECIALTYPE.NONE;
                             }
                             enemyToAttackCell = null;
                         }
@@ -942,6 +942,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
                         continue;
                     }
 
+                    bool matched = false;
                     for (int k = 0; k < e.HitInfoArry.Count; k++)
                     {
                         if (q.itemType != Item.TYPE.INVALID)
@@ -975,12 +976,14 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
                                 }
                             }
                         }
+                        matched = true;
+                        break;
                     }
-                    if (e.HitInfoArry.Count > 0)
+                    if (matched)
                     {
                         killed++;
                     }
-                    else if (q.itemType == Item.TYPE.INVALID)
+                    else if (e.HitInfoArry.Count == 0 && q.itemType == Item.TYPE.INVALID)
                     {
                         killed++;
                     }
