@@ -74,12 +74,7 @@ public class ESkill_FifthElement : EnemySkillBase
         List<Cell> t_cells = GetCellsToConsider();
 
         //randomise
-        t_cells.Sort
-        (
-            delegate (Cell lhs, Cell rhs) {
-                return UnityEngine.Random.value.CompareTo(0.5f);
-            }
-        );
+        Helpers.Shuffle(t_cells);
 
         //enemy never made it, fallback
         if (t_cells.Count <= 0)
@@ -767,12 +762,7 @@ public class ESkill_Mines : EnemySkillBase
         List<Cell> t_cells = GetCellsToConsider();
 
         //randomise
-        t_cells.Sort
-        (
-            delegate (Cell lhs, Cell rhs) {
-                return UnityEngine.Random.value.CompareTo(0.5f);
-            }
-        );
+        Helpers.Shuffle(t_cells);
 
         //enemy never made it, fallback
         if (t_cells.Count <= 0)
@@ -985,12 +975,7 @@ public class ESkill_MinesTrap : EnemySkillBase
         List<Cell> t_cells = GetCellsToConsider();
 
         //randomise
-        t_cells.Sort
-        (
-            delegate (Cell lhs, Cell rhs) {
-                return UnityEngine.Random.value.CompareTo(0.5f);
-            }
-        );
+        Helpers.Shuffle(t_cells);
 
         //enemy never made it or we reached the limit of trapped down cells near player, fallback
         List<Cell> t_cellsTrapped = GetTrappedCellsInPlayerArea();
