@@ -973,6 +973,7 @@ public class EnemyBeh : MonoBehaviour {
         }
         else if (Type == E_TYPE.RANGE)
         {
+            bool fullDamage = Mathf.Abs(dist.y) <= attackRange && Mathf.Abs(dist.x) <= attackRange && currentMoves > 0;
             if (Mathf.Abs(dist.y) <= attackRange && Mathf.Abs(dist.x) <= attackRange)
             {
                 if (currentMoves > 0)
@@ -990,7 +991,7 @@ public class EnemyBeh : MonoBehaviour {
             int ice = enemyData.Info.DmgIce;
             int lighting = enemyData.Info.DmgLighting;
 
-            if (Mathf.Abs(dist.y) <= attackRange && Mathf.Abs(dist.x) <= attackRange && currentMoves > 0)
+            if (fullDamage)
             {
             }
             else
