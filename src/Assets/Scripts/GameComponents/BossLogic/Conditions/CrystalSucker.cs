@@ -523,6 +523,7 @@ public class CrystalSucker : BossLogicBase
         if (bombAttack != null)
         {
             gameLogic.EnemyMan.specialAttacksList.Add(bombAttack);
+            bombAttack = null;
         }
 	}
 
