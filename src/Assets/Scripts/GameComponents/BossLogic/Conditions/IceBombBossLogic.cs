@@ -120,7 +120,7 @@ public class IceBombBoss : BossLogicBase
             if (bossBeh.previousSkillLogic != null)
                 return UnityEngine.Random.Range(0, 0.1f);
 
-            return UnityEngine.Random.Range(0.1f, Mathf.Min(0, cells.Count / 3f));
+            return UnityEngine.Random.Range(0.1f, Mathf.Max(0, cells.Count / 3f));
         }
         else if (enemyBeh.id == 12)
         {
