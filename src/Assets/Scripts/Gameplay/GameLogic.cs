@@ -474,7 +474,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
                     subX = (int)distTo.x;
                     subY = (int)distTo.y;
                 }
-                if (selCell.Type == Cell.TYPE.T_ENEMY)
+                if (enemy && selCell.Type == Cell.TYPE.T_ENEMY)
                 {
                     if (enemy.enemyPreset.id == 75 || enemy.enemyPreset.id == 10)
                     {
