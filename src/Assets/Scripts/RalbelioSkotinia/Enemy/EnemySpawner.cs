@@ -128,6 +128,7 @@ public class EnemySpawner
 					_spawnLogic [i].isActive = spawnLogic [i].isActive;
 				}
 			}
+			spawnLogic = _spawnLogic;
 		}
 
 		// chose an enemy from spawnlogic
