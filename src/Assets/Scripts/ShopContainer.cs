@@ -134,6 +134,7 @@ public class ShopContainer : TownRoomBaseContainer
 	public void LoadItemsFirstTime()
 	{
 		List<ItemShopTimeData> datas = MonoBehaviourSingleton<PersistenceData>.Instance.SaveData.itemsShopTimeDatas;
+		datas.Clear();
 		List<ItemReward> items = GetNewTimeItems();
         for (int i = 0; i < itemsShopTimeSlots.Count; i++)
 		{
@@ -208,6 +209,8 @@ public class ShopContainer : TownRoomBaseContainer
                 items.RemoveAll(r => r.itemId <= 0);
                 for (int i = 0; i < itemsShopTimeSlots.Count; i++)
 				{
+					if (items.Count <= i)
+						continue;
 					ItemShopTimeData data = new ItemShopTimeData(i, items[i].itemId);
                     itemsShopTimeDatas.Add(data);
 					itemsShopTimeSlots[i].LoadItem(data);
