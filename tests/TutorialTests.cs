@@ -119,6 +119,10 @@ public class TutorialTests
 		Assert.True(Save.GetTutorial(chestTut.id));
 		Click(Frame.btnAccept.gameObject); Engine.RunSeconds(3); // "tutorial_18": done
 		Assert.True(Save.GetTutorial(tut.id));
+		Tap("BoardHud.Press", "btnBackpack"); // the item card's sell button, switched off during the tutorial, works again
+		Tap("InventorySlot0/GameItem.GameItemOnClick");
+		Tap("PopupItem.OnSell");
+		Assert.True(MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.btnSellConfirm.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
 

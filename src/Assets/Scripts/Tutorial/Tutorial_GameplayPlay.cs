@@ -596,8 +596,8 @@ public class Tutorial_GameplayPlay : TutorialBase
 		Helpers.SetAllColliders(MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.nextItemArrows[1], true);
 		Helpers.SetAllColliders(MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.btnCloseGo, true);
 		MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.blackBg.GetComponent<OnClickNGUI>().isEnabled = true;
-		MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.btnSell.GetComponent<UIButton>().onClick.Clear();
-		MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.btnRank.GetComponent<UIButton>().onClick.Clear();
+		MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.btnSell.GetComponent<UIButton>().isEnabled = true;
+		MonoBehaviourSingleton<MainGUI>.Instance.PopupItem.btnRank.GetComponent<UIButton>().isEnabled = true;
 
 		frameTextInfo = MonoBehaviourSingleton<Holder>.Instance.AddFrameInfoText(Localization.Get("tutorial_9"), MonoBehaviourSingleton<Holder>.Instance.overlayLayer, new Vector3(-100f, 20f, 0f), 180, 92);
 
