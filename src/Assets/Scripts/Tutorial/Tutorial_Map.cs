@@ -82,8 +82,8 @@ public class Tutorial_Map : TutorialBase
 
         LevelSelect levelSelect = null;
 
-        while (levelSelect == null)
-            levelSelect = levelSelectPosition.GetComponentInChildren<LevelSelect>(true);
+        while ((levelSelect = levelSelectPosition.GetComponentInChildren<LevelSelect>(true)) == null)
+            yield return null;
 
         levelSelect.GetComponentInChildren<UIDragScrollView>().enabled = false;
 
