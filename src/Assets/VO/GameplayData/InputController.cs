@@ -116,6 +116,7 @@ public class InputController : MonoBehaviourSingleton<InputController> {
     }
 
     Vector3 deltaDrag = Vector3.zero;
+    int dragFingerId = -1;
     void Update() {
         TouchInfo info = new TouchInfo();
         info.FingerID = -1;
@@ -126,6 +127,7 @@ public class InputController : MonoBehaviourSingleton<InputController> {
                 info.Position = touch.position;
                 touchBegunLogic(info, Camera.main.ScreenPointToRay(touch.position));
                 deltaDrag = touch.position;
+                dragFingerId = touch.fingerId;
 
                 //TOUCH FINGERS COUNT
                 if(touch.fingerId == 0) {
@@ -152,6 +154,10 @@ public class InputController : MonoBehaviourSingleton<InputController> {
 
                 if(AllowDrag(Game.State)) {
 
+                    if(touch.fingerId != dragFingerId) {
+                        deltaDrag = touch.position;
+                        dragFingerId = touch.fingerId;
+                    }
                     Vector3 cur_input_position = touch.position;
                     Vector3 cameraPosDelta = Vector3.zero;
                     cameraPosDelta = Camera.main.ScreenToWorldPoint(cur_input_position) - Camera.main.ScreenToWorldPoint(deltaDrag);
