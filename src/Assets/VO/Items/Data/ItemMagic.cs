@@ -70,7 +70,7 @@ public class ItemMagic : Item {
 
     public override int GetDamage(ItemData itemData = null) {
         if(itemData != null && this.Value > 0) {
-            return this.Value + UnityEngine.Mathf.Max(itemData.level, this.Value * itemData.level);
+            return this.Value + UnityEngine.Mathf.Max(itemData.level, UnityEngine.Mathf.RoundToInt(this.Value * itemData.level * 0.2f));
         }
         return this.Value;
     }
