@@ -515,7 +515,7 @@ public class BackpackLogic : MonoBehaviour
 		{
 			Debug.LogError("NO EMPTY ITEMS FOUND: BackpackDragAndDropContainer ON UNEQUIP CREATING NEW ITEM ");
 			
-			Array.Resize(ref playerBackpack.Backpack, playerBackpack.Backpack.Length + 4);
+			Array.Resize(ref playerBackpack.Backpack, Math.Max(playerBackpack.Backpack.Length, BackpackSlots.Count) + 4);
 			
 			while( playerBackpack.Backpack.Length > BackpackSlots.Count)
 			{
@@ -885,7 +885,7 @@ public class BackpackLogic : MonoBehaviour
                     item.itemData.slotId = z;
                 }
             }
-            else
+            else if (z < playerBackpack.Backpack.Length)
             {
                 playerBackpack.Backpack[z] = 0;
             }
