@@ -47,8 +47,8 @@ public class SaveData : ISerializable {
 		/* LIST OF VALUE */		
 		Version 			= (float)info.GetValue("m_version", typeof(float));
 		try {
-			PlyStats		= (PlayerStats)info.GetValue("m_ply_stats", typeof(PlayerStats));	
-			PlyPack			= (PlayerBackpack)info.GetValue("m_ply_pack", typeof(PlayerBackpack));
+			PlyStats		= ReadValue(info, "m_ply_stats", PlyStats);
+			PlyPack			= ReadValue(info, "m_ply_pack", PlyPack);
 
 			if (PlyPack.chestsData == null) {
 				PlyPack.chestsData = new List<ChestData>();
@@ -58,29 +58,29 @@ public class SaveData : ISerializable {
 			}
 
 
-			PlayerPortraitId	= (int)info.GetValue("m_player_id", typeof(int));
-			HeroesUnlocked		= (bool[])info.GetValue("m_heroes", typeof(bool[]));
-			NotesUnlocked		= (bool[])info.GetValue("m_notes", typeof(bool[]));
-			MonstersUnlocked	= (bool[])info.GetValue("m_monsters", typeof(bool[]));
-			Sfx 				= (bool)info.GetValue("m_sfx", typeof(bool));
-			Music				= (bool)info.GetValue("m_music", typeof(bool));
-			DungeonsCompleted	= (bool[])info.GetValue("m_dungs", typeof(bool[]));
-			Quests				= (int[])info.GetValue("m_quests", typeof(int[]));
-			QuestIsCompleted	= (bool[])info.GetValue("m_questsCompleted", typeof(bool[]));
-			StarsUnlocked		= (bool[])info.GetValue("m_starsUnlocked", typeof(bool[]));
-			StarsRewardsCollected= (bool[])info.GetValue("m_starsRewards", typeof(bool[]));
-			GameStatistics		= (int[])info.GetValue("m_gameStats", typeof(int[]));
-			tutorials			= (bool[])info.GetValue("m_tuts", typeof(bool[]));
-			magicsUnlocked		= (bool[])info.GetValue("m_mgsUnlk", typeof(bool[]));
+			PlayerPortraitId	= ReadValue(info, "m_player_id", PlayerPortraitId);
+			HeroesUnlocked		= ReadValue(info, "m_heroes", HeroesUnlocked);
+			NotesUnlocked		= ReadValue(info, "m_notes", NotesUnlocked);
+			MonstersUnlocked	= ReadValue(info, "m_monsters", MonstersUnlocked);
+			Sfx 				= ReadValue(info, "m_sfx", Sfx);
+			Music				= ReadValue(info, "m_music", Music);
+			DungeonsCompleted	= ReadValue(info, "m_dungs", DungeonsCompleted);
+			Quests				= ReadValue(info, "m_quests", Quests);
+			QuestIsCompleted	= ReadValue(info, "m_questsCompleted", QuestIsCompleted);
+			StarsUnlocked		= ReadValue(info, "m_starsUnlocked", StarsUnlocked);
+			StarsRewardsCollected= ReadValue(info, "m_starsRewards", StarsRewardsCollected);
+			GameStatistics		= ReadValue(info, "m_gameStats", GameStatistics);
+			tutorials			= ReadValue(info, "m_tuts", tutorials);
+			magicsUnlocked		= ReadValue(info, "m_mgsUnlk", magicsUnlocked);
 
-			currentMagicUnlockId = (int)info.GetValue("m_currMagicId", typeof(int));
-			currentMagicUnlockTime = (DateTime)info.GetValue("m_currMagicTime", typeof(DateTime));
+			currentMagicUnlockId = ReadValue(info, "m_currMagicId", currentMagicUnlockId);
+			currentMagicUnlockTime = ReadValue(info, "m_currMagicTime", currentMagicUnlockTime);
 
-			itemsShopTimeDatas	= (List<ItemShopTimeData>)info.GetValue("m_ishopDatas", typeof(List<ItemShopTimeData>));
+			itemsShopTimeDatas	= ReadValue(info, "m_ishopDatas", itemsShopTimeDatas);
 			if (itemsShopTimeDatas == null) {
 				itemsShopTimeDatas = new List<ItemShopTimeData>();
 			}
-			itemsShopExpirationTime = (DateTime)info.GetValue("m_ishopTime", typeof(DateTime));
+			itemsShopExpirationTime = ReadValue(info, "m_ishopTime", itemsShopExpirationTime);
 
 			if (GameStatistics == null) {
 				GameStatistics = new int[9];
@@ -90,20 +90,29 @@ public class SaveData : ISerializable {
 				Array.Resize(ref GameStatistics, 9);
 			}
 
-			breadCount = (int)info.GetValue("m_bCnt", typeof(int));
-			timeSinceLastBread = (DateTime)info.GetValue("m_bTime", typeof(DateTime));
+			breadCount = ReadValue(info, "m_bCnt", breadCount);
+			timeSinceLastBread = ReadValue(info, "m_bTime", timeSinceLastBread);
 
-			RegisteredPushes = (List<PushNotificationEntry>)info.GetValue("m_regPshs",typeof(List<PushNotificationEntry>));
+			RegisteredPushes = ReadValue(info, "m_regPshs", RegisteredPushes);
 			if (RegisteredPushes == null) {
 				RegisteredPushes = new List<PushNotificationEntry>();
 			}
 
-			DungeonsAttempts	= (int[])info.GetValue("m_dungAts", typeof(int[]));
+			DungeonsAttempts	= ReadValue(info, "m_dungAts", DungeonsAttempts);
 
 		}catch (Exception) {
 			Debug.LogError("Loading Save ERROR");
 		}
 		
+	}
+
+	private static T ReadValue<T>(SerializationInfo info, string key, T fallback) {
+		try {
+			return (T)info.GetValue(key, typeof(T));
+		} catch (Exception) {
+			Debug.LogWarning("Loading Save: value not read " + key);
+			return fallback;
+		}
 	}
 
 	public void GetObjectData(SerializationInfo info, StreamingContext context) {
