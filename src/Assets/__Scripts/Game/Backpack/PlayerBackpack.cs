@@ -115,7 +115,10 @@ public class PlayerBackpack
 				itemsData.RemoveAll((ItemData it) => it.slotId == i && it.containerType == BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK);
 			}
 		}
-		chestsData = new List<ChestData>();
+		if (chestsData != null)
+		{
+			chestsData.RemoveAll((ChestData c) => c.containerType == BackpackDragAndDropContainer.CONTAINER_TYPE.BACKPACK);
+		}
 	}
 
 	public void CleanChests()
