@@ -37,7 +37,7 @@ public class BoardCover : MonoBehaviour {
 	
 	void initCell(Transform trans,int index)
 	{
-		Transform cell = gameObject.transform.GetChild(index);
+		Transform cell = index < gameObject.transform.childCount ? gameObject.transform.GetChild(index) : null;
 		if (cell == null)
 		{
 			return;
