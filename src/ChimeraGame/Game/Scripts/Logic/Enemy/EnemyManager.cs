@@ -1077,9 +1077,16 @@ public class EnemyManager : MonoBehaviour
 
                 });
 
-                Cell door = cellsAround[UnityEngine.Random.Range(0, cellsAround.Count)];
-                cellsAround.Remove(door);
-                GameLogic.AddCell(door.X, door.Y, Cell.TYPE.T_DOOR);
+                if (cellsAround.Count > 0)
+                {
+                    Cell door = cellsAround[UnityEngine.Random.Range(0, cellsAround.Count)];
+                    cellsAround.Remove(door);
+                    GameLogic.AddCell(door.X, door.Y, Cell.TYPE.T_DOOR);
+                }
+                else
+                {
+                    GameLogic.AddCell((int)enemyBeh.cell.X, (int)enemyBeh.cell.Y, Cell.TYPE.T_DOOR);
+                }
 
                 if (cellsAround.Count > 0 && Helpers.IsChest(chestId))
                 {
