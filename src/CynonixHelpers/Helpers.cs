@@ -435,6 +435,10 @@ public class Helpers
 	{
 		char[] splitChar = separator.ToCharArray();
 		string[] resultString = strData.Split (splitChar);
+		if (strData.Length == 0)
+		{
+			return new int[0];
+		}
 		int[] result = new int[resultString.Length];
 		for (int i = 0; i < resultString.Length; i++) 
 		{
