@@ -84,6 +84,16 @@ public class ESkill_Charge : EnemySkillBase
 
         var nodes = MonoBehaviourSingleton<AStar>.Instance.CalcPath(x, y, playerX, playerY, (int)size.x);
 
+        if (nodes.Count == 0)
+        {
+            destPlayerCell = null;
+            destEnemyCell = null;
+            MonoBehaviourSingleton<GameLogic>.Instance.DestroySilentlyCell(tempPlayerCell);
+            MonoBehaviourSingleton<GameLogic>.Instance.BoardArr[playerX, playerY] = this.playerCell;
+            MonoBehaviourSingleton<AStar>.Instance.ClearData();
+            return;
+        }
+
         int sizedNodeIndex = 0;
         bool isPlayer = false;
         for (int i = nodes.Count - 1; i >= 0; i--)
