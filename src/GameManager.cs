@@ -78,10 +78,12 @@ public class GameManager : ASingleton<GameManager>
 			{
 				m_FocusListener = new AudioFocusListener();
 			}
+#if UNITY_ANDROID && !UNITY_EDITOR
 			AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 			AndroidJavaObject audioManager = activity.Call<AndroidJavaObject>("getSystemService", "audio");
 			audioManager.Call<int>("requestAudioFocus", m_FocusListener, 3 /* AudioManager.STREAM_MUSIC */, 1 /* AudioManager.AUDIOFOCUS_GAIN */);
+#endif
 
 			LanguageSetup();
 		}
@@ -355,7 +357,7 @@ public class GameManager : ASingleton<GameManager>
 			
 		int day = System.DateTime.Now.DayOfYear;
 
-		if (day > PersistenceData.Instance.SaveData.PlyStats.LastDayReward)
+		if (day != PersistenceData.Instance.SaveData.PlyStats.LastDayReward)
 		{
 			if (SceneManager.GetActiveScene().name.Equals("Town"))
 			{
@@ -419,7 +421,7 @@ public class GameManager : ASingleton<GameManager>
 
 		public void onAudioFocusChange(int focus)
 		{
-			m_HasAudioFocus = focus >= -1;
+			m_HasAudioFocus = focus > 0;
 			Debug.Log("m_HasAudioFocus " + m_HasAudioFocus + "focus value:" + focus);
 		}
 

@@ -1,5 +1,5 @@
 // Stands in for Unity's engine API: Debug (to standard error), Time (fixed step per frame), Random (seedable),
-// Application, PlayerPrefs (a JSON file in the data folder), Screen, Gizmos, WWW (offline), Android bridge classes.
+// Application, PlayerPrefs (a JSON file in the data folder), Screen, Gizmos, WWW (offline), the Android bridge's proxy.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -117,21 +117,6 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 
-	/// There is no Java VM here: calls do nothing and return defaults (an AndroidJavaObject where one is asked).
-	public class AndroidJavaObject : IDisposable
-	{
-		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-		protected readonly string className;
-		static T Blank<T>() => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("java.lang.Object") : default;
-		public ReturnType Call<ReturnType>(string methodName, params object[] args) => Blank<ReturnType>();
-		public void Call(string methodName, params object[] args) { }
-		public FieldType GetStatic<FieldType>(string fieldName) => Blank<FieldType>();
-		public void Dispose() { }
-	}
-	public class AndroidJavaClass : AndroidJavaObject
-	{
-		public AndroidJavaClass(string className) : base(className) { }
-	}
 	public class AndroidJavaProxy
 	{
 		public readonly string javaInterface;
