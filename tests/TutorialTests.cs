@@ -243,6 +243,10 @@ public class TutorialTests
 		Assert.True(Save.IsMagicUnlocked(30003));
 		Assert.Equal(30003, Holder.backpackLogic.GetInventoryItem(2).item.Id);
 		Assert.Null(Frame);
+		Tap("ContainerMapMenuLogic.OnMapBtnClick"); Engine.RunSeconds(2); // the map's arrows, switched off during Equipment, turn the pages again
+		Tap("MapSelectorsContainer.OnArrow_R");
+		var map = Engine.Components<MapSelectorsContainer>().Single();
+		Assert.Same(map.maps[1], map.scrollView.centerOnChild.centeredObject);
 		Assert.Empty(Engine.Exceptions);
 	}
 

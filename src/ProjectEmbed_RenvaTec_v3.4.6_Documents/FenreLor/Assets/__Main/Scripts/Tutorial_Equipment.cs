@@ -171,6 +171,8 @@ public class Tutorial_Equipment : TutorialBase
 				backpackLogic.SetInventoryColliders(value: true);
 				MonoBehaviourSingleton<PersistenceData>.Instance.SaveTutorial(id, value: true);
 				ScrollView.enabled = true;
+				mapSelectorsContainer.arrow_L.GetComponent<UIButton>().enabled = true;
+				mapSelectorsContainer.arrow_R.GetComponent<UIButton>().enabled = true;
 				Helpers.SetAllColliders(containerPlayer.gameObject, value: true);
 				btnStatistics.gameObject.SetActive(value: true);
 				MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.RemoveAllLocks();
