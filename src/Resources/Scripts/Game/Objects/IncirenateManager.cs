@@ -63,8 +63,10 @@ public class IncirenateManager : MonoBehaviour
 
             var startC = gameLogic.getCell(0, playerPosY);
             var endC = gameLogic.getCell( gameLogic.BoardArr.GetLength(0) -1, playerPosY);
-            StartPosDragon = startC.transform.position;
-            EndPosDragon = endC.transform.position;
+            if (startC != null)
+                StartPosDragon = startC.transform.position;
+            if (endC != null)
+                EndPosDragon = endC.transform.position;
         }
         else
         {
@@ -82,8 +84,10 @@ public class IncirenateManager : MonoBehaviour
 
             var startC = gameLogic.getCell(playerPosX, 0);
             var endC = gameLogic.getCell(playerPosX, gameLogic.BoardArr.GetLength(1) - 1);
-            StartPosDragon = startC.transform.position;
-            EndPosDragon = endC.transform.position;
+            if (startC != null)
+                StartPosDragon = startC.transform.position;
+            if (endC != null)
+                EndPosDragon = endC.transform.position;
             EndPosDragon.x = StartPosDragon.x;
         }
 
@@ -147,6 +151,10 @@ public class IncirenateManager : MonoBehaviour
         if (canPlaceBoss(c))
             possibleSpawnCellList.Add(c);
 
+        if (possibleSpawnCellList.Count == 0)
+            foreach (Cell cell in gameLogic.BoardArr)
+                if (canPlaceBoss(cell))
+                    possibleSpawnCellList.Add(cell);
         return possibleSpawnCellList[Random.Range(0, possibleSpawnCellList.Count)]; ;
     }
 
