@@ -303,6 +303,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 							MonoBehaviourSingleton<QuestCompleteContainer>.Instance.ShowPupupQuest(q.id);
 						}
 						questUpdated = true;
+						break;
 					}
 				}
                 break;
