@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class SecretElem : MonoBehaviour
 {
@@ -36,24 +37,24 @@ public class SecretElem : MonoBehaviour
     }
     public static string GetVectorData(Vector3 vec)
     {
-        string data = vec.x.ToString("0.00") + "|" + vec.y.ToString("0.00") + "|" + vec.z.ToString("0.00");
+        string data = vec.x.ToString("0.00", CultureInfo.InvariantCulture) + "|" + vec.y.ToString("0.00", CultureInfo.InvariantCulture) + "|" + vec.z.ToString("0.00", CultureInfo.InvariantCulture);
         return data;
     }
     public static string GetVector2Data(Vector2 vec)
     {
-        string data = vec.x.ToString("0.00") + "|" + vec.y.ToString("0.00");
+        string data = vec.x.ToString("0.00", CultureInfo.InvariantCulture) + "|" + vec.y.ToString("0.00", CultureInfo.InvariantCulture);
         return data;
     }
     public static Vector3 ParseVectorData(string s)
     {
         string[] data_split = s.Split('|');
-        Vector3 vec = new Vector3((float)(System.Convert.ToDouble(data_split[0])), (float)(System.Convert.ToDouble(data_split[1])), (float)(System.Convert.ToDouble(data_split[2])));
+        Vector3 vec = new Vector3((float)(System.Convert.ToDouble(data_split[0], CultureInfo.InvariantCulture)), (float)(System.Convert.ToDouble(data_split[1], CultureInfo.InvariantCulture)), (float)(System.Convert.ToDouble(data_split[2], CultureInfo.InvariantCulture)));
         return vec;
     }
     public static Vector2 ParseVector2Data(string s)
     {
         string[] data_split = s.Split('|');
-        Vector2 vec = new Vector2((float)(System.Convert.ToDouble(data_split[0])), (float)(System.Convert.ToDouble(data_split[1])));
+        Vector2 vec = new Vector2((float)(System.Convert.ToDouble(data_split[0], CultureInfo.InvariantCulture)), (float)(System.Convert.ToDouble(data_split[1], CultureInfo.InvariantCulture)));
         return vec;
     }
 }
