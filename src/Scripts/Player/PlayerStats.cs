@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 [Serializable]
@@ -79,7 +80,7 @@ public class PlayerStats {
 
 	
 	public string GetCloudData() {
-		string s = StatsExp.ToString() + ',' + StatsMoney.ToString() + ',' + StatsDiamonds.ToString() + ',' + MaxAttack.ToString() + ',' + MaxHealth.ToString() + ',' + MaxMana.ToString()+
+		string s = StatsExp.ToString() + ',' + StatsMoney.ToString() + ',' + StatsDiamonds.ToString() + ',' + MaxAttack.ToString(CultureInfo.InvariantCulture) + ',' + MaxHealth.ToString(CultureInfo.InvariantCulture) + ',' + MaxMana.ToString(CultureInfo.InvariantCulture)+
 			',' + PointsToSpend.ToString() + ',' + DiamondsSpentTotal.ToString() + ',' + DiamondsGetTotal.ToString() + ',' + DiamondsBuyTotal.ToString() + ',' + InAppBuyTotal.ToString();
 		return s;
 	}
@@ -91,9 +92,9 @@ public class PlayerStats {
 		StatsExp = Convert.ToInt32(rows[0]);
 		StatsMoney = Convert.ToInt32(rows[1]);
 		StatsDiamonds = Convert.ToInt32(rows[2]);
-		MaxAttack = (float)Convert.ToDouble(rows[3]);
-		MaxHealth = (float)Convert.ToDouble(rows[4]);
-		MaxMana = (float)Convert.ToDouble(rows[5]);
+		MaxAttack = (float)Convert.ToDouble(rows[3], CultureInfo.InvariantCulture);
+		MaxHealth = (float)Convert.ToDouble(rows[4], CultureInfo.InvariantCulture);
+		MaxMana = (float)Convert.ToDouble(rows[5], CultureInfo.InvariantCulture);
 
 		PointsToSpend = Convert.ToInt32(rows[6]);
 		DiamondsSpentTotal = Convert.ToInt32(rows[7]);
