@@ -140,7 +140,7 @@ public class ItemsPresetsManager : ScriptableObject
 			case Item.TYPE.MAGIC: 
 				if (itemPrev.iconLocked == null || itemPrev.iconLocked == itemPrev.icon ) {
 					if (itemPrev.icon != null)
-						itemPrev.iconLocked = itemsSet.GetSprite ("disabled_" + itemPrev.icon.ToString ());
+						itemPrev.iconLocked = itemsSet.GetSprite ("disabled_" + itemPrev.icon.name);
 				}
 				magicPresets.Add (itemPrev);
 				break;
