@@ -220,6 +220,7 @@ public class TrophyContainer : TownRoomBaseContainer
 		else {
 			Holder.Instance.containerPopupMsg.Open("MultiError");
 			HideMultiPlayer();
+			HardwareButtonService.RemoveListener(ClickStopSearching);
 			PhotonNetwork.LeaveRoom();
 		}
 	}
@@ -263,6 +264,7 @@ public class TrophyContainer : TownRoomBaseContainer
 	private void OnDisable() {
 		if (Application.isPlaying) {
 			HardwareButtonService.RemoveListener(HideMultiPlayer);
+			HardwareButtonService.RemoveListener(ClickStopSearching);
 			HardwareButtonService.RemoveListener(HideContainerPvPInfo);
 			HardwareButtonService.RemoveListener(OnHideDialog);
 		}
