@@ -305,7 +305,7 @@ public class WebCellsBoss : BossLogicBase
         });
 
         // shuffle
-        cellsToWeb.Sort((a, b) => UnityEngine.Random.value.CompareTo(0.5f));
+        Helpers.Shuffle(cellsToWeb);
 
         int count = UnityEngine.Random.Range(this.minVal, this.maxVal + 1);
         while (cellsToWeb.Count > count && cellsToWeb.Count > 0)
