@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class DecorationElem : MonoBehaviour
 {
@@ -36,8 +37,8 @@ public class DecorationElem : MonoBehaviour
         float scaleY = transform.localScale.y;
         float scaleZ = transform.localScale.z;
 
-        string result = idInfo + "#" + typeInfo + "#" + posX + ":" + posY + ":" + posZ + "#"
-             + rotX + ":" + rotY + ":" + rotZ + "#" + scaleX + ":" + scaleY + ":" + scaleZ;
+        string result = idInfo + "#" + typeInfo + "#" + posX.ToString(CultureInfo.InvariantCulture) + ":" + posY.ToString(CultureInfo.InvariantCulture) + ":" + posZ.ToString(CultureInfo.InvariantCulture) + "#"
+             + rotX.ToString(CultureInfo.InvariantCulture) + ":" + rotY.ToString(CultureInfo.InvariantCulture) + ":" + rotZ.ToString(CultureInfo.InvariantCulture) + "#" + scaleX.ToString(CultureInfo.InvariantCulture) + ":" + scaleY.ToString(CultureInfo.InvariantCulture) + ":" + scaleZ.ToString(CultureInfo.InvariantCulture);
         return result;
     }
 }
@@ -92,21 +93,21 @@ public class DecorationInfo
             float tempValue = 0.0f;
             if (PosArray.Length > 0)
             {
-                if (float.TryParse(PosArray[0], out tempValue))
+                if (float.TryParse(PosArray[0], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     pos.x = tempValue;
                 }
             }
             if (PosArray.Length > 1)
             {
-                if (float.TryParse(PosArray[1], out tempValue))
+                if (float.TryParse(PosArray[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     pos.y = tempValue;
                 }
             }
             if (PosArray.Length > 2)
             {
-                if (float.TryParse(PosArray[2], out tempValue))
+                if (float.TryParse(PosArray[2], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     pos.z = tempValue;
                 }
@@ -119,21 +120,21 @@ public class DecorationInfo
             float tempValue = 0.0f;
             if (PosArray.Length > 0)
             {
-                if (float.TryParse(PosArray[0], out tempValue))
+                if (float.TryParse(PosArray[0], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     rot.x = tempValue;
                 }
             }
             if (PosArray.Length > 1)
             {
-                if (float.TryParse(PosArray[1], out tempValue))
+                if (float.TryParse(PosArray[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     rot.y = tempValue;
                 }
             }
             if (PosArray.Length > 2)
             {
-                if (float.TryParse(PosArray[2], out tempValue))
+                if (float.TryParse(PosArray[2], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     rot.z = tempValue;
                 }
@@ -147,21 +148,21 @@ public class DecorationInfo
             float tempValue = 0.0f;
             if (PosArray.Length > 0)
             {
-                if (float.TryParse(PosArray[0], out tempValue))
+                if (float.TryParse(PosArray[0], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     scale.x = tempValue;
                 }
             }
             if (PosArray.Length > 1)
             {
-                if (float.TryParse(PosArray[1], out tempValue))
+                if (float.TryParse(PosArray[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     scale.y = tempValue;
                 }
             }
             if (PosArray.Length > 2)
             {
-                if (float.TryParse(PosArray[2], out tempValue))
+                if (float.TryParse(PosArray[2], NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue))
                 {
                     scale.z = tempValue;
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -114,7 +115,7 @@ public class ItemsPresetsManager : ScriptableObject
                 itemPrev.icon = itemsSet.GetSprite (grid [20, i]);
 			}
             itemPrev.groupId = int.Parse (grid[21, i]);
-            itemPrev.findChance = float.Parse (grid[22, i]);
+            itemPrev.findChance = float.Parse (grid[22, i], CultureInfo.InvariantCulture);
             itemPrev.price = int.Parse (grid[23, i]);
 			itemPrev.levelReq = int.Parse (grid [24, i]);
 			itemPrev.setId = int.Parse (grid [25, i]);
@@ -231,7 +232,7 @@ public class ItemsPresetsManager : ScriptableObject
 			grid [19, csvIndex] = presetList[i].descriprion;
 			grid [20, csvIndex] = presetList[i].icon ? presetList[i].icon.name.ToString () : string.Empty;
 			grid [21, csvIndex] = presetList[i].groupId.ToString ();
-			grid [22, csvIndex] = presetList[i].findChance.ToString ();
+			grid [22, csvIndex] = presetList[i].findChance.ToString (CultureInfo.InvariantCulture);
 			grid [23, csvIndex] = presetList[i].price.ToString ();
 			grid [24, csvIndex] = presetList[i].levelReq.ToString ();
 			grid [25, csvIndex] = presetList[i].setId.ToString ();
