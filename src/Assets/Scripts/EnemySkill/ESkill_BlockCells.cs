@@ -49,7 +49,7 @@ public class ESkill_BlockCells : EnemySkillBase {
         Vector2 playerPos = MonoBehaviourSingleton<PlayerLogic>.Instance.playerCell.GetPos();
 
         List<Cell> toConsider = GetCellsToConsider();
-        toConsider.Sort((Cell lhs, Cell rhs) => (UnityEngine.Random.value.CompareTo(0.5f)));
+        Helpers.Shuffle(toConsider);
 
         if (toConsider.Count <= 0) {
             int x = (int)playerPos.x;

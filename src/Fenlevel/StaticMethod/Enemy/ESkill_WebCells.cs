@@ -60,10 +60,7 @@ public class ESkill_WebCells : EnemySkillBase
         Vector2 playerPos = MonoBehaviourSingleton<PlayerLogic>.Instance.playerCell.GetPos();
         var cellsToConsider = GetCellsToConsider();
 
-        cellsToConsider.Sort((lhs, rhs) =>
-        {
-            return (UnityEngine.Random.value).CompareTo(0.5f);
-        });
+        Helpers.Shuffle(cellsToConsider);
 
         if (cellsToConsider.Count <= 0)
         {
