@@ -19,7 +19,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 			{
 			case QuestType.Q_KillEnemy_1x1:
 				{
-					bool isCwhock = false;
+					bool hitMatches = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
 						if (q.itemType != Item.TYPE.INVALID)
@@ -42,9 +42,9 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 							else if (q.itemId != enemyKilled.HitInfoArry[j].itemId)
 								continue;
 						}
-						isCwhock = true;
+						hitMatches = true;
 					}
-					if (isCwhock)
+					if (hitMatches)
 					{
 						if (enemyKilled.EnemyType == Cell.ENEMYTYPE.E_1x1 || enemyKilled.EnemyType == Cell.ENEMYTYPE.E_Hive_1)
 						{
@@ -61,7 +61,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 				}
 			case QuestType.Q_KillEnemy_2x2:
 				{
-					bool isCwhock = false;
+					bool hitMatches = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
 						if (q.itemType != Item.TYPE.INVALID)
@@ -84,10 +84,10 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 							else if (q.itemId != enemyKilled.HitInfoArry[j].itemId)
 								continue;
 						}
-						isCwhock = true;
+						hitMatches = true;
 					}
 
-					if (isCwhock && enemyKilled.EnemyType == Cell.ENEMYTYPE.E_2x2)
+					if (hitMatches && enemyKilled.EnemyType == Cell.ENEMYTYPE.E_2x2)
 					{
 						q.AddValue(addValue);
 						quests[q.id] = q.value;
@@ -102,7 +102,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 				}
 			case QuestType.Q_KillEnemy_3x3:
 				{
-					bool isCwhock = false;
+					bool hitMatches = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
 						if (q.itemType != Item.TYPE.INVALID)
@@ -125,10 +125,10 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 							else if (q.itemId != enemyKilled.HitInfoArry[j].itemId)
 								continue;
 						}
-						isCwhock = true;
+						hitMatches = true;
 					}
 
-					if (isCwhock && enemyKilled.EnemyType == Cell.ENEMYTYPE.E_3x3)
+					if (hitMatches && enemyKilled.EnemyType == Cell.ENEMYTYPE.E_3x3)
 					{
 						q.AddValue(addValue);
 						quests[q.id] = q.value;
@@ -143,7 +143,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 				}
 			case QuestType.Q_KillEnemy_Any:
 				{
-					bool isCwhock = false;
+					bool hitMatches = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
 						if (q.itemType != Item.TYPE.INVALID)
@@ -166,9 +166,9 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 							else if (q.itemId != enemyKilled.HitInfoArry[j].itemId)
 								continue;
 						}
-						isCwhock = true;
+						hitMatches = true;
 					}
-					if (isCwhock)
+					if (hitMatches)
 					{
 						q.AddValue(addValue);
 						quests[q.id] = q.value;
@@ -183,7 +183,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 				}
 			case QuestType.Q_KillEnemy_All:
 				{
-					bool isCwhock = false;
+					bool hitMatches = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
 						if (q.itemType != Item.TYPE.INVALID)
@@ -206,11 +206,11 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 							else if (q.itemId != enemyKilled.HitInfoArry[j].itemId)
 								continue;
 						}
-						isCwhock = true;
+						hitMatches = true;
 					}
 
 					int remainingCount = EnemyMan.GetEnemies().FindAll(e => { return e != null && !e.IsDeath(); }).Count;
-					if (isCwhock && remainingCount <= 0)
+					if (hitMatches && remainingCount <= 0)
 					{
 						q.AddValue(addValue);
 						quests[q.id] = q.value;
@@ -225,7 +225,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 				}
 			case QuestType.Q_KillEnemy_ID:
 				{
-					bool isCwhock = false;
+					bool hitMatches = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
 						if (q.itemType != Item.TYPE.INVALID)
@@ -248,10 +248,10 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 							else if (q.itemId != enemyKilled.HitInfoArry[j].itemId)
 								continue;
 						}
-						isCwhock = true;
+						hitMatches = true;
 					}
 
-					if (isCwhock && isCwhock && q.customId == enemyKilled.id)
+					if (hitMatches && q.customId == enemyKilled.id)
 					{
 						q.AddValue(addValue);
 						quests[q.id] = q.value;
@@ -309,7 +309,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
                 break;
 			case QuestType.Q_KillEnemy_Resitance:
 				{
-					bool isCwhock = false;
+					bool hitMatches = false;
 					for (int j = 0; j < enemyKilled.HitInfoArry.Count; j++)
 					{
 						if (q.itemType != Item.TYPE.INVALID)
@@ -332,10 +332,10 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 							else if (q.itemId != enemyKilled.HitInfoArry[j].itemId)
 								continue;
 						}
-						isCwhock = true;
+						hitMatches = true;
 					}
 					DamageType type = (DamageType)q.customId;
-					if (isCwhock && enemyKilled.HasResistance(type))
+					if (hitMatches && enemyKilled.HasResistance(type))
 					{
 						q.AddValue(addValue);
 						quests[q.id] = q.value;
