@@ -47,7 +47,7 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
 
     public void SetFrame(Sprite newSpr)
     {
-        if ((bool)frame)
+        if (frame)
         {
             frame.sprite2D = newSpr;
         }
@@ -61,14 +61,14 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
                 break;
             case CONTAINER_TYPE.BACKPACK:
                 SetFrame(MonoBehaviourSingleton<SpriteKeeper>.Instance.GetItemFrameSprite(Item.TYPE.INVALID));
-                if ((bool)labelLevel)
+                if (labelLevel)
                 {
                     labelLevel.text = string.Empty;
                 }
                 break;
             case CONTAINER_TYPE.INVENTORY:
                 SetFrame(MonoBehaviourSingleton<SpriteKeeper>.Instance.GetItemFrameSprite(Item.TYPE.INVALID));
-                if ((bool)labelLevel)
+                if (labelLevel)
                 {
                     labelLevel.text = string.Empty;
                 }
@@ -78,7 +78,7 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
         SetRankUp(false);
         SetRarity(0);
         SetLevelFrame(null);
-        if ((bool)frameLevel)
+        if (frameLevel)
         {
             frameLevel.cachedGameObject.SetActive(false);
         }
@@ -86,7 +86,7 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
 
     public void UpdateFrame(GameItem gameItem)
     {
-        if ((bool)gameItem)
+        if (gameItem)
         {
             gameItem.gameObject.SetActive(true);
             if (ContainerType == CONTAINER_TYPE.BACKPACK)
@@ -95,7 +95,7 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
                 {
                     int rarity = Helpers.GetItemRarity(gameItem.preset);
                     SetFrame(MonoBehaviourSingleton<SpriteKeeper>.Instance.GetItemFrameSpriteByRarity(rarity));
-                    if ((bool)labelLevel)
+                    if (labelLevel)
                     {
                         labelLevel.text = (gameItem.itemData.level + 1).ToString();
                     }
@@ -130,7 +130,7 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
                 {
                     int rarity2 = Helpers.GetItemRarity(gameItem.preset);
                     SetFrame(MonoBehaviourSingleton<SpriteKeeper>.Instance.GetItemFrameSpriteByRarity(rarity2));
-                    if ((bool)labelLevel)
+                    if (labelLevel)
                     {
                         labelLevel.text = (gameItem.itemData.level + 1).ToString();
                     }
@@ -175,7 +175,7 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
         {
             componentInChildren.itemData.isNew = false;
         }
-        if ((bool)newIcon)
+        if (newIcon)
         {
             newIcon.SetActive(false);
         }
@@ -183,7 +183,7 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
 
     public void SetNew(bool value)
     {
-        if ((bool)newIcon)
+        if (newIcon)
         {
             newIcon.SetActive(value);
         }
@@ -191,7 +191,7 @@ public class BackpackDragAndDropContainer : UIDragDropContainer
 
     public void SetRankUp(bool value)
     {
-        if ((bool)rankup)
+        if (rankup)
         {
             rankup.SetActive(value);
         }

@@ -9,13 +9,13 @@ public class BackpackDragAndDropItem : UIDragDropItem
     {
         base.Start();
         GameItem component = GetComponent<GameItem>();
-        if ((bool)component)
+        if (component)
         {
             if (component.parentContainer == null)
             {
                 component.UpdateParentContainer();
             }
-            if ((bool)component.parentContainer && component.parentContainer.ContainerType == BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY && component.item.Type == Item.TYPE.MAGIC)
+            if (component.parentContainer && component.parentContainer.ContainerType == BackpackDragAndDropContainer.CONTAINER_TYPE.INVENTORY && component.item.Type == Item.TYPE.MAGIC)
             {
                 blockDrag = true;
             }
@@ -29,7 +29,7 @@ public class BackpackDragAndDropItem : UIDragDropItem
             return;
         }
         GameItem component = GetComponent<GameItem>();
-        if ((bool)component)
+        if (component)
         {
             if (!cloneOnDrag)
             {
@@ -45,10 +45,10 @@ public class BackpackDragAndDropItem : UIDragDropItem
             }
         }
         base.StartDragging();
-        if (!cloneOnDrag && (bool)component && (bool)component.parentContainer)
+        if (!cloneOnDrag && component && component.parentContainer)
         {
             component.parentContainer.ClearFrame();
-            if ((bool)component.parentContainer.reparentOnDrag)
+            if (component.parentContainer.reparentOnDrag)
             {
                 component.transform.parent = component.parentContainer.reparentOnDrag;
                 NGUITools.MarkParentAsChanged(base.gameObject);
@@ -64,10 +64,10 @@ public class BackpackDragAndDropItem : UIDragDropItem
         {
             component.UpdateParentContainer();
             GameItem component2 = GetComponent<GameItem>();
-            if ((bool)component2)
+            if (component2)
             {
                 component2.parentContainer = component.parentContainer;
-                if ((bool)component2.parentContainer && (bool)component2.parentContainer.reparentOnDrag)
+                if (component2.parentContainer && component2.parentContainer.reparentOnDrag)
                 {
                     component2.transform.parent = component2.parentContainer.reparentOnDrag;
                 }
@@ -90,7 +90,7 @@ public class BackpackDragAndDropItem : UIDragDropItem
 
         MonoBehaviourSingleton<SndManager>.Instance.PlayEquipment();
         GameItem componentInChildren2 = surface.GetComponentInChildren<GameItem>(true);
-        if ((bool)componentInChildren2)
+        if (componentInChildren2)
         {
             componentInChildren2.transform.parent = component.transform.parent;
             componentInChildren2.transform.localPosition = Vector3.zero;
@@ -146,7 +146,7 @@ public class BackpackDragAndDropItem : UIDragDropItem
     {
         UIDragDropItem component = surface != null ? surface.GetComponent<UIDragDropItem>() : null;
         BackpackDragAndDropContainer component2 = surface != null ? surface.GetComponent<BackpackDragAndDropContainer>() : null;
-        if (component2 == null && surface != null && (bool)surface.GetComponent<BackpackDragAndDropItem>())
+        if (component2 == null && surface != null && surface.GetComponent<BackpackDragAndDropItem>())
         {
             component2 = surface.transform.parent.GetComponent<BackpackDragAndDropContainer>();
             Debug.Log("otherContainer " + component2);
@@ -159,7 +159,7 @@ public class BackpackDragAndDropItem : UIDragDropItem
             {
                 gameItem.itemData.isNew = false;
             }
-            if ((bool)gameItem.parentContainer && (bool)gameItem.parentContainer.reparentOnDrag)
+            if (gameItem.parentContainer && gameItem.parentContainer.reparentOnDrag)
             {
                 gameItem.transform.parent = gameItem.parentContainer.transform;
                 NGUITools.MarkParentAsChanged(base.gameObject);
@@ -305,10 +305,10 @@ public class BackpackDragAndDropItem : UIDragDropItem
             else
             {
                 BackpackDragAndDropContainer parentContainer = gameItem.parentContainer;
-                if ((bool)parentContainer)
+                if (parentContainer)
                 {
                     MageLogic mageLogic = parentContainer.logicParent as MageLogic;
-                    if ((bool)mageLogic && cloneOnDrag)
+                    if (mageLogic && cloneOnDrag)
                     {
                         bool flag = MonoBehaviourSingleton<PersistenceData>.Instance.IsMagicUnlocked(gameItem.item.Id);
                         if (!flag)
@@ -323,17 +323,17 @@ public class BackpackDragAndDropItem : UIDragDropItem
                         {
                             BackpackLogic backpackLogic = MonoBehaviourSingleton<Holder>.Instance.backpackLogic;
                             GameItem inventoryItem = backpackLogic.GetInventoryItem(2);
-                            if ((bool)inventoryItem && inventoryItem.item.Id == gameItem.item.Id)
+                            if (inventoryItem && inventoryItem.item.Id == gameItem.item.Id)
                             {
                                 inventoryItem.RemoveItem();
                             }
                             GameItem inventoryItem2 = backpackLogic.GetInventoryItem(3);
-                            if ((bool)inventoryItem2 && inventoryItem2.item.Id == gameItem.item.Id)
+                            if (inventoryItem2 && inventoryItem2.item.Id == gameItem.item.Id)
                             {
                                 inventoryItem2.RemoveItem();
                             }
                             GameItem inventoryItem3 = backpackLogic.GetInventoryItem(4);
-                            if ((bool)inventoryItem3 && inventoryItem3.item.Id == gameItem.item.Id)
+                            if (inventoryItem3 && inventoryItem3.item.Id == gameItem.item.Id)
                             {
                                 inventoryItem3.RemoveItem();
                             }
@@ -342,11 +342,11 @@ public class BackpackDragAndDropItem : UIDragDropItem
                     }
                 }
                 cloneOnDrag = false;
-                if ((bool)surface)
+                if (surface)
                 {
                     base.OnDragDropRelease(surface);
                 }
-                if ((bool)component)
+                if (component)
                 {
                     NGUITools.Destroy(component.gameObject);
                 }
@@ -370,17 +370,17 @@ public class BackpackDragAndDropItem : UIDragDropItem
                     Debug.Log("Equip Magic item " + gameItem.GetItemMagic().TypeMagic);
                     BackpackLogic backpackLogic2 = MonoBehaviourSingleton<Holder>.Instance.backpackLogic;
                     GameItem inventoryItem4 = backpackLogic2.GetInventoryItem(2);
-                    if ((bool)inventoryItem4 && inventoryItem4.item.Id == gameItem.item.Id)
+                    if (inventoryItem4 && inventoryItem4.item.Id == gameItem.item.Id)
                     {
                         inventoryItem4.RemoveItem();
                     }
                     GameItem inventoryItem5 = backpackLogic2.GetInventoryItem(3);
-                    if ((bool)inventoryItem5 && inventoryItem5.item.Id == gameItem.item.Id)
+                    if (inventoryItem5 && inventoryItem5.item.Id == gameItem.item.Id)
                     {
                         inventoryItem5.RemoveItem();
                     }
                     GameItem inventoryItem6 = backpackLogic2.GetInventoryItem(4);
-                    if ((bool)inventoryItem6 && inventoryItem6.item.Id == gameItem.item.Id)
+                    if (inventoryItem6 && inventoryItem6.item.Id == gameItem.item.Id)
                     {
                         inventoryItem6.RemoveItem();
                     }

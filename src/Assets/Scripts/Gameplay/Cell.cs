@@ -315,7 +315,7 @@ public class Cell : MonoBehaviour
 	public void RemoveEffect(CellEffect cellEffect)
 	{
 		cellEffects.Remove(cellEffect);
-		if ((bool)cellEffect)
+		if (cellEffect)
 		{
 			cellEffect.Remove();
 		}
@@ -325,7 +325,7 @@ public class Cell : MonoBehaviour
 	{
 		for (int num = cellEffects.Count - 1; num >= 0; num--)
 		{
-			if ((bool)cellEffects[num] && cellEffects[num].effectType == cellEffectType)
+			if (cellEffects[num] && cellEffects[num].effectType == cellEffectType)
 			{
 				RemoveEffect(cellEffects[num]);
 			}
@@ -338,15 +338,15 @@ public class Cell : MonoBehaviour
 		{
 			RemoveEffect(cellEffects[num]);
 		}
-		if ((bool)smoke)
+		if (smoke)
 		{
 			DestroyImmediate(smoke);
 		}
-		if ((bool)blingbling)
+		if (blingbling)
 		{
 			DestroyImmediate(blingbling);
 		}
-		if ((bool)footSteps)
+		if (footSteps)
 		{
 			DestroyImmediate(footSteps);
 		}
@@ -369,7 +369,7 @@ public class Cell : MonoBehaviour
 		base.transform.localScale = new Vector3(1f, 1f, 1f);
 		base.transform.position = GameLogic.FIELD_ANCHOR + new Vector3((float)X * Declarations.WIDTH_CELL, (float)(-Y) * Declarations.WIDTH_CELL, 0f);
 		Collider component = GetComponent<Collider>();
-		if ((bool)component)
+		if (component)
 		{
 			component.enabled = true;
 		}
@@ -403,7 +403,7 @@ public class Cell : MonoBehaviour
 		{
 			isGhostLock = true;
 			Collider component = GetComponent<Collider>();
-			if ((bool)component)
+			if (component)
 			{
 				component.enabled = false;
 			}
@@ -413,7 +413,7 @@ public class Cell : MonoBehaviour
 		{
 			isGhostLock = false;
 			Collider component2 = GetComponent<Collider>();
-			if ((bool)component2)
+			if (component2)
 			{
 				component2.enabled = true;
 			}
@@ -429,7 +429,7 @@ public class Cell : MonoBehaviour
 		Type = TYPE.T_HOLE;
 		RealType = Type;
 		Collider component = GetComponent<Collider>();
-		if ((bool)component)
+		if (component)
 		{
 			component.enabled = false;
 		}
@@ -441,7 +441,7 @@ public class Cell : MonoBehaviour
 		Sprite sprite = gamelogic.enviroSprManager.GetWall(enviroType, wallType);
 		SpriteRen.sprite = sprite;
 		base.transform.localRotation = Quaternion.Euler(0f, 0f, rotation);
-		if ((bool)sprite)
+		if (sprite)
 		{
 			SpriteRen.enabled = true;
 			Vector2 wallSize = Helpers.GetWallSize(wallType, rotation);
@@ -457,7 +457,7 @@ public class Cell : MonoBehaviour
 		Type = TYPE.T_HOLE;
 		RealType = Type;
 		Collider component = GetComponent<Collider>();
-		if ((bool)component)
+		if (component)
 		{
 			component.enabled = false;
 		}
@@ -676,7 +676,7 @@ public class Cell : MonoBehaviour
 		b.y *= -1f;
 		base.transform.localPosition += b;
 		BoxCollider component2 = GetComponent<BoxCollider>();
-		if ((bool)component2)
+		if (component2)
 		{
 			switch (enemyPreset.enemyType)
 			{
@@ -788,7 +788,7 @@ public class Cell : MonoBehaviour
 		InUse = false;
 		Move = false;
 		Collider component = GetComponent<Collider>();
-		if ((bool)component)
+		if (component)
 		{
 			component.enabled = true;
 		}
@@ -798,7 +798,7 @@ public class Cell : MonoBehaviour
 			SpriteRenSelect.transform.localScale = new Vector3(1.1f, 1.1f, 1f);
 			(component as BoxCollider).size = new Vector3(1.25f, 1.25f, 0.2f);
 		}
-		if ((bool)enemyBeh)
+		if (enemyBeh)
 		{
 			UnityEngine.Object.Destroy(enemyBeh);
 		}
@@ -833,7 +833,7 @@ public class Cell : MonoBehaviour
 
 	public void RemoveSpecialForce()
 	{
-		if ((bool)powerEffect)
+		if (powerEffect)
 		{
 			RemoveEffect(powerEffect);
 		}
@@ -848,7 +848,7 @@ public class Cell : MonoBehaviour
 		}
 		if (specialT == SPECIALTYPE.NONE)
 		{
-			if ((bool)powerEffect)
+			if (powerEffect)
 			{
 				RemoveEffect(powerEffect);
 			}

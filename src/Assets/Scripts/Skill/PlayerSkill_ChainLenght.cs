@@ -185,7 +185,7 @@ public class PlayerSkill_ChainLenght : PlayerSkillBase {
 		while (cells.Count > 0)
 		{
 			Cell cell = cells[cells.Count - 1];
-			if ((bool)cell && cell.tesseraktEffect != null)
+			if (cell && cell.tesseraktEffect != null)
 			{
 				cell.tesseraktEffect.RemoveEffect();
 			}

@@ -130,7 +130,7 @@ public class PlayerSkill_Portal : PlayerSkillBase {
 		base.OnHitCell(hitCell);
 		if (result == 1 && portalCell == null)
 		{
-			if ((bool)hitCell && cellsAvailable.Contains(hitCell))
+			if (hitCell && cellsAvailable.Contains(hitCell))
 			{
 				MonoBehaviourSingleton<PortraitEffectsIcons>.Instance.SetIcon(PortraitIconType.Portal, true);
 				portalCell = hitCell;

@@ -153,7 +153,7 @@ public class Tutorial_Equipment : TutorialBase
 						popupItem.SetOpen(enable: false);
 				});
 				frameTextInfo.SetOnClickBG(active: true, null);
-				while ((bool)frameTextInfo)
+				while (frameTextInfo)
 				{
 						yield return null;
 				}
@@ -201,7 +201,7 @@ public class Tutorial_Equipment : TutorialBase
 								Helpers.SetDepths(pointerr, 110);
 								Helpers.AddActionToButton(MonoBehaviourSingleton<ContainerMapMenuLogic>.Instance.btnTownMage, delegate
 								{
-										if ((bool)pointerr)
+										if (pointerr)
 										{
 												Object.Destroy(pointerr);
 										}

@@ -8,7 +8,7 @@ public class Radar : MonoBehaviourSingleton<Radar>
 
 	private void Start()
 	{
-		if ((bool)prefabRadarItem)
+		if (prefabRadarItem)
 		{
 			prefabRadarItem.gameObject.SetActive(false);
 		}

@@ -31,7 +31,7 @@ public class RadarEffect : CellEffect
 
 	public void RemoveEffect()
 	{
-		if ((bool)addedOnCell)
+		if (addedOnCell)
 		{
 			addedOnCell.RemoveEffect(this);
 		}
@@ -44,7 +44,7 @@ public class RadarEffect : CellEffect
 	public override void Remove()
 	{
 		base.Remove();
-		if ((bool)addedOnCell)
+		if (addedOnCell)
 		{
 			addedOnCell.radarEffect = null;
 		}

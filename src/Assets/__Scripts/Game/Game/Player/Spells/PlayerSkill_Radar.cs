@@ -36,7 +36,7 @@ public class PlayerSkill_Radar : PlayerSkillBase
 		MonoBehaviourSingleton<ParticleManager>.Instance.PlayParticle(ParticleManager.TYPE.Radar_Wave, playerCell.transform.position);
 		List<Cell> radarCells = gameLogic.GetAllGemsOnBoardByCondition(delegate(Cell c)
 		{
-			if ((bool)c && (c.Type == Cell.TYPE.T_DIAMOND || c.Type == Cell.TYPE.T_CHEST || c.Type == Cell.TYPE.T_DOOR))
+			if (c && (c.Type == Cell.TYPE.T_DIAMOND || c.Type == Cell.TYPE.T_CHEST || c.Type == Cell.TYPE.T_DOOR))
 			{
 				skillButton.UpdateState(turns);
 				skillButton.SkillClicked();
