@@ -26,7 +26,7 @@ public class BoardPlayTests
 
 	static EnemyBeh Enemy => Logic.EnemyMan.GetEnemies().First();
 
-	[Fact] // issue 4, B20, B9: an enemy's hit hurts the hero by its damage less the hero's armour; at 0 health the game is over
+	[Fact] // B20, B9: an enemy's hit hurts the hero by its damage less the hero's armour; at 0 health the game is over
 	public void EnemyHitHurtsHeroLessArmourAndDeathEndsTheGame()
 	{
 		Enter("0,0,0,0,0\n0,10,0,20:1,0\n0,0,0,0,0\n", (3, 1, 20));
@@ -53,7 +53,7 @@ public class BoardPlayTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact] // issue 6, B5: an enemy walks toward the hero along the path AStar finds around a wall
+	[Fact] // B5: an enemy walks toward the hero along the path AStar finds around a wall
 	public void EnemyWalksAroundAWallAlongTheAStarPath()
 	{
 		// hero (0,0); wall x=1, y=0..2; enemy (2,0): the only way is down and round the wall's end (x=1, y>=3)
@@ -68,7 +68,7 @@ public class BoardPlayTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact] // issue 9, B7, B8: the door of a dungeon's last floor opens WinGameScreen with the dungeon's figures; completion is saved
+	[Fact] // B7, B8: the door of a dungeon's last floor opens WinGameScreen with the dungeon's figures; completion is saved
 	public void LastFloorDoorOpensWinScreenWithTheFiguresAndSavesCompletion()
 	{
 		Play.Start();
@@ -87,7 +87,7 @@ public class BoardPlayTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact] // issue 10, B18, B19, B24: killing a small monster completes "kill 3 small monsters" (2 killed before) and the save keeps it
+	[Fact] // B18, B19, B24: killing a small monster completes "kill 3 small monsters" (2 killed before) and the save keeps it
 	public void KillingAnEnemyCompletesTheKillQuestAndSavesIt()
 	{
 		Play.Start();

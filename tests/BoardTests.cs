@@ -15,7 +15,7 @@ public class BoardTests
 
 	static void Gem(int x, int y, Cell.TYPE t) => Floor.At(x, y).InitRegular(x, y, false, t);
 
-	[Fact] // B2 + issue 5: the floor's CSV puts the hero, walls and gems where it says
+	[Fact] // B2: the floor's CSV puts the hero, walls and gems where it says
 	public void FloorIsBuiltFromItsCsv()
 	{
 		EnterRoom();
