@@ -29,7 +29,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 						}
 						if (q.itemId > 0)
 						{
-							if (q.itemId == 80000)
+							if (q.itemId == Declarations.SPECIAL_DMG_ID)
 							{
 								if (!Helpers.IsSpecial(enemyKilled.HitInfoArry[j].itemId))
 									continue;
@@ -71,7 +71,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 						}
 						if (q.itemId > 0)
 						{
-							if (q.itemId == 80000)
+							if (q.itemId == Declarations.SPECIAL_DMG_ID)
 							{
 								if (!Helpers.IsSpecial(enemyKilled.HitInfoArry[j].itemId))
 									continue;
@@ -112,7 +112,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 						}
 						if (q.itemId > 0)
 						{
-							if (q.itemId == 80000)
+							if (q.itemId == Declarations.SPECIAL_DMG_ID)
 							{
 								if (!Helpers.IsSpecial(enemyKilled.HitInfoArry[j].itemId))
 									continue;
@@ -153,7 +153,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 						}
 						if (q.itemId > 0)
 						{
-							if (q.itemId == 80000)
+							if (q.itemId == Declarations.SPECIAL_DMG_ID)
 							{
 								if (!Helpers.IsSpecial(enemyKilled.HitInfoArry[j].itemId))
 									continue;
@@ -193,7 +193,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 						}
 						if (q.itemId > 0)
 						{
-							if (q.itemId == 80000)
+							if (q.itemId == Declarations.SPECIAL_DMG_ID)
 							{
 								if (!Helpers.IsSpecial(enemyKilled.HitInfoArry[j].itemId))
 									continue;
@@ -235,7 +235,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 						}
 						if (q.itemId > 0)
 						{
-							if (q.itemId == 80000)
+							if (q.itemId == Declarations.SPECIAL_DMG_ID)
 							{
 								if (!Helpers.IsSpecial(enemyKilled.HitInfoArry[j].itemId))
 									continue;
@@ -319,7 +319,7 @@ public partial class GameLogic : MonoBehaviourSingleton<GameLogic>
 						}
 						if (q.itemId > 0)
 						{
-							if (q.itemId == 80000)
+							if (q.itemId == Declarations.SPECIAL_DMG_ID)
 							{
 								if (!Helpers.IsSpecial(enemyKilled.HitInfoArry[j].itemId))
 									continue;

@@ -1173,7 +1173,7 @@ public class EnemyBeh : MonoBehaviour {
         ParticleManager.Instance.PlayMineBlow(damageType, transform.position);
         var hitInfo = new HitInfo();
         hitInfo.specialType = specialType;
-        hitInfo.itemId = 80000;
+        hitInfo.itemId = Declarations.SPECIAL_DMG_ID;
 
         var level = PlayerLogic.Instance.PlayerStats.Level;
         var dmgScale = GameLogic.GetSpecialDmgScale(specialType);
