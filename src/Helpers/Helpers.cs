@@ -433,12 +433,12 @@ public class Helpers
 
 	public static int[] StringToIntArr (string strData, string separator = ",")
 	{
-		char[] splitChar = separator.ToCharArray();
-		string[] resultString = strData.Split (splitChar);
 		if (strData.Length == 0)
 		{
 			return new int[0];
 		}
+		char[] splitChar = separator.ToCharArray();
+		string[] resultString = strData.Split (splitChar);
 		int[] result = new int[resultString.Length];
 		for (int i = 0; i < resultString.Length; i++) 
 		{

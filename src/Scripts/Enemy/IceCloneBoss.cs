@@ -68,14 +68,14 @@ public class IceCloneBoss : BossLogicBase
 
 			Vector2 firstCloneSpawn = getNextSpawnPosition();
 			Cell cell = gameLogic.getCell((int)firstCloneSpawn.x, (int)firstCloneSpawn.y);
-			if(cell != null)
-				teleportBoss(cell);
-
 			camMove = false;
 			if(cell != null)
+			{
+				teleportBoss(cell);
 				camPositionList.Add(new Vector3(cell.transform.position.x,
 				                                cell.transform.position.y,
 				                                Camera.main.transform.position.z));
+			}
 
 			Vector2 position = getNextSpawnPosition();
 			if(position.x != -1 && position.y != -1)
@@ -105,14 +105,14 @@ public class IceCloneBoss : BossLogicBase
 
 			Vector2 firstCloneSpawn = getNextSpawnPosition();
 			Cell cell = gameLogic.getCell((int)firstCloneSpawn.x, (int)firstCloneSpawn.y);
-			if(cell != null)
-				teleportBoss(cell);
-			
 			camMove = false;
 			if(cell != null)
+			{
+				teleportBoss(cell);
 				camPositionList.Add(new Vector3(cell.transform.position.x,
 				                                cell.transform.position.y,
 				                                Camera.main.transform.position.z));
+			}
 			for (int i = 0; i < 2; i++) 
 			{
 				Vector2 position = getNextSpawnPosition();
@@ -144,14 +144,14 @@ public class IceCloneBoss : BossLogicBase
 
 			Vector2 firstCloneSpawn = getNextSpawnPosition();
 			Cell cell = gameLogic.getCell((int)firstCloneSpawn.x, (int)firstCloneSpawn.y);
-			if(cell != null)
-				teleportBoss(cell);
-			
 			camMove = false;
 			if(cell != null)
+			{
+				teleportBoss(cell);
 				camPositionList.Add(new Vector3(cell.transform.position.x,
 				                                cell.transform.position.y,
 				                                Camera.main.transform.position.z));
+			}
 			for (int i = 0; i < 3; i++) 
 			{
 				Vector2 position = getNextSpawnPosition();

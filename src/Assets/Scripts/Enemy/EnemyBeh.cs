@@ -974,12 +974,9 @@ public class EnemyBeh : MonoBehaviour {
         else if (Type == E_TYPE.RANGE)
         {
             bool fullDamage = Mathf.Abs(dist.y) <= attackRange && Mathf.Abs(dist.x) <= attackRange && currentMoves > 0;
-            if (Mathf.Abs(dist.y) <= attackRange && Mathf.Abs(dist.x) <= attackRange)
+            if (fullDamage)
             {
-                if (currentMoves > 0)
-                {
-                    currentMoves--;
-                }
+                currentMoves--;
             }
             endPos = PlayerLogic.Instance.playerCell.gameObject.transform.position;
             GameObject temp = ParticleManager.Instance.PlayParticle(ParticleManager.TYPE.Arrow1, endPos);
