@@ -17,6 +17,8 @@ public class EnemySkillTests
 		Fight.Enter();
 		var e = Fight.Spawn(preset, 2, 0, skill);
 		var s = e.skillsInUse.First(k => k.GetType() == skill);
+		// the new hero resists none of it, so the enemy picks it most often (9 in 10), not half the time
+		Assert.InRange(Enumerable.Range(0, 200).Count(_ => s.CanUseSkill()), 160, 200);
 		float hp = Fight.Hero.StatsHealth;
 		Assert.True(Fight.Until(() => s.isActivated || Fight.Hero.StatsHealth < hp - 5));
 		Assert.True(Fight.Hero.StatsHealth < hp);

@@ -125,10 +125,17 @@ public class SkillFightTests
 	[Fact] // B114 + B101: life drain marks the hero; his next close attack heals him, then the mark goes
 	public void LifeDrainHealsOnTheNextCloseAttack()
 	{
-		float healed = 0;
-		Strike(() => { Use(2); Assert.NotNull(HeroCell.lifeDrainEffect); Hero.StatsHealth = 5; healed = 5; }, 30011);
-		Assert.True(Hero.StatsHealth > healed);
+		EnterWithEnemies(new[] { 30011 }, 0, (4, 1));
+		Use(2);
+		Assert.NotNull(HeroCell.lifeDrainEffect);
+		Hero.StatsHealth = 5;
+		Gem(2, 1, Cell.TYPE.T_ATTACK); Gem(3, 1, Cell.TYPE.T_ATTACK);
+		Commands.Drag(new() { (1, 1), (2, 1), (3, 1), (4, 1) });
+		for (int i = 0; i < 1000 && Hero.StatsHealth <= 5 && Floor.Logic.State != GameLogic.STATE.ST_DONOTHING; i++) Engine.Step();
+		Assert.True(Hero.StatsHealth > 5); // the attack's heal, seen before the enemy's ice blast of the same round can hurt him
+		Floor.Settle();
 		Assert.Null(HeroCell.lifeDrainEffect);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact] // B121: the portal marks a cell next to the hero; pressing the skill again later brings him back to it

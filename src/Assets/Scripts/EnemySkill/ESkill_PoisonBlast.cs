@@ -39,11 +39,11 @@ public class ESkill_PoisonBlast : EnemySkillBase {
 
         float chanceToUseSkill = (float)damageToReceive/(float)poisonDamage;
         if (chanceToUseSkill > 0.60f) {
-            if (UnityEngine.Random.value > 0.5f) return false;
+            if (UnityEngine.Random.value > 0.90f) return false;
         } else if (chanceToUseSkill > 0.3f) {
             if (UnityEngine.Random.value > 0.75f) return false;
         } else {
-            if (UnityEngine.Random.value > 0.90f) return false;
+            if (UnityEngine.Random.value > 0.5f) return false;
         }
 
         return true;
