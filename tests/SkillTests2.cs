@@ -32,6 +32,22 @@ public class SkillTargetTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact] // B117: the two glows cast while tranquilize's shot flies kill its only target; the skill still ends and unmarks the hero
+	public void TranquilizeEndsWhenItsTargetDiesBeforeTheShot()
+	{
+		EnterWithEnemies(new[] { 30031, 30007, 30008 }, 0, (2, 1));
+		var enemy = Enemy;
+		Aim(2, viaPanel: true);
+		Commands.Drag(new() { (2, 1) });
+		foreach (var slot in new[] { "3", "4" }) { Play.Tap("SkillBar.Select", slot); Play.Tap("SkillBar.Confirm", slot); }
+		Engine.RunSeconds(2f);
+		Assert.True(Floor.Settle());
+		Assert.True(enemy.IsDeath());
+		Assert.Null(HeroCell.tranquilizeHeroEffect);
+		Assert.False(InUse<PlayerSkill_Tranquilize>().isSelected);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact] // B120 + B101: the earth cage walls the cells around the tapped enemy, then the walls go
 	public void EarthCageWallsTheEnemyThenCrumbles()
 	{

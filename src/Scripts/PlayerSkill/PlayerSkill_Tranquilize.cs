@@ -127,14 +127,14 @@ public class PlayerSkill_Tranquilize : PlayerSkillBase
 									MonoBehaviourSingleton<CellEffectManager>.Instance.AddEffect(CellEffectType.Tranquilize, e.cell);
 								CellEffectTranqulize tranquilize = e.cell.tranqulizeEffect;
 								tranquilize.Setup(MAX_TURNS);	
-								result = (int) SkillState.Idle;
-								skillButton.ShowInUseEffect(false);
-								gameLogic.State = GameLogic.STATE.ST_BLOWING;	
-								isSelected = false;
-								if(playerCell.tranquilizeHeroEffect)
-									playerCell.tranquilizeHeroEffect.RemoveEffect();	
 							}
 						}
+						result = (int) SkillState.Idle;
+						skillButton.ShowInUseEffect(false);
+						gameLogic.State = GameLogic.STATE.ST_BLOWING;	
+						isSelected = false;
+						if(playerCell.tranquilizeHeroEffect)
+							playerCell.tranquilizeHeroEffect.RemoveEffect();	
 					});
 				}
 				else 
